@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// No behavior; it only marks the object.
+/// </summary>
+public class NotchSafeAeraFitter : MonoBehaviour
+{
+}
