@@ -21,7 +21,7 @@ public enum UserMode
 public enum GlobalPlayerState {
     Loading,
     Ready,
-    Error
+    Error, Scene3D, Menu
 }
 
 public abstract class AbstractControler : MonoBehaviour

@@ -394,7 +394,7 @@ public class FooterControlsViewExternalViewer : AbstractWindowView
                 break;
 
             default:
-                AbstractControler.AbstractInstance.ShowHideEdge();
+                AbstractControler.AbstractInstance.ShowHideEdge(true);
                 break;
         }
         // The 3-axis option is shown only for BetweenPoints.

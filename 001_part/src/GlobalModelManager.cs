@@ -7,7 +7,7 @@ using UnityEngine.UI;
 [System.Serializable]
 public class NewsList
 {
-	public NewsContainer[] news;
+	public List<News> news;
 	public UPArrow[] upArrows;
 }
 
@@ -23,6 +23,7 @@ public class News
     public string Url;
     public string Text;
     public Texture2D Image;
+    public string timestamp;
 }
 
 [System.Serializable]

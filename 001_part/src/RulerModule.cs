@@ -463,7 +463,7 @@ public class RulerModule : AbstractLineSelectionModule
             }
             else
             {
-                _rulerType = _currentToolMode == RulerToolMode.Diameter ? RulerPreview.RulerType.Diameter : RulerPreview.RulerType.Radius;
+                _rulerType = _currentToolMode == RulerToolMode.Diameter ? RulerPreview.RulerType.CircleDiameterEdge : RulerPreview.RulerType.CircleEdge;
                 Vector3 closestPoint = Utils.ClosestPoints(_firstGameObjectLinked.transform.InverseTransformPoint(hit.point), GetEdgeEntityParameter().points);
                 _secondPointLocalPosition = closestPoint;
                 float distance = GetEdgeEntityParameter().GetRadius();

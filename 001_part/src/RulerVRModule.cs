@@ -64,7 +64,7 @@ public class RulerVRModule : RulerModule
                 // When no edge is under the laser, edge parameters are set from the raw hit, with
                 // the normal rounded to 0.00001 to damp jitter.
                 if (!AbstractControler.AbstractInstance.EdgeOnPositionOver(_laserPointer.transform.position, hit.point, hit.collider.gameObject, true))
-                    AbstractControler.AbstractInstance.SetEdgeEntityParameter(hit.collider.gameObject, hit.point, Utils.RoundVector3(hit.normal,0.00001f));
+                    AbstractControler.AbstractInstance.SetEdgeEntityParameter(hit.collider.gameObject, hit.point, Utils.RoundVector3(hit.normal,0.00001f), EntityType.Point);
 
                 _laserPointer.SetColor(_laserOn3DObjectColor);
                 var vrInput = VRManager.Instance.VrController.GetControllerButtonState(AbstractVRController.ButtonTypes.IndexTrigger,

@@ -413,7 +413,7 @@ public class SettingsMenuExternalView : AbstractWindowView
                     _apperanceHeader.interactable = true;
                     _colorPanel.gameObject.SetActive(_externalSelectionChangePanel == ExternalSelectionChangePanel.Appearance);
                     if(_externalSelectionChangePanel == ExternalSelectionChangePanel.Appearance){
-                        _colorPanel.SetPanel(AbstractControler.AbstractInstance.SelectedObjects);
+                        _colorPanel.SetPanel((Object3DElementEditor)AbstractControler.AbstractInstance.SelectedObjects);
                         _colorPanel.ShowHideRenitializeButton(AbstractControler.AbstractInstance.SelectedObjects.IsMaterialed());
                     }
                 }

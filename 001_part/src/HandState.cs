@@ -1,0 +1,10 @@
+/// <summary>
+/// What the VR primary hand is doing.
+/// </summary>
+public enum HandState
+{
+	None,
+	PointerUI,
+	Mover,
+	Elevator3D
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Headset family reported by the VR controller in use.
+/// </summary>
+public enum HeadsetType
+{
+	Emulated,
+	Vive,
+	OculusRift,
+	OculusRiftS
+}

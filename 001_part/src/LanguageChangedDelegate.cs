@@ -1,0 +1,4 @@
+/// <summary>
+/// Listener of a language list or language change (LangManager).
+/// </summary>
+public delegate void LanguageChangedDelegate();

@@ -1,0 +1,9 @@
+/// <summary>
+/// VR displacement mode; the int value is stored in PlayerPrefs "MoveModeVR".
+/// </summary>
+public enum MoveMode
+{
+	Teleport,
+	Flythrough,
+	Walkthrough
+}

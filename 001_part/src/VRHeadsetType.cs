@@ -1,0 +1,8 @@
+/// <summary>
+/// Headset names the canvas placement compares VRManager.CurrentHeadset with.
+/// </summary>
+public static class VRHeadsetType
+{
+	public const HeadsetType OCULUS = HeadsetType.OculusRift;
+	public const HeadsetType VIVE = HeadsetType.Vive;
+}

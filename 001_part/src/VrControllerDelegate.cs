@@ -1,0 +1,4 @@
+/// <summary>
+/// Listener of a VR controller button event (AbstractVRController).
+/// </summary>
+public delegate void VrControllerDelegate();

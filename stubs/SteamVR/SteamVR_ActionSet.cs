@@ -1,0 +1,63 @@
+// Stand-in for the SteamVR runtime (Valve.VR): SteamVR_ActionSet, the base of the generated action set classes, and SteamVR_Input_Sources.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Valve.VR
+{
+	public enum SteamVR_Input_Sources
+	{
+		Any,
+		LeftHand,
+		RightHand,
+		LeftFoot,
+		RightFoot,
+		LeftShoulder,
+		RightShoulder,
+		Waist,
+		Chest,
+		Head,
+		Gamepad,
+		Camera,
+		Keyboard,
+		Treadmill
+	}
+
+	public class SteamVR_ActionSet
+	{
+		protected string fullPath;
+		internal SteamVR_Action[] actions = new SteamVR_Action[0];
+
+		public SteamVR_Action[] allActions { get { return actions; } }
+
+		public string GetPath()
+		{
+			return fullPath;
+		}
+
+		public string GetShortName()
+		{
+			if (string.IsNullOrEmpty(fullPath)) return fullPath;
+			int slash = fullPath.LastIndexOf('/');
+			return slash < 0 ? fullPath : fullPath.Substring(slash + 1);
+		}
+
+		public static CreateType Create<CreateType>(string newSetPath) where CreateType : SteamVR_ActionSet, new()
+		{
+			CreateType set = new CreateType();
+			set.fullPath = newSetPath;
+			return set;
+		}
+
+		// The stored set itself (no separate copy is needed by the stand-in).
+		public CreateType GetCopy<CreateType>() where CreateType : SteamVR_ActionSet
+		{
+			return (CreateType)this;
+		}
+
+		public override string ToString()
+		{
+			return fullPath;
+		}
+	}
+}

@@ -1,0 +1,81 @@
+// Stand-in for the Unity engine: press/hold/release bookkeeping of keys and buttons set by the driver between frames.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	internal sealed class ButtonStates<TKey>
+	{
+		readonly HashSet<TKey> m_held = new HashSet<TKey>();
+		readonly HashSet<TKey> m_down = new HashSet<TKey>();
+		readonly HashSet<TKey> m_up = new HashSet<TKey>();
+		readonly List<TKey> m_pendingPress = new List<TKey>();
+		readonly List<TKey> m_pendingRelease = new List<TKey>();
+		readonly List<TKey> m_releaseNextFrame = new List<TKey>();
+		readonly List<TKey> m_clickPending = new List<TKey>();
+
+		public ButtonStates() { }
+
+		public ButtonStates(IEqualityComparer<TKey> comparer)
+		{
+			m_held = new HashSet<TKey>(comparer);
+			m_down = new HashSet<TKey>(comparer);
+			m_up = new HashSet<TKey>(comparer);
+		}
+
+		// pressed from the next frame on, until Release
+		public void Press(TKey k) => m_pendingPress.Add(k);
+
+		public void Release(TKey k) => m_pendingRelease.Add(k);
+
+		// down during the next frame, up during the one after
+		public void Click(TKey k)
+		{
+			m_pendingPress.Add(k);
+			m_clickPending.Add(k);
+		}
+
+		public bool Get(TKey k) => m_held.Contains(k);
+
+		public bool GetDown(TKey k) => m_down.Contains(k);
+
+		public bool GetUp(TKey k) => m_up.Contains(k);
+
+		public bool AnyHeld => m_held.Count > 0;
+
+		public bool AnyDown => m_down.Count > 0;
+
+		public IEnumerable<TKey> Down => m_down;
+
+		// called at the start of each frame
+		public void BeginFrame()
+		{
+			m_down.Clear();
+			m_up.Clear();
+			foreach (TKey k in m_releaseNextFrame)
+				if (m_held.Remove(k))
+					m_up.Add(k);
+			m_releaseNextFrame.Clear();
+			foreach (TKey k in m_pendingPress)
+				if (m_held.Add(k))
+					m_down.Add(k);
+			foreach (TKey k in m_pendingRelease)
+				if (m_held.Remove(k))
+					m_up.Add(k);
+			m_releaseNextFrame.AddRange(m_clickPending);
+			m_pendingPress.Clear();
+			m_pendingRelease.Clear();
+			m_clickPending.Clear();
+		}
+
+		public void Clear()
+		{
+			m_held.Clear();
+			m_down.Clear();
+			m_up.Clear();
+			m_pendingPress.Clear();
+			m_pendingRelease.Clear();
+			m_releaseNextFrame.Clear();
+			m_clickPending.Clear();
+		}
+	}
+}

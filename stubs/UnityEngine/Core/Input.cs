@@ -1,0 +1,224 @@
+// Stand-in for the Unity engine: Input (keys, mouse, axes, no touches), fed by the driver.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum TouchPhase
+	{
+		Began = 0,
+		Moved = 1,
+		Stationary = 2,
+		Ended = 3,
+		Canceled = 4
+	}
+
+	public enum TouchType
+	{
+		Direct = 0,
+		Indirect = 1,
+		Stylus = 2
+	}
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 rawPosition { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+		public float pressure { get; set; }
+		public float maximumPossiblePressure { get; set; }
+		public TouchType type { get; set; }
+		public float radius { get; set; }
+	}
+
+	public static class Input
+	{
+		internal static readonly ButtonStates<KeyCode> s_keys = new ButtonStates<KeyCode>();
+		internal static Vector3 s_mousePosition = Vector3.zero;
+		internal static Vector2 s_scrollDelta = Vector2.zero;
+		internal static Vector2 s_pendingScroll = Vector2.zero;
+		internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
+		static string s_inputString = "";
+
+		public static bool GetKey(KeyCode key) => s_keys.Get(key);
+
+		public static bool GetKeyDown(KeyCode key) => s_keys.GetDown(key);
+
+		public static bool GetKeyUp(KeyCode key) => s_keys.GetUp(key);
+
+		public static bool GetKey(string name) => s_keys.Get(KeyFromName(name));
+
+		public static bool GetKeyDown(string name) => s_keys.GetDown(KeyFromName(name));
+
+		public static bool GetKeyUp(string name) => s_keys.GetUp(KeyFromName(name));
+
+		public static bool GetMouseButton(int button) => s_keys.Get(MouseKey(button));
+
+		public static bool GetMouseButtonDown(int button) => s_keys.GetDown(MouseKey(button));
+
+		public static bool GetMouseButtonUp(int button) => s_keys.GetUp(MouseKey(button));
+
+		public static bool GetButton(string buttonName) => false;
+
+		public static bool GetButtonDown(string buttonName) => false;
+
+		public static bool GetButtonUp(string buttonName) => false;
+
+		public static float GetAxis(string axisName) => s_axes.TryGetValue(axisName, out float v) ? v : 0f;
+
+		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
+
+		public static Vector3 mousePosition => s_mousePosition;
+
+		public static Vector2 mouseScrollDelta => s_scrollDelta;
+
+		public static bool mousePresent => true;
+
+		public static bool anyKey => s_keys.AnyHeld;
+
+		public static bool anyKeyDown => s_keys.AnyDown;
+
+		public static string inputString => s_inputString;
+
+		public static int touchCount => 0;
+
+		public static Touch[] touches => new Touch[0];
+
+		public static Touch GetTouch(int index)
+		{
+			throw new ArgumentException("Index out of bounds.");
+		}
+
+		public static bool touchSupported => false;
+
+		public static bool multiTouchEnabled { get; set; } = true;
+
+		public static bool simulateMouseWithTouches { get; set; } = true;
+
+		public static string compositionString => "";
+
+		public static Vector2 compositionCursorPos { get; set; }
+
+		public static bool imeIsSelected => false;
+
+		public static void ResetInputAxes()
+		{
+			s_axes.Clear();
+		}
+
+		static KeyCode MouseKey(int button) => button >= 0 && button <= 6 ? KeyCode.Mouse0 + button : KeyCode.None;
+
+		internal static KeyCode KeyFromName(string name)
+		{
+			if (string.IsNullOrEmpty(name))
+				throw new ArgumentException("Input Key named: " + name + " is unknown");
+			string n = name.Trim().ToLowerInvariant();
+			if (n.Length == 1)
+			{
+				char ch = n[0];
+				if (ch >= 'a' && ch <= 'z')
+					return KeyCode.A + (ch - 'a');
+				if (ch >= '0' && ch <= '9')
+					return KeyCode.Alpha0 + (ch - '0');
+				return (KeyCode)ch;
+			}
+			if (n.StartsWith("[") && n.EndsWith("]") && n.Length == 3 && char.IsDigit(n[1]))
+				return KeyCode.Keypad0 + (n[1] - '0');
+			if (n.StartsWith("mouse ") && int.TryParse(n.Substring(6), out int mb))
+				return MouseKey(mb);
+			if (n.Length > 1 && n[0] == 'f' && int.TryParse(n.Substring(1), out int f) && f >= 1 && f <= 15)
+				return KeyCode.F1 + (f - 1);
+			switch (n)
+			{
+				case "up": return KeyCode.UpArrow;
+				case "down": return KeyCode.DownArrow;
+				case "left": return KeyCode.LeftArrow;
+				case "right": return KeyCode.RightArrow;
+				case "left shift": return KeyCode.LeftShift;
+				case "right shift": return KeyCode.RightShift;
+				case "left ctrl": return KeyCode.LeftControl;
+				case "right ctrl": return KeyCode.RightControl;
+				case "left alt": return KeyCode.LeftAlt;
+				case "right alt": return KeyCode.RightAlt;
+				case "left cmd": return KeyCode.LeftCommand;
+				case "right cmd": return KeyCode.RightCommand;
+				case "space": return KeyCode.Space;
+				case "escape": return KeyCode.Escape;
+				case "return": return KeyCode.Return;
+				case "enter": return KeyCode.KeypadEnter;
+				case "tab": return KeyCode.Tab;
+				case "backspace": return KeyCode.Backspace;
+				case "delete": return KeyCode.Delete;
+				case "insert": return KeyCode.Insert;
+				case "home": return KeyCode.Home;
+				case "end": return KeyCode.End;
+				case "page up": return KeyCode.PageUp;
+				case "page down": return KeyCode.PageDown;
+			}
+			if (Enum.TryParse(name, true, out KeyCode k))
+				return k;
+			throw new ArgumentException("Input Key named: " + name + " is unknown");
+		}
+
+		static char? CharOf(KeyCode k, bool shift)
+		{
+			if (k >= KeyCode.A && k <= KeyCode.Z)
+				return (char)((shift ? 'A' : 'a') + (k - KeyCode.A));
+			if (k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9)
+				return (char)('0' + (k - KeyCode.Alpha0));
+			if (k >= KeyCode.Keypad0 && k <= KeyCode.Keypad9)
+				return (char)('0' + (k - KeyCode.Keypad0));
+			if (k == KeyCode.Space)
+				return ' ';
+			if (k == KeyCode.Return || k == KeyCode.KeypadEnter)
+				return '\n';
+			if (k == KeyCode.Backspace)
+				return '\b';
+			return null;
+		}
+
+		// the driver's `key`
+		internal static void DriverKey(KeyCode k) => s_keys.Click(k);
+
+		// the driver's `mouse`
+		internal static void DriverMouse(float x, float y, int button)
+		{
+			s_mousePosition = new Vector3(x, y, 0f);
+			if (button >= 0)
+				s_keys.Click(MouseKey(button));
+		}
+
+		internal static void DriverScroll(float delta) => s_pendingScroll = new Vector2(0f, delta);
+
+		internal static void BeginFrame()
+		{
+			s_keys.BeginFrame();
+			s_scrollDelta = s_pendingScroll;
+			s_pendingScroll = Vector2.zero;
+			bool shift = s_keys.Get(KeyCode.LeftShift) || s_keys.Get(KeyCode.RightShift);
+			string typed = "";
+			foreach (KeyCode k in s_keys.Down)
+			{
+				char? c = CharOf(k, shift);
+				if (c.HasValue)
+					typed += c.Value;
+			}
+			s_inputString = typed;
+		}
+
+		internal static void Reset()
+		{
+			s_keys.Clear();
+			s_mousePosition = Vector3.zero;
+			s_scrollDelta = Vector2.zero;
+			s_pendingScroll = Vector2.zero;
+			s_axes.Clear();
+			s_inputString = "";
+			multiTouchEnabled = true;
+		}
+	}
+}

@@ -1,0 +1,57 @@
+// Stand-in for the Unity engine: ScriptableObject (CreateInstance, Awake/OnEnable on creation).
+using System;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class ScriptableObject : Object
+	{
+		public ScriptableObject() { }
+
+		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+
+		public static ScriptableObject CreateInstance(string className)
+		{
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type t = a.GetType(className, false);
+				if (t != null && typeof(ScriptableObject).IsAssignableFrom(t))
+					return CreateInstance(t);
+			}
+			Debug.LogWarning("Instance of " + className + " couldn't be created because there is no script with that name.");
+			return null;
+		}
+
+		public static ScriptableObject CreateInstance(Type type)
+		{
+			if (type == null || type.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(type))
+			{
+				Debug.LogWarning("Instance of " + type + " couldn't be created.");
+				return null;
+			}
+			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+			Call(so, "Awake");
+			Call(so, "OnEnable");
+			return so;
+		}
+
+		static void Call(ScriptableObject so, string name)
+		{
+			for (Type t = so.GetType(); t != null && t != typeof(ScriptableObject); t = t.BaseType)
+			{
+				MethodInfo m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+				if (m == null)
+					continue;
+				try
+				{
+					m.Invoke(so, null);
+				}
+				catch (TargetInvocationException e)
+				{
+					Debug.LogException(e.InnerException ?? e);
+				}
+				return;
+			}
+		}
+	}
+}

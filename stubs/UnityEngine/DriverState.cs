@@ -1,0 +1,53 @@
+// Stand-in for the VR devices: controller state set by the driver commands `vr` and `vraxis`, read by the SteamVR/Oculus/Vive stand-ins.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class DriverState
+	{
+		// no headset is connected until the driver says so
+		public static bool VRConnected;
+
+		static readonly ButtonStates<string> s_buttons = new ButtonStates<string>(StringComparer.OrdinalIgnoreCase);
+		static readonly Dictionary<string, Vector2> s_axes = new Dictionary<string, Vector2>(StringComparer.OrdinalIgnoreCase);
+
+		static string Key(string hand, string button) => (hand ?? "") + "/" + (button ?? "");
+
+		public static bool GetVRButton(string hand, string button) => s_buttons.Get(Key(hand, button));
+
+		public static bool GetVRButtonDown(string hand, string button) => s_buttons.GetDown(Key(hand, button));
+
+		public static bool GetVRButtonUp(string hand, string button) => s_buttons.GetUp(Key(hand, button));
+
+		public static Vector2 GetVRAxis(string hand) => hand != null && s_axes.TryGetValue(hand, out Vector2 v) ? v : Vector2.zero;
+
+		// `vr <hand> <button> [down|up]`: without a state, pressed for one frame and released the next
+		internal static void DriverButton(string hand, string button, string state)
+		{
+			VRConnected = true;
+			string k = Key(hand, button);
+			if (string.Equals(state, "down", StringComparison.OrdinalIgnoreCase))
+				s_buttons.Press(k);
+			else if (string.Equals(state, "up", StringComparison.OrdinalIgnoreCase))
+				s_buttons.Release(k);
+			else
+				s_buttons.Click(k);
+		}
+
+		internal static void DriverAxis(string hand, Vector2 value)
+		{
+			VRConnected = true;
+			s_axes[hand] = value;
+		}
+
+		internal static void BeginFrame() => s_buttons.BeginFrame();
+
+		internal static void Reset()
+		{
+			VRConnected = false;
+			s_buttons.Clear();
+			s_axes.Clear();
+		}
+	}
+}

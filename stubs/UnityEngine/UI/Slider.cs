@@ -1,0 +1,134 @@
+// Stand-in for the Unity engine: UnityEngine.UI.Slider (value clamped to min/max, whole numbers, onValueChanged).
+using System;
+using System.Globalization;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+	public class Slider : Selectable
+	{
+		public enum Direction
+		{
+			LeftToRight,
+			RightToLeft,
+			BottomToTop,
+			TopToBottom
+		}
+
+		[Serializable]
+		public class SliderEvent : UnityEvent<float> { }
+
+		[SerializeField] private RectTransform m_FillRect;
+		[SerializeField] private RectTransform m_HandleRect;
+		[SerializeField] private Direction m_Direction = Direction.LeftToRight;
+		[SerializeField] private float m_MinValue = 0;
+		[SerializeField] private float m_MaxValue = 1;
+		[SerializeField] private bool m_WholeNumbers = false;
+		[SerializeField] protected float m_Value;
+		[SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
+
+		protected Slider() { }
+
+		public RectTransform fillRect
+		{
+			get => m_FillRect;
+			set => m_FillRect = value;
+		}
+
+		public RectTransform handleRect
+		{
+			get => m_HandleRect;
+			set => m_HandleRect = value;
+		}
+
+		public Direction direction
+		{
+			get => m_Direction;
+			set => m_Direction = value;
+		}
+
+		public float minValue
+		{
+			get => m_MinValue;
+			set
+			{
+				if (m_MinValue == value)
+					return;
+				m_MinValue = value;
+				Set(m_Value);
+			}
+		}
+
+		public float maxValue
+		{
+			get => m_MaxValue;
+			set
+			{
+				if (m_MaxValue == value)
+					return;
+				m_MaxValue = value;
+				Set(m_Value);
+			}
+		}
+
+		public bool wholeNumbers
+		{
+			get => m_WholeNumbers;
+			set
+			{
+				if (m_WholeNumbers == value)
+					return;
+				m_WholeNumbers = value;
+				Set(m_Value);
+			}
+		}
+
+		public virtual float value
+		{
+			get => wholeNumbers ? Mathf.Round(m_Value) : m_Value;
+			set => Set(value);
+		}
+
+		public virtual void SetValueWithoutNotify(float input)
+		{
+			Set(input, false);
+		}
+
+		public float normalizedValue
+		{
+			get
+			{
+				if (Mathf.Approximately(minValue, maxValue))
+					return 0;
+				return Mathf.InverseLerp(minValue, maxValue, value);
+			}
+			set => this.value = Mathf.Lerp(minValue, maxValue, value);
+		}
+
+		public SliderEvent onValueChanged
+		{
+			get => m_OnValueChanged;
+			set => m_OnValueChanged = value;
+		}
+
+		private float ClampValue(float input)
+		{
+			float newValue = Mathf.Clamp(input, minValue, maxValue);
+			if (wholeNumbers)
+				newValue = Mathf.Round(newValue);
+			return newValue;
+		}
+
+		protected virtual void Set(float input, bool sendCallback = true)
+		{
+			float newValue = ClampValue(input);
+			if (m_Value == newValue)
+				return;
+			m_Value = newValue;
+			if (sendCallback)
+				m_OnValueChanged.Invoke(newValue);
+		}
+
+		internal override string DriverShow() => DriverState(value.ToString("0.###", CultureInfo.InvariantCulture));
+	}
+}
