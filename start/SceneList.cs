@@ -1,4 +1,5 @@
 // The scene list: for each scene, the root objects it holds (the scenes themselves are not in the repository).
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -24,14 +25,16 @@ public static class SceneList
 
 	static void BuildGlobal()
 	{
-		// TODO(coordinator): controller root "ControlerGlobal" (mode Global) and "View" with the mode's view
+		AddControler<ControlerGlobal>(UserMode.Global);
+		AddView<ViewGlobal>();
 		AddCanvas();
 		AddEventSystem();
 	}
 
 	static void BuildPreview()
 	{
-		// TODO(coordinator): controller root "ControlerPreview" (mode Preview), "View" with the mode's view, the VR rig
+		AddControler<ControlerPreview>(UserMode.Preview);
+		AddView<ViewPreview>();
 		AddCanvas();
 		AddEventSystem();
 		AddMainCamera();
@@ -39,7 +42,8 @@ public static class SceneList
 
 	static void BuildExternalViewer()
 	{
-		// TODO(coordinator): controller root "ControlerExternalViewer" (mode ExternalViewer) and "View" with the mode's view
+		AddControler<ControlerExternalViewer>(UserMode.ExternalViewer);
+		AddView<ViewExternalViewer>();
 		AddCanvas();
 		AddEventSystem();
 		AddMainCamera();
@@ -47,7 +51,8 @@ public static class SceneList
 
 	static void BuildStepsEditor()
 	{
-		// TODO(coordinator): controller root "ControlerEditor" (mode StepEditor) and "View" with the mode's view
+		AddControler<ControlerEditor>(UserMode.StepEditor);
+		AddView<ViewEditor>();
 		AddCanvas();
 		AddEventSystem();
 		AddMainCamera();
@@ -55,10 +60,24 @@ public static class SceneList
 
 	static void BuildModelViewer()
 	{
-		// TODO(coordinator): controller root "ControlerEditor" (mode ModelViewer) and "View" with the mode's view
+		AddControler<ControlerEditor>(UserMode.ModelViewer);
+		AddView<ViewEditor>();
 		AddCanvas();
 		AddEventSystem();
 		AddMainCamera();
+	}
+
+	// the controller object is named like its class; its serialized mode is set as the scene would hold it
+	static T AddControler<T>(UserMode mode) where T : AbstractControler
+	{
+		T controler = new GameObject(typeof(T).Name).AddComponent<T>();
+		typeof(AbstractControler).GetField("_mode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controler, mode);
+		return controler;
+	}
+
+	static T AddView<T>() where T : AbstractView
+	{
+		return new GameObject("View", typeof(RectTransform)).AddComponent<T>();
 	}
 
 	static GameObject AddCanvas()

@@ -54,6 +54,19 @@ public class AnnotationFacingFloatingPanel : AbstractFacingFloatingPanelAndLine,
 	}
 	#endregion
 
+	#region Protected Methods
+	/// <summary>
+	/// The mirrored child is the panel content; a canvas without content has nothing to mirror.
+	/// </summary>
+	protected override void InitVR()
+	{
+		if (_canvas.transform.childCount > 0)
+		{
+			base.InitVR();
+		}
+	}
+	#endregion
+
 	#region Pointer
 	/// <summary>
 	/// In the editor the pointer over an annotation keeps clicks from reaching the 3D scene.

@@ -21,9 +21,16 @@ public class MetadataPopupViewEditor : MonoBehaviour, IPointerEnterHandler, IPoi
 	private bool _isInPopup = false;
 	private AbstractView _view;
 
-	public void Init(string name, List<Metadata> metadatas)
+	/// <summary>
+	/// The view that keeps the list of open popups (the one that created this popup).
+	/// </summary>
+	private void Awake()
 	{
 		_view = AbstractView.AbstractInstance;
+	}
+
+	public void Init(string name, List<Metadata> metadatas)
+	{
 		_closeButton.onClick.RemoveAllListeners();
 		_closeButton.onClick.AddListener(OnCloseButtonClick);
 		_titleText.text = name;

@@ -66,6 +66,17 @@ public class RulerFacingFloatingPanel : AbstractFacingFloatingPanelAndLine
 		_updateWidthCallback?.Invoke(size);
 	}
 
+	/// <summary>
+	/// The mirrored child is the panel content; a canvas without content has nothing to mirror.
+	/// </summary>
+	protected override void InitVR()
+	{
+		if (_canvas.transform.childCount > 0)
+		{
+			base.InitVR();
+		}
+	}
+
 	protected override void ObjectsPositionsHaveBeenUpdated()
 	{
 		base.ObjectsPositionsHaveBeenUpdated();

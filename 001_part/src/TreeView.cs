@@ -72,14 +72,14 @@ public class TreeView : AbstractWindowView
 	public override void OnClickOpenWindow()
 	{
 		base.OnClickOpenWindow();
-		_windowContent.SetActive(true);
+		SetContentActive(true);
 		OnWindowSizeChanged();
 	}
 
 	public override void OnClickCloseWindow()
 	{
 		base.OnClickCloseWindow();
-		_windowContent.SetActive(false);
+		SetContentActive(false);
 		OnWindowSizeChanged();
 	}
 
@@ -228,6 +228,15 @@ public class TreeView : AbstractWindowView
 	#endregion
 
 	#region Private Methods
+	/// <summary>
+	/// The rows container is switched too, in case it is not under the window content.
+	/// </summary>
+	private void SetContentActive(bool isActive)
+	{
+		_windowContent.SetActive(isActive);
+		_nodesContainer.gameObject.SetActive(isActive);
+	}
+
 	private void ClearNodes()
 	{
 		foreach (TreeViewNode node in _nodes)

@@ -73,7 +73,8 @@ namespace UnityEngine
 			}
 		}
 
-		// runs the loop, applying one driver command between frames, until the end of the input or `quit`
+		// runs the loop at 60 frames a second of real time (so that web requests and files can answer while
+		// the game time passes), applying one driver command between frames, until the end of the input or `quit`
 		public static void Run(TextReader input)
 		{
 			Step();
@@ -89,8 +90,14 @@ namespace UnityEngine
 				int frames = Driver.Execute(line, out bool quit);
 				if (quit)
 					break;
+				System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 				for (int i = 0; i < Math.Max(1, frames) && !Application.s_quitRequested; i++)
+				{
+					int ahead = (int)(i * 1000L / 60 - clock.ElapsedMilliseconds);
+					if (ahead > 0)
+						System.Threading.Thread.Sleep(ahead);
 					Step();
+				}
 			}
 			Quit();
 			Console.Out.Flush();
@@ -119,6 +126,7 @@ namespace UnityEngine
 			Resources.Reset();
 			PlayerPrefs.Reload();
 			Application.Reset();
+			RenderState.Reset();
 		}
 	}
 }
