@@ -195,23 +195,7 @@ public class ModelExternalViewer : AbstractModel
 		{
 			return string.Empty;
 		}
-		// Same output as ModelScene.SerializeXML, with the writer flushed before the text is read.
-		XmlSerializer serializer = new XmlSerializer(typeof(ModelScene), new XmlRootAttribute("Scene"));
-		XmlSerializerNamespaces names = new XmlSerializerNamespaces();
-		names.Add("", "");
-		XmlWriterSettings writerSettings = new XmlWriterSettings();
-		writerSettings.OmitXmlDeclaration = true;
-
-		string xml;
-		using (StringWriter stringWriter = new StringWriter())
-		{
-			using (XmlWriter writer = XmlWriter.Create(stringWriter, writerSettings))
-			{
-				serializer.Serialize(writer, m_scene, names);
-				writer.Flush();
-			}
-			xml = stringWriter.ToString();
-		}
+		string xml = m_scene.SerializeXML();
 		return Convert.ToBase64String(Encoding.UTF8.GetBytes(xml));
 	}
 

@@ -123,8 +123,6 @@ public class ResourcesManager : MonoBehaviour
 		{
 			if (File.Exists(filePath))
 				text = File.ReadAllText(filePath);
-			else if (location == locationType.streamingAssets)
-				text = LoadShippedStreamingAsset(folder, file, filePath);
 			else
 				Debug.LogWarning("Text file not found " + filePath);
 		}
@@ -134,20 +132,6 @@ public class ResourcesManager : MonoBehaviour
 		}
 		if (callback != null)
 			callback(text);
-	}
-
-	/// <summary>
-	/// The streaming assets the build ships (the project selection's languages and scene) are in
-	/// the build resources under "StreamingAssets/"; they are read from there until the streaming
-	/// assets folder holds its own copy.
-	/// </summary>
-	private static string LoadShippedStreamingAsset(string folder, string file, string filePath)
-	{
-		TextAsset shipped = Resources.Load<TextAsset>(CombineResourcePath("StreamingAssets/" + (folder ?? "").Trim('/'), file));
-		if (shipped != null)
-			return shipped.text;
-		Debug.LogWarning("Text file not found " + filePath);
-		return string.Empty;
 	}
 
 	private IEnumerator LoadTextFromUrl(string path, Callback<string> callback)

@@ -123,7 +123,30 @@ namespace UnityEngine
 
 		public static string dataPath => Ensure(DataFolder);
 
-		public static string streamingAssetsPath => Ensure(Path.Combine(DataFolder, "StreamingAssets"));
+		public static string streamingAssetsPath => Seed(Ensure(Path.Combine(DataFolder, "StreamingAssets")));
+
+		static string s_seeded;
+
+		// the streaming assets that ship with the build (StreamingAssets/ beside the program) are copied into the
+		// data folder's once, without replacing the files already there
+		static string Seed(string folder)
+		{
+			if (s_seeded == folder)
+				return folder;
+			s_seeded = folder;
+			string shipped = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+			if (!Directory.Exists(shipped))
+				return folder;
+			foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+			{
+				string target = Path.Combine(folder, Path.GetRelativePath(shipped, file));
+				if (File.Exists(target))
+					continue;
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(file, target);
+			}
+			return folder;
+		}
 
 		public static string persistentDataPath => Ensure(Path.Combine(DataFolder, "persistent"));
 

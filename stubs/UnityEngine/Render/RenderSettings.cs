@@ -62,14 +62,15 @@ namespace UnityEngine
 
 	public sealed class QualitySettings : Object
 	{
-		private static readonly string[] s_Names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
-		private static int s_Level = 5;
+		// the project's quality levels, as its project settings (not in the repository) name them for the scripts
+		private static readonly string[] s_Names = { "Performance", "Good", "Good Webgl" };
+		private static int s_Level = 1;
 
 		private QualitySettings() { }
 
 		internal static void Reset()
 		{
-			s_Level = 5;
+			s_Level = 1;
 			antiAliasing = 2;
 			vSyncCount = 1;
 			shadows = ShadowQuality.All;
