@@ -1,7 +1,4 @@
-using System.Collections.Concurrent;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +15,23 @@ public class StartTests
 			run.Start(SceneList.Global, 2f);
 			Assert.NotNull(SceneRunner.Active<LoginPageViewGlobal>());
 			Assert.NotNull(GameObject.Find("Canvas/_LoginPagePrefab(Clone)/_loginButton"));
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Theory]
+	[InlineData("133485408000000001", true)]
+	[InlineData("133485408000000000", false)]
+	public void GlobalOffersTheUpdateOnlyWhenTheServerBuildIsNewer(string serverTimestamp, bool offered)
+	{
+		string versions = "{\"_appVersions\":[{\"_app\":\"EditorPC\",\"_timestamp\":\"" + serverTimestamp + "\",\"_forceUpdate\":true}]}";
+		using (SceneRunner run = new SceneRunner())
+		using (Backend backend = new Backend(request => request == "GET /api/versions" ? versions : null))
+		{
+			run.Start(SceneList.Global);
+			Assert.True(run.WaitUntil(() => backend.Paths.Contains("GET /api/versions")));
+			run.Wait(0.5f);
+			Assert.Equal(offered, SceneRunner.Active<MessagePopupView>() != null);
 			Assert.Empty(run.Exceptions);
 		}
 	}
@@ -73,52 +87,6 @@ public class StartTests
 			Assert.True(run.WaitUntil(() => backend.Paths.Any(p => p.Contains("/players/5"))), string.Join(" ", backend.Paths));
 			Assert.Equal(SceneList.ModelViewer, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 			Assert.Empty(run.Exceptions);
-		}
-	}
-
-	/// <summary>
-	/// A back end on a free loopback port that records the paths asked and answers 404.
-	/// </summary>
-	sealed class Backend : System.IDisposable
-	{
-		readonly HttpListener _listener = new HttpListener();
-		readonly string _previousUrl = EditorConfigConst.M3PURL;
-		public readonly ConcurrentQueue<string> Paths = new ConcurrentQueue<string>();
-
-		public Backend()
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			string url = "http://127.0.0.1:" + port;
-			_listener.Prefixes.Add(url + "/");
-			_listener.Start();
-			EditorConfigConst.M3PURL = EditorConfigConst.M3PURL_PROD = url;
-			Listen();
-		}
-
-		async void Listen()
-		{
-			try
-			{
-				while (true)
-				{
-					HttpListenerContext context = await _listener.GetContextAsync();
-					Paths.Enqueue(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath);
-					context.Response.StatusCode = 404;
-					context.Response.Close();
-				}
-			}
-			catch (System.Exception)
-			{
-			}
-		}
-
-		public void Dispose()
-		{
-			EditorConfigConst.M3PURL = EditorConfigConst.M3PURL_PROD = _previousUrl;
-			_listener.Close();
 		}
 	}
 }
