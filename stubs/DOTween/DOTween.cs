@@ -1,5 +1,4 @@
-// Stand-in for DOTween (DG.Tweening): the DOTween static entry point (Init, To, Sequence, Kill, KillAll, defaults).
-using System;
+// Stand-in for DOTween (DG.Tweening): the DOTween static entry point (Init, To, Sequence, Kill, KillAll).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,10 +6,6 @@ namespace DG.Tweening
 {
 	public static class DOTween
 	{
-		public static Ease defaultEaseType = Ease.OutQuad;
-		public static LoopType defaultLoopType = LoopType.Restart;
-		public static bool defaultAutoKill = true;
-
 		public static void Init()
 		{
 		}
@@ -23,11 +18,6 @@ namespace DG.Tweening
 		public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
 		{
 			return new TweenerCore<float>(getter, setter, endValue, duration, Lerp.Float, (a, b) => a + b);
-		}
-
-		public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
-		{
-			return new TweenerCore<Vector2>(getter, setter, endValue, duration, Lerp.Vector2, (a, b) => a + b);
 		}
 
 		public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
@@ -48,14 +38,14 @@ namespace DG.Tweening
 			return all.Count;
 		}
 
-		// Kills the tweens whose target or id is the given object; returns how many were killed.
+		// Kills the tweens whose target is the given object; returns how many were killed.
 		public static int Kill(object targetOrId, bool complete = false)
 		{
 			int count = 0;
 			if (targetOrId == null) return 0;
 			foreach (Tween t in TweenManager.All())
 			{
-				if (ReferenceEquals(t.target, targetOrId) || Equals(t.id, targetOrId))
+				if (ReferenceEquals(t.target, targetOrId))
 				{
 					t.DoKill(complete);
 					count++;
@@ -68,7 +58,6 @@ namespace DG.Tweening
 	internal static class Lerp
 	{
 		public static float Float(float a, float b, float t) { return a + (b - a) * t; }
-		public static Vector2 Vector2(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
 		public static Vector3 Vector3(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
 		public static Color Color(Color a, Color b, float t) { return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t); }
 	}

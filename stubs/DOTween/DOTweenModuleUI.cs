@@ -1,5 +1,4 @@
-// Stand-in for DOTween's UI module (DG.Tweening.DOTweenModuleUI): DOColor/DOFade on UI graphics and canvas groups, DOAnchorPos, DOSizeDelta.
-using System;
+// Stand-in for DOTween's UI module (DG.Tweening.DOTweenModuleUI): DOColor/DOFade on UI graphics.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -41,27 +40,6 @@ namespace DG.Tweening
 		public static Tweener DOFade(this Image target, float endValue, float duration)
 		{
 			return ((Graphic)target).DOFade(endValue, duration);
-		}
-
-		public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
-		{
-			Tweener t = DOTween.To(() => target.alpha, x => target.alpha = x, endValue, duration);
-			t.target = target;
-			return t;
-		}
-
-		public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
-		{
-			Tweener t = DOTween.To(() => target.anchoredPosition, x => target.anchoredPosition = snapping ? new Vector2(Mathf.Round(x.x), Mathf.Round(x.y)) : x, endValue, duration);
-			t.target = target;
-			return t;
-		}
-
-		public static Tweener DOSizeDelta(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
-		{
-			Tweener t = DOTween.To(() => target.sizeDelta, x => target.sizeDelta = snapping ? new Vector2(Mathf.Round(x.x), Mathf.Round(x.y)) : x, endValue, duration);
-			t.target = target;
-			return t;
 		}
 	}
 }

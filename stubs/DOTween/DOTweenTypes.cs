@@ -1,11 +1,9 @@
-// Stand-in for DOTween (DG.Tweening): delegates and enums (Ease, LoopType, RotateMode, UpdateType) and the ease curves.
+// Stand-in for DOTween (DG.Tweening): delegates and enums (Ease, LoopType, RotateMode) and the ease curves.
 using System;
-using UnityEngine;
 
 namespace DG.Tweening
 {
 	public delegate void TweenCallback();
-	public delegate void TweenCallback<in T>(T value);
 	public delegate T DOGetter<out T>();
 	public delegate void DOSetter<in T>(T pNewValue);
 
@@ -41,14 +39,6 @@ namespace DG.Tweening
 		FastBeyond360,
 		WorldAxisAdd,
 		LocalAxisAdd
-	}
-
-	public enum UpdateType
-	{
-		Normal,
-		Late,
-		Fixed,
-		Manual
 	}
 
 	// Ease curves: the polynomial, sine, expo, circ and back families are computed; elastic, bounce and flash fall back to linear.

@@ -1,5 +1,4 @@
-// Stand-in for DOTween (DG.Tweening): shortcut tweens on Transform and Material (DOMove, DOLocalMove*, DORotate, DOLocalRotate, DOScale, DOColor, DOFade, DOKill).
-using System;
+// Stand-in for DOTween (DG.Tweening): shortcut tweens on Transform and Material (DOMove, DOLocalMove*, DORotate, DOLocalRotate, DOColor, DOKill).
 using UnityEngine;
 
 namespace DG.Tweening
@@ -34,10 +33,6 @@ namespace DG.Tweening
 		{
 			return Target(DOTween.To(() => target.position, x => target.position = Snap(x, snapping), endValue, duration), target);
 		}
-
-		public static Tweener DOMoveX(this Transform target, float endValue, float duration, bool snapping = false) { return Axis(target, endValue, duration, snapping, false, 0); }
-		public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false) { return Axis(target, endValue, duration, snapping, false, 1); }
-		public static Tweener DOMoveZ(this Transform target, float endValue, float duration, bool snapping = false) { return Axis(target, endValue, duration, snapping, false, 2); }
 
 		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
 		{
@@ -83,36 +78,9 @@ namespace DG.Tweening
 			return Rotate(target, endValue, duration, mode, true);
 		}
 
-		public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
-		{
-			return Target(DOTween.To(() => target.localScale, x => target.localScale = x, endValue, duration), target);
-		}
-
-		public static Tweener DOScale(this Transform target, float endValue, float duration)
-		{
-			return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
-		}
-
 		public static Tweener DOColor(this Material target, Color endValue, float duration)
 		{
 			return Target(DOTween.To(() => target.color, x => target.color = x, endValue, duration), target);
-		}
-
-		public static Tweener DOFade(this Material target, float endValue, float duration)
-		{
-			DOGetter<float> getter = () => target.color.a;
-			DOSetter<float> setter = a =>
-			{
-				Color c = target.color;
-				c.a = a;
-				target.color = c;
-			};
-			return Target(DOTween.To(getter, setter, endValue, duration), target);
-		}
-
-		public static int DOKill(this Component target, bool complete = false)
-		{
-			return DOTween.Kill(target, complete);
 		}
 
 		public static int DOKill(this Material target, bool complete = false)

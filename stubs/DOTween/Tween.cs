@@ -7,35 +7,23 @@ namespace DG.Tweening
 {
 	public abstract class Tween
 	{
-		public object id;
 		public object target;
-		public float timeScale = 1;
 		public bool isBackwards;
-		public TweenCallback onPlay;
-		public TweenCallback onPause;
-		public TweenCallback onRewind;
-		public TweenCallback onUpdate;
-		public TweenCallback onStepComplete;
 		public TweenCallback onComplete;
-		public TweenCallback onKill;
-		internal TweenCallback onStart;
 
 		internal bool active = true;
 		internal bool playing = true;
-		internal bool autoKill = DOTween.defaultAutoKill;
 		internal bool isRelative;
-		internal bool isIndependentUpdate;
-		internal Ease easeType = DOTween.defaultEaseType;
+		internal Ease easeType = Ease.OutQuad;
 		internal float duration;
 		internal int loops = 1;
-		internal LoopType loopType = DOTween.defaultLoopType;
+		internal LoopType loopType = LoopType.Restart;
 		internal float delay;
 		internal float elapsedDelay;
 		internal bool delayComplete;
 		internal bool startupDone;
 		internal bool isComplete;
 		internal float fullPosition;
-		internal int completedLoops;
 		internal Sequence sequenceParent;
 		internal bool silent;
 
@@ -71,24 +59,18 @@ namespace DG.Tweening
 			if (startupDone) return;
 			startupDone = true;
 			Startup();
-			onStart?.Invoke();
-			onPlay?.Invoke();
 		}
 
 		// One frame of the clock for a tween that is not inside a sequence.
 		internal void Advance(float dt)
 		{
 			if (!active || !playing) return;
-			dt *= timeScale;
 			if (isBackwards)
 			{
 				if (!startupDone) return;
 				GotoFull(fullPosition - dt, true);
 				if (active && fullPosition <= 0)
-				{
 					playing = false;
-					onRewind?.Invoke();
-				}
 				return;
 			}
 			if (!delayComplete)
@@ -130,24 +112,19 @@ namespace DG.Tweening
 				loopIndex = (int)(position / duration);
 				loopPosition = position - loopIndex * duration;
 			}
-			int previousLoops = completedLoops;
 			fullPosition = position;
-			completedLoops = completes ? Math.Max(loops, 1) : loopIndex;
 			if (!completes) isComplete = false;
 			bool mirrored = loopType == LoopType.Yoyo && loopIndex % 2 == 1;
 			silent = !fireCallbacks;
 			ApplyPosition(mirrored ? duration - loopPosition : loopPosition, loopIndex);
 			silent = false;
 			if (!active || !fireCallbacks) return;
-			onUpdate?.Invoke();
-			if (!active) return;
-			if (completedLoops > previousLoops) onStepComplete?.Invoke();
-			if (completes && !isComplete && active)
+			if (completes && !isComplete)
 			{
 				isComplete = true;
 				playing = false;
 				onComplete?.Invoke();
-				if (autoKill && active && !IsSequenced) DoKill(false);
+				if (active && !IsSequenced) DoKill(false);
 			}
 		}
 
@@ -163,7 +140,6 @@ namespace DG.Tweening
 			playing = false;
 			TweenManager.Remove(this);
 			OnKilled();
-			onKill?.Invoke();
 		}
 
 		internal virtual void OnKilled() { }
@@ -188,11 +164,9 @@ namespace DG.Tweening
 			isComplete = false;
 			if (startupDone) GotoFull(0, false);
 			OnRewound();
-			completedLoops = 0;
 			elapsedDelay = includeDelay ? 0 : delay;
 			delayComplete = !includeDelay || delay <= 0;
 			playing = true;
-			onPlay?.Invoke();
 		}
 
 		internal void DoRewind(bool includeDelay)
@@ -202,24 +176,11 @@ namespace DG.Tweening
 			isComplete = false;
 			if (startupDone) GotoFull(0, false);
 			OnRewound();
-			completedLoops = 0;
 			if (includeDelay)
 			{
 				elapsedDelay = 0;
 				delayComplete = delay <= 0;
 			}
-			onRewind?.Invoke();
-		}
-
-		internal void DoGoto(float to, bool andPlay)
-		{
-			if (!active) return;
-			delayComplete = true;
-			elapsedDelay = delay;
-			EnsureStartup();
-			isComplete = false;
-			GotoFull(to, true);
-			if (active) playing = andPlay && !isComplete;
 		}
 	}
 
@@ -277,12 +238,10 @@ namespace DG.Tweening
 		{
 			public float start;
 			public Tween tween;
-			public TweenCallback callback;
-			public float End { get { return tween == null ? start : start + tween.delay + tween.FullDuration; } }
+			public float End { get { return start + tween.delay + tween.FullDuration; } }
 		}
 
 		readonly List<Item> _items = new List<Item>();
-		float _lastInsertTime;
 		float _lastPosition = -1;
 		int _lastLoopIndex;
 
@@ -308,27 +267,8 @@ namespace DG.Tweening
 				atPosition = 0;
 			}
 			_items.Add(new Item { start = atPosition, tween = t });
-			_lastInsertTime = atPosition;
 			duration = Math.Max(duration, atPosition + length);
 		}
-
-		internal void AddCallback(float atPosition, TweenCallback callback, bool prepend)
-		{
-			if (prepend) atPosition = 0;
-			_items.Add(new Item { start = atPosition, callback = callback });
-			duration = Math.Max(duration, atPosition);
-		}
-
-		internal void AddInterval(float interval, bool prepend)
-		{
-			if (prepend)
-			{
-				foreach (Item i in _items) i.start += interval;
-			}
-			duration += interval;
-		}
-
-		internal float LastInsertTime { get { return _lastInsertTime; } }
 
 		internal override void Startup()
 		{
@@ -353,7 +293,7 @@ namespace DG.Tweening
 			MoveTo(eased, !silent);
 		}
 
-		// Moves the timeline from the last position to a new one, updating the nested tweens and callbacks on the way.
+		// Moves the timeline from the last position to a new one, updating the nested tweens on the way.
 		void MoveTo(float position, bool fireCallbacks)
 		{
 			float previous = _lastPosition;
@@ -363,14 +303,6 @@ namespace DG.Tweening
 			foreach (Item item in ordered)
 			{
 				if (!active) return;
-				if (item.callback != null)
-				{
-					bool passed = forward
-						? (previous < 0 ? item.start <= position : item.start > previous && item.start <= position)
-						: item.start < previous && item.start > position;
-					if (passed && fireCallbacks) item.callback();
-					continue;
-				}
 				Tween t = item.tween;
 				if (!t.active || t.TargetDestroyed) continue;
 				float low = forward ? Math.Max(previous, 0) : position;
@@ -401,7 +333,7 @@ namespace DG.Tweening
 		{
 			foreach (Item item in _items)
 			{
-				if (item.tween != null && item.tween.active) item.tween.DoKill(false);
+				if (item.tween.active) item.tween.DoKill(false);
 			}
 		}
 	}
@@ -444,7 +376,7 @@ namespace DG.Tweening
 				}
 				try
 				{
-					t.Advance(t.isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
+					t.Advance(Time.deltaTime);
 				}
 				catch (Exception e)
 				{

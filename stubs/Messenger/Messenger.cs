@@ -1,4 +1,4 @@
-// Stand-in for the Messenger event bus: the static Messenger (listeners by event name, 0..3 arguments) and the Callback delegates.
+// Stand-in for the Messenger event bus: the static Messenger (listeners by event name, 0..2 arguments) and the Callback delegates.
 // A broadcast with no listener does nothing; removing a listener that is not there does nothing; a listener or a broadcast
 // whose signature differs from the one already registered for the event is ignored with an error line.
 using System;
@@ -16,11 +16,6 @@ public static class Messenger
 
 	// Events that Cleanup keeps.
 	public static List<string> permanentMessages = new List<string>();
-
-	public static void MarkAsPermanent(string eventType)
-	{
-		if (!permanentMessages.Contains(eventType)) permanentMessages.Add(eventType);
-	}
 
 	// Removes every event except the permanent ones.
 	public static void Cleanup()
@@ -67,12 +62,10 @@ public static class Messenger
 	public static void AddListener(string eventType, Callback handler) { Add(eventType, handler); }
 	public static void AddListener<T>(string eventType, Callback<T> handler) { Add(eventType, handler); }
 	public static void AddListener<T, U>(string eventType, Callback<T, U> handler) { Add(eventType, handler); }
-	public static void AddListener<T, U, V>(string eventType, Callback<T, U, V> handler) { Add(eventType, handler); }
 
 	public static void RemoveListener(string eventType, Callback handler) { Remove(eventType, handler); }
 	public static void RemoveListener<T>(string eventType, Callback<T> handler) { Remove(eventType, handler); }
 	public static void RemoveListener<T, U>(string eventType, Callback<T, U> handler) { Remove(eventType, handler); }
-	public static void RemoveListener<T, U, V>(string eventType, Callback<T, U, V> handler) { Remove(eventType, handler); }
 
 	#endregion
 
@@ -104,11 +97,5 @@ public static class Messenger
 	{
 		Listeners<Callback<T, U>>(eventType)?.Invoke(arg1, arg2);
 	}
-
-	public static void Broadcast<T, U, V>(string eventType, T arg1, U arg2, V arg3)
-	{
-		Listeners<Callback<T, U, V>>(eventType)?.Invoke(arg1, arg2, arg3);
-	}
-
 	#endregion
 }

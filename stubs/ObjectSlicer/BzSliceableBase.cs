@@ -14,12 +14,7 @@ namespace BzKovSoft.ObjectSlicer
 		public GameObject outObjectSliced;
 	}
 
-	public interface IBzSliceable
-	{
-		void Slice(Plane plane, Action<BzSliceTryResult> callBack);
-	}
-
-	public class BzSliceableBase : MonoBehaviour, IBzSliceable
+	public class BzSliceableBase : MonoBehaviour
 	{
 		public bool Asynchronously;
 		public Color? SliceColor;

@@ -35,10 +35,6 @@ public class VRGazePointer : MonoBehaviour
 public class VRInputModule : PointerInputModule
 {
 	public Transform rayTransform;
-
-	public override void Process()
-	{
-	}
 }
 
 public class VRRaycaster : GraphicRaycaster

@@ -42,16 +42,6 @@ namespace Paroxe.PdfRenderer
 			_currentPageIndex = Mathf.Clamp(pageIndex, 0, Math.Max(0, _document.GetPageCount() - 1));
 		}
 
-		public void GoToNextPage()
-		{
-			GoToPage(_currentPageIndex + 1);
-		}
-
-		public void GoToPreviousPage()
-		{
-			GoToPage(_currentPageIndex - 1);
-		}
-
 		internal override string DriverShow()
 		{
 			return _document == null ? "no document" : "page " + (_currentPageIndex + 1) + "/" + _document.GetPageCount();

@@ -1,5 +1,4 @@
-// Stand-in for RestSharp.Contrib.HttpUtility (URL and HTML encoding), handing on to System.Net.WebUtility.
-using System;
+// Stand-in for RestSharp.Contrib.HttpUtility (URL encoding), handing on to System.Net.WebUtility.
 using System.Net;
 
 namespace RestSharp.Contrib
@@ -9,21 +8,6 @@ namespace RestSharp.Contrib
 		public static string UrlEncode(string str)
 		{
 			return WebUtility.UrlEncode(str);
-		}
-
-		public static string UrlDecode(string str)
-		{
-			return WebUtility.UrlDecode(str);
-		}
-
-		public static string HtmlEncode(string s)
-		{
-			return WebUtility.HtmlEncode(s);
-		}
-
-		public static string HtmlDecode(string s)
-		{
-			return WebUtility.HtmlDecode(s);
 		}
 	}
 }

@@ -1,18 +1,15 @@
 // Stand-in for the runtime transform gizmo (RuntimeGizmos.TransformGizmo, with the members the project added to it):
-// holds the target list, the transform space and mode; nothing is drawn and no handle is dragged headless.
-using System;
+// holds the target list and the transform space; nothing is drawn and no handle is dragged headless.
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace RuntimeGizmos
 {
 	public enum TransformSpace { Global, Local }
-	public enum TransformType { Move, Rotate, Scale, All }
 
 	public class TransformGizmo : MonoBehaviour
 	{
 		public TransformSpace space = TransformSpace.Global;
-		public TransformType transformType = TransformType.Move;
 
 		// Project addition: called once a move of the selection ends.
 		public Callback _onEndMovingSelectionCallback;

@@ -22,24 +22,13 @@ namespace Valve.VR
 	public abstract class SteamVR_Action
 	{
 		protected string fullPath;
-		internal SteamVR_ActionSet actionSet;
 		string[] _buttonNames;
-
-		public string GetPath()
-		{
-			return fullPath;
-		}
 
 		public string GetShortName()
 		{
 			if (string.IsNullOrEmpty(fullPath)) return fullPath;
 			int slash = fullPath.LastIndexOf('/');
 			return slash < 0 ? fullPath : fullPath.Substring(slash + 1);
-		}
-
-		public SteamVR_ActionSet GetActionSet()
-		{
-			return actionSet;
 		}
 
 		public static CreateType Create<CreateType>(string newActionPath) where CreateType : SteamVR_Action, new()
@@ -126,10 +115,6 @@ namespace Valve.VR
 
 	public class SteamVR_Action_Boolean : SteamVR_Action_In
 	{
-		public bool state { get { return GetState(SteamVR_Input_Sources.Any); } }
-		public bool stateDown { get { return GetStateDown(SteamVR_Input_Sources.Any); } }
-		public bool stateUp { get { return GetStateUp(SteamVR_Input_Sources.Any); } }
-
 		public bool GetState(SteamVR_Input_Sources inputSource)
 		{
 			return ReadButton(inputSource, DriverState.GetVRButton);
@@ -148,18 +133,10 @@ namespace Valve.VR
 
 	public class SteamVR_Action_Single : SteamVR_Action_In
 	{
-		public float axis { get { return GetAxis(SteamVR_Input_Sources.Any); } }
-
-		public float GetAxis(SteamVR_Input_Sources inputSource)
-		{
-			return ReadButton(inputSource, DriverState.GetVRButton) ? 1f : 0f;
-		}
 	}
 
 	public class SteamVR_Action_Vector2 : SteamVR_Action_In
 	{
-		public Vector2 axis { get { return GetAxis(SteamVR_Input_Sources.Any); } }
-
 		public Vector2 GetAxis(SteamVR_Input_Sources inputSource)
 		{
 			foreach (string hand in Hands(inputSource))
@@ -173,12 +150,6 @@ namespace Valve.VR
 
 	public class SteamVR_Action_Vector3 : SteamVR_Action_In
 	{
-		public Vector3 axis { get { return Vector3.zero; } }
-
-		public Vector3 GetAxis(SteamVR_Input_Sources inputSource)
-		{
-			return Vector3.zero;
-		}
 	}
 
 	// Poses do not move anything: the tracked objects keep the transforms they have.
@@ -192,8 +163,5 @@ namespace Valve.VR
 
 	public class SteamVR_Action_Vibration : SteamVR_Action, ISteamVR_Action_Out
 	{
-		public void Execute(float secondsFromNow, float durationSeconds, float frequency, float amplitude, SteamVR_Input_Sources inputSource)
-		{
-		}
 	}
 }

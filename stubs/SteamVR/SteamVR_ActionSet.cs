@@ -1,8 +1,4 @@
 // Stand-in for the SteamVR runtime (Valve.VR): SteamVR_ActionSet, the base of the generated action set classes, and SteamVR_Input_Sources.
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-
 namespace Valve.VR
 {
 	public enum SteamVR_Input_Sources
@@ -26,21 +22,6 @@ namespace Valve.VR
 	public class SteamVR_ActionSet
 	{
 		protected string fullPath;
-		internal SteamVR_Action[] actions = new SteamVR_Action[0];
-
-		public SteamVR_Action[] allActions { get { return actions; } }
-
-		public string GetPath()
-		{
-			return fullPath;
-		}
-
-		public string GetShortName()
-		{
-			if (string.IsNullOrEmpty(fullPath)) return fullPath;
-			int slash = fullPath.LastIndexOf('/');
-			return slash < 0 ? fullPath : fullPath.Substring(slash + 1);
-		}
 
 		public static CreateType Create<CreateType>(string newSetPath) where CreateType : SteamVR_ActionSet, new()
 		{

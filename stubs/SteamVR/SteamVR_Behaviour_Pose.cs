@@ -1,12 +1,10 @@
 // Stand-in for the SteamVR runtime (Valve.VR): SteamVR_Behaviour_Pose, a tracked hand; its transform is left as it is.
-using System;
 using UnityEngine;
 
 namespace Valve.VR
 {
 	public class SteamVR_Behaviour_Pose : MonoBehaviour
 	{
-		public SteamVR_Action_Pose poseAction;
 		public SteamVR_Input_Sources inputSource;
 
 		protected virtual void Awake()

@@ -1,7 +1,5 @@
 // Stand-in for the SteamVR runtime (Valve.VR): SteamVR_Events (DeviceConnected) and the device watcher that raises it
 // when the driver connects or disconnects the headset (devices 0 = headset, 1 = left hand, 2 = right hand).
-using System;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -46,8 +44,6 @@ namespace Valve.VR
 
 		static bool _started;
 		static bool _connected;
-
-		internal static bool Connected { get { return _connected; } }
 
 		internal static void Start()
 		{

@@ -1,9 +1,7 @@
-// Stand-in for the SteamVR runtime (Valve.VR): SteamVR_Input, the registry that the generated SteamVR_Actions fills,
-// and the runtime start (the generated SteamVR_Actions.PreInitialize is found by name and run once) with the device watcher.
+// Stand-in for the SteamVR runtime (Valve.VR): SteamVR_Input, the registry that the generated SteamVR_Actions fills (nothing reads it headless),
+// and the runtime start (the generated SteamVR_Actions.PreInitialize is found by name and run once).
 using System;
-using System.Collections.Generic;
 using System.Reflection;
-using UnityEngine;
 
 namespace Valve.VR
 {
@@ -24,9 +22,6 @@ namespace Valve.VR
 
 		public static bool initialized { get; private set; }
 
-		static readonly Dictionary<string, SteamVR_ActionSet> _setsByPath = new Dictionary<string, SteamVR_ActionSet>(StringComparer.OrdinalIgnoreCase);
-		static readonly Dictionary<string, SteamVR_Action> _actionsByPath = new Dictionary<string, SteamVR_Action>(StringComparer.OrdinalIgnoreCase);
-
 		// Runs the generated SteamVR_Actions.PreInitialize once (it lives in the scripts' assembly, so it is looked up by name).
 		public static void Initialize()
 		{
@@ -44,42 +39,17 @@ namespace Valve.VR
 			}
 		}
 
+		// The registry is filled by the generated code; headless nothing looks an action or a set up by its path.
 		public static void PreinitializeActionSetDictionaries()
 		{
-			_setsByPath.Clear();
-			if (actionSets == null) return;
-			foreach (SteamVR_ActionSet set in actionSets)
-			{
-				if (set != null && set.GetPath() != null) _setsByPath[set.GetPath()] = set;
-			}
 		}
 
 		public static void PreinitializeActionDictionaries()
 		{
-			_actionsByPath.Clear();
-			if (actions == null) return;
-			foreach (SteamVR_Action action in actions)
-			{
-				if (action != null && action.GetPath() != null) _actionsByPath[action.GetPath()] = action;
-			}
 		}
 
-		// Gives each set the actions under its path ("/actions/<set>/in/<name>").
 		public static void PreinitializeFinishActionSets()
 		{
-			foreach (KeyValuePair<string, SteamVR_ActionSet> pair in _setsByPath)
-			{
-				List<SteamVR_Action> list = new List<SteamVR_Action>();
-				foreach (KeyValuePair<string, SteamVR_Action> a in _actionsByPath)
-				{
-					if (a.Key.StartsWith(pair.Key + "/", StringComparison.OrdinalIgnoreCase))
-					{
-						a.Value.actionSet = pair.Value;
-						list.Add(a.Value);
-					}
-				}
-				pair.Value.actions = list.ToArray();
-			}
 		}
 	}
 }

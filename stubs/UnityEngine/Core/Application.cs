@@ -121,8 +121,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static string dataPath => Ensure(DataFolder);
-
 		public static string streamingAssetsPath => Seed(Ensure(Path.Combine(DataFolder, "StreamingAssets")));
 
 		static string s_seeded;
@@ -150,31 +148,13 @@ namespace UnityEngine
 
 		public static string persistentDataPath => Ensure(Path.Combine(DataFolder, "persistent"));
 
-		public static string temporaryCachePath => Ensure(Path.Combine(DataFolder, "cache"));
-
 		public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
-
-		public static bool isEditor => false;
 
 		public static bool isMobilePlatform => false;
 
 		public static bool isPlaying => true;
 
-		public static bool isFocused => true;
-
 		public static string version => "1.0.0";
-
-		public static string unityVersion => "2020.3.0f1";
-
-		public static string productName => "my3Dplayer";
-
-		public static string companyName => "DefaultCompany";
-
-		public static string identifier => "com.DefaultCompany.my3Dplayer";
-
-		public static string absoluteURL => "";
-
-		public static int targetFrameRate { get; set; } = -1;
 
 		public static bool runInBackground { get; set; }
 
@@ -211,8 +191,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void RaiseDeepLink(string url) => deepLinkActivated?.Invoke(url);
-
 		static void Print(string line)
 		{
 			Console.Out.WriteLine(line);
@@ -225,8 +203,6 @@ namespace UnityEngine
 			string a = args == null ? "" : string.Join(", ", args.Select(x => x == null ? "null" : "\"" + Convert.ToString(x, System.Globalization.CultureInfo.InvariantCulture) + "\""));
 			Print("ExternalCall " + functionName + "(" + a + ")");
 		}
-
-		public static void ExternalEval(string script) => Print("ExternalEval " + script);
 
 		public static void Quit() => Quit(0);
 
@@ -251,8 +227,6 @@ namespace UnityEngine
 				Debug.LogException(e);
 			}
 		}
-
-		public static bool CanStreamedLevelBeLoaded(string levelName) => SceneManagement.SceneManager.IsRegistered(levelName);
 
 		internal static void Reset()
 		{

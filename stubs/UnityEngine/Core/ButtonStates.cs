@@ -40,12 +40,6 @@ namespace UnityEngine
 
 		public bool GetUp(TKey k) => m_up.Contains(k);
 
-		public bool AnyHeld => m_held.Count > 0;
-
-		public bool AnyDown => m_down.Count > 0;
-
-		public IEnumerable<TKey> Down => m_down;
-
 		// called at the start of each frame
 		public void BeginFrame()
 		{

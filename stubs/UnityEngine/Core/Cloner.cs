@@ -300,7 +300,6 @@ namespace UnityEngine
 			Object copy = original.CloneShallow();
 			copy.NewInstanceId();
 			copy.m_destroyed = false;
-			copy.m_destroyPending = false;
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			map[original] = copy;
 			for (Type t = original.GetType(); t != null && t != typeof(Object); t = t.BaseType)

@@ -77,103 +77,18 @@ namespace UnityEngine
 		public override bool keepWaiting => !m_Predicate();
 	}
 
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			m_Predicate = predicate;
-		}
-
-		public override bool keepWaiting => m_Predicate();
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		bool m_isDone;
-		float m_progress;
-		Action<AsyncOperation> m_completed;
 
 		public AsyncOperation() { }
 
 		public virtual bool isDone => m_isDone;
 
-		public virtual float progress => m_isDone ? 1f : m_progress;
-
-		public int priority { get; set; }
-
-		public bool allowSceneActivation { get; set; } = true;
-
-		public event Action<AsyncOperation> completed
-		{
-			add
-			{
-				if (isDone)
-					value?.Invoke(this);
-				else
-				{
-					m_completed += value;
-					if (!s_watched.Contains(this))
-						s_watched.Add(this);
-				}
-			}
-			remove { m_completed -= value; }
-		}
-
-		static readonly List<AsyncOperation> s_watched = new List<AsyncOperation>();
-
-		// raises completed for the watched operations that got done (polled once per frame)
-		internal static void PollCompleted()
-		{
-			if (s_watched.Count == 0)
-				return;
-			foreach (AsyncOperation op in s_watched.ToArray())
-			{
-				bool done;
-				try
-				{
-					done = op.isDone;
-				}
-				catch (Exception)
-				{
-					done = true;
-				}
-				if (done)
-				{
-					s_watched.Remove(op);
-					op.RaiseCompleted();
-				}
-			}
-		}
-
-		internal static void ResetWatched() => s_watched.Clear();
-
-		internal void SetProgress(float p) { m_progress = p; }
-
-		// marks the operation done and raises completed
+		// marks the operation done
 		internal protected void Complete()
 		{
-			if (m_isDone)
-				return;
 			m_isDone = true;
-			m_progress = 1f;
-			s_watched.Remove(this);
-			RaiseCompleted();
-		}
-
-		protected void RaiseCompleted()
-		{
-			Action<AsyncOperation> c = m_completed;
-			m_completed = null;
-			try
-			{
-				c?.Invoke(this);
-			}
-			catch (Exception e)
-			{
-				Debug.LogException(e);
-			}
 		}
 	}
 
@@ -182,7 +97,6 @@ namespace UnityEngine
 		internal MonoBehaviour m_owner;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal IEnumerator m_routine;
-		internal string m_methodName;
 		internal bool m_done;
 		internal object m_wait;
 		internal int m_yieldFrame;
@@ -361,13 +275,6 @@ namespace UnityEngine
 					Finish(c);
 		}
 
-		internal static void Stop(MonoBehaviour owner, string methodName)
-		{
-			foreach (Coroutine c in s_all.ToArray())
-				if (c.m_owner == owner && c.m_methodName == methodName)
-					Finish(c);
-		}
-
 		internal static void StopAll(MonoBehaviour owner)
 		{
 			if (s_all.Count == 0)
@@ -378,60 +285,5 @@ namespace UnityEngine
 		}
 
 		internal static void Reset() => s_all.Clear();
-	}
-
-	// MonoBehaviour.Invoke / InvokeRepeating
-	internal static class Invokes
-	{
-		class Entry
-		{
-			public MonoBehaviour owner;
-			public string method;
-			public double due;
-			public float repeat;
-		}
-
-		static readonly List<Entry> s_entries = new List<Entry>();
-
-		internal static void Add(MonoBehaviour owner, string method, float time, float repeat)
-		{
-			s_entries.Add(new Entry { owner = owner, method = method, due = Time.s_time + Math.Max(0f, time), repeat = repeat });
-		}
-
-		internal static void Cancel(MonoBehaviour owner, string method)
-		{
-			s_entries.RemoveAll(e => ReferenceEquals(e.owner, owner) && (method == null || e.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method) => s_entries.Exists(e => ReferenceEquals(e.owner, owner) && (method == null || e.method == method));
-
-		internal static void Run()
-		{
-			foreach (Entry e in s_entries.ToArray())
-			{
-				if (!s_entries.Contains(e))
-					continue;
-				if (e.owner.m_destroyed)
-				{
-					s_entries.Remove(e);
-					continue;
-				}
-				if (Time.s_time + 1e-6 < e.due)
-					continue;
-				if (e.repeat > 0f)
-					e.due += e.repeat;
-				else
-					s_entries.Remove(e);
-				if (!Engine.IsLive(e.owner.m_gameObject))
-					continue;
-				var m = Engine.FindMethod(e.owner.GetType(), e.method, 0);
-				if (m == null)
-					Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
-				else
-					Engine.CallMessage(e.owner, m);
-			}
-		}
-
-		internal static void Reset() => s_entries.Clear();
 	}
 }

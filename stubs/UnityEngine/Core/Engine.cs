@@ -217,7 +217,7 @@ namespace UnityEngine
 				if (t.Name == "Canvas" || t.Name == "CanvasGroup" || t.Name == "CanvasRenderer")
 					return IsStandIn(t);
 				foreach (RequireComponent rc in t.GetCustomAttributes<RequireComponent>(false))
-					if (rc.m_Type0 == typeof(RectTransform) || rc.m_Type1 == typeof(RectTransform) || rc.m_Type2 == typeof(RectTransform))
+					if (rc.m_Type0 == typeof(RectTransform))
 						return true;
 			}
 			return false;
@@ -233,7 +233,6 @@ namespace UnityEngine
 			rt.m_localRotation = old.m_localRotation;
 			rt.m_localScale = old.m_localScale;
 			rt.m_parent = old.m_parent;
-			rt.hasChanged = true;
 			if (old.m_parent != null)
 			{
 				int i = old.m_parent.m_children.IndexOf(old);
@@ -278,9 +277,8 @@ namespace UnityEngine
 			}
 			for (Type t = type; t != null && t != typeof(Component); t = t.BaseType)
 				foreach (RequireComponent rc in t.GetCustomAttributes<RequireComponent>(false))
-					foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-						if (req != null && go.FindComponent(req) == null && !req.IsAbstract)
-							AddComponent(go, req);
+					if (rc.m_Type0 != null && go.FindComponent(rc.m_Type0) == null && !rc.m_Type0.IsAbstract)
+						AddComponent(go, rc.m_Type0);
 			if (NeedsRect(type))
 			{
 				RectTransform rt = UpgradeToRect(go);
@@ -354,8 +352,6 @@ namespace UnityEngine
 						Activate(go);
 			}
 		}
-
-		internal static bool Deferring => s_defer > 0;
 
 		internal static void Defer(GameObject go) => s_deferred.Add(go);
 
@@ -604,7 +600,6 @@ namespace UnityEngine
 
 		internal static void ScheduleDestroy(Object obj, float t)
 		{
-			obj.m_destroyPending = true;
 			s_pendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.s_time + Math.Max(0f, t)));
 		}
 
@@ -689,7 +684,6 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb)
 			{
 				Coroutines.StopAll(mb);
-				Invokes.Cancel(mb, null);
 				s_deadBehaviours++;
 			}
 		}

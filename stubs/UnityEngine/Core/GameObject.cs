@@ -59,8 +59,6 @@ namespace UnityEngine
 
 		public GameObject gameObject => this;
 
-		public SceneManagement.Scene scene => new SceneManagement.Scene(transform.root.gameObject.m_sceneHandle);
-
 		public bool activeSelf => m_activeSelf;
 
 		public bool activeInHierarchy
@@ -75,9 +73,6 @@ namespace UnityEngine
 				return true;
 			}
 		}
-
-		[Obsolete("use activeSelf")]
-		public bool active { get => activeInHierarchy; set => SetActive(value); }
 
 		public bool isStatic { get; set; }
 
@@ -126,20 +121,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_components)
-				if (!c.m_destroyed && c.GetType().Name == type)
-					return c;
-			return null;
-		}
-
-		public bool TryGetComponent<T>(out T component)
-		{
-			component = GetComponent<T>();
-			return component != null;
-		}
-
 		internal Component FindComponent(Type type)
 		{
 			foreach (Component c in m_components)
@@ -157,26 +138,9 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponents<T>());
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in m_components)
-				if (!c.m_destroyed && type.IsInstanceOfType(c))
-					list.Add(c);
-			return list.ToArray();
-		}
-
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
 		public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-
-		public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
@@ -197,27 +161,9 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponentsInChildren<T>(includeInactive));
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in Engine.ComponentsInChildren(this, type, includeInactive))
-				list.Add(c);
-			return list.ToArray();
-		}
-
 		public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 
 		public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
-
-		public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
 
 		public Component GetComponentInParent(Type type, bool includeInactive)
 		{
@@ -225,96 +171,20 @@ namespace UnityEngine
 				return c;
 			return null;
 		}
-
-		public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> list = new List<T>();
-			foreach (Component c in Engine.ComponentsInParent(this, typeof(T), includeInactive))
-				list.Add((T)(object)c);
-			return list.ToArray();
-		}
-
-		public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in Engine.ComponentsInParent(this, type, includeInactive))
-				list.Add(c);
-			return list.ToArray();
-		}
-
 		#endregion
 
 		#region Messages
-
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-
-		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!Engine.SendMessageTo(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (Transform t = m_transform; t != null; t = t.m_parent)
-				any |= Engine.SendMessageTo(t.m_gameObject, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-
-		public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool any = Broadcast(this, methodName, parameter);
-			if (!any && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		static bool Broadcast(GameObject go, string methodName, object parameter)
-		{
-			bool any = Engine.SendMessageTo(go, methodName, parameter);
-			foreach (Transform child in go.m_transform.m_children.ToArray())
-				any |= Broadcast(child.m_gameObject, methodName, parameter);
-			return any;
-		}
-
 		#endregion
 
 		#region Find
 
 		public static GameObject Find(string name) => Engine.FindByPath(name);
-
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.AllSceneObjects(false))
-				if (go.m_tag == tag)
-					return go;
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in Engine.AllSceneObjects(false))
-				if (go.m_tag == tag)
-					list.Add(go);
-			return list.ToArray();
-		}
-
 		#endregion
 
 		public static GameObject CreatePrimitive(PrimitiveType type) => Primitives.Create(type);

@@ -4,35 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TouchPhase
-	{
-		Began = 0,
-		Moved = 1,
-		Stationary = 2,
-		Ended = 3,
-		Canceled = 4
-	}
-
-	public enum TouchType
-	{
-		Direct = 0,
-		Indirect = 1,
-		Stylus = 2
-	}
-
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
-		public TouchPhase phase { get; set; }
-		public float pressure { get; set; }
-		public float maximumPossiblePressure { get; set; }
-		public TouchType type { get; set; }
-		public float radius { get; set; }
 	}
 
 	public static class Input
@@ -42,7 +16,6 @@ namespace UnityEngine
 		internal static Vector2 s_scrollDelta = Vector2.zero;
 		internal static Vector2 s_pendingScroll = Vector2.zero;
 		internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
-		static string s_inputString = "";
 
 		public static bool GetKey(KeyCode key) => s_keys.Get(key);
 
@@ -50,11 +23,7 @@ namespace UnityEngine
 
 		public static bool GetKeyUp(KeyCode key) => s_keys.GetUp(key);
 
-		public static bool GetKey(string name) => s_keys.Get(KeyFromName(name));
-
 		public static bool GetKeyDown(string name) => s_keys.GetDown(KeyFromName(name));
-
-		public static bool GetKeyUp(string name) => s_keys.GetUp(KeyFromName(name));
 
 		public static bool GetMouseButton(int button) => s_keys.Get(MouseKey(button));
 
@@ -62,53 +31,20 @@ namespace UnityEngine
 
 		public static bool GetMouseButtonUp(int button) => s_keys.GetUp(MouseKey(button));
 
-		public static bool GetButton(string buttonName) => false;
-
-		public static bool GetButtonDown(string buttonName) => false;
-
-		public static bool GetButtonUp(string buttonName) => false;
-
 		public static float GetAxis(string axisName) => s_axes.TryGetValue(axisName, out float v) ? v : 0f;
-
-		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
 		public static Vector3 mousePosition => s_mousePosition;
 
 		public static Vector2 mouseScrollDelta => s_scrollDelta;
 
-		public static bool mousePresent => true;
-
-		public static bool anyKey => s_keys.AnyHeld;
-
-		public static bool anyKeyDown => s_keys.AnyDown;
-
-		public static string inputString => s_inputString;
-
 		public static int touchCount => 0;
-
-		public static Touch[] touches => new Touch[0];
 
 		public static Touch GetTouch(int index)
 		{
 			throw new ArgumentException("Index out of bounds.");
 		}
 
-		public static bool touchSupported => false;
-
 		public static bool multiTouchEnabled { get; set; } = true;
-
-		public static bool simulateMouseWithTouches { get; set; } = true;
-
-		public static string compositionString => "";
-
-		public static Vector2 compositionCursorPos { get; set; }
-
-		public static bool imeIsSelected => false;
-
-		public static void ResetInputAxes()
-		{
-			s_axes.Clear();
-		}
 
 		static KeyCode MouseKey(int button) => button >= 0 && button <= 6 ? KeyCode.Mouse0 + button : KeyCode.None;
 
@@ -164,23 +100,6 @@ namespace UnityEngine
 			throw new ArgumentException("Input Key named: " + name + " is unknown");
 		}
 
-		static char? CharOf(KeyCode k, bool shift)
-		{
-			if (k >= KeyCode.A && k <= KeyCode.Z)
-				return (char)((shift ? 'A' : 'a') + (k - KeyCode.A));
-			if (k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9)
-				return (char)('0' + (k - KeyCode.Alpha0));
-			if (k >= KeyCode.Keypad0 && k <= KeyCode.Keypad9)
-				return (char)('0' + (k - KeyCode.Keypad0));
-			if (k == KeyCode.Space)
-				return ' ';
-			if (k == KeyCode.Return || k == KeyCode.KeypadEnter)
-				return '\n';
-			if (k == KeyCode.Backspace)
-				return '\b';
-			return null;
-		}
-
 		// the driver's `key`
 		internal static void DriverKey(KeyCode k) => s_keys.Click(k);
 
@@ -192,22 +111,11 @@ namespace UnityEngine
 				s_keys.Click(MouseKey(button));
 		}
 
-		internal static void DriverScroll(float delta) => s_pendingScroll = new Vector2(0f, delta);
-
 		internal static void BeginFrame()
 		{
 			s_keys.BeginFrame();
 			s_scrollDelta = s_pendingScroll;
 			s_pendingScroll = Vector2.zero;
-			bool shift = s_keys.Get(KeyCode.LeftShift) || s_keys.Get(KeyCode.RightShift);
-			string typed = "";
-			foreach (KeyCode k in s_keys.Down)
-			{
-				char? c = CharOf(k, shift);
-				if (c.HasValue)
-					typed += c.Value;
-			}
-			s_inputString = typed;
 		}
 
 		internal static void Reset()
@@ -217,7 +125,6 @@ namespace UnityEngine
 			s_scrollDelta = Vector2.zero;
 			s_pendingScroll = Vector2.zero;
 			s_axes.Clear();
-			s_inputString = "";
 			multiTouchEnabled = true;
 		}
 	}

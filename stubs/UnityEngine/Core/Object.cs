@@ -9,7 +9,6 @@ namespace UnityEngine
 		static int s_nextInstanceId = 0;
 
 		internal bool m_destroyed;
-		internal bool m_destroyPending;
 		int m_instanceId;
 		string m_name = "";
 
@@ -63,22 +62,11 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, null, null);
 
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, null, true, position, rotation);
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Instantiate(original, parent, true, position, rotation);
-
 		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, false, null, null);
 
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, false, null, null);
 
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Instantiate(original, parent, worldPositionStays, null, null);
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Instantiate(original, null, true, position, rotation);
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, true, position, rotation);
-
 		#endregion
 
 		#region Destroy
@@ -117,8 +105,6 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
 
-		public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
-
 		public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
 
 		public static Object FindObjectOfType(Type type, bool includeInactive)
@@ -137,17 +123,6 @@ namespace UnityEngine
 				list.Add((T)o);
 			return list.ToArray();
 		}
-
-		public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
-
-		public static Object[] FindObjectsOfType(Type type, bool includeInactive)
-		{
-			List<Object> list = new List<Object>();
-			foreach (Object o in Engine.FindObjects(type, includeInactive))
-				list.Add(o);
-			return list.ToArray();
-		}
-
 		#endregion
 
 		internal Object CloneShallow() => (Object)MemberwiseClone();

@@ -36,23 +36,14 @@ namespace UnityEngine
 			}
 
 			RaiseBeforeUpdate();
-			AsyncOperation.PollCompleted();
 
 			Engine.RunStarts();
 			Engine.RunMessage(Messages.Update);
-			Invokes.Run();
 			Coroutines.RunUpdatePhase();
 			Engine.RunMessage(Messages.LateUpdate);
 			Engine.ProcessDestroys();
 			Coroutines.RunEndOfFramePhase();
 			Engine.ProcessDestroys();
-		}
-
-		// runs several frames
-		public static void Step(int frames)
-		{
-			for (int i = 0; i < frames; i++)
-				Step();
 		}
 
 		static void RaiseBeforeUpdate()
@@ -115,8 +106,6 @@ namespace UnityEngine
 		{
 			Engine.Reset();
 			Coroutines.Reset();
-			Invokes.Reset();
-			AsyncOperation.ResetWatched();
 			SceneManagement.SceneManager.Reset();
 			Time.Reset();
 			Input.Reset();

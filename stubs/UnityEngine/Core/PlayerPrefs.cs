@@ -7,11 +7,6 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-	public class PlayerPrefsException : Exception
-	{
-		public PlayerPrefsException(string error) : base(error) { }
-	}
-
 	public class PlayerPrefs
 	{
 		static Dictionary<string, JToken> s_values;
@@ -61,8 +56,6 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) => Set(key, new JValue(value));
 
-		public static void SetFloat(string key, float value) => Set(key, new JValue((double)value));
-
 		public static void SetString(string key, string value) => Set(key, new JValue(value ?? ""));
 
 		public static int GetInt(string key) => GetInt(key, 0);
@@ -71,14 +64,6 @@ namespace UnityEngine
 		{
 			lock (s_lock)
 				return Values.TryGetValue(key, out JToken t) && t.Type == JTokenType.Integer ? t.Value<int>() : defaultValue;
-		}
-
-		public static float GetFloat(string key) => GetFloat(key, 0f);
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			lock (s_lock)
-				return Values.TryGetValue(key, out JToken t) && t.Type == JTokenType.Float ? t.Value<float>() : defaultValue;
 		}
 
 		public static string GetString(string key) => GetString(key, "");
@@ -101,15 +86,6 @@ namespace UnityEngine
 			{
 				if (key != null && Values.Remove(key))
 					Save();
-			}
-		}
-
-		public static void DeleteAll()
-		{
-			lock (s_lock)
-			{
-				Values.Clear();
-				Save();
 			}
 		}
 

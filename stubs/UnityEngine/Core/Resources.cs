@@ -91,8 +91,6 @@ namespace UnityEngine
 			return op;
 		}
 
-		public static void UnloadAsset(Object assetToUnload) { }
-
 		internal static void Reset() => s_cache.Clear();
 	}
 }

@@ -20,36 +20,7 @@ namespace UnityEngine.SceneManagement
 			m_Handle = handle;
 		}
 
-		public int handle => m_Handle;
-
-		public bool IsValid() => SceneManager.Info(m_Handle) != null;
-
 		public string name => SceneManager.Info(m_Handle)?.name;
-
-		public string path => SceneManager.Info(m_Handle) is SceneManager.SceneInfo i ? "Assets/Scenes/" + i.name + ".unity" : null;
-
-		public int buildIndex => SceneManager.Info(m_Handle)?.buildIndex ?? -1;
-
-		public bool isLoaded => SceneManager.Info(m_Handle)?.loaded ?? false;
-
-		public bool isDirty => false;
-
-		public int rootCount => GetRootGameObjects().Length;
-
-		public GameObject[] GetRootGameObjects()
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in Engine.s_roots)
-				if (!go.m_destroyed && go.m_sceneHandle == m_Handle)
-					list.Add(go);
-			return list.ToArray();
-		}
-
-		public void GetRootGameObjects(List<GameObject> rootGameObjects)
-		{
-			rootGameObjects.Clear();
-			rootGameObjects.AddRange(GetRootGameObjects());
-		}
 
 		public static bool operator ==(Scene lhs, Scene rhs) => lhs.m_Handle == rhs.m_Handle;
 
@@ -66,7 +37,6 @@ namespace UnityEngine.SceneManagement
 		{
 			public int handle;
 			public string name;
-			public int buildIndex;
 			public bool loaded;
 		}
 
@@ -84,8 +54,6 @@ namespace UnityEngine.SceneManagement
 			public LoadSceneMode mode;
 
 			public void Done() => Complete();
-
-			public void Progress(float p) => SetProgress(p);
 		}
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
@@ -104,63 +72,22 @@ namespace UnityEngine.SceneManagement
 				}
 			s_registered.Add(new KeyValuePair<string, Action>(name, build));
 		}
-
-		public static void ClearRegisteredScenes() => s_registered.Clear();
-
-		internal static bool IsRegistered(string name) => s_registered.Exists(kv => kv.Key == name);
-
 		#endregion
 
 		internal static SceneInfo Info(int handle) => s_scenes.TryGetValue(handle, out SceneInfo i) ? i : null;
 
-		public static int sceneCount
-		{
-			get
-			{
-				int n = 0;
-				foreach (SceneInfo i in s_scenes.Values)
-					if (i.loaded && i.handle != DontDestroyOnLoadHandle)
-						n++;
-				return n;
-			}
-		}
-
-		public static int sceneCountInBuildSettings => s_registered.Count;
-
 		public static Scene GetActiveScene() => new Scene(s_activeHandle);
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (!scene.isLoaded)
-				return false;
-			s_activeHandle = scene.handle;
-			return true;
-		}
-
-		static string NameOf(int buildIndex) => buildIndex >= 0 && buildIndex < s_registered.Count ? s_registered[buildIndex].Key : null;
 
 		#region Loading
 
 		// like Unity, the scene is loaded at the start of the next frame
 		public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 
-		public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(NameOf(sceneBuildIndex) ?? ("#" + sceneBuildIndex), mode);
-
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
 		{
 			if (Request(sceneName, mode) == null)
 				return;
 		}
-
-		public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(NameOf(sceneBuildIndex) ?? ("#" + sceneBuildIndex), LoadSceneMode.Single);
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(NameOf(sceneBuildIndex) ?? ("#" + sceneBuildIndex), mode);
-
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Request(sceneName, mode);
 
 		static SceneLoad Request(string sceneName, LoadSceneMode mode)
 		{
@@ -171,7 +98,6 @@ namespace UnityEngine.SceneManagement
 				return null;
 			}
 			SceneLoad op = new SceneLoad { name = name, mode = mode };
-			op.Progress(0.9f);
 			s_pending.Add(op);
 			return op;
 		}
@@ -215,8 +141,6 @@ namespace UnityEngine.SceneManagement
 			while (s_pending.Count > 0)
 			{
 				SceneLoad op = s_pending[0];
-				if (!op.allowSceneActivation)
-					return;
 				s_pending.RemoveAt(0);
 				Load(op.name, op.mode);
 				op.Done();
@@ -226,13 +150,9 @@ namespace UnityEngine.SceneManagement
 		static void Load(string name, LoadSceneMode mode)
 		{
 			Action build = null;
-			int buildIndex = -1;
 			for (int i = 0; i < s_registered.Count; i++)
 				if (s_registered[i].Key == name)
-				{
 					build = s_registered[i].Value;
-					buildIndex = i;
-				}
 			if (mode == LoadSceneMode.Single)
 			{
 				// objects kept with DontDestroyOnLoad move to their own scene
@@ -246,12 +166,10 @@ namespace UnityEngine.SceneManagement
 					if (!go.m_dontDestroyOnLoad && go.m_sceneHandle != DontDestroyOnLoadHandle)
 						Engine.DestroyNow(go);
 			}
-			SceneInfo info = new SceneInfo { handle = s_nextHandle++, name = name, buildIndex = buildIndex, loaded = true };
+			SceneInfo info = new SceneInfo { handle = s_nextHandle++, name = name, loaded = true };
 			s_scenes[info.handle] = info;
 			if (mode == LoadSceneMode.Single || s_activeHandle == 0 || Info(s_activeHandle) == null)
 				s_activeHandle = info.handle;
-			if (mode == LoadSceneMode.Single)
-				Time.s_levelLoadTime = Time.s_time;
 
 			Engine.BeginDefer();
 			int saveActive = s_activeHandle;

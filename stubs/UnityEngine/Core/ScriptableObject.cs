@@ -8,20 +8,6 @@ namespace UnityEngine
 	{
 		public ScriptableObject() { }
 
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
-		public static ScriptableObject CreateInstance(string className)
-		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(className, false);
-				if (t != null && typeof(ScriptableObject).IsAssignableFrom(t))
-					return CreateInstance(t);
-			}
-			Debug.LogWarning("Instance of " + className + " couldn't be created because there is no script with that name.");
-			return null;
-		}
-
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			if (type == null || type.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(type))

@@ -29,10 +29,6 @@ namespace UnityEngine
 			}
 		}
 
-		public byte[] bytes => (byte[])m_bytes.Clone();
-
-		public long dataSize => m_bytes.Length;
-
 		public override string ToString() => text;
 	}
 }

@@ -15,37 +15,9 @@ namespace UnityEngine
 
 		public static float deltaTime => s_inFixedStep ? s_fixedDeltaTime : (float)FrameSeconds * s_timeScale;
 
-		public static float unscaledDeltaTime => (float)FrameSeconds;
-
-		public static float smoothDeltaTime => deltaTime;
-
 		public static float time => s_inFixedStep ? (float)s_fixedTime : (float)s_time;
 
-		public static float timeSinceLevelLoad => (float)(s_time - s_levelLoadTime);
-
-		internal static double s_levelLoadTime;
-
-		public static float unscaledTime => (float)s_unscaledTime;
-
 		public static float realtimeSinceStartup => (float)s_unscaledTime;
-
-		public static double realtimeSinceStartupAsDouble => s_unscaledTime;
-
-		public static double timeAsDouble => s_time;
-
-		public static int frameCount => s_frameCount;
-
-		public static float fixedTime => (float)s_fixedTime;
-
-		public static float fixedUnscaledDeltaTime => s_fixedDeltaTime;
-
-		public static bool inFixedTimeStep => s_inFixedStep;
-
-		public static float timeScale
-		{
-			get => s_timeScale;
-			set => s_timeScale = value < 0f ? 0f : value;
-		}
 
 		public static float fixedDeltaTime
 		{
@@ -71,7 +43,6 @@ namespace UnityEngine
 			s_timeScale = 1f;
 			s_fixedDeltaTime = 0.02f;
 			s_inFixedStep = false;
-			s_levelLoadTime = 0;
 			maximumDeltaTime = 0.3333333f;
 		}
 	}

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: Transform (hierarchy, local and world position/rotation/scale).
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -15,41 +14,35 @@ namespace UnityEngine
 
 		internal Transform() { }
 
-		public bool hasChanged { get; set; } = true;
 
 		internal virtual Vector3 GetLocalPosition() => m_localPosition;
 
 		internal virtual void SetLocalPosition(Vector3 value) { m_localPosition = value; }
-
-		void Changed()
-		{
-			hasChanged = true;
-		}
 
 		#region Local
 
 		public Vector3 localPosition
 		{
 			get => GetLocalPosition();
-			set { SetLocalPosition(value); Changed(); }
+			set { SetLocalPosition(value); }
 		}
 
 		public Quaternion localRotation
 		{
 			get => m_localRotation;
-			set { m_localRotation = value; Changed(); }
+			set { m_localRotation = value; }
 		}
 
 		public Vector3 localEulerAngles
 		{
 			get => m_localRotation.eulerAngles;
-			set { m_localRotation = Quaternion.Euler(value); Changed(); }
+			set { m_localRotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 localScale
 		{
 			get => m_localScale;
-			set { m_localScale = value; Changed(); }
+			set { m_localScale = value; }
 		}
 
 		#endregion
@@ -59,13 +52,13 @@ namespace UnityEngine
 		public Vector3 position
 		{
 			get => m_parent == null ? GetLocalPosition() : m_parent.TransformPoint(GetLocalPosition());
-			set { SetLocalPosition(m_parent == null ? value : m_parent.InverseTransformPoint(value)); Changed(); }
+			set { SetLocalPosition(m_parent == null ? value : m_parent.InverseTransformPoint(value)); }
 		}
 
 		public Quaternion rotation
 		{
 			get => m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation;
-			set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; Changed(); }
+			set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
 		}
 
 		public Vector3 eulerAngles
@@ -104,19 +97,6 @@ namespace UnityEngine
 		}
 
 		public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
-
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
-		}
-
-		public void GetPositionAndRotation(out Vector3 position, out Quaternion rotation)
-		{
-			position = this.position;
-			rotation = this.rotation;
-		}
-
 		#endregion
 
 		#region Space conversions
@@ -129,67 +109,18 @@ namespace UnityEngine
 			return m_parent == null ? p : m_parent.TransformPoint(p);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
-
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 p = m_parent == null ? position : m_parent.InverseTransformPoint(position);
 			return Divide(Quaternion.Inverse(m_localRotation) * (p - GetLocalPosition()), m_localScale);
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-
 		public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
-		public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-
 		public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
-		public Vector3 InverseTransformDirection(float x, float y, float z) => InverseTransformDirection(new Vector3(x, y, z));
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			Vector3 v = m_localRotation * Vector3.Scale(m_localScale, vector);
-			return m_parent == null ? v : m_parent.TransformVector(v);
-		}
-
-		public Vector3 TransformVector(float x, float y, float z) => TransformVector(new Vector3(x, y, z));
-
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			Vector3 v = m_parent == null ? vector : m_parent.InverseTransformVector(vector);
-			return Divide(Quaternion.Inverse(m_localRotation) * v, m_localScale);
-		}
-
-		public Vector3 InverseTransformVector(float x, float y, float z) => InverseTransformVector(new Vector3(x, y, z));
-
 		#endregion
 
 		#region Moves
-
-		public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			if (relativeTo == Space.World)
-				position += translation;
-			else
-				position += TransformDirection(translation);
-		}
-
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
-
-		public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
-
-		public void Translate(Vector3 translation, Transform relativeTo)
-		{
-			if (relativeTo != null)
-				position += relativeTo.TransformDirection(translation);
-			else
-				position += translation;
-		}
-
-		public void Translate(float x, float y, float z, Transform relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
 
 		public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
 
@@ -205,10 +136,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-
 		public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
 
 		public void Rotate(Vector3 axis, float angle, Space relativeTo)
@@ -216,15 +143,6 @@ namespace UnityEngine
 			Vector3 worldAxis = relativeTo == Space.Self ? TransformDirection(axis) : axis;
 			rotation = Quaternion.AngleAxis(angle, worldAxis) * rotation;
 		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
-		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 
 		public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
 
@@ -308,21 +226,12 @@ namespace UnityEngine
 				m_localScale = p == null ? wScale : Divide(wScale, p.lossyScale);
 				SetLocalPosition(p == null ? wPos : p.InverseTransformPoint(wPos));
 			}
-			Changed();
 
 			bool isLive = Engine.IsLive(m_gameObject);
 			if (!wasLive && isLive)
 				Engine.Activate(m_gameObject);
 			else if (wasLive && !isLive)
 				Engine.Deactivate(m_gameObject);
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t.m_parent)
-				if (t == parent)
-					return true;
-			return false;
 		}
 
 		public Transform Find(string n)
@@ -355,9 +264,6 @@ namespace UnityEngine
 			return current;
 		}
 
-		[Obsolete("use Find")]
-		public Transform FindChild(string n) => Find(n);
-
 		public int GetSiblingIndex()
 		{
 			if (m_parent != null)
@@ -379,16 +285,6 @@ namespace UnityEngine
 			if (index > list.Count)
 				index = list.Count;
 			list.Insert(index, this);
-		}
-
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in m_children.ToArray())
-				c.SetParent(null, true);
 		}
 
 		public IEnumerator GetEnumerator()

@@ -26,36 +26,12 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		private GameObject m_FirstSelected;
 		private GameObject m_CurrentSelected;
 		private bool m_SelectionGuard;
-
-		public bool sendNavigationEvents { get; set; } = true;
-		public int pixelDragThreshold { get; set; } = 10;
-
-		public GameObject firstSelectedGameObject
-		{
-			get { return m_FirstSelected; }
-			set { m_FirstSelected = value; }
-		}
 
 		public GameObject currentSelectedGameObject => m_CurrentSelected;
 
 		public bool alreadySelecting => m_SelectionGuard;
-
-		// The first enabled input module on the same object.
-		public BaseInputModule currentInputModule
-		{
-			get
-			{
-				foreach (BaseInputModule module in GetComponents<BaseInputModule>())
-				{
-					if (module.IsActive())
-						return module;
-				}
-				return null;
-			}
-		}
 
 		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
 		{
@@ -89,11 +65,6 @@ namespace UnityEngine.EventSystems
 			SetSelectedGameObject(selected, new BaseEventData(this));
 		}
 
-		// Nothing is drawn, so no pointer is ever over a UI object.
-		public bool IsPointerOverGameObject() => false;
-
-		public bool IsPointerOverGameObject(int pointerId) => false;
-
 		protected override void OnEnable()
 		{
 			base.OnEnable();
@@ -105,13 +76,6 @@ namespace UnityEngine.EventSystems
 		{
 			m_EventSystems.Remove(this);
 			base.OnDisable();
-		}
-
-		protected override void Start()
-		{
-			base.Start();
-			if (m_FirstSelected != null && m_CurrentSelected == null)
-				SetSelectedGameObject(m_FirstSelected);
 		}
 
 		public override string ToString()

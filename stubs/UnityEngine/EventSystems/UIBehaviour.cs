@@ -12,7 +12,5 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnDestroy() { }
 
 		public virtual bool IsActive() => isActiveAndEnabled;
-
-		public bool IsDestroyed() => this == null;
 	}
 }

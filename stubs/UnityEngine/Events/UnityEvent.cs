@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEvent / UnityEvent<T0..T3> and the UnityAction delegates (runtime listeners only).
+// Stand-in for the Unity engine: UnityEvent / UnityEvent<T0> and the UnityAction delegates (runtime listeners only).
 using System;
 using System.Collections.Generic;
 
@@ -7,17 +7,12 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	[Serializable]
 	public abstract class UnityEventBase
 	{
 		// Runtime listeners, in the order they were added.
 		internal readonly List<Delegate> _listeners = new List<Delegate>();
-
-		// The scene's persistent (inspector) listeners are not part of the stand-in.
-		public int GetPersistentEventCount() => 0;
 
 		public void RemoveAllListeners()
 		{
@@ -64,45 +59,6 @@ namespace UnityEngine.Events
 		{
 			foreach (Delegate d in Snapshot())
 				((UnityAction<T0>)d)(arg0);
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public UnityEvent() { }
-		public void AddListener(UnityAction<T0, T1> call) => AddDelegate(call);
-		public void RemoveListener(UnityAction<T0, T1> call) => RemoveDelegate(call);
-		public void Invoke(T0 arg0, T1 arg1)
-		{
-			foreach (Delegate d in Snapshot())
-				((UnityAction<T0, T1>)d)(arg0, arg1);
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2> : UnityEventBase
-	{
-		public UnityEvent() { }
-		public void AddListener(UnityAction<T0, T1, T2> call) => AddDelegate(call);
-		public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveDelegate(call);
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-		{
-			foreach (Delegate d in Snapshot())
-				((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-	{
-		public UnityEvent() { }
-		public void AddListener(UnityAction<T0, T1, T2, T3> call) => AddDelegate(call);
-		public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => RemoveDelegate(call);
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
-		{
-			foreach (Delegate d in Snapshot())
-				((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3);
 		}
 	}
 }

@@ -12,22 +12,6 @@ namespace UnityEngine
 		private float m_InTangent;
 		private float m_OutTangent;
 
-		public Keyframe(float time, float value)
-		{
-			m_Time = time;
-			m_Value = value;
-			m_InTangent = 0f;
-			m_OutTangent = 0f;
-		}
-
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			m_Time = time;
-			m_Value = value;
-			m_InTangent = inTangent;
-			m_OutTangent = outTangent;
-		}
-
 		public float time { get => m_Time; set => m_Time = value; }
 		public float value { get => m_Value; set => m_Value = value; }
 		public float inTangent { get => m_InTangent; set => m_InTangent = value; }
@@ -40,50 +24,6 @@ namespace UnityEngine
 		private List<Keyframe> m_Keys = new List<Keyframe>();
 
 		public AnimationCurve() { }
-
-		public AnimationCurve(params Keyframe[] keys)
-		{
-			if (keys != null) m_Keys.AddRange(keys);
-			Sort();
-		}
-
-		public Keyframe[] keys
-		{
-			get => m_Keys.ToArray();
-			set
-			{
-				m_Keys = new List<Keyframe>(value ?? new Keyframe[0]);
-				Sort();
-			}
-		}
-
-		public Keyframe this[int index] => m_Keys[index];
-		public int length => m_Keys.Count;
-
-		private void Sort() => m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
-
-		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
-		public int AddKey(Keyframe key)
-		{
-			for (int i = 0; i < m_Keys.Count; i++)
-			{
-				if (m_Keys[i].time == key.time) return -1;
-			}
-			m_Keys.Add(key);
-			Sort();
-			return m_Keys.IndexOf(key);
-		}
-
-		public int MoveKey(int index, Keyframe key)
-		{
-			m_Keys.RemoveAt(index);
-			m_Keys.Add(key);
-			Sort();
-			return m_Keys.IndexOf(key);
-		}
-
-		public void RemoveKey(int index) => m_Keys.RemoveAt(index);
 
 		public float Evaluate(float time)
 		{
@@ -105,24 +45,6 @@ namespace UnityEngine
 			float m0 = k0.outTangent * dt, m1 = k1.inTangent * dt;
 			if (float.IsInfinity(m0) || float.IsInfinity(m1)) return k0.value; // stepped keys
 			return h00 * k0.value + h10 * m0 + h01 * k1.value + h11 * m1;
-		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		}
-
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-		{
-			return Linear(timeStart, value, timeEnd, value);
 		}
 
 		public override bool Equals(object o) => o is AnimationCurve c && Equals(c);

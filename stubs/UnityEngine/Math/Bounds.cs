@@ -45,72 +45,10 @@ namespace UnityEngine
 			m_Extents += new Vector3(amount, amount, amount);
 		}
 
-		public void Expand(Vector3 amount)
-		{
-			m_Extents += amount * 0.5f;
-		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 aMin = min, aMax = max, bMin = bounds.min, bMax = bounds.max;
-			return aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z;
-		}
-
 		public bool Contains(Vector3 point)
 		{
 			Vector3 mn = min, mx = max;
 			return point.x >= mn.x && point.x <= mx.x && point.y >= mn.y && point.y <= mx.y && point.z >= mn.z && point.z <= mx.z;
-		}
-
-		public float SqrDistance(Vector3 point)
-		{
-			Vector3 c = ClosestPoint(point);
-			return (c - point).sqrMagnitude;
-		}
-
-		public Vector3 ClosestPoint(Vector3 point)
-		{
-			Vector3 mn = min, mx = max;
-			return new Vector3(Mathf.Clamp(point.x, mn.x, mx.x), Mathf.Clamp(point.y, mn.y, mx.y), Mathf.Clamp(point.z, mn.z, mx.z));
-		}
-
-		public bool IntersectRay(Ray ray) => IntersectRay(ray, out float _);
-
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			bool hit = RayAabb(ray.origin, ray.direction, min, max, out float tMin, out float tMax);
-			if (!hit || tMax < 0f)
-			{
-				distance = 0f;
-				return false;
-			}
-			// Unity returns the negative exit distance when the origin is inside
-			distance = tMin >= 0f ? tMin : -tMax;
-			return true;
-		}
-
-		// slab test; tMin/tMax are the entry and exit parameters along dir
-		internal static bool RayAabb(Vector3 origin, Vector3 dir, Vector3 mn, Vector3 mx, out float tMin, out float tMax)
-		{
-			tMin = float.NegativeInfinity;
-			tMax = float.PositiveInfinity;
-			for (int i = 0; i < 3; i++)
-			{
-				float o = origin[i], d = dir[i];
-				if (Math.Abs(d) < 1e-12f)
-				{
-					if (o < mn[i] || o > mx[i]) return false;
-				}
-				else
-				{
-					float t1 = (mn[i] - o) / d, t2 = (mx[i] - o) / d;
-					if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
-					if (t1 > tMin) tMin = t1;
-					if (t2 < tMax) tMax = t2;
-					if (tMin > tMax) return false;
-				}
-			}
-			return true;
 		}
 
 		// world AABB of a local box transformed by a matrix (the 8 corners)
@@ -135,7 +73,6 @@ namespace UnityEngine
 		public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
 		public override int GetHashCode() => m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
 		public override string ToString() => ToString(null, null);
-		public string ToString(string format) => ToString(format, null);
 		public string ToString(string format, IFormatProvider formatProvider)
 		{
 			if (string.IsNullOrEmpty(format)) format = "F2";

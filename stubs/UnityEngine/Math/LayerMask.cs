@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: LayerMask (layer bit masks and the project's layer names).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -26,21 +25,7 @@ namespace UnityEngine
 			return names;
 		}
 
-		public int value { get => m_Mask; set => m_Mask = value; }
-
 		public static implicit operator int(LayerMask mask) => mask.m_Mask;
-		public static implicit operator LayerMask(int intVal)
-		{
-			LayerMask mask;
-			mask.m_Mask = intVal;
-			return mask;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer > 31) return "";
-			return s_Names[layer] ?? "";
-		}
 
 		public static int NameToLayer(string layerName)
 		{

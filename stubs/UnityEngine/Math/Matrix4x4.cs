@@ -87,18 +87,7 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isIdentity => this.Equals(identity);
-
-		public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
 		public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-		public void SetColumn(int index, Vector4 column)
-		{
-			this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
-		}
-		public void SetRow(int index, Vector4 row)
-		{
-			this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w;
-		}
 
 		public Vector3 MultiplyPoint(Vector3 point)
 		{
@@ -164,25 +153,6 @@ namespace UnityEngine
 			return res;
 		}
 
-		public float determinant => Determinant(this);
-		public static float Determinant(Matrix4x4 m)
-		{
-			double[] a = ToArray(m);
-			double s0 = a[0] * a[5] - a[4] * a[1];
-			double s1 = a[0] * a[6] - a[4] * a[2];
-			double s2 = a[0] * a[7] - a[4] * a[3];
-			double s3 = a[1] * a[6] - a[5] * a[2];
-			double s4 = a[1] * a[7] - a[5] * a[3];
-			double s5 = a[2] * a[7] - a[6] * a[3];
-			double c5 = a[10] * a[15] - a[14] * a[11];
-			double c4 = a[9] * a[15] - a[13] * a[11];
-			double c3 = a[9] * a[14] - a[13] * a[10];
-			double c2 = a[8] * a[15] - a[12] * a[11];
-			double c1 = a[8] * a[14] - a[12] * a[10];
-			double c0 = a[8] * a[13] - a[12] * a[9];
-			return (float)(s0 * c5 - s1 * c4 + s2 * c3 + s3 * c2 - s4 * c1 + s5 * c0);
-		}
-
 		// row-major copy: a[row*4+col]
 		private static double[] ToArray(Matrix4x4 m)
 		{
@@ -236,51 +206,6 @@ namespace UnityEngine
 			return res;
 		}
 
-		public Quaternion rotation
-		{
-			get
-			{
-				Vector3 c0 = GetColumn(0), c1 = GetColumn(1), c2 = GetColumn(2);
-				float sx = c0.magnitude, sy = c1.magnitude, sz = c2.magnitude;
-				if (Determinant3x3() < 0f) sx = -sx;
-				if (sx == 0f || sy == 0f || sz == 0f) return Quaternion.identity;
-				c0 /= sx; c1 /= sy; c2 /= sz;
-				return Quaternion.FromMatrix(c0.x, c1.x, c2.x, c0.y, c1.y, c2.y, c0.z, c1.z, c2.z);
-			}
-		}
-
-		public Vector3 lossyScale
-		{
-			get
-			{
-				Vector3 c0 = GetColumn(0), c1 = GetColumn(1), c2 = GetColumn(2);
-				float sx = c0.magnitude;
-				if (Determinant3x3() < 0f) sx = -sx;
-				return new Vector3(sx, c1.magnitude, c2.magnitude);
-			}
-		}
-
-		internal float Determinant3x3()
-		{
-			return m00 * (m11 * m22 - m12 * m21) - m01 * (m10 * m22 - m12 * m20) + m02 * (m10 * m21 - m11 * m20);
-		}
-
-		public bool ValidTRS() => Math.Abs(Determinant3x3()) > 1e-12f && m30 == 0f && m31 == 0f && m32 == 0f && m33 == 1f;
-
-		public static Matrix4x4 Translate(Vector3 vector)
-		{
-			Matrix4x4 m = identity;
-			m.m03 = vector.x; m.m13 = vector.y; m.m23 = vector.z;
-			return m;
-		}
-
-		public static Matrix4x4 Scale(Vector3 vector)
-		{
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = vector.x; m.m11 = vector.y; m.m22 = vector.z; m.m33 = 1f;
-			return m;
-		}
-
 		public static Matrix4x4 Rotate(Quaternion q)
 		{
 			float x = q.x * 2f, y = q.y * 2f, z = q.z * 2f;
@@ -304,8 +229,6 @@ namespace UnityEngine
 			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
 			return m;
 		}
-
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
 		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
 		{
@@ -331,25 +254,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public static Matrix4x4 Frustum(float left, float right, float bottom, float top, float zNear, float zFar)
-		{
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = 2f * zNear / (right - left);
-			m.m11 = 2f * zNear / (top - bottom);
-			m.m02 = (right + left) / (right - left);
-			m.m12 = (top + bottom) / (top - bottom);
-			m.m22 = -(zFar + zNear) / (zFar - zNear);
-			m.m23 = -2f * zFar * zNear / (zFar - zNear);
-			m.m32 = -1f;
-			return m;
-		}
-
-		public static Matrix4x4 LookAt(Vector3 from, Vector3 to, Vector3 up)
-		{
-			Quaternion q = Quaternion.LookRotation(to - from, up);
-			return TRS(from, q, Vector3.one);
-		}
-
 		public override bool Equals(object other) => other is Matrix4x4 m && Equals(m);
 		public bool Equals(Matrix4x4 other)
 		{
@@ -363,7 +267,6 @@ namespace UnityEngine
 			return h;
 		}
 		public override string ToString() => ToString(null, null);
-		public string ToString(string format) => ToString(format, null);
 		public string ToString(string format, IFormatProvider formatProvider)
 		{
 			if (string.IsNullOrEmpty(format)) format = "F5";

@@ -21,7 +21,6 @@ namespace UnityEngine
 		public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
 
 		public override string ToString() => ToString(null, null);
-		public string ToString(string format) => ToString(format, null);
 		public string ToString(string format, IFormatProvider formatProvider)
 		{
 			if (string.IsNullOrEmpty(format)) format = "F2";

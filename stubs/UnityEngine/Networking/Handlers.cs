@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.Networking download and upload handlers (DownloadHandlerBuffer, DownloadHandlerTexture, UploadHandlerRaw) and UnityWebRequestTexture.
+// Stand-in for the Unity engine: UnityEngine.Networking download and upload handlers (DownloadHandlerBuffer, UploadHandlerRaw).
 using System;
 using System.IO;
 using System.Net.Http.Headers;
@@ -12,11 +12,6 @@ namespace UnityEngine.Networking
 		private readonly object m_Lock = new object();
 		private byte[] m_Data;
 		private Encoding m_Encoding;
-		private volatile bool m_IsDone;
-
-		public bool isDone => m_IsDone;
-
-		public string error => null;
 
 		public byte[] data => GetData();
 
@@ -47,7 +42,6 @@ namespace UnityEngine.Networking
 		{
 			lock (m_Lock)
 				m_Data = m_Buffer.ToArray();
-			m_IsDone = true;
 		}
 
 		protected virtual byte[] GetData()
@@ -70,48 +64,6 @@ namespace UnityEngine.Networking
 	public sealed class DownloadHandlerBuffer : DownloadHandler
 	{
 		public DownloadHandlerBuffer() { }
-
-		public static string GetContent(UnityWebRequest www)
-		{
-			return www.downloadHandler is DownloadHandlerBuffer buffer ? buffer.text : null;
-		}
-	}
-
-	public sealed class DownloadHandlerTexture : DownloadHandler
-	{
-		private readonly bool m_Readable = true;
-		private Texture2D m_Texture;
-
-		public DownloadHandlerTexture() { }
-
-		public DownloadHandlerTexture(bool readable)
-		{
-			m_Readable = readable;
-		}
-
-		// The texture is made from the downloaded image on first access (on the main thread).
-		public Texture2D texture
-		{
-			get
-			{
-				if (m_Texture == null && isDone)
-				{
-					byte[] bytes = data;
-					if (bytes != null && bytes.Length > 0)
-					{
-						Texture2D tex = new Texture2D(2, 2);
-						if (tex.LoadImage(bytes, !m_Readable))
-							m_Texture = tex;
-					}
-				}
-				return m_Texture;
-			}
-		}
-
-		public static Texture2D GetContent(UnityWebRequest www)
-		{
-			return www.downloadHandler is DownloadHandlerTexture handler ? handler.texture : null;
-		}
 	}
 
 	public class UploadHandler : IDisposable
@@ -122,8 +74,6 @@ namespace UnityEngine.Networking
 
 		public string contentType { get; set; }
 
-		public float progress => 0f;
-
 		public virtual void Dispose() { }
 	}
 
@@ -132,19 +82,6 @@ namespace UnityEngine.Networking
 		public UploadHandlerRaw(byte[] data)
 		{
 			m_Data = data != null && data.Length == 0 ? null : data;
-		}
-	}
-
-	public static class UnityWebRequestTexture
-	{
-		public static UnityWebRequest GetTexture(string uri)
-		{
-			return GetTexture(uri, false);
-		}
-
-		public static UnityWebRequest GetTexture(string uri, bool nonReadable)
-		{
-			return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(!nonReadable), null);
 		}
 	}
 }

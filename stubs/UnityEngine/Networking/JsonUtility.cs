@@ -61,19 +61,6 @@ namespace UnityEngine
 			return target;
 		}
 
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			if (string.IsNullOrEmpty(json))
-				return;
-			if (objectToOverwrite == null)
-				throw new ArgumentNullException(nameof(objectToOverwrite));
-			if (objectToOverwrite is Object unityObject && !(objectToOverwrite is MonoBehaviour) && !(objectToOverwrite is ScriptableObject))
-				throw new ArgumentException("Engine object must be MonoBehaviour or ScriptableObject.");
-			JObject jobject = Parse(json);
-			using (JsonReader reader = jobject.CreateReader())
-				s_Serializer.Populate(reader, objectToOverwrite);
-		}
-
 		private static JObject Parse(string json)
 		{
 			JToken token;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -23,11 +22,7 @@ namespace UnityEngine.Networking
 		}
 
 		public const string kHttpVerbGET = "GET";
-		public const string kHttpVerbHEAD = "HEAD";
 		public const string kHttpVerbPOST = "POST";
-		public const string kHttpVerbPUT = "PUT";
-		public const string kHttpVerbCREATE = "CREATE";
-		public const string kHttpVerbDELETE = "DELETE";
 
 		// One client for all requests, as the engine keeps one connection pool; cookies are kept between requests.
 		private static readonly CookieContainer s_Cookies = new CookieContainer();
@@ -44,7 +39,6 @@ namespace UnityEngine.Networking
 		};
 
 		private readonly Dictionary<string, string> m_RequestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-		private Dictionary<string, string> m_ResponseHeaders;
 		private string m_Url = "";
 		private string m_Method = kHttpVerbGET;
 		private Task m_Task;
@@ -57,20 +51,9 @@ namespace UnityEngine.Networking
 		private long m_ResponseCode;
 		private long m_DownloadedBytes;
 		private long m_ContentLength = -1;
-		private long m_UploadedBytes;
 		private volatile bool m_UploadDone;
 
 		public UnityWebRequest() { }
-
-		public UnityWebRequest(string url)
-		{
-			this.url = url;
-		}
-
-		public UnityWebRequest(Uri uri)
-		{
-			this.uri = uri;
-		}
 
 		public UnityWebRequest(string url, string method)
 		{
@@ -78,23 +61,9 @@ namespace UnityEngine.Networking
 			this.method = method;
 		}
 
-		public UnityWebRequest(Uri uri, string method)
-		{
-			this.uri = uri;
-			this.method = method;
-		}
-
 		public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
 		{
 			this.url = url;
-			this.method = method;
-			this.downloadHandler = downloadHandler;
-			this.uploadHandler = uploadHandler;
-		}
-
-		public UnityWebRequest(Uri uri, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
-		{
-			this.uri = uri;
 			this.method = method;
 			this.downloadHandler = downloadHandler;
 			this.uploadHandler = uploadHandler;
@@ -107,162 +76,32 @@ namespace UnityEngine.Networking
 			return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
 		}
 
-		public static UnityWebRequest Get(Uri uri)
-		{
-			return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-		}
-
-		public static UnityWebRequest Delete(string uri)
-		{
-			return new UnityWebRequest(uri, kHttpVerbDELETE);
-		}
-
-		public static UnityWebRequest Head(string uri)
-		{
-			return new UnityWebRequest(uri, kHttpVerbHEAD);
-		}
-
-		public static UnityWebRequest Put(string uri, byte[] bodyData)
-		{
-			return new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
-		}
-
-		public static UnityWebRequest Put(string uri, string bodyData)
-		{
-			return Put(uri, Encoding.UTF8.GetBytes(bodyData));
-		}
-
 		// A string body is sent form-encoded (URL-escaped), as the engine does.
 		public static UnityWebRequest Post(string uri, string postData)
 		{
 			UnityWebRequest request = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), null);
 			byte[] payload = null;
 			if (!string.IsNullOrEmpty(postData))
-				payload = Encoding.UTF8.GetBytes(WWWForm.UrlEncode(postData));
+				payload = Encoding.UTF8.GetBytes(UrlEncode(postData));
 			request.uploadHandler = new UploadHandlerRaw(payload) { contentType = "application/x-www-form-urlencoded" };
 			return request;
 		}
 
-		public static UnityWebRequest Post(string uri, string postData, string contentType)
+		// Form URL-encoding: letters, digits and -_.* stay, a space becomes '+', other bytes become %xx.
+		private static string UrlEncode(string s)
 		{
-			UnityWebRequest request = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), null);
-			byte[] payload = string.IsNullOrEmpty(postData) ? null : Encoding.UTF8.GetBytes(postData);
-			request.uploadHandler = new UploadHandlerRaw(payload) { contentType = contentType };
-			return request;
-		}
-
-		public static UnityWebRequest Post(string uri, WWWForm formData)
-		{
-			UnityWebRequest request = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), null);
-			byte[] payload = formData != null ? formData.data : null;
-			request.uploadHandler = new UploadHandlerRaw(payload != null && payload.Length > 0 ? payload : null);
-			if (formData != null)
+			StringBuilder sb = new StringBuilder();
+			foreach (byte b in Encoding.UTF8.GetBytes(s))
 			{
-				foreach (KeyValuePair<string, string> header in formData.headers)
-					request.SetRequestHeader(header.Key, header.Value);
+				char c = (char)b;
+				if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9') || c == '-' || c == '_' || c == '.' || c == '*')
+					sb.Append(c);
+				else if (c == ' ')
+					sb.Append('+');
+				else
+					sb.Append('%').Append(((int)b).ToString("x2"));
 			}
-			return request;
-		}
-
-		public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
-		{
-			WWWForm form = new WWWForm();
-			if (formFields != null)
-			{
-				foreach (KeyValuePair<string, string> field in formFields)
-					form.AddField(field.Key, field.Value);
-			}
-			return Post(uri, form);
-		}
-
-		public static UnityWebRequest Post(string uri, List<IMultipartFormSection> multipartFormSections)
-		{
-			return Post(uri, multipartFormSections, GenerateBoundary());
-		}
-
-		public static UnityWebRequest Post(string uri, List<IMultipartFormSection> multipartFormSections, byte[] boundary)
-		{
-			UnityWebRequest request = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), null);
-			byte[] payload = SerializeFormSections(multipartFormSections, boundary);
-			request.uploadHandler = new UploadHandlerRaw(payload)
-			{
-				contentType = "multipart/form-data; boundary=" + Encoding.UTF8.GetString(boundary, 0, boundary.Length)
-			};
-			return request;
-		}
-
-		public static byte[] GenerateBoundary()
-		{
-			byte[] boundary = new byte[40];
-			System.Random random = new System.Random();
-			for (int i = 0; i < 40; i++)
-			{
-				int randomChar = random.Next(48, 110);
-				if (randomChar > 57)
-					randomChar += 7;
-				if (randomChar > 90)
-					randomChar += 6;
-				boundary[i] = (byte)randomChar;
-			}
-			return boundary;
-		}
-
-		public static byte[] SerializeFormSections(List<IMultipartFormSection> multipartFormSections, byte[] boundary)
-		{
-			if (multipartFormSections == null || multipartFormSections.Count == 0)
-				return null;
-			byte[] crlf = Encoding.UTF8.GetBytes("\r\n");
-			byte[] dDash = Encoding.ASCII.GetBytes("--");
-			MemoryStream body = new MemoryStream();
-			foreach (IMultipartFormSection section in multipartFormSections)
-			{
-				body.Write(crlf, 0, crlf.Length);
-				body.Write(dDash, 0, dDash.Length);
-				body.Write(boundary, 0, boundary.Length);
-				body.Write(crlf, 0, crlf.Length);
-				StringBuilder head = new StringBuilder("Content-Disposition: form-data");
-				if (!string.IsNullOrEmpty(section.sectionName))
-					head.Append("; name=\"").Append(section.sectionName).Append('"');
-				if (!string.IsNullOrEmpty(section.fileName))
-					head.Append("; filename=\"").Append(section.fileName).Append('"');
-				head.Append("\r\n");
-				if (!string.IsNullOrEmpty(section.contentType))
-					head.Append("Content-Type: ").Append(section.contentType).Append("\r\n");
-				head.Append("\r\n");
-				byte[] headBytes = Encoding.UTF8.GetBytes(head.ToString());
-				body.Write(headBytes, 0, headBytes.Length);
-				byte[] data = section.sectionData;
-				if (data != null)
-					body.Write(data, 0, data.Length);
-			}
-			body.Write(crlf, 0, crlf.Length);
-			body.Write(dDash, 0, dDash.Length);
-			body.Write(boundary, 0, boundary.Length);
-			body.Write(dDash, 0, dDash.Length);
-			body.Write(crlf, 0, crlf.Length);
-			return body.ToArray();
-		}
-
-		public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
-
-		public static string EscapeURL(string s, Encoding e)
-		{
-			if (s == null)
-				return null;
-			if (s == "")
-				return "";
-			return WWWForm.UrlEncode(s, e);
-		}
-
-		public static string UnEscapeURL(string s) => UnEscapeURL(s, Encoding.UTF8);
-
-		public static string UnEscapeURL(string s, Encoding e)
-		{
-			if (s == null)
-				return null;
-			if (s.IndexOf('%') < 0 && s.IndexOf('+') < 0)
-				return s;
-			return WebUtility.UrlDecode(s);
+			return sb.ToString();
 		}
 
 		#endregion
@@ -277,12 +116,6 @@ namespace UnityEngine.Networking
 				CheckNotSent();
 				m_Url = value ?? "";
 			}
-		}
-
-		public Uri uri
-		{
-			get => Uri.TryCreate(m_Url, UriKind.Absolute, out Uri u) ? u : null;
-			set => url = value != null ? value.OriginalString : "";
 		}
 
 		public string method
@@ -301,19 +134,6 @@ namespace UnityEngine.Networking
 
 		public UploadHandler uploadHandler { get; set; }
 
-		// Seconds; 0 waits as long as it takes.
-		public int timeout { get; set; }
-
-		public bool chunkedTransfer { get; set; }
-
-		public bool useHttpContinue { get; set; } = true;
-
-		public int redirectLimit { get; set; } = 32;
-
-		public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-
-		public bool disposeUploadHandlerOnDispose { get; set; } = true;
-
 		public void SetRequestHeader(string name, string value)
 		{
 			if (string.IsNullOrEmpty(name))
@@ -322,11 +142,6 @@ namespace UnityEngine.Networking
 				throw new ArgumentException("Cannot set a Request header with a null");
 			CheckNotSent();
 			m_RequestHeaders[name] = value;
-		}
-
-		public string GetRequestHeader(string name)
-		{
-			return m_RequestHeaders.TryGetValue(name, out string v) ? v : null;
 		}
 
 		private void CheckNotSent()
@@ -343,21 +158,7 @@ namespace UnityEngine.Networking
 
 		public Result result => m_Done ? m_Result : Result.InProgress;
 
-		[Obsolete("UnityWebRequest.isNetworkError is deprecated. Use (UnityWebRequest.result == UnityWebRequest.Result.ConnectionError) instead.")]
-		public bool isNetworkError => result == Result.ConnectionError;
-
-		[Obsolete("UnityWebRequest.isHttpError is deprecated. Use (UnityWebRequest.result == UnityWebRequest.Result.ProtocolError) instead.")]
-		public bool isHttpError => result == Result.ProtocolError;
-
 		public string error => m_Done ? m_Error : null;
-
-		public long responseCode => Interlocked.Read(ref m_ResponseCode);
-
-		public bool isModifiable => m_Task == null;
-
-		public ulong downloadedBytes => (ulong)Interlocked.Read(ref m_DownloadedBytes);
-
-		public ulong uploadedBytes => (ulong)Interlocked.Read(ref m_UploadedBytes);
 
 		public float downloadProgress
 		{
@@ -385,20 +186,6 @@ namespace UnityEngine.Networking
 				return 0f;
 			}
 		}
-
-		public string GetResponseHeader(string name)
-		{
-			Dictionary<string, string> headers = m_Done ? m_ResponseHeaders : null;
-			if (headers == null || name == null)
-				return null;
-			return headers.TryGetValue(name, out string v) ? v : null;
-		}
-
-		public Dictionary<string, string> GetResponseHeaders()
-		{
-			return m_Done ? m_ResponseHeaders : null;
-		}
-
 		#endregion
 
 		#region Sending
@@ -411,7 +198,7 @@ namespace UnityEngine.Networking
 				throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin request");
 
 			UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation(this);
-			m_Cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
+			m_Cancel = new CancellationTokenSource();
 			byte[] body = uploadHandler != null ? uploadHandler.data : null;
 			string bodyType = uploadHandler != null ? uploadHandler.contentType : null;
 			Dictionary<string, string> headers = new Dictionary<string, string>(m_RequestHeaders, StringComparer.OrdinalIgnoreCase);
@@ -503,7 +290,6 @@ namespace UnityEngine.Networking
 			m_UploadDone = true;
 			download?.Receive(data, data.Length);
 			Interlocked.Exchange(ref m_DownloadedBytes, data.LongLength);
-			m_ResponseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		}
 
 		private async Task<(Result, string)> SendHttp(Uri target, byte[] body, string bodyType, Dictionary<string, string> headers, DownloadHandler download, CancellationToken token)
@@ -524,20 +310,11 @@ namespace UnityEngine.Networking
 					if (!message.Headers.TryAddWithoutValidation(header.Key, header.Value) && message.Content != null)
 						message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
 				}
-				if (useHttpContinue == false)
-					message.Headers.ExpectContinue = false;
 
 				using (HttpResponseMessage response = await s_Client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, token).ConfigureAwait(false))
 				{
-					m_UploadedBytes = body != null ? body.LongLength : 0;
 					m_UploadDone = true;
 					Interlocked.Exchange(ref m_ResponseCode, (long)response.StatusCode);
-					Dictionary<string, string> responseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-					foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers)
-						responseHeaders[h.Key] = string.Join(", ", h.Value);
-					foreach (KeyValuePair<string, IEnumerable<string>> h in response.Content.Headers)
-						responseHeaders[h.Key] = string.Join(", ", h.Value);
-					m_ResponseHeaders = responseHeaders;
 					long? length = response.Content.Headers.ContentLength;
 					Interlocked.Exchange(ref m_ContentLength, length ?? -1);
 					if (download != null)
@@ -592,10 +369,8 @@ namespace UnityEngine.Networking
 				return;
 			m_Disposed = true;
 			Abort();
-			if (disposeDownloadHandlerOnDispose)
-				downloadHandler?.Dispose();
-			if (disposeUploadHandlerOnDispose)
-				uploadHandler?.Dispose();
+			downloadHandler?.Dispose();
+			uploadHandler?.Dispose();
 		}
 	}
 
@@ -609,7 +384,5 @@ namespace UnityEngine.Networking
 		public UnityWebRequest webRequest { get; internal set; }
 
 		public override bool isDone => webRequest.isDone;
-
-		public override float progress => webRequest.isDone ? 1f : Mathf.Max(0f, webRequest.downloadProgress);
 	}
 }

@@ -15,14 +15,6 @@ namespace UnityEngine
 		Nothing = 4
 	}
 
-	public enum StereoTargetEyeMask
-	{
-		None = 0,
-		Left = 1,
-		Right = 2,
-		Both = 3
-	}
-
 	public class Camera : Behaviour
 	{
 		private float m_Aspect = -1f;
@@ -40,10 +32,6 @@ namespace UnityEngine
 		public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
 		public float depth { get; set; }
 		public RenderTexture targetTexture { get; set; }
-		public StereoTargetEyeMask stereoTargetEye { get; set; } = StereoTargetEyeMask.Both;
-		public bool stereoEnabled => false;
-
-		public static Camera current => null;
 
 		// every camera made, in order (Camera.main is read often: a registry avoids walking the whole scene)
 		private static readonly List<Camera> s_Cameras = new List<Camera>();
@@ -80,10 +68,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-
-		public static Camera[] allCameras => Live().ToArray();
-
-		public static int allCamerasCount => allCameras.Length;
 
 		#region Viewport
 
@@ -127,9 +111,6 @@ namespace UnityEngine
 			}
 			set => m_Aspect = value;
 		}
-
-		public void ResetAspect() { m_Aspect = -1f; }
-
 		#endregion
 
 		#region Matrices
@@ -149,8 +130,6 @@ namespace UnityEngine
 			set => m_Projection = value;
 		}
 
-		public void ResetProjectionMatrix() { m_Projection = null; }
-
 		// camera space is right-handed with the camera looking along -Z (OpenGL), as in Unity
 		public Matrix4x4 worldToCameraMatrix
 		{
@@ -162,8 +141,6 @@ namespace UnityEngine
 			}
 			set => m_WorldToCamera = value;
 		}
-
-		public void ResetWorldToCameraMatrix() { m_WorldToCamera = null; }
 
 		public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
@@ -231,46 +208,13 @@ namespace UnityEngine
 
 		#region Rendering (nothing is drawn)
 
-		internal Shader m_ReplacementShader;
-		internal string m_ReplacementTag;
-
 		public void SetReplacementShader(Shader shader, string replacementTag)
 		{
-			m_ReplacementShader = shader;
-			m_ReplacementTag = replacementTag;
 		}
 
 		public void ResetReplacementShader()
 		{
-			m_ReplacementShader = null;
-			m_ReplacementTag = null;
 		}
-
-		public void Render() { }
-
-		public void CopyFrom(Camera other)
-		{
-			if (other == null) return;
-			fieldOfView = other.fieldOfView;
-			nearClipPlane = other.nearClipPlane;
-			farClipPlane = other.farClipPlane;
-			orthographic = other.orthographic;
-			orthographicSize = other.orthographicSize;
-			cullingMask = other.cullingMask;
-			clearFlags = other.clearFlags;
-			backgroundColor = other.backgroundColor;
-			depth = other.depth;
-			targetTexture = other.targetTexture;
-			stereoTargetEye = other.stereoTargetEye;
-			m_Rect = other.m_Rect;
-			m_Aspect = other.m_Aspect;
-			m_Projection = other.m_Projection;
-			m_WorldToCamera = other.m_WorldToCamera;
-			transform.SetPositionAndRotation(other.transform.position, other.transform.rotation);
-			transform.localScale = other.transform.localScale;
-			gameObject.layer = other.gameObject.layer;
-		}
-
 		#endregion
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: Light and ReflectionProbe (settings are kept; nothing is lit or rendered).
-using System;
 using UnityEngine.Rendering;
 
 namespace UnityEngine
@@ -14,23 +13,12 @@ namespace UnityEngine
 		Disc = 4
 	}
 
-	public enum LightShadows
-	{
-		None = 0,
-		Hard = 1,
-		Soft = 2
-	}
-
 	public sealed class Light : Behaviour
 	{
 		public LightType type { get; set; } = LightType.Point;
 		public Color color { get; set; } = new Color(1f, 0.95686275f, 0.8392157f, 1f);
 		public float intensity { get; set; } = 1f;
-		public float range { get; set; } = 10f;
-		public float spotAngle { get; set; } = 30f;
-		public LightShadows shadows { get; set; } = LightShadows.None;
 		public float shadowStrength { get; set; } = 1f;
-		public int cullingMask { get; set; } = -1;
 	}
 
 	public sealed class ReflectionProbe : Behaviour
@@ -42,21 +30,12 @@ namespace UnityEngine
 		public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
 		public bool boxProjection { get; set; }
 		public Vector3 size { get; set; } = new Vector3(10f, 10f, 10f);
-		public Vector3 center { get; set; }
 		public int resolution { get; set; } = 128;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
-		public float intensity { get; set; } = 1f;
-		public int cullingMask { get; set; } = -1;
-		public Texture customBakedTexture { get; set; }
-		public Texture bakedTexture { get; set; }
-		public Texture texture => mode == ReflectionProbeMode.Custom ? customBakedTexture : bakedTexture;
-
-		public Bounds bounds => new Bounds(transform.position + center, size);
 
 		// rendering finishes at once: nothing is drawn
 		public int RenderProbe() => RenderProbe(null);
 		public int RenderProbe(RenderTexture targetTexture) => ++m_RenderId;
-		public bool IsFinishedRendering(int renderId) => true;
 	}
 }

@@ -10,14 +10,6 @@ namespace UnityEngine
 		TransformZ = 1
 	}
 
-	public enum LineTextureMode
-	{
-		Stretch = 0,
-		Tile = 1,
-		DistributePerSegment = 2,
-		RepeatPerSegment = 3
-	}
-
 	public sealed class LineRenderer : Renderer
 	{
 		private Vector3[] m_Positions = new Vector3[] { new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 1f) };
@@ -55,11 +47,7 @@ namespace UnityEngine
 		public Color startColor { get; set; } = Color.white;
 		public Color endColor { get; set; } = Color.white;
 		public bool useWorldSpace { get; set; } = true;
-		public bool loop { get; set; }
 		public LineAlignment alignment { get; set; } = LineAlignment.View;
-		public LineTextureMode textureMode { get; set; } = LineTextureMode.Stretch;
-		public int numCapVertices { get; set; }
-		public int numCornerVertices { get; set; }
 
 		public void SetPosition(int index, Vector3 position)
 		{
@@ -88,14 +76,6 @@ namespace UnityEngine
 			if (positions == null) return;
 			EnsureOwn();
 			Array.Copy(positions, m_Positions, Math.Min(positions.Length, m_Positions.Length));
-		}
-
-		public int GetPositions(Vector3[] positions)
-		{
-			if (positions == null) return 0;
-			int n = Math.Min(positions.Length, m_Positions.Length);
-			Array.Copy(m_Positions, positions, n);
-			return n;
 		}
 
 		private Bounds PositionsBounds(Matrix4x4 m)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: geometry tests behind Physics queries (ray/box/triangle/sphere, separating axes).
+// Stand-in for the Unity engine: geometry tests behind Physics queries (ray/box entry, box overlap by separating axes).
 using System;
 
 namespace UnityEngine
@@ -43,15 +43,6 @@ namespace UnityEngine
 
 			public float Radius(Vector3 axis) => Math.Abs(Vector3.Dot(a0, axis)) + Math.Abs(Vector3.Dot(a1, axis)) + Math.Abs(Vector3.Dot(a2, axis));
 
-			public Bounds WorldBounds()
-			{
-				Vector3 e = new Vector3(
-					Math.Abs(a0.x) + Math.Abs(a1.x) + Math.Abs(a2.x),
-					Math.Abs(a0.y) + Math.Abs(a1.y) + Math.Abs(a2.y),
-					Math.Abs(a0.z) + Math.Abs(a1.z) + Math.Abs(a2.z));
-				return new Bounds(center, e * 2f);
-			}
-
 			public Vector3 Edge(int i) => i == 0 ? a0 : i == 1 ? a1 : a2;
 		}
 
@@ -76,70 +67,6 @@ namespace UnityEngine
 				if (dist > p.Radius(axis) + q.Radius(axis)) return false;
 			}
 			return true;
-		}
-
-		internal static bool TriangleOverlapsBox(Vector3 v0, Vector3 v1, Vector3 v2, Box b)
-		{
-			v0 -= b.center;
-			v1 -= b.center;
-			v2 -= b.center;
-			Vector3 e0 = v1 - v0, e1 = v2 - v1, e2 = v0 - v2;
-			Vector3[] axes = new Vector3[13];
-			int n = 0;
-			axes[n++] = Vector3.Cross(e0, e1);
-			axes[n++] = Vector3.Cross(b.a1, b.a2);
-			axes[n++] = Vector3.Cross(b.a2, b.a0);
-			axes[n++] = Vector3.Cross(b.a0, b.a1);
-			for (int i = 0; i < 3; i++)
-			{
-				Vector3 be = b.Edge(i);
-				axes[n++] = Vector3.Cross(e0, be);
-				axes[n++] = Vector3.Cross(e1, be);
-				axes[n++] = Vector3.Cross(e2, be);
-			}
-			foreach (Vector3 axis in axes)
-			{
-				if (axis.sqrMagnitude < 1e-12f) continue;
-				float p0 = Vector3.Dot(v0, axis), p1 = Vector3.Dot(v1, axis), p2 = Vector3.Dot(v2, axis);
-				float r = b.Radius(axis);
-				if (Math.Min(p0, Math.Min(p1, p2)) > r || Math.Max(p0, Math.Max(p1, p2)) < -r) return false;
-			}
-			return true;
-		}
-
-		// Möller–Trumbore; t is measured in units of dir; u, v weigh v1 and v2
-		internal static bool RayTriangle(Vector3 origin, Vector3 dir, Vector3 v0, Vector3 v1, Vector3 v2, out float t, out float u, out float v, out float facing)
-		{
-			t = u = v = facing = 0f;
-			Vector3 e1 = v1 - v0, e2 = v2 - v0;
-			Vector3 p = Vector3.Cross(dir, e2);
-			float det = Vector3.Dot(e1, p);
-			if (Math.Abs(det) < 1e-20f) return false;
-			float inv = 1f / det;
-			Vector3 s = origin - v0;
-			u = Vector3.Dot(s, p) * inv;
-			if (u < 0f || u > 1f) return false;
-			Vector3 q = Vector3.Cross(s, e1);
-			v = Vector3.Dot(dir, q) * inv;
-			if (v < 0f || u + v > 1f) return false;
-			t = Vector3.Dot(e2, q) * inv;
-			// facing < 0 when the ray meets the side the winding's normal Cross(e1, e2) points to
-			facing = Vector3.Dot(Vector3.Cross(e1, e2), dir);
-			return t >= 0f;
-		}
-
-		internal static bool RaySphere(Vector3 origin, Vector3 dir, Vector3 center, float radius, out float t)
-		{
-			t = 0f;
-			Vector3 m = origin - center;
-			float c = Vector3.Dot(m, m) - radius * radius;
-			if (c <= 0f) return false; // starts inside: not detected, as in Unity
-			float b = Vector3.Dot(m, dir);
-			if (b > 0f) return false;
-			float disc = b * b - c;
-			if (disc < 0f) return false;
-			t = -b - (float)Math.Sqrt(disc);
-			return t >= 0f;
 		}
 
 		// the entry face of a ray into an axis-aligned box; false when the origin is inside or the box is missed
@@ -183,28 +110,6 @@ namespace UnityEngine
 			n[axis] = sign;
 			normal = n;
 			return true;
-		}
-
-		internal static Vector3 ClosestPointOnTriangle(Vector3 p, Vector3 a, Vector3 b, Vector3 c)
-		{
-			Vector3 ab = b - a, ac = c - a, ap = p - a;
-			float d1 = Vector3.Dot(ab, ap), d2 = Vector3.Dot(ac, ap);
-			if (d1 <= 0f && d2 <= 0f) return a;
-			Vector3 bp = p - b;
-			float d3 = Vector3.Dot(ab, bp), d4 = Vector3.Dot(ac, bp);
-			if (d3 >= 0f && d4 <= d3) return b;
-			float vc = d1 * d4 - d3 * d2;
-			if (vc <= 0f && d1 >= 0f && d3 <= 0f) return a + ab * (d1 / (d1 - d3));
-			Vector3 cp = p - c;
-			float d5 = Vector3.Dot(ab, cp), d6 = Vector3.Dot(ac, cp);
-			if (d6 >= 0f && d5 <= d6) return c;
-			float vb = d5 * d2 - d1 * d6;
-			if (vb <= 0f && d2 >= 0f && d6 <= 0f) return a + ac * (d2 / (d2 - d6));
-			float va = d3 * d6 - d5 * d4;
-			if (va <= 0f && (d4 - d3) >= 0f && (d5 - d6) >= 0f) return b + (c - b) * ((d4 - d3) / ((d4 - d3) + (d5 - d6)));
-			float denom = 1f / (va + vb + vc);
-			float v = vb * denom, w = vc * denom;
-			return a + ab * v + ac * w;
 		}
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: RenderSettings, QualitySettings and DynamicGI (scene and quality settings are kept).
-using System;
 using UnityEngine.Rendering;
 
 namespace UnityEngine
@@ -35,7 +34,6 @@ namespace UnityEngine
 		public static Material skybox { get; set; }
 		public static AmbientMode ambientMode { get; set; } = AmbientMode.Skybox;
 		public static Color ambientLight { get; set; } = new Color(0.212f, 0.227f, 0.259f, 1f);
-		public static Color ambientSkyColor { get => ambientLight; set => ambientLight = value; }
 		public static Color ambientEquatorColor { get; set; } = new Color(0.114f, 0.125f, 0.133f, 1f);
 		public static Color ambientGroundColor { get; set; } = new Color(0.047f, 0.043f, 0.035f, 1f);
 		public static float ambientIntensity { get; set; } = 1f;
@@ -64,13 +62,11 @@ namespace UnityEngine
 	{
 		// the project's quality levels, as its project settings (not in the repository) name them for the scripts
 		private static readonly string[] s_Names = { "Performance", "Good", "Good Webgl" };
-		private static int s_Level = 1;
 
 		private QualitySettings() { }
 
 		internal static void Reset()
 		{
-			s_Level = 1;
 			antiAliasing = 2;
 			vSyncCount = 1;
 			shadows = ShadowQuality.All;
@@ -79,13 +75,9 @@ namespace UnityEngine
 
 		public static string[] names => (string[])s_Names.Clone();
 
-		public static int GetQualityLevel() => s_Level;
-
-		public static void SetQualityLevel(int index) => SetQualityLevel(index, true);
-
+		// nothing is rendered, so no level needs keeping
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges)
 		{
-			s_Level = Mathf.Clamp(index, 0, s_Names.Length - 1);
 		}
 
 		public static int antiAliasing { get; set; } = 2;

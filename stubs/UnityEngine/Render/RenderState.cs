@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: resets the static rendering, physics and XR state of the stand-in (for tests).
+// Stand-in for the Unity engine: resets the static rendering and XR state of the stand-in (for tests).
 namespace UnityEngine
 {
 	internal static class RenderState
@@ -9,7 +9,6 @@ namespace UnityEngine
 			RenderSettings.Reset();
 			QualitySettings.Reset();
 			RenderTexture.Reset();
-			Physics.Reset();
 			XR.XRSettings.Reset();
 		}
 	}

@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine: Renderer, MeshRenderer, SkinnedMeshRenderer, SpriteRenderer, MeshFilter, Skybox
 // (materials with per-renderer instances, enabled state, world bounds; nothing is drawn).
-using System;
-using System.Collections.Generic;
 using UnityEngine.Rendering;
 
 namespace UnityEngine
@@ -13,13 +11,7 @@ namespace UnityEngine
 
 		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
 
-		public bool isVisible => m_Enabled && gameObject != null && gameObject.activeInHierarchy;
-
 		public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-		public bool receiveShadows { get; set; } = true;
-		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 
 		public Material sharedMaterial
 		{
@@ -74,18 +66,6 @@ namespace UnityEngine
 			set => sharedMaterials = value;
 		}
 
-		public void GetSharedMaterials(List<Material> m)
-		{
-			m.Clear();
-			m.AddRange(m_Materials);
-		}
-
-		public void GetMaterials(List<Material> m)
-		{
-			m.Clear();
-			m.AddRange(materials);
-		}
-
 		private Material Instanced(Material shared)
 		{
 			if (shared.m_InstanceOwnerId == GetInstanceID()) return shared;
@@ -102,15 +82,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public Bounds localBounds
-		{
-			get
-			{
-				GetLocalBounds(out Bounds local);
-				return local;
-			}
-		}
-
 		public Bounds bounds => GetWorldBounds();
 
 		// the world box of the local box's 8 corners
@@ -120,9 +91,6 @@ namespace UnityEngine
 			if (!GetLocalBounds(out Bounds local)) return new Bounds(transform.position, Vector3.zero);
 			return Bounds.Transform(transform.localToWorldMatrix, local);
 		}
-
-		public Matrix4x4 localToWorldMatrix => transform.localToWorldMatrix;
-		public Matrix4x4 worldToLocalMatrix => transform.worldToLocalMatrix;
 	}
 
 	public class MeshRenderer : Renderer
@@ -144,30 +112,11 @@ namespace UnityEngine
 	public class SkinnedMeshRenderer : Renderer
 	{
 		private Mesh m_SharedMesh;
-		private Bounds? m_LocalBounds;
 
 		public Mesh sharedMesh { get => m_SharedMesh; set => m_SharedMesh = value; }
-		public Transform rootBone { get; set; }
-		public Transform[] bones { get; set; } = new Transform[0];
-		public bool updateWhenOffscreen { get; set; }
-
-		public new Bounds localBounds
-		{
-			get
-			{
-				GetLocalBounds(out Bounds b);
-				return b;
-			}
-			set => m_LocalBounds = value;
-		}
 
 		internal override bool GetLocalBounds(out Bounds local)
 		{
-			if (m_LocalBounds.HasValue)
-			{
-				local = m_LocalBounds.Value;
-				return true;
-			}
 			if (m_SharedMesh == null)
 			{
 				local = new Bounds();
@@ -182,8 +131,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 
 		internal override bool GetLocalBounds(out Bounds local)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Sprite (a rectangle of a texture with a pivot and pixels per unit).
+// Stand-in for the Unity engine: Sprite (a rectangle of a texture with a pivot and pixels per unit, for its bounds).
 using System;
 
 namespace UnityEngine
@@ -15,7 +15,6 @@ namespace UnityEngine
 		private Rect m_Rect;
 		private Vector2 m_Pivot;
 		private float m_PixelsPerUnit = 100f;
-		private Vector4 m_Border;
 
 		private Sprite()
 		{
@@ -25,9 +24,6 @@ namespace UnityEngine
 		}
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) => Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) => Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero);
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
 		{
@@ -43,18 +39,10 @@ namespace UnityEngine
 			s.m_Rect = rect;
 			s.m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
 			s.m_PixelsPerUnit = pixelsPerUnit;
-			s.m_Border = border;
 			return s;
 		}
 
 		public Texture2D texture => m_Texture;
-		public Rect rect => m_Rect;
-		public Rect textureRect => m_Rect;
-		public Vector2 textureRectOffset => Vector2.zero;
-		public Vector2 pivot => m_Pivot;
-		public float pixelsPerUnit => m_PixelsPerUnit;
-		public Vector4 border => m_Border;
-		public bool packed => false;
 
 		public Bounds bounds
 		{

@@ -1,11 +1,10 @@
 // Stand-in for the Unity engine: UnityEngine.UI.Button (onClick raised by a click when active and interactable).
 using System;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Button : Selectable
 	{
 		[Serializable]
 		public class ButtonClickedEvent : UnityEvent { }
@@ -26,18 +25,6 @@ namespace UnityEngine.UI
 				return false;
 			m_OnClick.Invoke();
 			return true;
-		}
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-				return;
-			Press();
-		}
-
-		public virtual void OnSubmit(BaseEventData eventData)
-		{
-			Press();
 		}
 
 		internal override bool DriverClick() => Press();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Canvas, RenderMode, CanvasGroup and CanvasRenderer (state only, nothing is drawn).
+// Stand-in for the Unity engine: Canvas, RenderMode and CanvasGroup (state only, nothing is drawn).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -16,11 +16,6 @@ namespace UnityEngine
 
 		[SerializeField] private RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
 		[SerializeField] private Camera m_Camera;
-		[SerializeField] private float m_PlaneDistance = 100f;
-		[SerializeField] private bool m_PixelPerfect;
-		[SerializeField] private bool m_OverrideSorting;
-		[SerializeField] private int m_SortingOrder;
-		[SerializeField] private string m_SortingLayerName = "Default";
 		[SerializeField] private float m_ScaleFactor = 1f;
 		[SerializeField] private float m_ReferencePixelsPerUnit = 100f;
 
@@ -34,36 +29,6 @@ namespace UnityEngine
 		{
 			get => m_Camera;
 			set => m_Camera = value;
-		}
-
-		public float planeDistance
-		{
-			get => m_PlaneDistance;
-			set => m_PlaneDistance = value;
-		}
-
-		public bool pixelPerfect
-		{
-			get => m_PixelPerfect;
-			set => m_PixelPerfect = value;
-		}
-
-		public bool overrideSorting
-		{
-			get => m_OverrideSorting;
-			set => m_OverrideSorting = value;
-		}
-
-		public int sortingOrder
-		{
-			get => m_SortingOrder;
-			set => m_SortingOrder = value;
-		}
-
-		public string sortingLayerName
-		{
-			get => m_SortingLayerName;
-			set => m_SortingLayerName = value ?? "Default";
 		}
 
 		public float scaleFactor
@@ -93,24 +58,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Canvas rootCanvas
-		{
-			get
-			{
-				Canvas root = this;
-				for (Transform t = transform.parent; t != null; t = t.parent)
-				{
-					Canvas c = (Canvas)t.gameObject.FindComponent(typeof(Canvas));
-					if (c != null && c.enabled)
-						root = c;
-				}
-				return root;
-			}
-		}
-
-		// No canvas batches to rebuild: nothing is drawn.
-		public static void ForceUpdateCanvases() { }
-
 		public static Material GetDefaultCanvasMaterial()
 		{
 			if (s_DefaultCanvasMaterial == null)
@@ -123,7 +70,6 @@ namespace UnityEngine
 	{
 		[SerializeField] private float m_Alpha = 1f;
 		[SerializeField] private bool m_Interactable = true;
-		[SerializeField] private bool m_BlocksRaycasts = true;
 		[SerializeField] private bool m_IgnoreParentGroups;
 
 		public float alpha
@@ -136,12 +82,6 @@ namespace UnityEngine
 		{
 			get => m_Interactable;
 			set => m_Interactable = value;
-		}
-
-		public bool blocksRaycasts
-		{
-			get => m_BlocksRaycasts;
-			set => m_BlocksRaycasts = value;
 		}
 
 		public bool ignoreParentGroups
@@ -161,25 +101,5 @@ namespace UnityEngine
 				parts.Add("not interactable");
 			return "[" + string.Join(", ", parts) + "]";
 		}
-	}
-
-	public sealed class CanvasRenderer : Component
-	{
-		private Color m_Color = Color.white;
-		private bool m_Cull;
-
-		public bool cull
-		{
-			get => m_Cull;
-			set => m_Cull = value;
-		}
-
-		public void SetColor(Color color) { m_Color = color; }
-		public Color GetColor() => m_Color;
-
-		public void SetAlpha(float alpha) { m_Color.a = alpha; }
-		public float GetAlpha() => m_Color.a;
-
-		public void Clear() { }
 	}
 }

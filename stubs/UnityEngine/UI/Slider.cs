@@ -7,20 +7,9 @@ namespace UnityEngine.UI
 {
 	public class Slider : Selectable
 	{
-		public enum Direction
-		{
-			LeftToRight,
-			RightToLeft,
-			BottomToTop,
-			TopToBottom
-		}
-
 		[Serializable]
 		public class SliderEvent : UnityEvent<float> { }
 
-		[SerializeField] private RectTransform m_FillRect;
-		[SerializeField] private RectTransform m_HandleRect;
-		[SerializeField] private Direction m_Direction = Direction.LeftToRight;
 		[SerializeField] private float m_MinValue = 0;
 		[SerializeField] private float m_MaxValue = 1;
 		[SerializeField] private bool m_WholeNumbers = false;
@@ -28,24 +17,6 @@ namespace UnityEngine.UI
 		[SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
 		protected Slider() { }
-
-		public RectTransform fillRect
-		{
-			get => m_FillRect;
-			set => m_FillRect = value;
-		}
-
-		public RectTransform handleRect
-		{
-			get => m_HandleRect;
-			set => m_HandleRect = value;
-		}
-
-		public Direction direction
-		{
-			get => m_Direction;
-			set => m_Direction = value;
-		}
 
 		public float minValue
 		{
@@ -92,17 +63,6 @@ namespace UnityEngine.UI
 		public virtual void SetValueWithoutNotify(float input)
 		{
 			Set(input, false);
-		}
-
-		public float normalizedValue
-		{
-			get
-			{
-				if (Mathf.Approximately(minValue, maxValue))
-					return 0;
-				return Mathf.InverseLerp(minValue, maxValue, value);
-			}
-			set => this.value = Mathf.Lerp(minValue, maxValue, value);
 		}
 
 		public SliderEvent onValueChanged

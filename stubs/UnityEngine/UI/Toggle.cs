@@ -1,23 +1,14 @@
 // Stand-in for the Unity engine: UnityEngine.UI.Toggle (isOn with onValueChanged, toggle groups).
 using System;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Toggle : Selectable
 	{
-		public enum ToggleTransition
-		{
-			None,
-			Fade
-		}
-
 		[Serializable]
 		public class ToggleEvent : UnityEvent<bool> { }
 
-		public ToggleTransition toggleTransition = ToggleTransition.Fade;
-		public Graphic graphic;
 		public ToggleEvent onValueChanged = new ToggleEvent();
 
 		[SerializeField] private ToggleGroup m_Group;
@@ -46,7 +37,6 @@ namespace UnityEngine.UI
 		{
 			base.OnEnable();
 			SetToggleGroup(m_Group, false);
-			PlayEffect();
 		}
 
 		protected override void OnDisable()
@@ -80,17 +70,8 @@ namespace UnityEngine.UI
 					m_Group.NotifyToggleOn(this, sendCallback);
 				}
 			}
-			PlayEffect();
 			if (sendCallback)
 				onValueChanged.Invoke(m_IsOn);
-		}
-
-		// The check mark is shown or hidden through its renderer alpha, as the fade does.
-		private void PlayEffect()
-		{
-			if (graphic == null)
-				return;
-			graphic.CrossFadeAlpha(m_IsOn ? 1f : 0f, 0f, true);
 		}
 
 		private bool InternalToggle()
@@ -99,18 +80,6 @@ namespace UnityEngine.UI
 				return false;
 			isOn = !isOn;
 			return true;
-		}
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-				return;
-			InternalToggle();
-		}
-
-		public virtual void OnSubmit(BaseEventData eventData)
-		{
-			InternalToggle();
 		}
 
 		internal override string DriverShow() => DriverState(m_IsOn ? "on" : "off");

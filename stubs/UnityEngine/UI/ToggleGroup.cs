@@ -109,23 +109,5 @@ namespace UnityEngine.UI
 		{
 			return ActiveToggles().FirstOrDefault();
 		}
-
-		public void SetAllTogglesOff(bool sendCallback = true)
-		{
-			Prune();
-			bool oldAllowSwitchOff = m_AllowSwitchOff;
-			m_AllowSwitchOff = true;
-			if (sendCallback)
-			{
-				for (int i = 0; i < m_Toggles.Count; i++)
-					m_Toggles[i].isOn = false;
-			}
-			else
-			{
-				for (int i = 0; i < m_Toggles.Count; i++)
-					m_Toggles[i].SetIsOnWithoutNotify(false);
-			}
-			m_AllowSwitchOff = oldAllowSwitchOff;
-		}
 	}
 }
