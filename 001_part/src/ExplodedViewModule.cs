@@ -18,7 +18,6 @@ public class ExplodedViewModule : MonoBehaviour
 	private Dictionary<Transform, Vector3> _offsets;
 
 	public bool IsModuleActive => _isModuleActive;
-	public float Factor => _factor;
 
 	public virtual void SetActive(bool active)
 	{

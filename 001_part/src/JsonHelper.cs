@@ -18,10 +18,4 @@ public static class JsonHelper
 		return wrapper != null && wrapper.Items != null ? wrapper.Items : new T[0];
 	}
 
-	public static string ToJson<T>(T[] array, bool prettyPrint = false)
-	{
-		Wrapper<T> wrapper = new Wrapper<T>();
-		wrapper.Items = array;
-		return JsonUtility.ToJson(wrapper, prettyPrint);
-	}
 }

@@ -109,32 +109,6 @@ public class ManuelSequencesPageViewGlobal : MonoBehaviour
 		ControlerGlobal.Instance.OpenStepEditorForSequenceFromManuel(sequenceId);
 	}
 
-	public void OnClickDuplicateAndEditSequence(string sequenceId)
-	{
-		ControlerGlobal.Instance.DuplicateSequenceAndUpdateManuelWithDuplicatedSequence(sequenceId);
-	}
-
-	public void OnClickRemoveSequence(string sequenceId)
-	{
-		ControlerGlobal.Instance.DeleteSequenceForCurrentProject(sequenceId);
-	}
-
-	public void OnClickMoveUp(int index)
-	{
-		if (index > 0)
-		{
-			ControlerGlobal.Instance.ChangeSequenceManuelOrder(index, true);
-		}
-	}
-
-	public void OnClickMoveDown(int index)
-	{
-		if (index < _manuelSequences.Count - 1)
-		{
-			ControlerGlobal.Instance.ChangeSequenceManuelOrder(index, false);
-		}
-	}
-
 	public void OnClickPublication()
 	{
 		ControlerGlobal.Instance.OpenPublicationPageForCurrentProject();

@@ -124,31 +124,6 @@ public class PlayerSequencesPageViewGlobal : MonoBehaviour
 		ControlerGlobal.Instance.OpenStepEditorSceneForCurrentPlayerAndSequence(sequenceId);
 	}
 
-	public void OnClickPreviewSequence(string sequenceId)
-	{
-		ControlerGlobal.Instance.OpenPreviewSceneForCurrentPlayerAndSequence(sequenceId);
-	}
-
-	public void OnClickDuplicateSequence(string sequenceId)
-	{
-		ControlerGlobal.Instance.DuplicateSequenceForCurrentPlayer(sequenceId);
-	}
-
-	public void OnClickInverseSequence(string sequenceId)
-	{
-		ControlerGlobal.Instance.InverseSequence(sequenceId);
-	}
-
-	public void OnClickDeleteSequence(string sequenceId)
-	{
-		ControlerGlobal.Instance.DeleteSequenceForCurrentProject(sequenceId);
-	}
-
-	public void OnClickRecorderOptions(string sequenceId)
-	{
-		ViewGlobal.Instance.ShowOptionsRecorderPopup(sequenceId);
-	}
-
 	public void OnClickPublication()
 	{
 		ControlerGlobal.Instance.OpenPublicationPageForCurrentProject();

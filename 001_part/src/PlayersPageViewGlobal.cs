@@ -34,7 +34,6 @@ public class PlayersPageViewGlobal : MonoBehaviour
 	private List<ElementRowViewGlobal> _samplePlayers = new List<ElementRowViewGlobal>();
 	private FilterPlayer _currentFilter = FilterPlayer.All;
 	private bool _isPlayersSampleInit = false;
-	private NewsList _news;
 
 	public bool IsPlayersSampleInit { get { return _isPlayersSampleInit; } }
 
@@ -157,26 +156,13 @@ public class PlayersPageViewGlobal : MonoBehaviour
 		ApplyFilter();
 	}
 
-	public void OnClickFilter(int filter)
-	{
-		ChangePlayersFilter((FilterPlayer)filter);
-	}
-
 	public void UpdateNewsPanel(NewsList news)
 	{
-		_news = news;
 		bool hasNews = news != null && news.news != null && news.news.Count > 0;
 		_newsPanel.SetActive(hasNews);
 		_newsText.SetText(hasNews ? news.news[0].Text : string.Empty);
 	}
 
-	public void OnClickNews()
-	{
-		if (_news != null && _news.news != null && _news.news.Count > 0)
-		{
-			ControlerGlobal.Instance.OpenNewsPopup(_news.news[0], true);
-		}
-	}
 	#endregion
 
 	#region Actions
@@ -200,40 +186,11 @@ public class PlayersPageViewGlobal : MonoBehaviour
 		ControlerGlobal.Instance.OpenSequencesPageForManuelId(id);
 	}
 
-	public void OnClickDuplicatePlayer(string id)
-	{
-		ControlerGlobal.Instance.DuplicatePlayer(id);
-	}
-
-	public void OnClickDeletePlayer(string id)
-	{
-		ControlerGlobal.Instance.DeletePlayer(id);
-	}
-
-	public void OnClickDuplicateManuel(string id)
-	{
-		ControlerGlobal.Instance.DuplicateManuel(id);
-	}
-
-	public void OnClickDeleteManuel(string id)
-	{
-		ControlerGlobal.Instance.DeleteManuel(id);
-	}
-
 	public void OnClickDuplicateSample(string id)
 	{
 		ControlerGlobal.Instance.DuplicateExemplePlayer(id);
 	}
 
-	public void OnClickPreviewPlayer(string id)
-	{
-		ControlerGlobal.Instance.OpenPreviewSceneForPlayer(id);
-	}
-
-	public void OnClickPreviewManuel(string id)
-	{
-		ControlerGlobal.Instance.OpenPreviewSceneForManual(id);
-	}
 	#endregion
 
 	#region Private

@@ -37,8 +37,6 @@ public class PropertyManagerViewEditor : AbstractWindowView
 	private bool _isPlayingAnimation = false;
 
 	public Panel CurrentPanel { get { return _currentPanel; } }
-	public int CurrentIndex { get { return _currentIndex; } }
-	public bool IsPlayingAnimation { get { return _isPlayingAnimation; } }
 
 	#region Mono
 	private void Awake()
@@ -65,11 +63,6 @@ public class PropertyManagerViewEditor : AbstractWindowView
 		_currentPanel = panel;
 		ShowCurrentPanel();
 		UpdateCurrentPanel(true);
-	}
-
-	public void OpenPanel(int panel)
-	{
-		OpenPanel((Panel)panel);
 	}
 
 	/// <summary>
@@ -101,11 +94,6 @@ public class PropertyManagerViewEditor : AbstractWindowView
 	public void ResetCurrentIndex()
 	{
 		_currentIndex = -1;
-	}
-
-	public void SetCurrentIndex(int index)
-	{
-		_currentIndex = index;
 	}
 
 	public void OnClickPlayAnimation()

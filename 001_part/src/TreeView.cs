@@ -83,18 +83,6 @@ public class TreeView : AbstractWindowView
 		OnWindowSizeChanged();
 	}
 
-	public void OnClickOpenCloseWindow()
-	{
-		if (_isOpen)
-		{
-			OnClickCloseWindow();
-		}
-		else
-		{
-			OnClickOpenWindow();
-		}
-	}
-
 	/// <summary>
 	/// The window covers the left of the screen: its width when open, plus the handle.
 	/// </summary>

@@ -4,5 +4,4 @@
 public static class VRHeadsetType
 {
 	public const HeadsetType OCULUS = HeadsetType.OculusRift;
-	public const HeadsetType VIVE = HeadsetType.Vive;
 }

@@ -225,39 +225,6 @@ public class ViewEditor : AbstractView
 		UpdateStepsFooterText();
 	}
 
-	public void OnClickPreviousStep()
-	{
-		LoadStepWithAdding(-1);
-	}
-
-	public void OnClickNextStep()
-	{
-		LoadStepWithAdding(1);
-	}
-
-	public void OnClickAddStep()
-	{
-		ModelScene scene = ModelEditor.Instance.Scene;
-		int index = scene != null && scene.m_poisModel != null ? scene.m_poisModel.Count + 1 : 1;
-		ControlerEditor.Instance.SaveCurrentPoiAndAddNewPoiAtPosition(index);
-	}
-
-	private void LoadStepWithAdding(int delta)
-	{
-		ModelScene scene = ModelEditor.Instance.Scene;
-		if (scene == null || scene.m_poisModel == null || scene.m_poisModel.Count == 0)
-		{
-			return;
-		}
-
-		int index = Mathf.Clamp(scene.GetCurrentPOIindex() + delta, 0, scene.m_poisModel.Count - 1);
-		if (index != scene.GetCurrentPOIindex())
-		{
-			_currentStepId = ParseStepId(scene.m_poisModel[index].m_id);
-			ControlerEditor.Instance.SaveCurrentPoiAndLoadPoiId(scene.m_poisModel[index].m_id);
-		}
-	}
-
 	private void UpdateStepsFooterText()
 	{
 		ModelScene scene = ModelEditor.Instance != null ? ModelEditor.Instance.Scene : null;
