@@ -39,6 +39,9 @@ public static class EditorConfigConst
 	public static string M3PURLDL = EndWithSlash(GetSetting("M3PURLDL", ServerBase + "/dl/"));
 	public static string M3PURLDL_PROD = M3PURLDL;
 
+	/// <summary> Statistics route. </summary>
+	public static string STATSURL = GetSetting("STATSURL", ServerBase + "/stats/");
+
 	#region Settings
 
 	static Dictionary<string, string> _fileSettings;

@@ -13,7 +13,7 @@ public class StatisticSender
     public void SendStatistic(string myStat)
     {
         string jsonStats = new StatisticData(myStat).Serialize();
-        My3DplayerManager.Instance.StartCoroutine(SendRequest("https://stats.example/", jsonStats));
+        My3DplayerManager.Instance.StartCoroutine(SendRequest(EditorConfigConst.STATSURL, jsonStats));
     }
 
     /// <summary>
