@@ -104,7 +104,7 @@ public class ComponentSelectionEditorModule : AbstractComponentSelectionModule
 	/// The virtual object stands for the list: its selections are the list, its material state is
 	/// the one of the first element, and it has no part of its own when the list is empty.
 	/// </summary>
-	private static void FillVirtualObject(Object3DElementEditor virtualObject, List<Object3DElement> list)
+	public static void FillVirtualObject(Object3DElementEditor virtualObject, List<Object3DElement> list)
 	{
 		virtualObject.m_selection = list;
 		Object3DElementEditor first = list.Count > 0 ? list[0] as Object3DElementEditor : null;

@@ -100,14 +100,7 @@ public class ComponentSelectionExternalViewerModule : AbstractComponentSelection
 	{
 		if (_virtualSelectedObject == null)
 			_virtualSelectedObject = new Object3DElementEditor();
-		Object3DElementEditor virtualObject = (Object3DElementEditor)_virtualSelectedObject;
-		virtualObject.m_selection = _selectionList;
-		Object3DElementEditor first = _selectionList.Count > 0 ? _selectionList[0] as Object3DElementEditor : null;
-		if (_selectionList.Count == 0)
-			virtualObject.SetGameObject(null, false);
-		virtualObject.SetIsMaterialed(first != null && first.IsMaterialed());
-		virtualObject.SetMaterialedMaterial(first != null ? first.GetMaterialedMaterial() : null, false);
-		virtualObject.m_isNotMasked = _selectionList.Count == 0 || !_selectionList.Exists(e => e != null && e.IsMasked());
+		ComponentSelectionEditorModule.FillVirtualObject((Object3DElementEditor)_virtualSelectedObject, _selectionList);
 		base.CreateVirtualSelectedObject();
 	}
 
