@@ -29,6 +29,7 @@ public static class SceneList
 		AddView<ViewGlobal>();
 		AddCanvas();
 		AddEventSystem();
+		AddMainCamera();
 	}
 
 	static void BuildPreview()

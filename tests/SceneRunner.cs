@@ -15,15 +15,25 @@ public sealed class SceneRunner : IDisposable
 {
 	public readonly string DataFolder;
 	public readonly List<string> Exceptions = new List<string>();
+	public readonly StringWriter Output = new StringWriter();
+	readonly TextWriter _console = Console.Out;
 
 	public SceneRunner()
+	{
+		DataFolder = Path.Combine(Path.GetTempPath(), "m3p-tests-" + Guid.NewGuid().ToString("N"));
+		Application.logMessageReceived += OnLog;
+		Console.SetOut(Output);
+		Restart();
+	}
+
+	// a new start of the program on the same data folder
+	public void Restart()
 	{
 		DG.Tweening.DOTween.KillAll();
 		PlayerLoop.Reset();
 		Messenger.eventTable.Clear();
-		DataFolder = Path.Combine(Path.GetTempPath(), "m3p-tests-" + Guid.NewGuid().ToString("N"));
+		ResourcesManager.backendCommunicator.SetToken(null);
 		Application.SetDataFolder(DataFolder);
-		Application.logMessageReceived += OnLog;
 		SceneList.Register();
 	}
 
@@ -58,6 +68,28 @@ public sealed class SceneRunner : IDisposable
 		return condition();
 	}
 
+	// clicks the button at that path, as the user does
+	public void Click(string path)
+	{
+		GameObject.Find(path).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Wait(0.1f);
+	}
+
+	// types into the input field at that path, as the user does
+	public void Type(string path, string text)
+	{
+		GameObject.Find(path).GetComponent<TMPro.TMP_InputField>().text = text;
+	}
+
+	// logs in on the Global login page and waits until the login is answered
+	public void LogIn(string login, string password)
+	{
+		Type("Canvas/_LoginPagePrefab(Clone)/_loginInputField", login);
+		Type("Canvas/_LoginPagePrefab(Clone)/_passwordInputField", password);
+		Click("Canvas/_LoginPagePrefab(Clone)/_loginButton");
+		Wait(1f);
+	}
+
 	public static T Active<T>() where T : Component
 	{
 		T found = UnityEngine.Object.FindObjectOfType<T>();
@@ -67,6 +99,7 @@ public sealed class SceneRunner : IDisposable
 	public void Dispose()
 	{
 		Application.logMessageReceived -= OnLog;
+		Console.SetOut(_console);
 		PlayerLoop.Reset();
 		try { Directory.Delete(DataFolder, true); } catch (IOException) { }
 	}

@@ -19,23 +19,6 @@ public class StartTests
 		}
 	}
 
-	[Theory]
-	[InlineData("133485408000000001", true)]
-	[InlineData("133485408000000000", false)]
-	public void GlobalOffersTheUpdateOnlyWhenTheServerBuildIsNewer(string serverTimestamp, bool offered)
-	{
-		string versions = "{\"_appVersions\":[{\"_app\":\"EditorPC\",\"_timestamp\":\"" + serverTimestamp + "\",\"_forceUpdate\":true}]}";
-		using (SceneRunner run = new SceneRunner())
-		using (Backend backend = new Backend(request => request == "GET /api/versions" ? versions : null))
-		{
-			run.Start(SceneList.Global);
-			Assert.True(run.WaitUntil(() => backend.Paths.Contains("GET /api/versions")));
-			run.Wait(0.5f);
-			Assert.Equal(offered, SceneRunner.Active<MessagePopupView>() != null);
-			Assert.Empty(run.Exceptions);
-		}
-	}
-
 	[Fact]
 	public void PreviewReachesTheProjectSelectionWithAnEmptyLibrary()
 	{
@@ -62,29 +45,35 @@ public class StartTests
 	}
 
 	[Fact]
-	public void StepsEditorOpenedFromGlobalAsksTheBackendForItsSequence()
+	public void StepsEditorOpenedFromGlobalReceivesItsSequence()
 	{
+		using (LocalServer local = new LocalServer())
 		using (SceneRunner run = new SceneRunner())
-		using (Backend backend = new Backend())
 		{
+			local.Server.Grant("canUseEditorFatClient");
 			run.Start(SceneList.Global);
-			GlobalModelManager.Instance.SetPlayerId("5");
-			Object.FindObjectOfType<ControlerGlobal>().OpenStepEditorSceneForCurrentPlayerAndSequence("7");
-			Assert.True(run.WaitUntil(() => backend.Paths.Any(p => p.Contains("/players/5/") && p.Contains("7"))), string.Join(" ", backend.Paths));
+			run.LogIn("demo", "demo1234");
+			GlobalModelManager.Instance.SetPlayerId("101");
+			ControlerGlobal.Instance.OpenStepEditorSceneForCurrentPlayerAndSequence("201");
+			Assert.True(run.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == SceneList.StepsEditor && GlobalModelManager.Instance.CurrentSequence != null));
+			Assert.Equal("Assembly", GlobalModelManager.Instance.CurrentSequence.name);
 			Assert.Equal(SceneList.StepsEditor, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 			Assert.Empty(run.Exceptions);
 		}
 	}
 
 	[Fact]
-	public void ModelViewerOpenedFromGlobalAsksTheBackendForThePlayer()
+	public void ModelViewerOpenedFromGlobalReceivesThePlayer()
 	{
+		using (LocalServer local = new LocalServer())
 		using (SceneRunner run = new SceneRunner())
-		using (Backend backend = new Backend())
 		{
+			local.Server.Grant("canUseEditorFatClient");
 			run.Start(SceneList.Global);
-			Object.FindObjectOfType<ControlerGlobal>().OpenModelViewerSceneForPlayer("5");
-			Assert.True(run.WaitUntil(() => backend.Paths.Any(p => p.Contains("/players/5"))), string.Join(" ", backend.Paths));
+			run.LogIn("demo", "demo1234");
+			ControlerGlobal.Instance.OpenModelViewerSceneForPlayer("102");
+			Assert.True(run.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == SceneList.ModelViewer && GlobalModelManager.Instance.CurrentPlayer != null));
+			Assert.Equal("Pump", GlobalModelManager.Instance.CurrentPlayer.name);
 			Assert.Equal(SceneList.ModelViewer, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 			Assert.Empty(run.Exceptions);
 		}

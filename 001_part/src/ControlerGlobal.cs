@@ -197,6 +197,8 @@ public class ControlerGlobal : AbstractControler
 
     public void OnDeconnectHeader()
     {
+        ViewGlobal.Instance.Deconnect();
+        GlobalModelManager.Instance.ForgetUser();
         ViewGlobal.Instance.OpenPage(ViewGlobal.GlobalPageView.Login);
     }
 

@@ -187,6 +187,20 @@ public class GlobalModelManager : MonoBehaviour
         _password = password;
     }
 
+    /// <summary>
+    /// Disconnection: the session token, the user and its data are forgotten. The last user id is
+    /// kept, so a login with another account is still told apart.
+    /// </summary>
+    public void ForgetUser()
+    {
+        _user = null;
+        _players = null;
+        _organisationRights = null;
+        EmptyCurrentProjectAndSequence();
+        SetLoginInfo(string.Empty, string.Empty);
+        ResourcesManager.backendCommunicator.SetToken(string.Empty);
+    }
+
     public void CheckLoginWithLoginAndPassword(string login, string password, Callback<bool> loginResultCallback)
     {
         SetLoginInfo(login, password);

@@ -216,6 +216,12 @@ public class GltfCommunicator : MonoBehaviour
 		}
 	}
 
+	// A request built before the first login gets the token that the login gave.
+	private string WithToken(string uri)
+	{
+		return System.Text.RegularExpressions.Regex.Replace(uri, "_AuthenticationKey=(?=&|$)", "_AuthenticationKey=" + _token);
+	}
+
 	private string HideToken(string uri)
 	{
 		return string.IsNullOrEmpty(_token) || string.IsNullOrEmpty(uri) ? uri : uri.Replace(_token, "***");
@@ -976,6 +982,7 @@ public class GltfCommunicator : MonoBehaviour
 		if (checkToken)
 		{
 			yield return CheckToken();
+			uri = WithToken(uri);
 		}
 		var request = new UnityWebRequest(uri, UnityWebRequest.kHttpVerbPOST);
 		request.uploadHandler = new UploadHandlerRaw(postData);
@@ -1018,6 +1025,7 @@ public class GltfCommunicator : MonoBehaviour
 	private IEnumerator GetRequest(string uri, Callback<string> cbf = null)
 	{
 		yield return CheckToken();
+		uri = WithToken(uri);
 
 		UnityWebRequest www = UnityWebRequest.Get(uri);
 		www.SendWebRequest();
@@ -1046,6 +1054,7 @@ public class GltfCommunicator : MonoBehaviour
 	private IEnumerator GetRequestTexture2D(string uri, Callback<Texture2D> cbf = null)
 	{
 		yield return CheckToken();
+		uri = WithToken(uri);
 
 		UnityWebRequest www = UnityWebRequest.Get(uri);
 		www.SendWebRequest();
@@ -1080,6 +1089,7 @@ public class GltfCommunicator : MonoBehaviour
 	private IEnumerator GetRequest(string uri, ModelVersion version = ModelVersion.SD, Callback<byte[], ModelVersion> cbf = null, bool udpateProgressBar = false)
 	{
 		yield return CheckToken();
+		uri = WithToken(uri);
 
 		UnityWebRequest www = UnityWebRequest.Get(uri);
 		www.SendWebRequest();

@@ -1676,7 +1676,7 @@ public class LocalProjectsManager : MonoBehaviour
             foreach (ModelBackEndPlayer p in newPlayers)
             {
                 AbstractView.AbstractInstance.SetLoadingScreenTopText(InternalLangManager.Instance.GetString("INTERNALM3PSYSAZA_DownloadPlayerLocalNb") + " : " + (++counter) + "/" + newPlayers.Count);
-                Debug.Log("Add local player " + p.id + " " + p.publication.pubCode);
+                Debug.Log("Add local player " + p.id + " " + p.publication?.pubCode);
                 // Awaited per item. AddProjectToLocalFromProjectId holds until
                 // OnDownloadPlayerComplete clears _isProcessingAPlayer.
                 yield return StartCoroutine(AddProjectToLocalFromProjectId(p.id.ToString(), true));
@@ -1692,7 +1692,7 @@ public class LocalProjectsManager : MonoBehaviour
             foreach (ModelBackEndManuel p in newManuels)
             {
                 AbstractView.AbstractInstance.SetLoadingScreenTopText(InternalLangManager.Instance.GetString("INTERNALM3PSYSAZA_DownloadManuelLocalNb") + " : " + (++counter) + "/" + newManuels.Count);
-                Debug.Log("Add local manuel " + p.id + " " + p.publication.pubCode);
+                Debug.Log("Add local manuel " + p.id + " " + p.publication?.pubCode);
                 yield return StartCoroutine(AddProjectToLocalFromProjectId(p.id.ToString(), false));
             }
             AbstractView.AbstractInstance.ClearLoadingScreenTopText();

@@ -20,10 +20,10 @@ public class LoginPageViewGlobal : MonoBehaviour
 	#endregion
 
 	/// <summary>
-	/// The automatic login of "stay connected" is tried once per session, so a disconnection
+	/// The automatic login of "stay connected" is tried once per page, so a disconnection
 	/// really shows the page.
 	/// </summary>
-	private static bool _autoLoginDone = false;
+	private bool _autoLoginDone = false;
 
 	#region Mono
 	private void Awake()

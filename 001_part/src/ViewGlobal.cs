@@ -232,10 +232,10 @@ public class ViewGlobal : AbstractView
     public void Deconnect()
     {
         // Clears the players and sequences lists on disconnect so the next account does not see
-        // the previous data; it needs both pages to have been created.
-        _playersPageView.DestroyExisitingPlayers();
-        _playersPageView.DestroyExisitingManuels();
-        _playerSequencesPageView.DestroyExisitingsequences();
+        // the previous data; a page never opened has nothing to clear.
+        _playersPageView?.DestroyExisitingPlayers();
+        _playersPageView?.DestroyExisitingManuels();
+        _playerSequencesPageView?.DestroyExisitingsequences();
     }
 
     //Players page stuff
