@@ -182,6 +182,17 @@ public class GlobalTests
 			Assert.Equal(new[] { "101", "102", "301" }, ProjectListModel.Load(list).m_Projects.Select(p => p.GetId()).OrderBy(id => id));
 			Assert.True(File.Exists(Path.Combine(Application.streamingAssetsPath, "101", "XMLs", "201.xml")));
 			Assert.True(File.Exists(Path.Combine(Application.streamingAssetsPath, "101", "Models3D", "D1000_sd.zip")));
+			// a manual made in another session of the same user appears when the lists are loaded again
+			using (System.Net.Http.HttpClient other = new System.Net.Http.HttpClient())
+			{
+				string login = other.PostAsync(local.Server.Url + "/api/auth/login", Json("{\"login\":\"demo\",\"password\":\"demo1234\"}")).Result.Content.ReadAsStringAsync().Result;
+				other.DefaultRequestHeaders.Add("Authorization", "Bearer " + Newtonsoft.Json.Linq.JObject.Parse(login)["token"]);
+				Assert.True(other.PostAsync(local.Server.Url + "/api/manuels", Json("{\"name\":\"Field manual\"}")).Result.IsSuccessStatusCode);
+			}
+			My3DplayerManager.Instance.OpenGlobalScene();
+			Assert.True(run.WaitUntil(() => Shown(PLAYERS_PAGE + "_manuelsContainer") && Rows("_manuelsContainer").Length == 2));
+			Assert.Equal(new[] { "Workshop manual", "Field manual" }, Rows("_manuelsContainer"));
+
 			Assert.Empty(run.Exceptions);
 		}
 	}
@@ -266,6 +277,40 @@ public class GlobalTests
 			Assert.Contains("OpenURL " + local.Server.Url + "/dl/PreviewPC.zip", run.Output.ToString());
 			Assert.Contains("OpenURL " + local.Server.Url + "/dl/PreviewVRSetup.exe", run.Output.ToString());
 			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	static System.Net.Http.StringContent Json(string json)
+	{
+		return new System.Net.Http.StringContent(json, System.Text.Encoding.UTF8, "application/json");
+	}
+
+	// the back end's answer to one request of the client
+	static string Ask(SceneRunner run, System.Action<Callback<string>> request)
+	{
+		string answer = null;
+		request(info => answer = info);
+		Assert.True(run.WaitUntil(() => answer != null));
+		return answer;
+	}
+
+	[Fact]
+	public void TheBackEndAnswersASessionOnlyAndTellsUnknownProjects()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			BackendCommunicator backend = ResourcesManager.backendCommunicator;
+			run.Start(SceneList.Global);
+			Assert.Equal("", Ask(run, cb => backend.GetAllPlayersForCurrentUser(cb)));
+			Assert.Equal("", Ask(run, cb => backend.GetXMLSequenceListForPlayerId("102", cb)));
+			Assert.Contains("SequenceTitle", Ask(run, cb => backend.GetXMLSequenceListForPlayerId("101", cb)));
+
+			run.LogIn("demo", "demo1234");
+			Assert.Contains("\"Pump\"", Ask(run, cb => backend.GetAllPlayersForCurrentUser(cb)));
+			Assert.Equal("", Ask(run, cb => backend.GetPlayerbyID("999", cb)));
+			Assert.Contains("status\":\"NOT_FOUND\"", Ask(run, cb => backend.GetPlayerInfoWithPlayerId("999", cb)));
+			Assert.Equal("", Ask(run, cb => backend.GetPlayerInfoWithPublicationCode("NOCODE", cb)));
 		}
 	}
 }
