@@ -68,17 +68,21 @@ public sealed class SceneRunner : IDisposable
 		return condition();
 	}
 
-	// clicks the button at that path, as the user does
+	// a line of the driver: what the user did, then the frames it takes
+	public void Drive(string line)
+	{
+		Wait(Math.Max(1, PlayerLoop.Drive(line)) / 60f);
+	}
+
 	public void Click(string path)
 	{
-		GameObject.Find(path).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Drive("click " + path);
 		Wait(0.1f);
 	}
 
-	// types into the input field at that path, as the user does
 	public void Type(string path, string text)
 	{
-		GameObject.Find(path).GetComponent<TMPro.TMP_InputField>().text = text;
+		Drive("type " + path + " " + text);
 	}
 
 	// logs in on the Global login page and waits until the login is answered

@@ -158,6 +158,9 @@ public abstract class AbstractControler : MonoBehaviour
         if (!IsGlobalMode)
         {
             InstantiateEdgeModule();
+            // The scene's main camera is the one that the camera manager moves.
+            if (Camera.main != null)
+                CameraManager.Instance.SetCamera(Camera.main);
         }
 
         // Without write access an error message is shown and the rest of subclass Awake logic that

@@ -132,9 +132,8 @@ public class ControlerEditor : AbstractControler
         if (Input.GetKeyDown(KeyCode.Tab) && system.currentSelectedGameObject != null) {
 
             if (Input.GetKey(KeyCode.RightShift) || Input.GetKey(KeyCode.LeftShift)) {
-                // Assumes the selected object carries a Selectable; if it does not, GetComponent
-                // returns null and this line throws.
-                Selectable next = system.currentSelectedGameObject.GetComponent<Selectable>().FindSelectableOnUp();
+                // A selected object that is not a field has no neighbour to move to.
+                Selectable next = system.currentSelectedGameObject.GetComponent<Selectable>()?.FindSelectableOnUp();
 
                 if (next != null) {
 
@@ -142,7 +141,7 @@ public class ControlerEditor : AbstractControler
                 }
             }
             else {
-                Selectable next = system.currentSelectedGameObject.GetComponent<Selectable>().FindSelectableOnDown();
+                Selectable next = system.currentSelectedGameObject.GetComponent<Selectable>()?.FindSelectableOnDown();
 
                 if (next != null) {
 

@@ -329,7 +329,8 @@ public class GltfCommunicator : MonoBehaviour
 				AbstractView.AbstractInstance?.SetLoadingScreenInfoId("INTERNALM3PSYSAZA_LOADINGSCREEN");
 			}
 
-			DecompressZip(zip, version);
+			if (zip != null)
+				DecompressZip(zip, version);
 			if (!_unzipXmlOnly && _assemblyGltf != null && _assemblyXml != null)
 			{
 				StartCoroutine(WaitAndCallEndCallback());
@@ -343,7 +344,8 @@ public class GltfCommunicator : MonoBehaviour
 
 		if (_unzipXmlOnly)
 		{
-			_callbackZipFile?.Invoke(zip, version);
+			if (zip != null)
+				_callbackZipFile?.Invoke(zip, version);
 			_nbFilesReceived--;
 			if (_nbFilesReceived == 0)
 			{
@@ -1135,7 +1137,13 @@ public class GltfCommunicator : MonoBehaviour
 			}
 			AbstractView.AbstractInstance?.SetLoadingScreenPercentage((_loadingProgressXml + _loadingProgressSDGlb + _loadingProgressMDGlb + _loadingProgressHDGlb) / _nbFileDownloading);
 		}
-		if (www.result == UnityWebRequest.Result.ConnectionError || www.result == UnityWebRequest.Result.ProtocolError)
+		if (version == ModelVersion.XML && www.responseCode == 404)
+		{
+			// A document converted without its assembly XML loads without edges and metadata.
+			_assemblyXml = string.Empty;
+			cbf?.Invoke(null, version);
+		}
+		else if (www.result == UnityWebRequest.Result.ConnectionError || www.result == UnityWebRequest.Result.ProtocolError)
 		{
 			Debug.LogWarning("Error with the get request " + HideToken(uri) + " " + www.error);
 			_callbackError?.Invoke();

@@ -1,9 +1,14 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
 using System.Xml.Serialization;
+using SharpGLTF.Schema2;
 using UnityEngine;
+using Material = UnityEngine.Material;
 
 /// <summary>
 /// The converted model of a CAD document (the glb the conversion server delivers), placed under
@@ -164,11 +169,143 @@ public class ModelScene3DGlb : ModelScene3DSource
 	#region private
 	/// <summary>
 	/// Builds the parts (meshes, materials, hierarchy, metadata, edges) from the glb and the
-	/// assembly XML under the scene objects.
+	/// assembly XML under the scene objects. The single root node of the glb is the root of the
+	/// model; several root nodes are gathered under a root named "Assembly".
 	/// </summary>
 	private void BuildModel(GameObject sceneObjects, MemoryStream glb, string assemblyXml)
 	{
-		throw new NotImplementedException("Building the 3D model from the glb is not written yet");
+		glb.Position = 0;
+		ModelRoot model = ModelRoot.ReadGLB(glb, new ReadSettings());
+		List<Node> roots = model.DefaultScene.VisualChildren.ToList();
+		if (roots.Count == 1)
+		{
+			m_rootObject = BuildNode(roots[0], sceneObjects.transform);
+		}
+		else
+		{
+			m_rootObject = new GameObject("Assembly");
+			m_rootObject.transform.SetParent(sceneObjects.transform, false);
+			AddNodes(roots, m_rootObject.transform);
+		}
+		ReadAssemblyXml(assemblyXml);
+	}
+
+	private void AddNodes(IEnumerable<Node> nodes, Transform parent)
+	{
+		foreach (Node node in nodes)
+		{
+			BuildNode(node, parent);
+		}
+	}
+
+	/// <summary>
+	/// One GameObject per node, named after it; a sibling of the same name gets a number, in the
+	/// order of the file, so that the paths are the same at each load.
+	/// </summary>
+	private GameObject BuildNode(Node node, Transform parent)
+	{
+		string name = string.IsNullOrEmpty(node.Name) ? "Node" : node.Name;
+		string uniqueName = name;
+		for (int i = 1; parent.Find(uniqueName) != null; i++)
+		{
+			uniqueName = name + "_" + i;
+		}
+		GameObject go = new GameObject(uniqueName);
+		go.transform.SetParent(parent, false);
+		SharpGLTF.Transforms.AffineTransform local = node.LocalTransform;
+		go.transform.localPosition = new Vector3(local.Translation.X, local.Translation.Y, local.Translation.Z);
+		go.transform.localRotation = new Quaternion(local.Rotation.X, local.Rotation.Y, local.Rotation.Z, local.Rotation.W);
+		go.transform.localScale = new Vector3(local.Scale.X, local.Scale.Y, local.Scale.Z);
+		if (node.Mesh != null)
+		{
+			BuildMesh(node.Mesh, go);
+		}
+		AddNodes(node.VisualChildren, go.transform);
+		return go;
+	}
+
+	/// <summary>
+	/// The mesh of a part: a sub-mesh and a material (base colour) per triangle primitive, and a
+	/// collider so that a click hits the part.
+	/// </summary>
+	private static void BuildMesh(SharpGLTF.Schema2.Mesh gltfMesh, GameObject go)
+	{
+		List<Vector3> vertices = new List<Vector3>();
+		List<Vector3> normals = new List<Vector3>();
+		List<int[]> subMeshes = new List<int[]>();
+		List<Material> materials = new List<Material>();
+		foreach (MeshPrimitive primitive in gltfMesh.Primitives)
+		{
+			if (primitive.DrawPrimitiveType != SharpGLTF.Schema2.PrimitiveType.TRIANGLES || primitive.GetVertexAccessor("POSITION") == null)
+			{
+				continue;
+			}
+			int first = vertices.Count;
+			vertices.AddRange(primitive.GetVertexAccessor("POSITION").AsVector3Array().Select(v => new Vector3(v.X, v.Y, v.Z)));
+			Accessor normalAccessor = primitive.GetVertexAccessor("NORMAL");
+			normals.AddRange(normalAccessor != null ? normalAccessor.AsVector3Array().Select(n => new Vector3(n.X, n.Y, n.Z)) : Enumerable.Repeat(Vector3.zero, vertices.Count - first));
+			subMeshes.Add(primitive.GetIndices().Select(index => first + (int)index).ToArray());
+
+			System.Numerics.Vector4 color = primitive.Material?.FindChannel("BaseColor")?.Parameter ?? System.Numerics.Vector4.One;
+			Material material = new Material(Shader.Find("Standard"));
+			material.name = primitive.Material?.Name ?? "Default";
+			material.color = new Color(color.X, color.Y, color.Z, color.W);
+			materials.Add(material);
+		}
+		UnityEngine.Mesh mesh = new UnityEngine.Mesh();
+		mesh.name = gltfMesh.Name;
+		mesh.indexFormat = vertices.Count > 65535 ? UnityEngine.Rendering.IndexFormat.UInt32 : UnityEngine.Rendering.IndexFormat.UInt16;
+		mesh.vertices = vertices.ToArray();
+		mesh.normals = normals.ToArray();
+		mesh.subMeshCount = subMeshes.Count;
+		for (int i = 0; i < subMeshes.Count; i++)
+		{
+			mesh.SetTriangles(subMeshes[i], i);
+		}
+		mesh.RecalculateBounds();
+		go.AddComponent<MeshFilter>().sharedMesh = mesh;
+		go.AddComponent<MeshRenderer>().sharedMaterials = materials.ToArray();
+		go.AddComponent<MeshCollider>().sharedMesh = mesh;
+	}
+
+	/// <summary>
+	/// The assembly XML of the converter: per part (its path under the scene objects), its
+	/// metadata and its edges in the part's space.
+	/// &lt;Assembly&gt;&lt;Part path="Assembly/Base"&gt;&lt;Metadata type="" title="" value=""/&gt;...
+	/// &lt;Edges&gt;&lt;Edge type="Line"&gt;&lt;Point&gt;...&lt;/Point&gt;...&lt;/Edge&gt;...&lt;/Edges&gt;&lt;/Part&gt;...&lt;/Assembly&gt;
+	/// </summary>
+	private static void ReadAssemblyXml(string assemblyXml)
+	{
+		if (string.IsNullOrWhiteSpace(assemblyXml))
+		{
+			return;
+		}
+		List<EdgeDataGltf> edges = new List<EdgeDataGltf>();
+		foreach (XElement part in XDocument.Parse(assemblyXml).Root.Elements("Part"))
+		{
+			string path = (string)part.Attribute("path");
+			GameObject go = ModelScene3D.FindSceneObject(path);
+			if (go == null)
+			{
+				Debug.LogWarning("Part of the assembly not found " + path);
+				continue;
+			}
+			List<Metadata> metadatas = part.Elements("Metadata").Select(m => new Metadata { Type = (string)m.Attribute("type"), Title = (string)m.Attribute("title"), Value = (string)m.Attribute("value") }).ToList();
+			if (metadatas.Count > 0)
+			{
+				AbstractControler.AbstractInstance.AddMetadata(ModelScene3D.GetRecursiveNamePath(go), metadatas);
+			}
+			XElement partEdges = part.Element("Edges");
+			if (partEdges != null)
+			{
+				EdgeDataGltf edgeData = new EdgeDataGltf();
+				edgeData._edgesXml = partEdges.ToString();
+				edgeData.LinkedgameObjects.Add(go);
+				edges.Add(edgeData);
+			}
+		}
+		// The edges are in the space of the converted model, which is not mirrored.
+		AbstractControler.AbstractInstance.AddEdgesCollectionInEdgeModule(edges, true);
 	}
 
 	protected override bool ParseTag(XmlReader reader)

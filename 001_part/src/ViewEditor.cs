@@ -132,11 +132,13 @@ public class ViewEditor : AbstractView
 	}
 
 	/// <summary>
-	/// The model is loaded: the editor windows are shown. The step editor edits steps (footer and
-	/// description); the model viewer edits the default state (appearance).
+	/// The model is loaded: the loading screen goes and the editor windows are shown. The step
+	/// editor edits steps (footer and description); the model viewer edits the default state
+	/// (appearance).
 	/// </summary>
 	public void InitInterfaceModel()
 	{
+		HideLoadingScreen();
 		_propertyManager.gameObject.SetActive(true);
 		_propertyManager.OnClickOpenWindow();
 

@@ -85,8 +85,6 @@ public partial class M3PServer
 			string id = name.Substring(0, name.IndexOf('_'));
 			if (name.EndsWith("_texts.csv"))
 				_texts[id] = File.ReadAllText(file);
-			else if (name.EndsWith("_default-state.xml"))
-				_defaultStates[id] = File.ReadAllText(file);
 		}
 		foreach (JToken id in seed.SelectTokens("$..id"))
 			_nextId = Math.Max(_nextId, (int)id + 1);
@@ -270,13 +268,15 @@ public partial class M3PServer
 	}
 
 	/// <summary>
-	/// The steps of a sequence as a scene: the player's default state, then a POI per step (the POI the editor
-	/// saved, or one with the step's texts).
+	/// The steps of a sequence as a scene: the player's default state (as the model viewer saved it, or the
+	/// player's converted model alone), then a POI per step (the POI the editor saved, or one with the step's texts).
 	/// </summary>
-	string StepsXml(string playerId, JObject sequence)
+	string StepsXml(JObject player, JObject sequence)
 	{
-		StringBuilder xml = new StringBuilder("<Scene>");
-		xml.Append(_defaultStates.TryGetValue(playerId, out string state) && state.Trim() != "" ? state : "<DefaultState><Id>-1</Id></DefaultState>");
+		StringBuilder xml = new StringBuilder("<Scene><DefaultState>");
+		string document = System.Security.SecurityElement.Escape((string)player["documentId"]);
+		xml.Append(_defaultStates.TryGetValue((string)player["id"], out string state) && state.Trim() != "" ? state : "<Id>-1</Id><Scene3D><Sources><Glb><Id>" + document + "</Id><FileName>" + document + "</FileName></Glb></Sources></Scene3D>");
+		xml.Append("</DefaultState>");
 		xml.Append("<POIs>");
 		foreach (JObject step in sequence["steps"].OrderBy(s => (int)s["id"]))
 		{
@@ -549,7 +549,7 @@ public partial class M3PServer
 				Touch(project);
 				return sequenceCopy;
 			case "GET players/*/sequences/*/steps.xml":
-				return StepsXml(id, sequence);
+				return StepsXml(project, sequence);
 			case "POST manuels/*/sequences":
 				JObject container = new JObject { ["id"] = NewId(), ["sequence_id"] = (string)json["sequence_id"], ["order_id"] = project["sequencesContainer"].Count() };
 				((JArray)project["sequencesContainer"]).Add(container);

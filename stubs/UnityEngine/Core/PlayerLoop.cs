@@ -64,6 +64,12 @@ namespace UnityEngine
 			}
 		}
 
+		// applies one driver command as a line of the standard input does (for tests); returns the frames it asks for
+		public static int Drive(string line)
+		{
+			return Driver.Execute(line, out bool quit);
+		}
+
 		// runs the loop at 60 frames a second of real time (so that web requests and files can answer while
 		// the game time passes), applying one driver command between frames, until the end of the input or `quit`
 		public static void Run(TextReader input)

@@ -160,6 +160,8 @@ namespace UnityEngine.Networking
 
 		public string error => m_Done ? m_Error : null;
 
+		public long responseCode => Interlocked.Read(ref m_ResponseCode);
+
 		public float downloadProgress
 		{
 			get

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Collider and BoxCollider (world bounds and the shapes behind Physics queries;
+// Stand-in for the Unity engine: Collider, MeshCollider and BoxCollider (world bounds and the shapes behind Physics queries;
 // a box exactly, any other collider by its bounds).
 using System;
 
@@ -58,6 +58,12 @@ namespace UnityEngine
 		}
 
 		#endregion
+	}
+
+	// a mesh collider is hit by the bounds of its object's renderer
+	public class MeshCollider : Collider
+	{
+		public Mesh sharedMesh { get; set; }
 	}
 
 	public class BoxCollider : Collider

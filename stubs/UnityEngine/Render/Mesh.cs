@@ -61,6 +61,12 @@ namespace UnityEngine
 		}
 
 		// all triangle indices of all sub-meshes, in order
+		public Vector3[] normals
+		{
+			get => (Vector3[])m_Normals.Clone();
+			set => m_Normals = value == null ? new Vector3[0] : (Vector3[])value.Clone();
+		}
+
 		public int[] triangles
 		{
 			get
