@@ -285,15 +285,6 @@ public class GlobalTests
 		return new System.Net.Http.StringContent(json, System.Text.Encoding.UTF8, "application/json");
 	}
 
-	// the back end's answer to one request of the client
-	static string Ask(SceneRunner run, System.Action<Callback<string>> request)
-	{
-		string answer = null;
-		request(info => answer = info);
-		Assert.True(run.WaitUntil(() => answer != null));
-		return answer;
-	}
-
 	[Fact]
 	public void TheBackEndAnswersASessionOnlyAndTellsUnknownProjects()
 	{
@@ -302,15 +293,15 @@ public class GlobalTests
 		{
 			BackendCommunicator backend = ResourcesManager.backendCommunicator;
 			run.Start(SceneList.Global);
-			Assert.Equal("", Ask(run, cb => backend.GetAllPlayersForCurrentUser(cb)));
-			Assert.Equal("", Ask(run, cb => backend.GetXMLSequenceListForPlayerId("102", cb)));
-			Assert.Contains("SequenceTitle", Ask(run, cb => backend.GetXMLSequenceListForPlayerId("101", cb)));
+			Assert.Equal("", run.Ask(cb => backend.GetAllPlayersForCurrentUser(cb)));
+			Assert.Equal("", run.Ask(cb => backend.GetXMLSequenceListForPlayerId("102", cb)));
+			Assert.Contains("SequenceTitle", run.Ask(cb => backend.GetXMLSequenceListForPlayerId("101", cb)));
 
 			run.LogIn("demo", "demo1234");
-			Assert.Contains("\"Pump\"", Ask(run, cb => backend.GetAllPlayersForCurrentUser(cb)));
-			Assert.Equal("", Ask(run, cb => backend.GetPlayerbyID("999", cb)));
-			Assert.Contains("status\":\"NOT_FOUND\"", Ask(run, cb => backend.GetPlayerInfoWithPlayerId("999", cb)));
-			Assert.Equal("", Ask(run, cb => backend.GetPlayerInfoWithPublicationCode("NOCODE", cb)));
+			Assert.Contains("\"Pump\"", run.Ask(cb => backend.GetAllPlayersForCurrentUser(cb)));
+			Assert.Equal("", run.Ask(cb => backend.GetPlayerbyID("999", cb)));
+			Assert.Contains("status\":\"NOT_FOUND\"", run.Ask(cb => backend.GetPlayerInfoWithPlayerId("999", cb)));
+			Assert.Equal("", run.Ask(cb => backend.GetPlayerInfoWithPublicationCode("NOCODE", cb)));
 		}
 	}
 }

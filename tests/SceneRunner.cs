@@ -94,6 +94,15 @@ public sealed class SceneRunner : IDisposable
 		Wait(1f);
 	}
 
+	// the back end's answer to one request of the client
+	public string Ask(Action<Callback<string>> request)
+	{
+		string answer = null;
+		request(info => answer = info);
+		Assert.True(WaitUntil(() => answer != null));
+		return answer;
+	}
+
 	public static T Active<T>() where T : Component
 	{
 		T found = UnityEngine.Object.FindObjectOfType<T>();

@@ -570,6 +570,9 @@ public class ControlerGlobal : AbstractControler
 
     public void ReplaceThumbnailCurrentProject(ModelBackEndAttachments thumbnail)
     {
+        // A failed upload is not kept as the thumbnail.
+        if (thumbnail == null || thumbnail.progress < 0)
+            return;
         bool receivedAttachmentIsNew = false;
         if (GlobalModelManager.Instance.CurrentProject.thumbnail != null
              && GlobalModelManager.Instance.CurrentProject.thumbnail.storageId != null
@@ -1049,6 +1052,8 @@ public class ControlerGlobal : AbstractControler
 
     void UpdateThumbnailCurrentSequence(ModelBackEndAttachments thumbnail)
     {
+        if (thumbnail == null || thumbnail.progress < 0)
+            return;
         GlobalModelManager.Instance.CurrentSequence.thumbnail = thumbnail;
         GlobalModelManager.Instance.UpdateCurrentSequence(CurrentSequenceUpdated);
         CurrentProjectUpdatedSequencePage();
@@ -1095,7 +1100,7 @@ public class ControlerGlobal : AbstractControler
     void UpdateImageLoadingOrganisation(ModelBackEndAttachments media)
     {
 
-        if (media != null)
+        if (media != null && media.progress >= 0)
         {
             // The image is set locally and the loading screen and profile are refreshed before the
             // backend call, so the change shows at once.
@@ -1209,7 +1214,7 @@ public class ControlerGlobal : AbstractControler
         GlobalModelManager.Instance.UpdatePublicationCodeForCurrentProject(UpdatePublicationPage);
     }
 
-    public void UpdatePublicationWithParameters(int timeout = -1, string password = "YOUR_DEFAULT_PUBLICATION_PASSWORD")
+    public void UpdatePublicationWithParameters(int timeout = -1, string password = "W4NfE9yCvh")
     {
         GlobalModelManager.Instance.UpdatePublicationWithParametersForCurrentProject(password, timeout, UpdatePublicationPage);
     }

@@ -57,8 +57,9 @@ public class ManuelSequencesPageViewGlobal : MonoBehaviour
 			ordered.Sort((a, b) => a.order_id.CompareTo(b.order_id));
 			foreach (ModelBackEndManuelSequenceContainer container in ordered)
 			{
+				// The row holds the container: removing it from the manual takes the container id.
 				string sequenceId = container.sequence_id;
-				_manuelSequences.Add(CreateRow(_manuelSequencesContainer, sequenceId,
+				_manuelSequences.Add(CreateRow(_manuelSequencesContainer, container.id.ToString(),
 					ControlerGlobal.Instance.GetSequenceNameForManuelSequence(sequenceId),
 					ControlerGlobal.Instance.GetPlayerNameForManuelSequence(sequenceId),
 					() => OnClickEditSequence(sequenceId)));

@@ -17,7 +17,7 @@ public partial class M3PServer
 	const string PASSWORD_SALT = "YOUR_HASH_SALT";
 
 	/// <summary> Route segments that are names, not ids. </summary>
-	static readonly HashSet<string> LITERALS = new HashSet<string> { "login", "me", "rights", "loading-image", "samples", "mail", "code" };
+	static readonly HashSet<string> LITERALS = new HashSet<string> { "login", "me", "rights", "loading-image", "samples", "mail", "code", "config" };
 
 	JObject _organisation;
 	List<JObject> _users = new List<JObject>();
@@ -465,7 +465,7 @@ public partial class M3PServer
 			return 200;
 		}
 
-		if (project == null || (sub != null && route[2] == "sequences" && sequence == null))
+		if (project == null || (isPlayer && sub != null && route[2] == "sequences" && sequence == null))
 			return 404;
 
 		switch (r)

@@ -1,0 +1,244 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The Global edition's editing jobs behind the editor-access check: players, manuals, sequences, project,
+/// publication and the scenes opened from its pages.
+/// </summary>
+public class GlobalEditingTests
+{
+	// logs in with the editor right, and the others that the test grants
+	static void LogIn(LocalServer local, SceneRunner run, params string[] rights)
+	{
+		local.Server.Grant("canUseEditorFatClient");
+		foreach (string right in rights)
+			local.Server.Grant(right);
+		run.Start(SceneList.Global);
+		run.LogIn("demo", "demo1234");
+	}
+
+	// the user's projects as the back end holds them
+	static JObject Projects(SceneRunner run)
+	{
+		return JObject.Parse(run.Ask(cb => ResourcesManager.backendCommunicator.GetAllPlayersForCurrentUser(cb)));
+	}
+
+	static JObject Project(SceneRunner run, string kind, string name)
+	{
+		return Projects(run)[kind].Cast<JObject>().SingleOrDefault(p => (string)p["name"] == name);
+	}
+
+	static void ValidatePopup(SceneRunner run)
+	{
+		Object.FindObjectOfType<MessagePopupView>().OnClickValidatePopup();
+		run.Wait(0.5f);
+	}
+
+	[Fact]
+	public void ManualsAreCreatedDuplicatedFilledReorderedAndDeleted()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			LogIn(local, run);
+			ControlerGlobal.Instance.CreateNewManuel();
+			run.Wait(0.5f);
+			Assert.NotNull(SceneRunner.Active<ManuelSequencesPageViewGlobal>());
+			JObject created = Project(run, "manuels", "Manual #2");
+			Assert.NotNull(created);
+			string id = (string)created["id"];
+
+			ControlerGlobal.Instance.AddSequenceToCurrentManuel("202");
+			run.Wait(0.5f);
+			ControlerGlobal.Instance.AddSequenceToCurrentManuel("203");
+			run.Wait(0.5f);
+			Assert.Equal(new[] { "202", "203" }, Project(run, "manuels", "Manual #2")["sequencesContainer"].OrderBy(c => (int)c["order_id"]).Select(c => (string)c["sequence_id"]));
+			ControlerGlobal.Instance.ChangeSequenceManuelOrder(1, true);
+			run.Wait(0.5f);
+			JToken[] containers = Project(run, "manuels", "Manual #2")["sequencesContainer"].OrderBy(c => (int)c["order_id"]).ToArray();
+			Assert.Equal(new[] { "203", "202" }, containers.Select(c => (string)c["sequence_id"]));
+			ControlerGlobal.Instance.DeleteSequenceForCurrentProject((string)containers[0]["id"]);
+			run.Wait(0.5f);
+			Assert.Equal(new[] { "202" }, Project(run, "manuels", "Manual #2")["sequencesContainer"].Select(c => (string)c["sequence_id"]));
+
+			ControlerGlobal.Instance.DuplicateManuel("301");
+			ValidatePopup(run);
+			JToken[] copies = Projects(run)["manuels"].Where(m => (string)m["name"] == "Workshop manual").ToArray();
+			Assert.Equal(2, copies.Length);
+			Assert.Equal((int)copies[1]["id"], GlobalModelManager.Instance.CurrentManuel.id);
+			Assert.Equal(2, copies[1]["sequencesContainer"].Count());
+
+			ControlerGlobal.Instance.DeleteManuel(id);
+			run.Wait(0.5f);
+			Assert.Null(Project(run, "manuels", "Manual #2"));
+			Assert.NotNull(SceneRunner.Active<PlayersPageViewGlobal>());
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void PlayersAndSamplesAreDuplicatedWithTheRightAndDeleted()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			LogIn(local, run, "canCreateAnotherPlayer");
+			ControlerGlobal.Instance.DuplicatePlayer("102");
+			run.Wait(0.5f);
+			ValidatePopup(run);
+			run.Wait(2f);
+			Assert.Equal(2, Projects(run)["players"].Count(p => (string)p["name"] == "Pump"));
+
+			ControlerGlobal.Instance.DuplicateExemplePlayer("501");
+			ValidatePopup(run);
+			run.Wait(2f);
+			Assert.NotNull(Project(run, "players", "Sample engine"));
+			Assert.Equal(PlayersPageViewGlobal.FilterPlayer.All, ViewGlobal.Instance.GetCurrentPlayersFilter());
+
+			ControlerGlobal.Instance.DeletePlayer("102");
+			run.Wait(0.5f);
+			Assert.Equal(1, Projects(run)["players"].Count(p => (string)p["name"] == "Pump"));
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	static JObject Sequence(JObject player, string name)
+	{
+		return player["sequences"].Cast<JObject>().SingleOrDefault(s => (string)s["name"] == name);
+	}
+
+	static string Png(SceneRunner run, string name)
+	{
+		string path = Path.Combine(run.DataFolder, name);
+		File.WriteAllBytes(path, new Texture2D(4, 4).EncodeToPNG());
+		return path;
+	}
+
+	[Fact]
+	public void SequencesAreRenamedDescribedIllustratedDuplicatedAndDeleted()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			LogIn(local, run);
+			ControlerGlobal.Instance.OpenSequencesPageForPlayerId("101");
+			Assert.NotNull(SceneRunner.Active<PlayerSequencesPageViewGlobal>());
+			ControlerGlobal.Instance.UpdateTitleSequence(201, "Assembly A");
+			run.Wait(0.3f);
+			ControlerGlobal.Instance.UpdateDescriptionSequence(201, "Step by step");
+			run.Wait(0.3f);
+			ControlerGlobal.Instance.UpdateThumbnailSequence(201, Png(run, "sequence.png"));
+			run.Wait(0.5f);
+			ControlerGlobal.Instance.UpdateThumbnailSequence(201, Path.Combine(run.DataFolder, "missing.png"));
+			run.Wait(0.5f);
+			JObject sequence = Sequence(Project(run, "players", "Gearbox"), "Assembly A");
+			Assert.Equal("Step by step", (string)sequence["description"]);
+			Assert.Equal("sequence.png", (string)sequence["thumbnail"]["name"]);
+
+			ControlerGlobal.Instance.DuplicateSequenceForCurrentPlayer("202");
+			run.Wait(0.5f);
+			Assert.Equal(2, Project(run, "players", "Gearbox")["sequences"].Count(s => (string)s["name"] == "Maintenance"));
+			ControlerGlobal.Instance.DeleteSequenceForCurrentProject("202");
+			ValidatePopup(run);
+			Assert.Equal(new[] { "Assembly A", "Maintenance" }, Project(run, "players", "Gearbox")["sequences"].Select(s => (string)s["name"]));
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ANewSequenceAndAnInvertedOneOpenInTheStepsEditor()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			LogIn(local, run);
+			ControlerGlobal.Instance.OpenSequencesPageForPlayerId("101");
+			ControlerGlobal.Instance.CreateSequenceForCurrentPlayer("Checks");
+			Assert.True(run.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == SceneList.StepsEditor && !AbstractView.AbstractInstance.IsLoadingScreen));
+			Assert.Equal(new[] { "Step #1" }, Sequence(Project(run, "players", "Gearbox"), "Checks")["steps"].Select(s => (string)s["name"]));
+
+			My3DplayerManager.Instance.OpenGlobalScene();
+			Assert.True(run.WaitUntil(() => SceneRunner.Active<PlayerSequencesPageViewGlobal>() != null));
+			ControlerGlobal.Instance.InverseSequence("201");
+			Assert.True(run.WaitUntil(() => Object.FindObjectOfType<ModelEditor>() != null && ModelEditor.Instance.Scene?.m_poisModel?.Count == 2 && GlobalModelManager.Instance.SequenceId != "201" && !AbstractView.AbstractInstance.IsLoadingScreen));
+			JObject inverted = Project(run, "players", "Gearbox")["sequences"].Cast<JObject>().Last();
+			Assert.Equal(GlobalModelManager.Instance.SequenceId, (string)inverted["id"]);
+			Assert.Equal(new[] { "Shaft", "Base" }, inverted["steps"].OrderBy(s => (int)s["id"]).Select(s => (string)s["name"]));
+			Assert.Equal(new[] { "Shaft", "Base" }, ModelEditor.Instance.Scene.m_poisModel.Select(poi => poi.m_sceneMarkerModel.CheckPOITitle()));
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheProjectsTextsThumbnailLanguageAndCsvFileAreSaved()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			LogIn(local, run);
+			ControlerGlobal.Instance.OpenSequencesPageForPlayerId("102");
+			ControlerGlobal.Instance.UpdateTitleCurrentProject("Pump unit");
+			run.Wait(0.3f);
+			ControlerGlobal.Instance.UpdateDescriptionCurrentProject("With its motor");
+			run.Wait(0.3f);
+			ControlerGlobal.Instance.UpdateThumbnailCurrentProject(Png(run, "pump.png"));
+			run.Wait(0.5f);
+			ControlerGlobal.Instance.UpdateLanguageCurrentProject("de");
+			run.Wait(0.3f);
+			JObject player = Project(run, "players", "Pump unit");
+			Assert.Equal("With its motor", (string)player["description"]);
+			Assert.Equal("pump.png", (string)player["thumbnail"]["name"]);
+			Assert.Equal("de", (string)player["language"]);
+
+			ControlerGlobal.Instance.UpdateCSVFile(System.Text.Encoding.UTF8.GetBytes("Id;de\nPump_title;Pumpe\n"));
+			run.Wait(0.5f);
+			string csv = null;
+			GlobalModelManager.Instance.GetCSVForCurrentProject(text => csv = text);
+			Assert.True(run.WaitUntil(() => csv != null));
+			Assert.Equal("Id;de\nPump_title;Pumpe\n", csv);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ThePublicationPagePublishesChangesTheCodeAppliesOptionsMailsAndUnpublishes()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			LogIn(local, run);
+			ControlerGlobal.Instance.OpenPublicationPageForPlayerId("102");
+			run.Wait(0.5f);
+			string code = GlobalModelManager.Instance.CurrentProject.publication.pubCode;
+			Assert.Equal(code, GameObject.Find("Canvas/_PublicationPagePrefab(Clone)/_publicationCodeText").GetComponent<TMPro.TMP_Text>().text);
+			// the password and expiry options are kept for unlimited organisations
+			Assert.False(SceneRunner.Active<PublicationPageViewGlobal>().transform.Find("_unlimitedOptionsContainer").gameObject.activeSelf);
+			ControlerGlobal.Instance.UpdatePublicationCodeForCurrentPlayer();
+			run.Wait(0.3f);
+			string newCode = GlobalModelManager.Instance.CurrentProject.publication.pubCode;
+			Assert.NotEqual(code, newCode);
+
+			ControlerGlobal.Instance.UpdatePublicationWithParameters(30, "secret");
+			run.Wait(0.3f);
+			ProjectModel shared = ProjectModel.Deserialize(run.Ask(cb => ResourcesManager.backendCommunicator.GetPlayerInfoWithPublicationCode(newCode, cb)));
+			Assert.Equal(Encryption.sha256_hash("secret"), shared.cryptedPassword);
+			Assert.True(shared.presemptionDate > System.DateTimeOffset.UtcNow.AddDays(29).ToUnixTimeSeconds());
+			ControlerGlobal.Instance.UpdatePublicationWithParameters();
+			run.Wait(0.3f);
+			shared = ProjectModel.Deserialize(run.Ask(cb => ResourcesManager.backendCommunicator.GetPlayerInfoWithPublicationCode(newCode, cb)));
+			Assert.Equal("", shared.cryptedPassword);
+			Assert.Equal(0, shared.presemptionDate);
+
+			ControlerGlobal.Instance.SendPublicationMailForCurrentProject("team@example.com");
+			run.Wait(0.3f);
+			Assert.Contains(local.Server.Mails, mail => mail.Contains("team@example.com") && mail.Contains(newCode));
+			ControlerGlobal.Instance.UnPublicateCurrentPlayer();
+			run.Wait(0.3f);
+			Assert.Equal("", run.Ask(cb => ResourcesManager.backendCommunicator.GetPlayerInfoWithPublicationCode(newCode, cb)));
+			Assert.Empty(run.Exceptions);
+		}
+	}
+}
