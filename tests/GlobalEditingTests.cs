@@ -10,6 +10,8 @@ using Xunit;
 /// </summary>
 public class GlobalEditingTests
 {
+	const string PLAYERS_PAGE = "Canvas/_PlayersPagePrefab(Clone)/";
+
 	// logs in with the editor right, and the others that the test grants
 	static void LogIn(LocalServer local, SceneRunner run, params string[] rights)
 	{
@@ -238,6 +240,178 @@ public class GlobalEditingTests
 			ControlerGlobal.Instance.UnPublicateCurrentPlayer();
 			run.Wait(0.3f);
 			Assert.Equal("", run.Ask(cb => ResourcesManager.backendCommunicator.GetPlayerInfoWithPublicationCode(newCode, cb)));
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	const string NEW_PLAYER_PAGE = "Canvas/_NewPlayerPagePrefab(Clone)/";
+
+	// a CAD file as the user picks it: the seed's converted glb, or a file no converter reads
+	static string CadFile(SceneRunner run, string name)
+	{
+		string path = Path.Combine(run.DataFolder, System.Guid.NewGuid().ToString("N"), name);
+		Directory.CreateDirectory(Path.GetDirectoryName(path));
+		if (name.EndsWith(".glb"))
+			File.Copy(Path.Combine(M3PServer.SeedFolder, "documents", "D1000", "Assembly.glb"), path);
+		else
+			File.WriteAllText(path, "not a CAD file");
+		return path;
+	}
+
+	static bool InScene(string scene)
+	{
+		return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == scene && !AbstractView.AbstractInstance.IsLoadingScreen;
+	}
+
+	[Fact]
+	public void ANewPlayerIsConvertedCheckedInTheModelViewerCreatedAndOpenedInTheStepsEditor()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			LogIn(local, run, "canCreateAnotherPlayer");
+			run.Click(PLAYERS_PAGE + "_newPlayerButton");
+			run.Type(NEW_PLAYER_PAGE + "_nameInputField", "Valve");
+			run.Type(NEW_PLAYER_PAGE + "_assemblyPathInputField", CadFile(run, "Assembly.glb"));
+			run.Click(NEW_PLAYER_PAGE + "_createButton");
+			Assert.True(run.WaitUntil(() => InScene(SceneList.ModelViewer) && ModelScene3D.SceneObjects != null));
+			Assert.NotNull(ModelScene3D.FindSceneObject("Assembly/Shaft"));
+			Assert.Null(Project(run, "players", "Valve"));
+
+			ViewEditor.Instance.OnClickValidateModelViewer();
+			Assert.True(run.WaitUntil(() => InScene(SceneList.StepsEditor) && ModelScene3D.SceneObjects != null));
+			JObject player = Project(run, "players", "Valve");
+			Assert.StartsWith("D", (string)player["documentId"]);
+			Assert.NotEqual("D1000", (string)player["documentId"]);
+			Assert.Equal(new[] { "Step #1" }, Sequence(player, "Sequence #1")["steps"].Select(step => (string)step["name"]));
+			Assert.Contains("<Glb>", run.Ask(cb => ResourcesManager.backendCommunicator.GetDefaultState((string)player["id"], cb)));
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void AFailedConversionComesBackToTheNewPlayerPageThatTheUserCanLeave()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			LogIn(local, run, "canCreateAnotherPlayer");
+			run.Click(PLAYERS_PAGE + "_newPlayerButton");
+			run.Type(NEW_PLAYER_PAGE + "_assemblyPathInputField", CadFile(run, "Broken.SLDASM"));
+			run.Click(NEW_PLAYER_PAGE + "_createButton");
+			Assert.True(run.WaitUntil(() => SceneRunner.Active<MessagePopupView>() != null));
+			Assert.Equal("Conversion failed", GameObject.Find("Canvas/_MessagePopupPrefab(Clone)/_titleText").GetComponent<TMPro.TMP_Text>().text);
+			ValidatePopup(run);
+			run.Click(NEW_PLAYER_PAGE + "_cancelButton");
+			Assert.NotNull(SceneRunner.Active<PlayersPageViewGlobal>());
+			Assert.Equal(2, Projects(run)["players"].Count());
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void AReplacedCadIsTriedInTheModelViewerThenKeptOrRolledBack()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			LogIn(local, run);
+			foreach (bool keep in new[] { false, true })
+			{
+				ControlerGlobal.Instance.OpenSequencesPageForPlayerId("102");
+				ControlerGlobal.Instance.OpenNewPlayerPageToUpdateAssembly();
+				run.Type(NEW_PLAYER_PAGE + "_assemblyPathInputField", CadFile(run, "Assembly.glb"));
+				run.Click(NEW_PLAYER_PAGE + "_createButton");
+				Assert.True(run.WaitUntil(() => InScene(SceneList.ModelViewer) && ModelScene3D.SceneObjects != null));
+				string tried = (string)Project(run, "players", "Pump")["documentId"];
+				Assert.NotEqual("D1000", tried);
+				if (keep)
+					ViewEditor.Instance.OnClickValidateModelViewer();
+				else
+					ViewEditor.Instance.OnClickCancelModelViewer();
+				Assert.True(run.WaitUntil(() => InScene(SceneList.Global) && SceneRunner.Active<PlayerSequencesPageViewGlobal>() != null));
+				Assert.Equal(keep ? tried : "D1000", (string)Project(run, "players", "Pump")["documentId"]);
+			}
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	// the seed's glb whose first material takes its colour from the image file "steel.png", sent apart
+	static string GlbWithImage(SceneRunner run)
+	{
+		byte[] glb = File.ReadAllBytes(Path.Combine(M3PServer.SeedFolder, "documents", "D1000", "Assembly.glb"));
+		int length = System.BitConverter.ToInt32(glb, 12);
+		JObject json = JObject.Parse(System.Text.Encoding.UTF8.GetString(glb, 20, length));
+		json["images"] = new JArray(new JObject { ["uri"] = "steel.png" });
+		json["textures"] = new JArray(new JObject { ["source"] = 0 });
+		json["materials"][0]["pbrMetallicRoughness"]["baseColorTexture"] = new JObject { ["index"] = 0 };
+		byte[] chunk = System.Text.Encoding.UTF8.GetBytes(json.ToString(Newtonsoft.Json.Formatting.None).PadRight((json.ToString(Newtonsoft.Json.Formatting.None).Length + 3) / 4 * 4));
+		byte[] bin = glb.Skip(20 + length).ToArray();
+		string path = Path.Combine(run.DataFolder, "cad", "Assembly.glb");
+		Directory.CreateDirectory(Path.GetDirectoryName(path));
+		using (BinaryWriter writer = new BinaryWriter(File.Create(path)))
+		{
+			writer.Write(glb, 0, 8);
+			writer.Write(12 + 8 + chunk.Length + bin.Length);
+			writer.Write(chunk.Length);
+			writer.Write(0x4E4F534A);
+			writer.Write(chunk);
+			writer.Write(bin);
+		}
+		return path;
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void MissingPartsAreAskedThenGivenOrIgnored(bool give)
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			LogIn(local, run, "canCreateAnotherPlayer");
+			run.Click(PLAYERS_PAGE + "_newPlayerButton");
+			run.Type(NEW_PLAYER_PAGE + "_assemblyPathInputField", GlbWithImage(run));
+			run.Click(NEW_PLAYER_PAGE + "_createButton");
+			Assert.True(run.WaitUntil(() => GameObject.Find(NEW_PLAYER_PAGE + "_missingPartContainer") != null));
+			Assert.Equal("steel.png", GameObject.Find(NEW_PLAYER_PAGE + "_missingElementsText").GetComponent<TMPro.TMP_Text>().text);
+			if (give)
+			{
+				string image = Png(run, "steel.png");
+				run.Type(NEW_PLAYER_PAGE + "_missingFilePathInputField", image);
+				run.Click(NEW_PLAYER_PAGE + "_setMissingFileButton");
+			}
+			else
+				run.Click(NEW_PLAYER_PAGE + "_ignoreMissingButton");
+			Assert.True(run.WaitUntil(() => InScene(SceneList.ModelViewer) && ModelScene3D.SceneObjects != null));
+			Assert.NotNull(ModelScene3D.FindSceneObject("Assembly/Base"));
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheModelViewerTheStepsEditorAndPreviewOpenFromThePagesAndComeBackToThePageLeft()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			LogIn(local, run);
+			ControlerGlobal.Instance.OpenSequencesPageForPlayerId("101");
+			SceneRunner.Active<PlayerSequencesPageViewGlobal>().OnClickModelViewer();
+			Assert.True(run.WaitUntil(() => InScene(SceneList.ModelViewer) && ModelScene3D.SceneObjects != null));
+			ViewEditor.Instance.OnClickCancelModelViewer();
+			Assert.True(run.WaitUntil(() => InScene(SceneList.Global) && SceneRunner.Active<PlayerSequencesPageViewGlobal>() != null));
+
+			SceneRunner.Active<PlayerSequencesPageViewGlobal>().OnClickEditSequence("202");
+			Assert.True(run.WaitUntil(() => InScene(SceneList.StepsEditor) && ModelScene3D.SceneObjects != null));
+			Assert.Equal("Maintenance", GlobalModelManager.Instance.CurrentSequence.name);
+			ControlerEditor.Instance.BackToMainMenu();
+			Assert.True(run.WaitUntil(() => InScene(SceneList.Global) && SceneRunner.Active<PlayerSequencesPageViewGlobal>() != null));
+
+			SceneRunner.Active<PlayerSequencesPageViewGlobal>().OnClickPreview();
+			Assert.True(run.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == SceneList.Preview && Object.FindObjectOfType<ControlerPreview>() != null));
+			ControlerPreview.Instance.BackToMainMenu();
+			Assert.True(run.WaitUntil(() => InScene(SceneList.Global) && SceneRunner.Active<PlayerSequencesPageViewGlobal>() != null));
 			Assert.Empty(run.Exceptions);
 		}
 	}

@@ -269,4 +269,42 @@ public class ViewEditor : AbstractView
 		_notificationCoroutine = null;
 	}
 	#endregion
+
+	#region Model viewer
+	/// <summary>
+	/// Validation of the model viewer: a new player is created with its default state, a replaced
+	/// assembly is kept once the default state is saved, an existing player's default state is
+	/// saved; then the Global edition comes back.
+	/// </summary>
+	public void OnClickValidateModelViewer()
+	{
+		if (My3DplayerManager.Instance.IsNewPlayer)
+		{
+			My3DplayerManager.Instance.CreateNewPlayerWithSavedPlayerInfo();
+		}
+		else if (My3DplayerManager.Instance.IsUpdateAssemblyPlayer)
+		{
+			ModelEditor.Instance.SendDefaultStateToBackEnd(My3DplayerManager.Instance.ValidateAssemblyPlayerUpdate);
+		}
+		else
+		{
+			ModelEditor.Instance.SendDefaultStateToBackEnd(result => My3DplayerManager.Instance.OpenGlobalScene());
+		}
+	}
+
+	/// <summary>
+	/// Leaving the model viewer without validation: a replaced assembly is rolled back.
+	/// </summary>
+	public void OnClickCancelModelViewer()
+	{
+		if (My3DplayerManager.Instance.IsUpdateAssemblyPlayer)
+		{
+			My3DplayerManager.Instance.RollBackAssemblyPlayerChange();
+		}
+		else
+		{
+			ControlerEditor.Instance.BackToMainMenu();
+		}
+	}
+	#endregion
 }

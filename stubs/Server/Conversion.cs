@@ -7,7 +7,10 @@ using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using System.Security;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using SharpGLTF.Schema2;
 
 public partial class M3PServer
 {
@@ -24,6 +27,8 @@ public partial class M3PServer
 		public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
 		public readonly Dictionary<string, byte[]> Thumbnails = new Dictionary<string, byte[]>();
 		public string ViewerData;
+		public bool Forced;
+		public string MissingFiles = "";
 	}
 
 	partial void LoadConversionSeed(string seedFolder)
@@ -100,6 +105,7 @@ public partial class M3PServer
 		{
 			case "convert" when post:
 				ReadUploadedZip(body, document.Files);
+				document.Forced |= request.Query["ForceConversion"] == "true";
 				document.Status = "CONVERTING";
 				return ConversionText(200, "<conversion id=\"" + id + "\"/>");
 			case "add-converted" when post:
@@ -114,7 +120,7 @@ public partial class M3PServer
 				string status = document == null ? "NOT_FOUND" : document.Status;
 				if (status == "CONVERTING")
 					ConvertToItself(document);
-				return ConversionText(200, "<status>" + status + "</status>");
+				return ConversionText(200, "<status" + (status == "FAILED" && document.MissingFiles != "" ? " missingFiles=\"" + SecurityElement.Escape(document.MissingFiles) + "\"" : "") + ">" + status + "</status>");
 			case "download" when !post:
 				string fileType = request.Query["fileType"];
 				string name = fileType == "xml" ? ConvertedAssembly : fileType == "sd" || fileType == "md" || fileType == "hd" ? ConvertedModel : null;
@@ -150,14 +156,60 @@ public partial class M3PServer
 	}
 
 	/// <summary>
-	/// Converts the document to itself: converted when it holds a glb, failed as an unreadable file otherwise.
+	/// Converts the document to itself: a glb and the files it refers to (buffers, images) become one glb holding
+	/// them all. A referred file that was not sent is reported missing; a forced conversion goes on with a blank
+	/// image in place of a missing image. Anything that can't be read fails.
 	/// </summary>
 	static bool ConvertToItself(ConversionDocument document)
 	{
 		byte[] model;
-		bool converted = document.Files.TryGetValue(ConvertedModel, out model) && model.Length >= 4 && Encoding.ASCII.GetString(model, 0, 4) == "glTF";
-		document.Status = converted ? "CONVERTED" : "FAILED";
-		return converted;
+		document.Status = "FAILED";
+		document.MissingFiles = "";
+		if (!document.Files.TryGetValue(ConvertedModel, out model) || model.Length < 20 || Encoding.ASCII.GetString(model, 0, 4) != "glTF")
+			return false;
+		string folder = Path.Combine(Path.GetTempPath(), "m3p-conversion-" + Guid.NewGuid().ToString("N"));
+		try
+		{
+			JObject json = JObject.Parse(Encoding.UTF8.GetString(model, 20, BitConverter.ToInt32(model, 12)));
+			List<string> missing = new List<string>();
+			foreach (string kind in new[] { "buffers", "images" })
+				foreach (JToken item in json[kind] ?? new JArray())
+					if (item["uri"] != null && !((string)item["uri"]).StartsWith("data:") && !document.Files.ContainsKey((string)item["uri"]))
+						missing.Add((string)item["uri"]);
+			if (missing.Count > 0 && !document.Forced)
+			{
+				document.MissingFiles = string.Join("|", missing);
+				return false;
+			}
+			Directory.CreateDirectory(folder);
+			foreach (KeyValuePair<string, byte[]> file in document.Files)
+				File.WriteAllBytes(Path.Combine(folder, file.Key), file.Value);
+			foreach (string image in missing)
+				File.WriteAllBytes(Path.Combine(folder, image), BlankImage());
+			using (MemoryStream converted = new MemoryStream())
+			{
+				ModelRoot.Load(Path.Combine(folder, ConvertedModel)).WriteGLB(converted);
+				document.Files[ConvertedModel] = converted.ToArray();
+			}
+			document.Status = "CONVERTED";
+			return true;
+		}
+		catch (Exception)
+		{
+			// a file that can't be read fails the conversion, as a converter's would
+			return false;
+		}
+		finally
+		{
+			if (Directory.Exists(folder))
+				Directory.Delete(folder, true);
+		}
+	}
+
+	/// <summary> A white image of one pixel (PNG). </summary>
+	static byte[] BlankImage()
+	{
+		return Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGP4DwQACfsD/fteaysAAAAASUVORK5CYII=");
 	}
 
 	string NewConversionDocumentId()

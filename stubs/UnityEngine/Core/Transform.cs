@@ -181,6 +181,9 @@ namespace UnityEngine
 
 		public Transform GetChild(int index)
 		{
+			// a placeholder holds the children that its prefab would have held
+			while (index >= m_children.Count && m_children.Count == 0 && m_gameObject != null && m_gameObject.m_placeholder && !m_gameObject.m_destroyed)
+				Placeholders.MakeChild("Child", m_gameObject, m_gameObject.m_placeholderDepth + 1, this is RectTransform);
 			if (index < 0 || index >= m_children.Count)
 				throw new UnityException("Transform child out of bounds");
 			return m_children[index];
