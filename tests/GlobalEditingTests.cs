@@ -201,6 +201,14 @@ public class GlobalEditingTests
 			GlobalModelManager.Instance.GetCSVForCurrentProject(text => csv = text);
 			Assert.True(run.WaitUntil(() => csv != null));
 			Assert.Equal("Id;de\nPump_title;Pumpe\n", csv);
+
+			// a project deleted meanwhile in another session: its change is refused and nothing breaks
+			string done = null;
+			ResourcesManager.backendCommunicator.DeletePlayer("102", () => done = "");
+			Assert.True(run.WaitUntil(() => done != null));
+			ControlerGlobal.Instance.UpdateTitleCurrentProject("Pump unit 2");
+			run.Wait(0.5f);
+			Assert.Null(GlobalModelManager.Instance.CurrentProject);
 			Assert.Empty(run.Exceptions);
 		}
 	}

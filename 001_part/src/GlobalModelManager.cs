@@ -400,7 +400,7 @@ public class GlobalModelManager : MonoBehaviour
         if (_project == null)
             Debug.LogError("Warning : receive a ModelBackEndPlayer null");
 
-        if (_players != null)
+        if (_players != null && _project != null)
         {
             // The backend copy replaces the cached list entry, but ownerId is carried over from
             // the old entry. The reply need not contain ownerId, and the list entry keeps it.
@@ -424,7 +424,7 @@ public class GlobalModelManager : MonoBehaviour
         if (_project == null)
             Debug.LogError("Warning : receive a ModelBackEndManuel null");
 
-        if (_players != null)
+        if (_players != null && _project != null)
         {
             // Same swap as for players: the cached manual entry is replaced and its ownerId is
             // kept.
