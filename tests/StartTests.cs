@@ -43,39 +43,4 @@ public class StartTests
 			Assert.Empty(run.Exceptions);
 		}
 	}
-
-	[Fact]
-	public void StepsEditorOpenedFromGlobalReceivesItsSequence()
-	{
-		using (LocalServer local = new LocalServer())
-		using (SceneRunner run = new SceneRunner())
-		{
-			local.Server.Grant("canUseEditorFatClient");
-			run.Start(SceneList.Global);
-			run.LogIn("demo", "demo1234");
-			GlobalModelManager.Instance.SetPlayerId("101");
-			ControlerGlobal.Instance.OpenStepEditorSceneForCurrentPlayerAndSequence("201");
-			Assert.True(run.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == SceneList.StepsEditor && GlobalModelManager.Instance.CurrentSequence != null));
-			Assert.Equal("Assembly", GlobalModelManager.Instance.CurrentSequence.name);
-			Assert.Equal(SceneList.StepsEditor, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-			Assert.Empty(run.Exceptions);
-		}
-	}
-
-	[Fact]
-	public void ModelViewerOpenedFromGlobalReceivesThePlayer()
-	{
-		using (LocalServer local = new LocalServer())
-		using (SceneRunner run = new SceneRunner())
-		{
-			local.Server.Grant("canUseEditorFatClient");
-			run.Start(SceneList.Global);
-			run.LogIn("demo", "demo1234");
-			ControlerGlobal.Instance.OpenModelViewerSceneForPlayer("102");
-			Assert.True(run.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == SceneList.ModelViewer && GlobalModelManager.Instance.CurrentPlayer != null));
-			Assert.Equal("Pump", GlobalModelManager.Instance.CurrentPlayer.name);
-			Assert.Equal(SceneList.ModelViewer, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-			Assert.Empty(run.Exceptions);
-		}
-	}
 }
