@@ -67,6 +67,8 @@ public class ComponentSelectionEditorModule : AbstractComponentSelectionModule
 		AbstractControler.AbstractInstance.DeselectAllSelectedAndSelectObjects(element);
 		ReloadVirtualSelectedObject();
 		AbstractControler.AbstractInstance.SelectItemInTreeView();
+		// the context menu opens on the part it now acts on
+		AbstractView.AbstractInstance.ShowPopupWindow();
 	}
 
 	private static bool IsMultiSelectionKey()
@@ -84,6 +86,9 @@ public class ComponentSelectionEditorModule : AbstractComponentSelectionModule
 			_virtualSelectedObject = new Object3DElementEditor();
 		FillVirtualObject((Object3DElementEditor)_virtualSelectedObject, _selectionList);
 		base.CreateVirtualSelectedObject();
+		// the centre of the selection is where "centre on the selection" aims
+		if (_selectionList.Count > 0)
+			m_selectionCenter = CalculateBoundsForCurrentSelection().center;
 	}
 
 	public override void HideShowObjectSelected(bool forceHideIfAtLeastOneIsShow = false, bool updateXml = false)
@@ -93,11 +98,26 @@ public class ComponentSelectionEditorModule : AbstractComponentSelectionModule
 		base.HideShowObjectSelected(forceHideIfAtLeastOneIsShow, updateXml);
 	}
 
+	/// <summary>
+	/// A material given to the selection, or taken off it, is written into the current step (the
+	/// default state in the model viewer).
+	/// </summary>
 	public override void ChangeSelection(Object3DElement.ObjectParam param)
 	{
 		if (_virtualSelectedObject == null)
 			CreateVirtualSelectedObject();
 		base.ChangeSelection(param);
+		if (param != Object3DElement.ObjectParam.material)
+			return;
+		foreach (Object3DElementEditor element in _selectionList)
+		{
+			if (!_virtualSelectedObject.IsMaterialed())
+			{
+				element.SetIsMaterialed(false);
+				element.SetMaterialedMaterial(null, true);
+			}
+			ModelEditor.Instance.UpdateModelSceneData(element, param);
+		}
 	}
 
 	/// <summary>

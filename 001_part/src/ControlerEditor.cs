@@ -117,6 +117,7 @@ public class ControlerEditor : AbstractControler
             if(Input.GetKeyDown(KeyCode.L)) {
                 InverseQualitySetting();
             }
+            ParsShortcutKey();
         }
         else if (!AbstractView.AbstractInstance.IsLoadingScreen && AbstractView.AbstractInstance.IsInsideAnyWindow()) {
             SwitchBetweenInputFiel();

@@ -299,6 +299,8 @@ public class ModelEditor : AbstractModel
         // step is named "#4".
         newStep.name = InternalLangManager.Instance.GetString("INTERNALM3PSYSAZA_Step") + " #" + (m_scene.m_poisModel.Count + 1);
         GlobalModelManager.Instance.CurrentSequence.InsertNewStepAndUpdateId(newStep, indexToInsert);
+        // The POIs of the steps moved one place on follow them.
+        m_scene.m_poisModel.ForEach(poi => poi.ShiftId(indexToInsert, 1));
         GlobalModelManager.Instance.CurrentSequence.SortStepsById();
         ModelScenePOI newPoi = new ModelScenePOI();
         newPoi.m_id = newStep.id.ToString();
@@ -379,6 +381,7 @@ public class ModelEditor : AbstractModel
         }
         GlobalModelManager.Instance.CurrentSequence.RemoveStepAndUpdateId(poiId);
         m_scene.m_poisModel.RemoveAll(poi => poi.m_id == poiId);
+        m_scene.m_poisModel.ForEach(poi => poi.ShiftId(int.Parse(poiId) + 1, -1));
 
         UpdateAllPoiWithBackEndSteps();
         GlobalModelManager.Instance.CurrentSequence.SortStepsById();

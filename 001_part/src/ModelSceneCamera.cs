@@ -251,6 +251,8 @@ public class ModelSceneCamera
 		{
 			camera.transform.localRotation = Quaternion.identity;
 		}
+		ModelProjectionType.ConfigureCamera(ref camera);
+		ApplyConfigBackground(ref camera);
 	}
 
 	/// <summary>

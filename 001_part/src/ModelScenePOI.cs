@@ -241,6 +241,19 @@ public class ModelScenePOI
 		return Encoding.UTF8.GetString(memoryStream.ToArray());
 	}
 
+	/// <summary>
+	/// The POI follows its step when a step is added or removed before it: an id from `from` on
+	/// moves by shift.
+	/// </summary>
+	public void ShiftId(int from, int shift)
+	{
+		int id;
+		if (int.TryParse(m_id, out id) && id >= from)
+		{
+			m_id = (id + shift).ToString();
+		}
+	}
+
 	public void BroadcastMarkers()
 	{
 		if (m_sceneMarkerModel != null)

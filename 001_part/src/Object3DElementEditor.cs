@@ -62,6 +62,19 @@ public class Object3DElementEditor : Object3DElement
 		}
 	}
 
+	/// <summary>
+	/// In the editors a part hidden or shown by the user (not read from the XML) is written into
+	/// the current step, or the default state in the model viewer.
+	/// </summary>
+	public override void SetMasked(bool masked, bool updateXml = false)
+	{
+		base.SetMasked(masked, updateXml);
+		if (!updateXml && m_isLinkedToGameObject && m_ref3DObject != null && AbstractControler.IsEditorMode)
+		{
+			ModelEditor.Instance.UpdateModelSceneData(this, ObjectParam.masked);
+		}
+	}
+
 	public override bool IsMaterialed()
 	{
 		return _isMaterialed;

@@ -396,6 +396,7 @@ public class TreeView : AbstractWindowView
 			AbstractControler.AbstractInstance.DeselectAllSelectedAndSelectObjects(node.Element);
 		}
 
+		AbstractControler.AbstractInstance.ReloadVirtualSelectedObject();
 		AbstractControler.AbstractInstance.SelectItemInTreeView();
 	}
 
@@ -410,7 +411,7 @@ public class TreeView : AbstractWindowView
 	/// </summary>
 	private void OnNodeVisibilityChanged(TreeViewNode node, bool isVisible)
 	{
-		node.Element.SetMasked(!isVisible, true);
+		node.Element.SetMasked(!isVisible);
 		SetTreeViewNodeState();
 	}
 

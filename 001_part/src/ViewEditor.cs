@@ -163,7 +163,7 @@ public class ViewEditor : AbstractView
 		{
 			ShowPopupWindow(false);
 		}
-		UpdateStepsFooterText();
+		InitStepFooter();
 		_propertyManager.UpdateCurrentPanel(false);
 	}
 	#endregion

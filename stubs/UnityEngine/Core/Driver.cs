@@ -26,6 +26,8 @@ namespace UnityEngine
 					case "type": return TypeText(rest);
 					case "key": return Key(rest);
 					case "mouse": return Mouse(rest);
+					case "drag": return Drag(rest);
+					case "scroll": Input.DriverScroll(ParseFloat(Unquote(rest))); return 2;
 					case "send": return Send(rest);
 					case "vr": return Vr(rest);
 					case "vraxis": return VrAxis(rest);
@@ -133,6 +135,14 @@ namespace UnityEngine
 					return s[0];
 				if (t.IsPrimitive || t == typeof(decimal))
 					return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+				// a scene object is given by its path
+				if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+				{
+					GameObject go = GameObject.Find(s);
+					object found = go == null || t == typeof(GameObject) ? go : go.GetComponent(t);
+					ok = found != null;
+					return found;
+				}
 			}
 			catch (Exception)
 			{
@@ -258,15 +268,17 @@ namespace UnityEngine
 			return 1;
 		}
 
-		// key <KeyCode>: down this frame, up the next
+		// key <KeyCode> [down|up]: down this frame, up the next; or held down until `key <KeyCode> up`
 		static int Key(string rest)
 		{
-			string name = Unquote(rest);
+			List<string> t = AllTokens(rest);
+			string state = t.Count > 1 && (t[t.Count - 1] == "down" || t[t.Count - 1] == "up") ? t[t.Count - 1] : null;
+			string name = state == null ? Unquote(rest) : string.Join(" ", t.GetRange(0, t.Count - 1));
 			KeyCode k;
 			if (!Enum.TryParse(name, true, out k) || int.TryParse(name, out _))
 				k = Input.KeyFromName(name);
-			Input.DriverKey(k);
-			return 2;
+			Input.DriverKey(k, state);
+			return state == null ? 2 : 1;
 		}
 
 		// mouse <x> <y> [left|right|middle]
@@ -291,6 +303,19 @@ namespace UnityEngine
 			}
 			Input.DriverMouse(ParseFloat(t[0]), ParseFloat(t[1]), button);
 			return 2;
+		}
+
+		// drag <x0> <y0> <x1> <y1> [left|right|middle]: pressed at the first point, moved over a few frames, released at the second
+		static int Drag(string rest)
+		{
+			List<string> t = AllTokens(rest);
+			if (t.Count < 4)
+			{
+				Out("drag: expected <x0> <y0> <x1> <y1> [left|right|middle]");
+				return 1;
+			}
+			int button = t.Count > 4 ? Array.IndexOf(new[] { "left", "right", "middle" }, t[4].ToLowerInvariant()) : 0;
+			return Input.DriverDrag(new Vector2(ParseFloat(t[0]), ParseFloat(t[1])), new Vector2(ParseFloat(t[2]), ParseFloat(t[3])), Math.Max(0, button));
 		}
 
 		// send <GameObject> <Method> [arg]

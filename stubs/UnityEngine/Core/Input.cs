@@ -16,6 +16,9 @@ namespace UnityEngine
 		internal static Vector2 s_scrollDelta = Vector2.zero;
 		internal static Vector2 s_pendingScroll = Vector2.zero;
 		internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
+		// the driver's drag: the mouse positions of the coming frames, the button held until the last one
+		static readonly Queue<Vector3> s_dragPath = new Queue<Vector3>();
+		static KeyCode s_dragButton;
 
 		public static bool GetKey(KeyCode key) => s_keys.Get(key);
 
@@ -100,8 +103,31 @@ namespace UnityEngine
 			throw new ArgumentException("Input Key named: " + name + " is unknown");
 		}
 
-		// the driver's `key`
-		internal static void DriverKey(KeyCode k) => s_keys.Click(k);
+		// the driver's `key`: a press and release, or a key held down (down) until released (up)
+		internal static void DriverKey(KeyCode k, string state = null)
+		{
+			if (state == "down")
+				s_keys.Press(k);
+			else if (state == "up")
+				s_keys.Release(k);
+			else
+				s_keys.Click(k);
+		}
+
+		// the driver's `scroll` (wheel notches; the axis moves by a tenth of a notch as in the engine)
+		internal static void DriverScroll(float delta) => s_pendingScroll = new Vector2(0f, delta);
+
+		// the driver's `drag`: pressed at from, moved to to over ten frames, released; returns the frames it takes
+		internal static int DriverDrag(Vector2 from, Vector2 to, int button)
+		{
+			const int moves = 10;
+			s_dragButton = MouseKey(button);
+			s_mousePosition = from;
+			s_keys.Press(s_dragButton);
+			for (int i = 0; i <= moves; i++)
+				s_dragPath.Enqueue(from + (to - from) * (i / (float)moves));
+			return moves + 3;
+		}
 
 		// the driver's `mouse`
 		internal static void DriverMouse(float x, float y, int button)
@@ -116,6 +142,16 @@ namespace UnityEngine
 			s_keys.BeginFrame();
 			s_scrollDelta = s_pendingScroll;
 			s_pendingScroll = Vector2.zero;
+			s_axes["Mouse ScrollWheel"] = s_scrollDelta.y * 0.1f;
+			Vector3 position = s_dragPath.Count > 0 ? s_dragPath.Dequeue() : s_mousePosition;
+			s_axes["Mouse X"] = (position.x - s_mousePosition.x) * 0.1f;
+			s_axes["Mouse Y"] = (position.y - s_mousePosition.y) * 0.1f;
+			s_mousePosition = position;
+			if (s_dragPath.Count == 0 && s_dragButton != KeyCode.None)
+			{
+				s_keys.Release(s_dragButton);
+				s_dragButton = KeyCode.None;
+			}
 		}
 
 		internal static void Reset()
@@ -125,6 +161,8 @@ namespace UnityEngine
 			s_scrollDelta = Vector2.zero;
 			s_pendingScroll = Vector2.zero;
 			s_axes.Clear();
+			s_dragPath.Clear();
+			s_dragButton = KeyCode.None;
 			multiTouchEnabled = true;
 		}
 	}
