@@ -56,7 +56,7 @@ public static class SceneList
 		AddView<ViewEditor>();
 		AddCanvas();
 		AddEventSystem();
-		AddMainCamera();
+		AddMainCamera().AddComponent<RuntimeGizmos.TransformGizmo>().enabled = false;
 	}
 
 	static void BuildModelViewer()

@@ -131,4 +131,99 @@ public class EditorJobsTests
 			Assert.Empty(run.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void TheCameraOrbitsPansZoomsTakesTheSideViewsCentresAndIsSavedWithTheStep()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			OpenStepsEditor(local, run);
+			Transform target = GameObject.Find("CameraTarget").transform;
+			Transform camera = Camera.main.transform;
+			run.Drive("drag 900 500 1100 500");
+			run.Wait(0.5f);
+			Assert.InRange(target.eulerAngles.y, 1f, 90f);
+			Vector3 before = target.position;
+			run.Drive("drag 100 500 300 500 right");
+			Assert.True(target.position.x < before.x);
+			float distance = camera.localPosition.z;
+			run.Drive("scroll 3");
+			run.Wait(0.1f);
+			Assert.True(camera.localPosition.z > distance);
+			run.Drive("key Alpha2");
+			run.Wait(1f);
+			Assert.Equal(180f, target.eulerAngles.y, 1);
+
+			// F centres the model, C the selection; a part given by its path is centred too
+			run.Drive("key F");
+			run.Wait(1f);
+			Bounds model = ModelEditor.Instance.GetCurrentModelLimits().GetBoundsLimits();
+			Assert.Equal(model.center, target.position);
+			run.Drive("mouse " + ScreenPoint("Assembly/Cover"));
+			run.Drive("key C");
+			run.Wait(1f);
+			Vector3 cover = ModelScene3D.FindSceneObject("Assembly/Cover").GetComponent<Renderer>().bounds.center;
+			Assert.Equal(cover, target.position);
+			run.Drive("call ControlerEditor.CenterToThisObject SceneObjects/Assembly/Shaft");
+			run.Wait(1f);
+			Assert.Equal(ModelScene3D.FindSceneObject("Assembly/Shaft").transform.position, target.position);
+
+			// the view is the step's; fixed on a part, it follows the part
+			run.Drive("call ControlerEditor.SaveCurrentCamPos");
+			Assert.True(GameObject.Find("Canvas/_NotificationPrefab(Clone)").activeSelf);
+			run.Drive("call ControlerEditor.FixCameraOn Assembly/Shaft");
+			run.Drive("call ControlerEditor.SaveCurrentPOI");
+			run.Wait(0.5f);
+			Assert.Matches("<CameraPosition><x>-?0</x><y>180[.0-9]*</y>.*<TargetName>Assembly/Shaft</TargetName>", (string)ServerSequence(run)["steps"][0]["xml"]);
+			ModelScene3D.FindSceneObject("Assembly/Shaft").transform.position += Vector3.up;
+			run.Wait(0.1f);
+			Assert.Equal(ModelScene3D.FindSceneObject("Assembly/Shaft").transform.position, target.position);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void AMoveAColourAndATransparencyBecomeTheStepsAnimationsThatPlayPauseAndStop()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			OpenStepsEditor(local, run);
+			Transform shaft = ModelScene3D.FindSceneObject("Assembly/Shaft").transform;
+			Vector3 start = shaft.position;
+			run.Drive("mouse " + ScreenPoint("Assembly/Shaft"));
+			run.Drive("call ControlerEditor.AddAllSelectObjectsToAnimationSelectedObjects");
+			run.Drive("call ViewEditor.OpenPropertyManagerPanel Animation");
+			run.Drive("call TransformGizmo.DragHandle 0 0.1 0");
+			run.Drive("call AlphaAnimationTabViewEditor.OnValidateAlphaValue 40");
+			Assert.Equal(0.6f, shaft.GetComponent<Renderer>().material.color.a, 3);
+			run.Drive("mouse " + ScreenPoint("Assembly/Cover") + " right");
+			run.Drive("call RightClickPopup.OnClickColorButton");
+			run.Wait(0.1f);
+			run.Drive("call UIColorPanel.OnClickColorPresetButton 0 0 1 1");
+			Assert.Equal(Color.blue, ModelScene3D.FindSceneObject("Assembly/Cover").GetComponent<Renderer>().material.color);
+			run.Drive("call ControlerEditor.SaveCurrentPOI");
+			run.Wait(0.5f);
+			Assert.Matches("<Translate>.*<Translation><x>0</x><y>0.(1|0999)[0-9]*</y>.*<Material>.*<ObjectName>Assembly/Shaft</ObjectName>.*<a>0.6</a>.*<Material>.*<ObjectName>Assembly/Cover</ObjectName>", (string)ServerSequence(run)["steps"][0]["xml"]);
+
+			// played, the part moves from where it was; paused, it waits; stopped, it is back
+			run.Drive("call PropertyManagerViewEditor.OnClickPlayAnimation");
+			run.Wait(0.5f);
+			Assert.InRange(shaft.position.y, start.y + 0.01f, start.y + 0.09f);
+			run.Drive("call PropertyManagerViewEditor.OnClickPauseAnimation");
+			float paused = shaft.position.y;
+			run.Wait(0.5f);
+			Assert.Equal(paused, shaft.position.y);
+			run.Drive("call PropertyManagerViewEditor.OnClickPauseAnimation");
+			run.Wait(1f);
+			Assert.Equal(start.y + 0.1f, shaft.position.y, 4);
+			Assert.NotNull(GameObject.Find("Canvas/_PropertyManagerPrefab(Clone)/_playAnimationButton"));
+			run.Drive("call PropertyManagerViewEditor.OnClickPlayAnimation");
+			run.Wait(0.5f);
+			run.Drive("call PropertyManagerViewEditor.OnClickStopAnimation");
+			Assert.Equal(start, shaft.position);
+			Assert.Empty(run.Exceptions);
+		}
+	}
 }

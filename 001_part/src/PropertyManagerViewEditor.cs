@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,6 +28,8 @@ public class PropertyManagerViewEditor : AbstractWindowView
 	[SerializeField] private TextMeshProUGUI _mediasCountText;
 	[SerializeField] private Button _playAnimationButton;
 	[SerializeField] private Button _stopAnimationButton;
+	[SerializeField] private Button _pauseAnimationButton;
+	[SerializeField] private AlphaAnimationTabViewEditor _alphaTab;
 	#endregion
 
 	private Panel _currentPanel = Panel.Description;
@@ -35,6 +38,12 @@ public class PropertyManagerViewEditor : AbstractWindowView
 	/// </summary>
 	private int _currentIndex = -1;
 	private bool _isPlayingAnimation = false;
+	private bool _isPausedAnimation = false;
+	private AbstractAnimationTabViewEditor.AnimationGroup _animationGroup = new AbstractAnimationTabViewEditor.AnimationGroup();
+	/// <summary>
+	/// Where the parts of the animation selection were before their last move.
+	/// </summary>
+	private Dictionary<Transform, Vector3> _partsPositions = new Dictionary<Transform, Vector3>();
 
 	public Panel CurrentPanel { get { return _currentPanel; } }
 
@@ -43,6 +52,7 @@ public class PropertyManagerViewEditor : AbstractWindowView
 	{
 		_playAnimationButton.onClick.AddListener(OnClickPlayAnimation);
 		_stopAnimationButton.onClick.AddListener(OnClickStopAnimation);
+		_pauseAnimationButton.onClick.AddListener(OnClickPauseAnimation);
 	}
 
 	protected override void Start()
@@ -99,6 +109,7 @@ public class PropertyManagerViewEditor : AbstractWindowView
 	public void OnClickPlayAnimation()
 	{
 		_isPlayingAnimation = true;
+		_isPausedAnimation = false;
 		UpdatePlayButtons();
 		ControlerEditor.Instance.PlayAnimationCurrentPoi();
 	}
@@ -110,11 +121,28 @@ public class PropertyManagerViewEditor : AbstractWindowView
 	}
 
 	/// <summary>
+	/// Pauses the playing step animation, or lets it go on.
+	/// </summary>
+	public void OnClickPauseAnimation()
+	{
+		_isPausedAnimation = !_isPausedAnimation;
+		if (_isPausedAnimation)
+		{
+			ModelEditor.Instance.PauseAnimation();
+		}
+		else
+		{
+			ModelEditor.Instance.UnPauseAnimation();
+		}
+	}
+
+	/// <summary>
 	/// The step animation ended or was stopped: the play button comes back.
 	/// </summary>
 	public void PlayEndAnimation()
 	{
 		_isPlayingAnimation = false;
+		_isPausedAnimation = false;
 		UpdatePlayButtons();
 	}
 	#endregion
@@ -127,13 +155,73 @@ public class PropertyManagerViewEditor : AbstractWindowView
 		_animationPanel.SetActive(_currentPanel == Panel.Animation);
 		_appearancePanel.SetActive(_currentPanel == Panel.Appearance);
 		_environmentPanel.SetActive(_currentPanel == Panel.Environment);
+		_alphaTab.gameObject.SetActive(_currentPanel == Panel.Animation);
 		UpdatePlayButtons();
+		if (_currentPanel == Panel.Animation)
+		{
+			InitAnimationPanel();
+		}
+		else
+		{
+			AbstractView.AbstractInstance.DisableGizmo();
+		}
 	}
 
 	private void UpdatePlayButtons()
 	{
 		_playAnimationButton.gameObject.SetActive(!_isPlayingAnimation);
 		_stopAnimationButton.gameObject.SetActive(_isPlayingAnimation);
+		_pauseAnimationButton.gameObject.SetActive(_isPlayingAnimation);
+	}
+
+	/// <summary>
+	/// The animation panel acts on the parts of the animation selection: the alpha tab sets their
+	/// transparency and the transform gizmo moves them, and both become animations of the step.
+	/// </summary>
+	private void InitAnimationPanel()
+	{
+		List<Object3DElement> parts = ControlerEditor.Instance.AnimationSelectedObjects.m_selection;
+		_animationGroup.m_color = parts.Count > 0 ? ((Object3DElementEditor)parts[0]).GetHighlightColor() : Color.white;
+		_alphaTab.SetCurrentGroup(_animationGroup, OnAnimationGroupChanged);
+		_partsPositions.Clear();
+		parts.ForEach(part => _partsPositions[part.GetGameObject().transform] = part.GetGameObject().transform.localPosition);
+		ViewEditor.Instance.EnableGizmoOnParts(parts.ConvertAll(part => part.GetGameObject()), OnPartsMoved);
+	}
+
+	private void OnAnimationGroupChanged(string value)
+	{
+		foreach (Object3DElementEditor part in ControlerEditor.Instance.AnimationSelectedObjects.m_selection)
+		{
+			part.SetMaterialedColor(_animationGroup.m_color, true);
+			ModelEditor.Instance.UpdateModelSceneData(part, Object3DElement.ObjectParam.material);
+		}
+	}
+
+	/// <summary>
+	/// Each moved part gets (or extends) a move animation in the step, from where it was to where it is.
+	/// </summary>
+	private void OnPartsMoved()
+	{
+		List<ModelScene3DAnimation> animations = new List<ModelScene3DAnimation>(GetCurrentStep().m_scene3DModel.m_animations);
+		foreach (Transform part in ViewEditor.Instance.GetTransformGizmoCurrentTragets())
+		{
+			string name = ModelScene3D.GetRecursiveNamePath(part.gameObject);
+			ModelScene3DTranslateAnimation move = (ModelScene3DTranslateAnimation)animations.Find(a => a is ModelScene3DTranslateAnimation && a.m_hashNameObject == Animator.StringToHash(name));
+			Vector3 from = _partsPositions[part];
+			if (move == null)
+			{
+				move = new ModelScene3DTranslateAnimation();
+				move.SetHashIdAndSceneObjectFullName(name);
+				Vector3 to = part.localPosition;
+				part.localPosition = from;
+				move.InitAnim(part.gameObject, ModelScene3DAnimation.AnimationModeToPlay.normal);
+				part.localPosition = to;
+				animations.Add(move);
+			}
+			move.m_translation += part.localPosition - from;
+			_partsPositions[part] = part.localPosition;
+		}
+		ControlerEditor.Instance.UpdateAnimations(animations);
 	}
 
 	private ModelScenePOI GetCurrentStep()

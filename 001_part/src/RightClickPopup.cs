@@ -12,6 +12,8 @@ public class RightClickPopup : MonoBehaviour, IPointerEnterHandler, IPointerExit
 	private GameObject _popupWindow;
 	[SerializeField]
 	private Toggle _pinToggle;
+	[SerializeField]
+	private UIColorPanel _colorPanel;
 
 	private bool _isInPopup = false;
 	private bool _isPinned = false;
@@ -22,6 +24,7 @@ public class RightClickPopup : MonoBehaviour, IPointerEnterHandler, IPointerExit
 		_pinToggle.SetIsOnWithoutNotify(false);
 		_pinToggle.onValueChanged.AddListener(OnClickPinPopup);
 		_popupWindow.SetActive(false);
+		_colorPanel.gameObject.SetActive(false);
 	}
 
 	/// <summary>
@@ -38,6 +41,7 @@ public class RightClickPopup : MonoBehaviour, IPointerEnterHandler, IPointerExit
 		else
 		{
 			_popupWindow.SetActive(false);
+			_colorPanel.gameObject.SetActive(false);
 			_isInPopup = false;
 			_isPinned = false;
 			_pinToggle.SetIsOnWithoutNotify(false);
@@ -64,6 +68,15 @@ public class RightClickPopup : MonoBehaviour, IPointerEnterHandler, IPointerExit
 		float y = Mathf.Clamp(_openPosition.y, Mathf.Min(height, Screen.height), Screen.height);
 		// The position is the top-left corner of the menu.
 		rectTransform.position = new Vector3(x + width * rectTransform.pivot.x, y - height * (1f - rectTransform.pivot.y), 0f);
+	}
+
+	/// <summary>
+	/// The colour panel of the selection (with the materials in the model viewer).
+	/// </summary>
+	public void OnClickColorButton()
+	{
+		_colorPanel.gameObject.SetActive(true);
+		_colorPanel.SetPanel((Object3DElementEditor)AbstractControler.AbstractInstance.SelectedObjects);
 	}
 
 	public bool IsPopupVisible()

@@ -407,6 +407,10 @@ public class UIColorPanel : MonoBehaviour
         }
 
         ((Object3DElementEditor)AbstractControler.AbstractInstance.SelectedObjects).SetIsMaterialed(true);
+        if (AbstractControler.IsEditorMode)
+        {
+            ControlerEditor.Instance.ChangeSelection(Object3DElement.ObjectParam.material);
+        }
         SetActualMaterialUI(mem);
         InitInputTilingScale();
         if (AbstractControler.IsExternalViewerMode == true)
@@ -447,6 +451,11 @@ public class UIColorPanel : MonoBehaviour
 
                 ((Object3DElementEditor)AbstractControler.AbstractInstance.SelectedObjects).SetIsMaterialed(true);
                 ((Object3DElementEditor)AbstractControler.AbstractInstance.SelectedObjects).SetMaterialedMaterial(new ModelEditorMaterial(c), false);
+                // The editors write the colour into the step, or the default state in the model viewer.
+                if (AbstractControler.IsEditorMode)
+                {
+                    ControlerEditor.Instance.ChangeSelection(Object3DElement.ObjectParam.material);
+                }
                 if (AbstractControler.IsModelViewerMode == true)
                 {
                     ViewEditor.Instance.SendNotification("INTERNALM3PSYSAZA_NOTIFHighlight");

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -207,6 +208,19 @@ public class ViewEditor : AbstractView
 	public void SetInsideAnnotation(bool isInside)
 	{
 		_isInsideAnnotation = isInside;
+	}
+
+	/// <summary>
+	/// The parts get the transform gizmo; onMoveDone is called when a move of them ends.
+	/// </summary>
+	public void EnableGizmoOnParts(List<GameObject> parts, Callback onMoveDone)
+	{
+		EnableGizmo();
+		foreach (GameObject part in parts)
+		{
+			AddTargetToGizmo(part);
+		}
+		SubscribeCallbackMoveDone(onMoveDone);
 	}
 	#endregion
 

@@ -48,6 +48,17 @@ namespace RuntimeGizmos
 			return new List<Transform>(_targets);
 		}
 
+		// The user's drag of a handle, which headless is the driver's `call TransformGizmo.DragHandle x y z`:
+		// the targets move by that offset, then the move ends.
+		public void DragHandle(float x, float y, float z)
+		{
+			if (!enabled) return;
+			foreach (Transform t in GetListOfCurrentTargets())
+				t.position += new Vector3(x, y, z);
+			ClampTargets();
+			_onEndMovingSelectionCallback?.Invoke();
+		}
+
 		void ClampTargets()
 		{
 			if (_clampBounds == null) return;
