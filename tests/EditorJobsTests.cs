@@ -19,6 +19,8 @@ public class EditorJobsTests
 		GlobalModelManager.Instance.SetPlayerId("101");
 		ControlerGlobal.Instance.OpenStepEditorSceneForCurrentPlayerAndSequence("201");
 		Assert.True(run.WaitUntil(() => ModelScene3D.SceneObjects != null && !AbstractView.AbstractInstance.IsLoadingScreen));
+		// the camera frames the model
+		run.Wait(1f);
 	}
 
 	// the sequence as the back end holds it
@@ -223,6 +225,86 @@ public class EditorJobsTests
 			run.Wait(0.5f);
 			run.Drive("call PropertyManagerViewEditor.OnClickStopAnimation");
 			Assert.Equal(start, shaft.position);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void AStepsMediasAreUploadedAndRemovedAndItsAnnotationsAddedAndRemoved()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			OpenStepsEditor(local, run);
+			const string panel = "Canvas/_PropertyManagerPrefab(Clone)/";
+			string photo = System.IO.Path.Combine(run.DataFolder, "photo.png");
+			System.IO.File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
+			run.Drive("call ViewEditor.OpenPropertyManagerPanel Media");
+			run.Drive("call ModelEditor.AddMediaFromPathToCurrentPOI " + photo);
+			Assert.True(run.WaitUntil(() => ServerSequence(run)["steps"][0]["medias"].Count() == 1));
+			Assert.Equal("photo.png", (string)ServerSequence(run)["steps"][0]["medias"][0]["name"]);
+			Assert.Equal("1", Text(panel + "_mediasCountText"));
+			Assert.NotNull(GameObject.Find(panel + "_mediaPanel/Mediaphoto"));
+			run.Drive("call PropertyManagerViewEditor.OnClickRemoveMedia 0");
+			Assert.Equal("0", Text(panel + "_mediasCountText"));
+			Assert.Null(GameObject.Find(panel + "_mediaPanel/Mediaphoto"));
+
+			run.Drive("call PropertyManagerViewEditor.OnClickAddAnnotation");
+			Assert.True(run.WaitUntil(() => Text(panel + "_annotationsCountText") == "1"));
+			run.Drive("call ControlerEditor.SaveCurrentPOI");
+			run.Wait(0.5f);
+			JToken step = ServerSequence(run)["steps"][0];
+			Assert.Empty(step["medias"]);
+			string annotation = (string)step["annotations"].Single()["id"];
+			run.Drive("call PropertyManagerViewEditor.OnClickRemoveAnnotation " + annotation);
+			Assert.Equal("0", Text(panel + "_annotationsCountText"));
+			run.Wait(0.5f);
+			Assert.Empty(ServerSequence(run)["steps"][0]["annotations"]);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	// logs in with the editor right granted and opens the model viewer on the seed player "Pump"
+	static void OpenModelViewer(LocalServer local, SceneRunner run)
+	{
+		local.Server.Grant("canUseEditorFatClient");
+		run.Start(SceneList.Global);
+		run.LogIn("demo", "demo1234");
+		ControlerGlobal.Instance.OpenModelViewerSceneForPlayer("102");
+		Assert.True(run.WaitUntil(() => ModelScene3D.SceneObjects != null && !AbstractView.AbstractInstance.IsLoadingScreen));
+		run.Wait(1f);
+	}
+
+	[Fact]
+	public void TheModelViewersDefaultStateIsSavedAndFoundAgainAtTheNextLoad()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			OpenModelViewer(local, run);
+			run.Drive("call ControlerEditor.SetMeasureUnit cm");
+			run.Drive("mouse " + ScreenPoint("Assembly/Shaft") + " right");
+			run.Drive("call RightClickPopup.OnClickColorButton");
+			run.Drive("call UIColorPanel.OnClickColorPresetButton 0 1 0 1");
+			run.Drive("call ViewEditor.OpenPropertyManagerPanel Environment");
+			run.Drive("call UIEnvironmentPanel.OnClickEnv2DPresetButton Sky3");
+			run.Drive("call UILightPanel.OnIntensityChanged 0.5");
+			run.Drive("call ViewEditor.OpenPropertyManagerPanel Appearance");
+			run.Type("Canvas/_PropertyManagerPrefab(Clone)/_appearancePanel/_positionYInputField", "0.2");
+			run.Drive("call ModelEditor.SendDefaultStateToBackEnd");
+			run.Wait(0.5f);
+			string state = null;
+			ResourcesManager.backendCommunicator.GetDefaultState("102", answer => state = answer);
+			Assert.True(run.WaitUntil(() => state != null));
+			Assert.Matches("<Unit>cm</Unit>.*<Glb>.*<Position><x>0</x><y>0.2</y>.*<Intensity>0.5</Intensity>.*<ObjectName>Assembly/Shaft</ObjectName>.*<g>1</g>.*<Skybox>Sky3</Skybox>", state);
+
+			run.Restart();
+			OpenModelViewer(local, run);
+			Assert.Equal(MeasureUnit.cm, AbstractControler.AbstractInstance.GetCurrentUnitMeasure());
+			Assert.Equal(Color.green, ModelScene3D.FindSceneObject("Assembly/Shaft").GetComponent<Renderer>().material.color);
+			Assert.Equal("Sky3", Camera.main.GetComponent<Skybox>().material.name);
+			Assert.Equal(0.5f, Object.FindObjectOfType<Light>().intensity);
+			Assert.Equal(0.2f, ModelScene3D.FindSceneObject("Assembly").transform.localPosition.y, 4);
 			Assert.Empty(run.Exceptions);
 		}
 	}

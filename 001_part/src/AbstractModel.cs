@@ -438,7 +438,7 @@ public abstract class AbstractModel : MonoBehaviour
 
     private void RewindAllMaterialAnim()
     {
-        m_scene.CurrentPOI.m_scene3DModel.RewindAllMaterialAnim();
+        m_scene.GetCurrentPOIModel().m_scene3DModel.RewindAllMaterialAnim();
     }
 
     private void ApplyllMaterialAnim()

@@ -521,7 +521,7 @@ public class ModelScene
         {
             if (AbstractControler.IsEditorMode)
             {
-                GlobalModelManager.Instance.CurrentSequence.GetBackEndStepWithId(CurrentPOI.m_id).RevertSpecialCaseChangeFromBackup(CurrentPOI.m_scene3DModel._annotations);
+                GlobalModelManager.Instance.CurrentSequence.GetBackEndStepWithId(CurrentPOI.m_id)?.RevertSpecialCaseChangeFromBackup(CurrentPOI.m_scene3DModel._annotations);
             }
             // The backed-up object itself is put back into the list, not a copy of it. Restoring a
             // second time without a new backup would share one instance.

@@ -694,6 +694,8 @@ public class ModelScene3D
 		PlayAnims(fwd, playAnim, true, isGoToMode, time);
 
 		Messenger.Broadcast("_LOADING_FINISHED_");
+		// the model is in place: the editors set the camera of the current step on it
+		Messenger.Broadcast("_LOADING_ASYNC_SEQUENTIAL_FINISHED_");
 		if (!AbstractControler.IsEditorMode)
 		{
 			Messenger.Broadcast("_MODEL_LOADED_");

@@ -106,6 +106,12 @@ public class ModelSceneBackground
 
 	private void ApplySkybox(ref Camera cam)
 	{
+		// The skybox is the void skybox material holding the cube map of that name.
+		this.SetCubeMapToRenderSettingSkyBox(Resources.Load<Cubemap>("Skyboxes/" + this.m_skybox));
+		if (RenderSettings.skybox != null)
+		{
+			RenderSettings.skybox.name = this.m_skybox;
+		}
 	}
 
 	private void SetCubeMapToRenderSettingSkyBox(Cubemap cm)
@@ -143,6 +149,8 @@ public class ModelSceneBackground
 
 	private void ApplyRenderSetting()
 	{
+		RenderSettings.ambientMode = AmbientMode.Skybox;
+		DynamicGI.UpdateEnvironment();
 	}
 
 	private void UpdateSizeSkybox()

@@ -26,6 +26,8 @@ public class PropertyManagerViewEditor : AbstractWindowView
 	[SerializeField] private GameObject _environmentPanel;
 	[SerializeField] private TextMeshProUGUI _stepTitleText;
 	[SerializeField] private TextMeshProUGUI _mediasCountText;
+	[SerializeField] private GameObject _mediaPrefab;
+	[SerializeField] private TextMeshProUGUI _annotationsCountText;
 	[SerializeField] private Button _playAnimationButton;
 	[SerializeField] private Button _stopAnimationButton;
 	[SerializeField] private Button _pauseAnimationButton;
@@ -39,6 +41,7 @@ public class PropertyManagerViewEditor : AbstractWindowView
 	private int _currentIndex = -1;
 	private bool _isPlayingAnimation = false;
 	private bool _isPausedAnimation = false;
+	private List<MediaViewElement> _mediaRows = new List<MediaViewElement>();
 	private AbstractAnimationTabViewEditor.AnimationGroup _animationGroup = new AbstractAnimationTabViewEditor.AnimationGroup();
 	/// <summary>
 	/// Where the parts of the animation selection were before their last move.
@@ -82,6 +85,7 @@ public class PropertyManagerViewEditor : AbstractWindowView
 	{
 		ModelScenePOI step = GetCurrentStep();
 		_stepTitleText.SetText(step != null && step.m_id != null ? step.m_id : string.Empty);
+		_annotationsCountText.SetText(step != null ? step.m_scene3DModel._annotations.Count.ToString() : string.Empty);
 
 		if (force)
 		{
@@ -94,11 +98,49 @@ public class PropertyManagerViewEditor : AbstractWindowView
 		}
 	}
 
+	/// <summary>
+	/// The medias of the step: their count and a row for each.
+	/// </summary>
 	public void UpdateMediaPanel()
 	{
 		ModelScenePOI step = GetCurrentStep();
 		int count = step != null && step._medias != null ? step._medias.Count : 0;
 		_mediasCountText.SetText(count.ToString());
+		_mediaRows.ForEach(row => Destroy(row.gameObject));
+		_mediaRows.Clear();
+		for (int i = 0; i < count; i++)
+		{
+			MediaViewElement row = Instantiate(_mediaPrefab, _mediaPanel.transform).GetComponent<MediaViewElement>();
+			row.Init(step._medias[i]);
+			_mediaRows.Add(row);
+		}
+	}
+
+	/// <summary>
+	/// The remove button of a media row.
+	/// </summary>
+	public void OnClickRemoveMedia(int index)
+	{
+		ModelEditor.Instance.RemoveMediaInCurrentPoi(GetCurrentStep()._medias[index].m_mediaId);
+	}
+
+	/// <summary>
+	/// A new annotation of the step, created on the back end.
+	/// </summary>
+	public void OnClickAddAnnotation()
+	{
+		GlobalModelManager.Instance.CreateEmptyAnnotationForCurrentPlayer(GetCurrentStep().m_id, annotation =>
+		{
+			ModelEditor.Instance.AddNewAnnotationToCurrentPOI(annotation);
+			UpdateCurrentPanel(false);
+		});
+	}
+
+	public void OnClickRemoveAnnotation(string annotationId)
+	{
+		GlobalModelManager.Instance.DeleteAnnotation(GetCurrentStep().m_id, annotationId);
+		ModelEditor.Instance.RemoveAnnotationFromCurrentPOI(annotationId);
+		UpdateCurrentPanel(false);
 	}
 
 	public void ResetCurrentIndex()
@@ -164,6 +206,17 @@ public class PropertyManagerViewEditor : AbstractWindowView
 		else
 		{
 			AbstractView.AbstractInstance.DisableGizmo();
+		}
+		// the appearance panel sets the assembly transform, the environment panel the skybox and
+		// the light of the default state
+		if (_currentPanel == Panel.Appearance)
+		{
+			_appearancePanel.GetComponent<UITransformPanel>().InitPanel();
+		}
+		else if (_currentPanel == Panel.Environment)
+		{
+			_environmentPanel.GetComponent<UIEnvironmentPanel>().SetPanel(ControlerEditor.Instance.GetModelCamera());
+			_environmentPanel.GetComponent<UILightPanel>().SetPanel(ControlerEditor.Instance.GetDefaultStateModelLight());
 		}
 	}
 

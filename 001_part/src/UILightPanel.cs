@@ -35,6 +35,26 @@ public class UILightPanel : MonoBehaviour
 		}
 
 		_light.ApplyDefaultConfig();
+		OnLightChanged();
+	}
+
+	/// <summary>
+	/// The intensity slider of the light.
+	/// </summary>
+	public void OnIntensityChanged(float intensity)
+	{
+		if (_light == null)
+		{
+			return;
+		}
+
+		_light.m_intensity = intensity;
+		OnLightChanged();
+	}
+
+	private void OnLightChanged()
+	{
+		_light.ApplyConfig();
 		AbstractControler.AbstractInstance.RefreshReflectionProb();
 		if (AbstractControler.IsExternalViewerMode)
 		{

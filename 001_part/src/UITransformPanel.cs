@@ -79,11 +79,15 @@ public class UITransformPanel : MonoBehaviour
 		assembly.localEulerAngles = orientation;
 		assembly.localScale = scale;
 
-		ModelScenePOI page = ModelExternalViewer.Instance != null && ModelExternalViewer.Instance.Scene != null ? ModelExternalViewer.Instance.Scene.CurrentPOI : null;
+		ModelScenePOI page = AbstractControler.IsExternalViewerMode && ModelExternalViewer.Instance != null && ModelExternalViewer.Instance.Scene != null ? ModelExternalViewer.Instance.Scene.CurrentPOI : null;
 		if (page != null)
 		{
 			page.m_scene3DModel.SetTransformAssembly(position, orientation, scale);
 			ViewExternalViewer.Instance.SetHasModificationCurrentPage(true);
+		}
+		else if (AbstractControler.IsModelViewerMode)
+		{
+			ModelEditor.Instance.SetTransformAssemblyInDefaultState(position, orientation, scale);
 		}
 	}
 

@@ -506,7 +506,8 @@ public partial class M3PServer
 			case "GET players/*/default-state":
 				return _defaultStates.TryGetValue(id, out string state) ? state : "";
 			case "PUT players/*/default-state":
-				_defaultStates[id] = text;
+				// the editor sends the XML fragment as a quoted string
+				_defaultStates[id] = text.Trim('"');
 				Touch(project);
 				return text;
 			case "GET players/*/sequences.xml":
