@@ -308,4 +308,49 @@ public class EditorJobsTests
 			Assert.Empty(run.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void AMediaFileThatCantBeReadEndsInTheUploadErrorAndTheStepKeepsNoMedia()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			OpenStepsEditor(local, run);
+			run.Drive("call ModelEditor.AddMediaFromPathToCurrentPOI " + System.IO.Path.Combine(run.DataFolder, "missing.png"));
+			Assert.True(run.WaitUntil(() => SceneRunner.Active<MessagePopupView>() != null));
+			Assert.Equal("Error", GameObject.Find("Canvas/_MessagePopupPrefab(Clone)/_titleText").GetComponent<TMP_Text>().text);
+			Assert.Empty(ModelEditor.Instance.Scene.CurrentPOI._medias);
+			Assert.Empty(ServerSequence(run)["steps"][0]["medias"]);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void AStepWhoseBackEndStepIsMissingIsRestoredFromItsBackup()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			// the second step holds the POI of another place, so the POI has no step on the back end
+			local.Server.Grant("canUseEditorFatClient");
+			run.Start(SceneList.Global);
+			run.LogIn("demo", "demo1234");
+			ModelBackEndSequence sequence = ModelBackEndSequence.Deserialize(ServerSequence(run).ToString());
+			sequence.steps[1].xml = "<POI><Id>7</Id></POI>";
+			bool saved = false;
+			ResourcesManager.backendCommunicator.UpdateSequence("101", "201", sequence, answer => saved = true);
+			Assert.True(run.WaitUntil(() => saved));
+			GlobalModelManager.Instance.SetPlayerId("101");
+			ControlerGlobal.Instance.OpenStepEditorSceneForCurrentPlayerAndSequence("201");
+			Assert.True(run.WaitUntil(() => ModelScene3D.SceneObjects != null && !AbstractView.AbstractInstance.IsLoadingScreen));
+
+			run.Drive("call ControlerEditor.LoadPOI 7");
+			run.Wait(0.5f);
+			run.Drive("call ControlerEditor.SaveCurrentCamPos");
+			run.Drive("call ControlerEditor.RestoreCurrentPoi");
+			Assert.Equal("7", ModelEditor.Instance.Scene.CurrentPOI.m_id);
+			Assert.Empty(ModelEditor.Instance.Scene.CurrentPOI.m_sceneCameraModel.m_cameraPositions);
+			Assert.Empty(run.Exceptions);
+		}
+	}
 }
