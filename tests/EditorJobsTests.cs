@@ -255,8 +255,8 @@ public class EditorJobsTests
 			run.Wait(0.5f);
 			JToken step = ServerSequence(run)["steps"][0];
 			Assert.Empty(step["medias"]);
-			string annotation = (string)step["annotations"].Single()["id"];
-			run.Drive("call PropertyManagerViewEditor.OnClickRemoveAnnotation " + annotation);
+			Assert.Single(step["annotations"]);
+			run.Drive("call PropertyManagerViewEditor.OnClickRemoveAnnotation 0");
 			Assert.Equal("0", Text(panel + "_annotationsCountText"));
 			run.Wait(0.5f);
 			Assert.Empty(ServerSequence(run)["steps"][0]["annotations"]);
@@ -302,7 +302,7 @@ public class EditorJobsTests
 			OpenModelViewer(local, run);
 			Assert.Equal(MeasureUnit.cm, AbstractControler.AbstractInstance.GetCurrentUnitMeasure());
 			Assert.Equal(Color.green, ModelScene3D.FindSceneObject("Assembly/Shaft").GetComponent<Renderer>().material.color);
-			Assert.Equal("Sky3", Camera.main.GetComponent<Skybox>().material.name);
+			Assert.Equal("Sky3", RenderSettings.skybox.GetTexture("_Tex").name);
 			Assert.Equal(0.5f, Object.FindObjectOfType<Light>().intensity);
 			Assert.Equal(0.2f, ModelScene3D.FindSceneObject("Assembly").transform.localPosition.y, 4);
 			Assert.Empty(run.Exceptions);

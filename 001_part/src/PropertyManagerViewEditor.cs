@@ -136,8 +136,12 @@ public class PropertyManagerViewEditor : AbstractWindowView
 		});
 	}
 
-	public void OnClickRemoveAnnotation(string annotationId)
+	/// <summary>
+	/// The remove button of an annotation of the step, deleted on the back end too.
+	/// </summary>
+	public void OnClickRemoveAnnotation(int index)
 	{
+		string annotationId = GetCurrentStep().m_scene3DModel._annotations[index].id.ToString();
 		GlobalModelManager.Instance.DeleteAnnotation(GetCurrentStep().m_id, annotationId);
 		ModelEditor.Instance.RemoveAnnotationFromCurrentPOI(annotationId);
 		UpdateCurrentPanel(false);
