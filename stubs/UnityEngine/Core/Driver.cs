@@ -272,13 +272,37 @@ namespace UnityEngine
 		static int Key(string rest)
 		{
 			List<string> t = AllTokens(rest);
-			string state = t.Count > 1 && (t[t.Count - 1] == "down" || t[t.Count - 1] == "up") ? t[t.Count - 1] : null;
-			string name = state == null ? Unquote(rest) : string.Join(" ", t.GetRange(0, t.Count - 1));
+			string name = Unquote(rest);
+			string state = null;
+			// a held key ends in down or up, unless that is the end of the key's name (page down)
+			if (t.Count > 1 && (t[t.Count - 1] == "down" || t[t.Count - 1] == "up") && !IsKeyName(name))
+			{
+				state = t[t.Count - 1];
+				name = string.Join(" ", t.GetRange(0, t.Count - 1));
+			}
+			Input.DriverKey(KeyOf(name), state);
+			return state == null ? 2 : 1;
+		}
+
+		static KeyCode KeyOf(string name)
+		{
 			KeyCode k;
 			if (!Enum.TryParse(name, true, out k) || int.TryParse(name, out _))
 				k = Input.KeyFromName(name);
-			Input.DriverKey(k, state);
-			return state == null ? 2 : 1;
+			return k;
+		}
+
+		static bool IsKeyName(string name)
+		{
+			try
+			{
+				KeyOf(name);
+				return true;
+			}
+			catch (ArgumentException)
+			{
+				return false;
+			}
 		}
 
 		// mouse <x> <y> [left|right|middle]
