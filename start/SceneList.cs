@@ -44,10 +44,10 @@ public static class SceneList
 	static void BuildExternalViewer()
 	{
 		AddControler<ControlerExternalViewer>(UserMode.ExternalViewer);
-		AddView<ViewExternalViewer>();
+		NestFooterUnitLabel(AddView<ViewExternalViewer>());
 		AddCanvas();
 		AddEventSystem();
-		AddMainCamera();
+		AddMainCamera().AddComponent<RuntimeGizmos.TransformGizmo>().enabled = false;
 	}
 
 	static void BuildStepsEditor()
@@ -66,6 +66,18 @@ public static class SceneList
 		AddCanvas();
 		AddEventSystem();
 		AddMainCamera();
+	}
+
+	// the footer prefab holds its measure unit label in a box that the footer shows and hides, not at its top
+	static void NestFooterUnitLabel(ViewExternalViewer view)
+	{
+		GameObject prefab = view.transform.Find("_FooterControlsExternalViewerPrefab").gameObject;
+		prefab.SetActive(false);
+		prefab.AddComponent<FooterControlsViewExternalViewer>();
+		Transform label = prefab.transform.Find("_mesureUnitText");
+		GameObject box = new GameObject("_mesureUnit", typeof(RectTransform));
+		box.transform.SetParent(prefab.transform, false);
+		label.SetParent(box.transform, false);
 	}
 
 	// the controller object is named like its class; its serialized mode is set as the scene would hold it

@@ -839,6 +839,7 @@ public abstract class AbstractControler : MonoBehaviour
     public void SetMeasureUnit(MeasureUnit unit)
     {
         AbstractModel.SetDefaultStateMeasureUnit(unit);
+        Messenger.Broadcast("_UPDATE_MEASURE_UNIT_");
     }
 
 

@@ -116,6 +116,11 @@ public class ComponentSelectionExternalViewerModule : AbstractComponentSelection
 		if (_virtualSelectedObject == null)
 			CreateVirtualSelectedObject();
 		base.ChangeSelection(param);
+		if (param == Object3DElement.ObjectParam.material)
+		{
+			foreach (Object3DElement element in _selectionList)
+				ModelExternalViewer.Instance.UpdateModelSceneData((Object3DElementEditor)element, param);
+		}
 	}
 
 	#endregion

@@ -344,7 +344,7 @@ public class ControlerExternalViewer : AbstractControler
 		}
 
 		InitReflectionProb();
-		_viewExternalViewer.InitTreeView(_modelExternalViewer.GetObject3DList());
+		_viewExternalViewer.InstantiateAndUpdateUIWithObjects3D(_modelExternalViewer.GetObject3DList());
 
 		ShowHideEdge(My3DplayerManager.Instance.ShowEdge, true);
 		// With edges shown, the edge module hides the loading screen once they are drawn.
@@ -785,6 +785,7 @@ public class ControlerExternalViewer : AbstractControler
 		CurrentPage.m_scene3DModel.m_animations.Add(animation);
 		ReplayCurrentPage();
 		ViewExternalViewer.Instance.SetHasModificationCurrentPage(true);
+		UpdateSettingsPanelForType(animation.GetAnimationType());
 	}
 
 	/// <summary>
@@ -874,6 +875,35 @@ public class ControlerExternalViewer : AbstractControler
 		UpdateSettingsPanelForType(type);
 	}
 
+	/// <summary>
+	/// The parts moved with the gizmo keep their new place in the current page.
+	/// </summary>
+	public void SetTransformSettersForMovedParts()
+	{
+		if (CurrentPage == null)
+		{
+			return;
+		}
+
+		foreach (Transform target in _viewExternalViewer.GetTransformGizmoCurrentTragets())
+		{
+			string name = GetObject3DElementRecursiveNameForGameObject(target.gameObject);
+			TransformSetter setter = CurrentPage.m_scene3DModel.m_transformSetters.Find(s => s.IsForObject(name));
+			if (setter == null)
+			{
+				setter = new TransformSetter();
+				setter._fullName = name;
+				CurrentPage.m_scene3DModel.m_transformSetters.Add(setter);
+			}
+			setter._gameobject = target.gameObject;
+			setter._position = target.localPosition;
+			setter._rotation = target.localEulerAngles;
+			setter._scale = target.localScale;
+		}
+		ViewExternalViewer.Instance.SetHasModificationCurrentPage(true);
+		ViewExternalViewer.Instance.UpdateSettingsMenuPositionsPanel();
+	}
+
 	public void RemoveTransformSetterForIndexInCurrentPage(int index)
 	{
 		List<TransformSetter> setters = GetAllTransfromSettersInCurrentPage();
@@ -957,6 +987,14 @@ public class ControlerExternalViewer : AbstractControler
 		_modelExternalViewer.InitObject3DElementsParametersWithCurrentPOI();
 		_viewExternalViewer.ShowIsolationButton(false);
 		_viewExternalViewer.UpdateTreeView();
+	}
+
+	/// <summary>
+	/// A change made on the selected parts (e.g. their material) is written into the current page.
+	/// </summary>
+	public void ChangeSelection(Object3DElement.ObjectParam param)
+	{
+		_componentSelectionModule.ChangeSelection(param);
 	}
 
 	private void StopAllModules()

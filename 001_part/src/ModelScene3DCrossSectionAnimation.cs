@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// Cross-section (clip plane) moving from m_startPosition to m_finalPosition; the plane normal is
 /// m_forwardAxis. The plane is handed to the shaders as the CLIP_PLANE keyword and the global
-/// vectors _PlanePosition / _PlaneNormal (and _SectionColor when the section is coloured).
+/// vectors _SectionPoint / _SectionPlane (and _OverrideColor when the section is coloured).
 /// XML element &lt;CrossSection&gt;.
 /// </summary>
 [Serializable]
@@ -70,13 +70,23 @@ public class ModelScene3DCrossSectionAnimation : ModelScene3DAnimation
 		return Vector3.Lerp(m_startPosition, m_finalPosition, value);
 	}
 
+	/// <summary>
+	/// Once the slider is let go, the meshes are cut at the final plane at the end of the animation; with
+	/// the section only, the shader plane then goes back to the start, so that only the cut shows.
+	/// </summary>
 	protected override void ApplyValue(GameObject go, float value)
 	{
-		Vector3 position = GetPositionForValue(value);
+		bool isSliced = m_forceGenerateSliceAfterAnim && value >= 1f;
+		Vector3 position = isSliced && m_sectionOnly ? m_startPosition : GetPositionForValue(value);
 		Shader.EnableKeyword("CLIP_PLANE");
-		Shader.SetGlobalVector("_PlanePosition", new Vector4(position.x, position.y, position.z, 0f));
-		Shader.SetGlobalVector("_PlaneNormal", new Vector4(m_forwardAxis.x, m_forwardAxis.y, m_forwardAxis.z, 0f));
-		Shader.SetGlobalColor("_SectionColor", m_sectionColorEnable ? m_sectionColor : Color.black);
+		Shader.SetGlobalVector("_SectionPoint", position);
+		Shader.SetGlobalVector("_SectionPlane", m_forwardAxis);
+		Shader.SetGlobalFloat("_useOverrideColor", m_sectionColorEnable ? 1 : 0);
+		Shader.SetGlobalColor("_OverrideColor", m_sectionColor);
+		if (isSliced)
+		{
+			AbstractControler.AbstractInstance.SliceOnPlane(m_finalPosition, m_forwardAxis, true, m_sectionColorEnable ? m_sectionColor : (Color?)null);
+		}
 	}
 
 	public override void Kill()

@@ -166,15 +166,11 @@ public class Object3DElement
 	}
 
 	/// <summary>
-	/// The elements this one stands for (itself when it is not a virtual selection).
+	/// The elements a virtual selection stands for (none when nothing is selected).
 	/// </summary>
 	public List<Object3DElement> GetSelections()
 	{
-		if (m_selection != null && m_selection.Count > 0)
-		{
-			return m_selection;
-		}
-		return new List<Object3DElement>() { this };
+		return m_selection;
 	}
 
 	/// <summary>

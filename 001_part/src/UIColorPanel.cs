@@ -411,6 +411,7 @@ public class UIColorPanel : MonoBehaviour
         InitInputTilingScale();
         if (AbstractControler.IsExternalViewerMode == true)
         {
+            ControlerExternalViewer.Instance.ChangeSelection(Object3DElement.ObjectParam.material);
             ViewExternalViewer.Instance.SetHasModificationCurrentPage(true);
         }
        }
@@ -453,6 +454,7 @@ public class UIColorPanel : MonoBehaviour
                 }
                 else if (AbstractControler.IsExternalViewerMode)
                 {
+                    ControlerExternalViewer.Instance.ChangeSelection(Object3DElement.ObjectParam.material);
                     ViewExternalViewer.Instance.SetHasModificationCurrentPage(true);
                 }
 
@@ -660,6 +662,7 @@ public class UIColorPanel : MonoBehaviour
 
             if (AbstractControler.IsExternalViewerMode)
             {
+                ControlerExternalViewer.Instance.ChangeSelection(Object3DElement.ObjectParam.material);
                 ViewExternalViewer.Instance.SendNotification("INTERNALM3PSYSAZA_NOTIFColorDel");
             }
 

@@ -130,7 +130,20 @@ public class ViewExternalViewer : AbstractView
 
     public void InstantiateAndUpdateUIWithObjects3D(Object3DList Objects3D)
     {
-
+        if (_TreeView == null && !My3DplayerManager.Instance.HideTreeView)
+        {
+            InstantiateTreeView();
+        }
+        InitTreeView(Objects3D);
+        ShowHideHeader(true);
+        ShowHideFooterControls(true);
+        InstantiateSettingMenu();
+        InstantiateMinimalMenu();
+        // Hidden tools: no footer, no menus and no way to open them from the header.
+        ShowHideFooterControls(!My3DplayerManager.Instance.HideTools);
+        ShowHideSettingsMenuMinimal(!My3DplayerManager.Instance.HideTools);
+        _header.ShowHidePlusButtonSettingMenuMenu(!My3DplayerManager.Instance.HideTools);
+        UpdateAllSettingsPanels();
     }
 
     /// <summary>
@@ -572,12 +585,14 @@ public class ViewExternalViewer : AbstractView
 
     public void SwitchToTransformMode()
     {
-
+        EnableGizmoForCurrentSelectedComponents();
+        SubscribeCallbackMoveDone(ControlerExternalViewer.Instance.SetTransformSettersForMovedParts);
     }
 
     public void StopTransformMode()
     {
-
+        UnsubscribeCallbackMoveDone();
+        DisableGizmo();
     }
 
     public void SwitchGlobalLocalTransform(bool local)

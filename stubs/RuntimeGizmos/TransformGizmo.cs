@@ -1,5 +1,5 @@
 // Stand-in for the runtime transform gizmo (RuntimeGizmos.TransformGizmo, with the members the project added to it):
-// holds the target list and the transform space; nothing is drawn and no handle is dragged headless.
+// holds the target list and the transform space; nothing is drawn, a move handle is dragged by the driver's call.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -46,6 +46,17 @@ namespace RuntimeGizmos
 		{
 			_targets.RemoveAll(t => t == null);
 			return new List<Transform>(_targets);
+		}
+
+		// The user's drag of a move handle (driver: call TransformGizmo.Translate x y z): the targets move by that
+		// much, in the gizmo's space, then the end of the move is reported.
+		public void Translate(float x, float y, float z)
+		{
+			if (!enabled) return;
+			foreach (Transform t in GetListOfCurrentTargets())
+				t.position += space == TransformSpace.Local ? t.rotation * new Vector3(x, y, z) : new Vector3(x, y, z);
+			ClampTargets();
+			_onEndMovingSelectionCallback?.Invoke();
 		}
 
 		void ClampTargets()

@@ -10,8 +10,8 @@ namespace UnityEngine
 		readonly HashSet<TKey> m_up = new HashSet<TKey>();
 		readonly List<TKey> m_pendingPress = new List<TKey>();
 		readonly List<TKey> m_pendingRelease = new List<TKey>();
-		readonly List<TKey> m_releaseNextFrame = new List<TKey>();
-		readonly List<TKey> m_clickPending = new List<TKey>();
+		readonly Dictionary<TKey, int> m_releaseIn = new Dictionary<TKey, int>();
+		readonly Dictionary<TKey, int> m_clickPending = new Dictionary<TKey, int>();
 
 		public ButtonStates() { }
 
@@ -27,11 +27,11 @@ namespace UnityEngine
 
 		public void Release(TKey k) => m_pendingRelease.Add(k);
 
-		// down during the next frame, up during the one after
-		public void Click(TKey k)
+		// down during the next frame, held that many frames, then up
+		public void Click(TKey k, int frames = 1)
 		{
 			m_pendingPress.Add(k);
-			m_clickPending.Add(k);
+			m_clickPending[k] = frames;
 		}
 
 		public bool Get(TKey k) => m_held.Contains(k);
@@ -45,17 +45,21 @@ namespace UnityEngine
 		{
 			m_down.Clear();
 			m_up.Clear();
-			foreach (TKey k in m_releaseNextFrame)
-				if (m_held.Remove(k))
-					m_up.Add(k);
-			m_releaseNextFrame.Clear();
+			foreach (TKey k in new List<TKey>(m_releaseIn.Keys))
+				if (--m_releaseIn[k] <= 0)
+				{
+					m_releaseIn.Remove(k);
+					if (m_held.Remove(k))
+						m_up.Add(k);
+				}
 			foreach (TKey k in m_pendingPress)
 				if (m_held.Add(k))
 					m_down.Add(k);
 			foreach (TKey k in m_pendingRelease)
 				if (m_held.Remove(k))
 					m_up.Add(k);
-			m_releaseNextFrame.AddRange(m_clickPending);
+			foreach (KeyValuePair<TKey, int> click in m_clickPending)
+				m_releaseIn[click.Key] = click.Value;
 			m_pendingPress.Clear();
 			m_pendingRelease.Clear();
 			m_clickPending.Clear();
@@ -68,7 +72,7 @@ namespace UnityEngine
 			m_up.Clear();
 			m_pendingPress.Clear();
 			m_pendingRelease.Clear();
-			m_releaseNextFrame.Clear();
+			m_releaseIn.Clear();
 			m_clickPending.Clear();
 		}
 	}

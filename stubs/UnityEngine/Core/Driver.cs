@@ -290,7 +290,7 @@ namespace UnityEngine
 				}
 			}
 			Input.DriverMouse(ParseFloat(t[0]), ParseFloat(t[1]), button);
-			return 2;
+			return Input.ClickFrames + 1;
 		}
 
 		// send <GameObject> <Method> [arg]

@@ -104,11 +104,14 @@ namespace UnityEngine
 		internal static void DriverKey(KeyCode k) => s_keys.Click(k);
 
 		// the driver's `mouse`
+		// a click holds the button a tenth of a second, as a hand does
+		internal const int ClickFrames = 6;
+
 		internal static void DriverMouse(float x, float y, int button)
 		{
 			s_mousePosition = new Vector3(x, y, 0f);
 			if (button >= 0)
-				s_keys.Click(MouseKey(button));
+				s_keys.Click(MouseKey(button), ClickFrames);
 		}
 
 		internal static void BeginFrame()

@@ -89,6 +89,15 @@ namespace UnityEngine.UI
 				m_OnValueChanged.Invoke(newValue);
 		}
 
+		// the driver's `type <path> <value>`: the user moved the slider to that value
+		internal override bool DriverType(string text)
+		{
+			if (!float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out float typed))
+				return false;
+			value = typed;
+			return true;
+		}
+
 		internal override string DriverShow() => DriverState(value.ToString("0.###", CultureInfo.InvariantCulture));
 	}
 }
