@@ -44,7 +44,9 @@ public static class SceneList
 	static void BuildExternalViewer()
 	{
 		AddControler<ControlerExternalViewer>(UserMode.ExternalViewer);
-		NestFooterUnitLabel(AddView<ViewExternalViewer>());
+		ViewExternalViewer view = AddView<ViewExternalViewer>();
+		NestFooterUnitLabel(view);
+		SetSettingsMenuThumbnailPanel(view);
 		AddCanvas();
 		AddEventSystem();
 		AddMainCamera().AddComponent<RuntimeGizmos.TransformGizmo>().enabled = false;
@@ -71,13 +73,33 @@ public static class SceneList
 	// the footer prefab holds its measure unit label in a box that the footer shows and hides, not at its top
 	static void NestFooterUnitLabel(ViewExternalViewer view)
 	{
-		GameObject prefab = view.transform.Find("_FooterControlsExternalViewerPrefab").gameObject;
-		prefab.SetActive(false);
-		prefab.AddComponent<FooterControlsViewExternalViewer>();
-		Transform label = prefab.transform.Find("_mesureUnitText");
+		Transform prefab = Prefab<FooterControlsViewExternalViewer>(view, "_FooterControlsExternalViewerPrefab").transform;
 		GameObject box = new GameObject("_mesureUnit", typeof(RectTransform));
-		box.transform.SetParent(prefab.transform, false);
-		label.SetParent(box.transform, false);
+		box.transform.SetParent(prefab, false);
+		prefab.Find("_mesureUnitText").SetParent(box.transform, false);
+	}
+
+	// the settings menu prefab holds the thumbnail panel of the ExternalViewer
+	static void SetSettingsMenuThumbnailPanel(ViewExternalViewer view)
+	{
+		SettingsMenuExternalView menu = Prefab<SettingsMenuExternalView>(view, "_SettingsMenuPrefab");
+		FieldInfo field = typeof(SettingsMenuExternalView).GetField("_printScreenPanel", BindingFlags.NonPublic | BindingFlags.Instance);
+		Object.DestroyImmediate(((Component)field.GetValue(menu)).gameObject);
+		GameObject panel = new GameObject("_printScreenPanel", typeof(RectTransform));
+		panel.transform.SetParent(menu.transform, false);
+		field.SetValue(menu, panel.AddComponent<UIPrintScreenExternalViewerPanel>());
+	}
+
+	// a prefab of the view written here in part: an inactive object with its component, in place of the blank one
+	static T Prefab<T>(AbstractView view, string name) where T : Component
+	{
+		FieldInfo field = view.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+		Object.DestroyImmediate((GameObject)field.GetValue(view));
+		GameObject prefab = new GameObject(name, typeof(RectTransform));
+		prefab.transform.SetParent(view.transform, false);
+		prefab.SetActive(false);
+		field.SetValue(view, prefab);
+		return prefab.AddComponent<T>();
 	}
 
 	// the controller object is named like its class; its serialized mode is set as the scene would hold it

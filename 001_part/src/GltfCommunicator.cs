@@ -903,6 +903,7 @@ public class GltfCommunicator : MonoBehaviour
 
 	public void GetThumbnail(string documentID = "", string fileName = "", Callback<Texture2D> callbackEnd = null)
 	{
+		_callbackError = null;
 		if (documentID == "")
 		{
 			documentID = _currentDocumentId;
@@ -917,6 +918,7 @@ public class GltfCommunicator : MonoBehaviour
 
 	public void SendThumbnail(string fileName, byte[] rawImage, string documentID = "", Callback<string> callbackEnd = null)
 	{
+		_callbackError = null;
 		if (documentID == "")
 		{
 			documentID = _currentDocumentId;
@@ -981,6 +983,8 @@ public class GltfCommunicator : MonoBehaviour
 	#region WelvoZo private Request
 	private IEnumerator PostRequestRawData(string uri, byte[] postData, Dictionary<string, string> headers = null, Callback<string> cbf = null, Callback<float> callbackRequestProgress = null, bool checkToken = true)
 	{
+		// each request answers its own caller's error, whatever later requests set
+		Callback callbackError = _callbackError;
 		if (checkToken)
 		{
 			yield return CheckToken();
@@ -1009,7 +1013,7 @@ public class GltfCommunicator : MonoBehaviour
 		if (request.result == UnityWebRequest.Result.ConnectionError || request.result == UnityWebRequest.Result.ProtocolError)
 		{
 			Debug.LogWarning("Error with the post request " + HideToken(uri) + " " + request.error);
-			_callbackError?.Invoke();
+			callbackError?.Invoke();
 		}
 		else
 		{
@@ -1026,6 +1030,8 @@ public class GltfCommunicator : MonoBehaviour
 
 	private IEnumerator GetRequest(string uri, Callback<string> cbf = null)
 	{
+		// each request answers its own caller's error, whatever later requests set
+		Callback callbackError = _callbackError;
 		yield return CheckToken();
 		uri = WithToken(uri);
 
@@ -1038,7 +1044,7 @@ public class GltfCommunicator : MonoBehaviour
 		if (www.result == UnityWebRequest.Result.ConnectionError || www.result == UnityWebRequest.Result.ProtocolError)
 		{
 			Debug.LogWarning("Error with the get request " + HideToken(uri) + " " + www.error);
-			_callbackError?.Invoke();
+			callbackError?.Invoke();
 		}
 		else
 		{
@@ -1055,6 +1061,8 @@ public class GltfCommunicator : MonoBehaviour
 
 	private IEnumerator GetRequestTexture2D(string uri, Callback<Texture2D> cbf = null)
 	{
+		// each request answers its own caller's error, whatever later requests set
+		Callback callbackError = _callbackError;
 		yield return CheckToken();
 		uri = WithToken(uri);
 
@@ -1067,7 +1075,7 @@ public class GltfCommunicator : MonoBehaviour
 		if (www.result == UnityWebRequest.Result.ConnectionError || www.result == UnityWebRequest.Result.ProtocolError)
 		{
 			Debug.LogWarning("Error with the get request " + HideToken(uri) + " " + www.error);
-			_callbackError?.Invoke();
+			callbackError?.Invoke();
 		}
 		else
 		{

@@ -1,4 +1,5 @@
-using System;
+using System.Collections;
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -43,7 +44,16 @@ public class UIPrintScreenPanel : MonoBehaviour
 	/// </summary>
 	protected void ShowOpenFileDialogCoroutine()
 	{
-		throw new NotImplementedException();
+		StartCoroutine(OpenFileDialog());
+	}
+
+	private IEnumerator OpenFileDialog()
+	{
+		yield return FileBrowser.WaitForLoadDialog(PlayerPrefs.GetString("FileBrowserPath", ""));
+		if (FileBrowser.Success)
+		{
+			SetImagePath(FileBrowser.Result[0]);
+		}
 	}
 
 	/// <summary>
@@ -51,7 +61,17 @@ public class UIPrintScreenPanel : MonoBehaviour
 	/// </summary>
 	protected void ShowSaveFileDialogCoroutine()
 	{
-		throw new NotImplementedException();
+		StartCoroutine(SaveFileDialog());
+	}
+
+	private IEnumerator SaveFileDialog()
+	{
+		yield return FileBrowser.WaitForSaveDialog(PlayerPrefs.GetString("FileBrowserPath", ""), "thumbnail.png");
+		Texture2D picture = _imagePicture.texture as Texture2D;
+		if (FileBrowser.Success && picture != null)
+		{
+			File.WriteAllBytes(FileBrowser.Result[0], picture.EncodeToPNG());
+		}
 	}
 
 	protected virtual void TakeScreenShoot()

@@ -27,6 +27,7 @@ namespace UnityEngine
 					case "key": return Key(rest);
 					case "mouse": return Mouse(rest);
 					case "send": return Send(rest);
+					case "file": FileBrowser.DriverAnswer(Unquote(rest)); return 1;
 					case "vr": return Vr(rest);
 					case "vraxis": return VrAxis(rest);
 					case "wait": return Wait(rest);
