@@ -70,10 +70,12 @@ public static class SceneList
 		AddMainCamera();
 	}
 
-	// the footer prefab holds its measure unit label in a box that the footer shows and hides, not at its top
+	// the footer prefab is a canvas of its own and holds its measure unit label in a box that the footer shows
+	// and hides, not at its top
 	static void NestFooterUnitLabel(ViewExternalViewer view)
 	{
 		Transform prefab = Prefab<FooterControlsViewExternalViewer>(view, "_FooterControlsExternalViewerPrefab").transform;
+		prefab.gameObject.AddComponent<Canvas>();
 		GameObject box = new GameObject("_mesureUnit", typeof(RectTransform));
 		box.transform.SetParent(prefab, false);
 		prefab.Find("_mesureUnitText").SetParent(box.transform, false);

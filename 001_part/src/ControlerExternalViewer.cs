@@ -95,6 +95,9 @@ public class ControlerExternalViewer : AbstractControler
 			_rulerModule = gameObject.AddComponent<RulerModule>();
 		}
 
+		// The web page's messages reach the viewer through this object.
+		_ = ExternDialControler.Instance;
+
 		// Sets the server type from the backend address and checks the version.
 		RetrieveGlobalInformations();
 	}
@@ -146,6 +149,7 @@ public class ControlerExternalViewer : AbstractControler
 		Messenger.AddListener("_LOADING_FINISHED_", ModelLoaded);
 		Messenger.AddListener("_ON_HIDE_LOADING_SCREEN_", HideLoadingScreen);
 		Messenger.AddListener("_ANIMATION_STEP_ENDED", AnimationOfPageEnded);
+		Messenger.AddListener("_ALVILIX_TAKE_SCREENSHOT_", TakeScreenShotAskedByPage);
 	}
 
 	protected override void DestroyEvents()
@@ -159,12 +163,22 @@ public class ControlerExternalViewer : AbstractControler
 			Messenger.RemoveListener("_ON_HIDE_LOADING_SCREEN_", HideLoadingScreen);
 		if (Messenger.eventTable.ContainsKey("_ANIMATION_STEP_ENDED"))
 			Messenger.RemoveListener("_ANIMATION_STEP_ENDED", AnimationOfPageEnded);
+		if (Messenger.eventTable.ContainsKey("_ALVILIX_TAKE_SCREENSHOT_"))
+			Messenger.RemoveListener("_ALVILIX_TAKE_SCREENSHOT_", TakeScreenShotAskedByPage);
 	}
 
 	protected override void GlobalInformationsReceived(ModelExternDial globalInfo)
 	{
 		base.GlobalInformationsReceived(globalInfo);
 		LoadAndCheckVersionNumberWithServer();
+	}
+
+	/// <summary>
+	/// The page asks for the document's thumbnail; it is told once the screenshot is on the server.
+	/// </summary>
+	private void TakeScreenShotAskedByPage()
+	{
+		TakeScreenShotForConverterServer(ExternDialControler.Instance.ScreenShotSendDone);
 	}
 
 	private void AnimationOfPageEnded()
@@ -977,6 +991,25 @@ public class ControlerExternalViewer : AbstractControler
 		Shader.DisableKeyword("CLIP_PLANE");
 		StopSlicerModuleAndRemoveExistingSlicer();
 		_rulerModule?.DeleteAllRulers();
+	}
+
+	/// <summary>
+	/// Isolation typed in the tree view: only the parts whose name holds the text stay shown, until the
+	/// isolation is left (an empty text leaves it).
+	/// </summary>
+	public void IsolateObjects(string name)
+	{
+		if (string.IsNullOrEmpty(name))
+		{
+			StopIsolation();
+			return;
+		}
+
+		List<Object3DElement> elements = _modelExternalViewer.GetObject3DList().GetObject3DElements();
+		elements.FindAll(e => e.m_parent == null).ForEach(e => e.SetMasked(true));
+		elements.FindAll(e => e.GetName().IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0).ForEach(e => e.SetMasked(false));
+		_viewExternalViewer.ShowIsolationButton(true);
+		_viewExternalViewer.UpdateTreeView();
 	}
 
 	/// <summary>

@@ -39,7 +39,9 @@ public class ExternDialControler : MonoBehaviour
     public void SetGlobalInformations(string info)
     {
         ModelExternDial dial = ModelBackEndGeneric<ModelExternDial>.Deserialize(info);
-        Messenger.Broadcast<ModelExternDial>("_ALVILIX_GLOBAL_INFO_RECEIVED_", dial);
+        // The program talks to its configured back end only, so the server kind follows that one.
+        dial.server.BackendURL = EditorConfigConst.M3PURL;
+        Messenger.Broadcast<ModelExternDial>("_M3P_GLOBAL_INFO_RECEIVED_", dial);
     }
 
     Callback<ModelBackEndAttachments> _mediaAttachmentReceiveCallback;

@@ -160,7 +160,8 @@ public class ModelExternalViewer : AbstractModel
 	}
 
 	/// <summary>
-	/// Applies the current page's object parameters (visibility, materials) on the 3D elements.
+	/// Applies the default state's, then the current page's object parameters (visibility) on the 3D
+	/// elements, so that what the user hid or isolated is shown again.
 	/// </summary>
 	public void InitObject3DElementsParametersWithCurrentPOI()
 	{
@@ -169,6 +170,7 @@ public class ModelExternalViewer : AbstractModel
 			return;
 		}
 
+		_scene3d.LoadPOIState(m_scene.m_defaultStateModel.m_scene3DModel, true);
 		ModelScenePOI poi = m_scene.GetCurrentPOIModel();
 		if (poi != null && poi.m_scene3DModel != null)
 		{
