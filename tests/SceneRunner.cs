@@ -26,11 +26,13 @@ public sealed class SceneRunner : IDisposable
 		Restart();
 	}
 
-	// a new start of the program on the same data folder
+	// a new start of the program on the same data folder (what the old one logs while it is torn down is not kept)
 	public void Restart()
 	{
 		DG.Tweening.DOTween.KillAll();
+		Application.logMessageReceived -= OnLog;
 		PlayerLoop.Reset();
+		Application.logMessageReceived += OnLog;
 		Messenger.eventTable.Clear();
 		ResourcesManager.backendCommunicator.SetToken(null);
 		Application.SetDataFolder(DataFolder);

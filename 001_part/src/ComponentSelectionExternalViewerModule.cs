@@ -118,8 +118,16 @@ public class ComponentSelectionExternalViewerModule : AbstractComponentSelection
 		base.ChangeSelection(param);
 		if (param == Object3DElement.ObjectParam.material)
 		{
-			foreach (Object3DElement element in _selectionList)
-				ModelExternalViewer.Instance.UpdateModelSceneData((Object3DElementEditor)element, param);
+			foreach (Object3DElementEditor element in _selectionList)
+			{
+				// the selection's material reset resets each part's
+				if (!_virtualSelectedObject.IsMaterialed())
+				{
+					element.SetIsMaterialed(false);
+					element.SetMaterialedMaterial(null, true);
+				}
+				ModelExternalViewer.Instance.UpdateModelSceneData(element, param);
+			}
 		}
 	}
 

@@ -577,7 +577,9 @@ public class ControlerExternalViewer : AbstractControler
 			CurrentPage.m_sceneCameraModel.m_cameraPositions.Clear();
 		}
 
-		Scene.SetPOI(GetCurrentPageIndex(), true);
+		// Played again in place: opening the page anew would mark it as saved.
+		ReplayCurrentPage();
+		ViewExternalViewer.Instance.UpdateAllSettingsPanels();
 		ViewExternalViewer.Instance.SetHasModificationCurrentPage(true);
 	}
 
@@ -990,7 +992,6 @@ public class ControlerExternalViewer : AbstractControler
 		ResetTransformAssembly();
 		Shader.DisableKeyword("CLIP_PLANE");
 		StopSlicerModuleAndRemoveExistingSlicer();
-		_rulerModule?.DeleteAllRulers();
 	}
 
 	/// <summary>
@@ -1030,9 +1031,12 @@ public class ControlerExternalViewer : AbstractControler
 		_componentSelectionModule.ChangeSelection(param);
 	}
 
+	/// <summary>
+	/// A measure being drawn is dropped, a finished one is an animation of the page.
+	/// </summary>
 	private void StopAllModules()
 	{
-		StopRulerModule();
+		CancelRulerModule();
 		StopAnnotationModule();
 	}
 	#endregion

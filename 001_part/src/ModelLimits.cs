@@ -62,6 +62,11 @@ public class ModelLimits
 	public static void ResetDefaultStates()
 	{
 		ModelLimits.defaultState = null;
+		// The next scene starts from the default limits, not from the ones of the previous model.
+		m_panLimitX = new float[] { -1f, 1f };
+		m_panLimitY = new float[] { -1f, 1f };
+		m_panLimitZ = new float[] { -1f, 1f };
+		m_orbitLimitZ = new float[] { 0.01f, 10f };
 	}
 
 	/// <summary>

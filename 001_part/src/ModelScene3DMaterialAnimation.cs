@@ -59,6 +59,15 @@ public class ModelScene3DMaterialAnimation : ModelScene3DAnimation
 		base.Rewind(go);
 	}
 
+	/// <summary>
+	/// The object gets its own materials back.
+	/// </summary>
+	public override void Kill()
+	{
+		base.Kill();
+		Rewind(m_GameObject);
+	}
+
 	protected override void ApplyValue(GameObject go, float value)
 	{
 		if (go == null)
