@@ -96,6 +96,7 @@ public class ExternalViewerTests
 			Assert.True(AbstractView.AbstractInstance.IsLoadingScreen);
 			Assert.True(run.WaitUntil(() => ModelScene3D.SceneObjects != null && !AbstractView.AbstractInstance.IsLoadingScreen));
 			Assert.NotNull(SceneRunner.Active<HeaderViewExternalViewer>());
+			Assert.Null(GameObject.Find("_HeaderPrefab(Clone)/_returnButton"));
 			Assert.NotNull(SceneRunner.Active<FooterControlsViewExternalViewer>());
 			Assert.NotNull(SceneRunner.Active<SettingsMenuMinimalExternalView>());
 			Assert.NotNull(SceneRunner.Active<TreeView>());
@@ -433,7 +434,7 @@ public class ExternalViewerTests
 	}
 	#endregion
 
-	#region X10 menus, tree view and information panel
+	#region X10 menus and tree view (the information panel: X2)
 	[Fact]
 	public void TheMenusTheTreeViewAndItsIsolation()
 	{
@@ -495,6 +496,43 @@ public class ExternalViewerTests
 			// messages that nothing in this edition listens to
 			Drive(run, "send ExternDialControler SetTextToClipboardFromWebgl hello", "send ExternDialControler SetGlobalMediaInfoUpload {\"name\":\"a.png\"}|50",
 				"send ExternDialControler SetGlobalTFTInfoUploaded D1001|Pump", "send ExternDialControler CSVLoadDone", "send ExternDialControler SetPOIMedias m1");
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheMediaUploadProgressReachesTheStepsEditor()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			local.Server.Grant("canUseEditorFatClient");
+			run.Start(SceneList.Global);
+			run.LogIn("demo", "demo1234");
+			GlobalModelManager.Instance.SetPlayerId("101");
+			ControlerGlobal.Instance.OpenStepEditorSceneForCurrentPlayerAndSequence("201");
+			Assert.True(run.WaitUntil(() => ModelScene3D.SceneObjects != null && !AbstractView.AbstractInstance.IsLoadingScreen));
+			Drive(run, "call ModelEditor.AddNewMediaToCurrentPOI", "send ExternDialControler SetGlobalMediaInfoUpload {\"id\":7,\"name\":\"manual.pdf\"}|50");
+			Assert.Contains("ExternalCall UnityGlobalEditorAskForAddMedia(\"Media\")", run.Output.ToString());
+			ModelBackEndStep step = GlobalModelManager.Instance.CurrentSequence.GetBackEndStepWithId(ModelEditor.Instance.Scene.CurrentPOI.m_id);
+			Assert.Equal(50f, step.medias.Single(m => m.name == "manual.pdf").progress);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+	#endregion
+
+	#region errors
+	[Fact]
+	public void ASaveTheServerRefusesShowsTheError()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			Open(run);
+			Held(local, "delete?id=D1000");
+			Drive(run, "call HeaderViewExternalViewer.OnClickSwitchMinimalToGlobal", "call UIPageManagementPanelExternalViewer.OnClickNewPageButton");
+			Assert.True(run.WaitUntil(() => SceneRunner.Active<MessagePopupView>() != null));
+			Assert.Equal("An error occurred.", Text("Canvas/_MessagePopupPrefab(Clone)/_messageText"));
 			Assert.Empty(run.Exceptions);
 		}
 	}

@@ -136,6 +136,8 @@ public class ViewExternalViewer : AbstractView
         }
         InitTreeView(Objects3D);
         ShowHideHeader(true);
+        // The return to the examples is shown by the examples only.
+        _header.ShowHideReturnButton();
         ShowHideFooterControls(true);
         InstantiateSettingMenu();
         InstantiateMinimalMenu();
