@@ -44,10 +44,12 @@ public static class SceneList
 	static void BuildExternalViewer()
 	{
 		AddControler<ControlerExternalViewer>(UserMode.ExternalViewer);
-		AddView<ViewExternalViewer>();
+		ViewExternalViewer view = AddView<ViewExternalViewer>();
+		NestFooterUnitLabel(view);
+		SetSettingsMenuThumbnailPanel(view);
 		AddCanvas();
 		AddEventSystem();
-		AddMainCamera();
+		AddMainCamera().AddComponent<RuntimeGizmos.TransformGizmo>().enabled = false;
 	}
 
 	static void BuildStepsEditor()
@@ -66,6 +68,40 @@ public static class SceneList
 		AddCanvas();
 		AddEventSystem();
 		AddMainCamera();
+	}
+
+	// the footer prefab is a canvas of its own and holds its measure unit label in a box that the footer shows
+	// and hides, not at its top
+	static void NestFooterUnitLabel(ViewExternalViewer view)
+	{
+		Transform prefab = Prefab<FooterControlsViewExternalViewer>(view, "_FooterControlsExternalViewerPrefab").transform;
+		prefab.gameObject.AddComponent<Canvas>();
+		GameObject box = new GameObject("_mesureUnit", typeof(RectTransform));
+		box.transform.SetParent(prefab, false);
+		prefab.Find("_mesureUnitText").SetParent(box.transform, false);
+	}
+
+	// the settings menu prefab holds the thumbnail panel of the ExternalViewer
+	static void SetSettingsMenuThumbnailPanel(ViewExternalViewer view)
+	{
+		SettingsMenuExternalView menu = Prefab<SettingsMenuExternalView>(view, "_SettingsMenuPrefab");
+		FieldInfo field = typeof(SettingsMenuExternalView).GetField("_printScreenPanel", BindingFlags.NonPublic | BindingFlags.Instance);
+		Object.DestroyImmediate(((Component)field.GetValue(menu)).gameObject);
+		GameObject panel = new GameObject("_printScreenPanel", typeof(RectTransform));
+		panel.transform.SetParent(menu.transform, false);
+		field.SetValue(menu, panel.AddComponent<UIPrintScreenExternalViewerPanel>());
+	}
+
+	// a prefab of the view written here in part: an inactive object with its component, in place of the blank one
+	static T Prefab<T>(AbstractView view, string name) where T : Component
+	{
+		FieldInfo field = view.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+		Object.DestroyImmediate((GameObject)field.GetValue(view));
+		GameObject prefab = new GameObject(name, typeof(RectTransform));
+		prefab.transform.SetParent(view.transform, false);
+		prefab.SetActive(false);
+		field.SetValue(view, prefab);
+		return prefab.AddComponent<T>();
 	}
 
 	// the controller object is named like its class; its serialized mode is set as the scene would hold it

@@ -197,7 +197,7 @@ public class EditorJobsTests
 			run.Drive("mouse " + ScreenPoint("Assembly/Shaft"));
 			run.Drive("call ControlerEditor.AddAllSelectObjectsToAnimationSelectedObjects");
 			run.Drive("call ViewEditor.OpenPropertyManagerPanel Animation");
-			run.Drive("call TransformGizmo.DragHandle 0 0.1 0");
+			run.Drive("call TransformGizmo.Translate 0 0.1 0");
 			run.Drive("call AlphaAnimationTabViewEditor.OnValidateAlphaValue 40");
 			Assert.Equal(0.6f, shaft.GetComponent<Renderer>().material.color.a, 3);
 			run.Drive("mouse " + ScreenPoint("Assembly/Cover") + " right");

@@ -116,6 +116,19 @@ public class ComponentSelectionExternalViewerModule : AbstractComponentSelection
 		if (_virtualSelectedObject == null)
 			CreateVirtualSelectedObject();
 		base.ChangeSelection(param);
+		if (param == Object3DElement.ObjectParam.material)
+		{
+			foreach (Object3DElementEditor element in _selectionList)
+			{
+				// the selection's material reset resets each part's
+				if (!_virtualSelectedObject.IsMaterialed())
+				{
+					element.SetIsMaterialed(false);
+					element.SetMaterialedMaterial(null, true);
+				}
+				ModelExternalViewer.Instance.UpdateModelSceneData(element, param);
+			}
+		}
 	}
 
 	#endregion

@@ -95,6 +95,9 @@ public class ControlerExternalViewer : AbstractControler
 			_rulerModule = gameObject.AddComponent<RulerModule>();
 		}
 
+		// The web page's messages reach the viewer through this object.
+		_ = ExternDialControler.Instance;
+
 		// Sets the server type from the backend address and checks the version.
 		RetrieveGlobalInformations();
 	}
@@ -146,6 +149,7 @@ public class ControlerExternalViewer : AbstractControler
 		Messenger.AddListener("_LOADING_FINISHED_", ModelLoaded);
 		Messenger.AddListener("_ON_HIDE_LOADING_SCREEN_", HideLoadingScreen);
 		Messenger.AddListener("_ANIMATION_STEP_ENDED", AnimationOfPageEnded);
+		Messenger.AddListener("_ALVILIX_TAKE_SCREENSHOT_", TakeScreenShotAskedByPage);
 	}
 
 	protected override void DestroyEvents()
@@ -159,12 +163,22 @@ public class ControlerExternalViewer : AbstractControler
 			Messenger.RemoveListener("_ON_HIDE_LOADING_SCREEN_", HideLoadingScreen);
 		if (Messenger.eventTable.ContainsKey("_ANIMATION_STEP_ENDED"))
 			Messenger.RemoveListener("_ANIMATION_STEP_ENDED", AnimationOfPageEnded);
+		if (Messenger.eventTable.ContainsKey("_ALVILIX_TAKE_SCREENSHOT_"))
+			Messenger.RemoveListener("_ALVILIX_TAKE_SCREENSHOT_", TakeScreenShotAskedByPage);
 	}
 
 	protected override void GlobalInformationsReceived(ModelExternDial globalInfo)
 	{
 		base.GlobalInformationsReceived(globalInfo);
 		LoadAndCheckVersionNumberWithServer();
+	}
+
+	/// <summary>
+	/// The page asks for the document's thumbnail; it is told once the screenshot is on the server.
+	/// </summary>
+	private void TakeScreenShotAskedByPage()
+	{
+		TakeScreenShotForConverterServer(ExternDialControler.Instance.ScreenShotSendDone);
 	}
 
 	private void AnimationOfPageEnded()
@@ -344,7 +358,7 @@ public class ControlerExternalViewer : AbstractControler
 		}
 
 		InitReflectionProb();
-		_viewExternalViewer.InitTreeView(_modelExternalViewer.GetObject3DList());
+		_viewExternalViewer.InstantiateAndUpdateUIWithObjects3D(_modelExternalViewer.GetObject3DList());
 
 		ShowHideEdge(My3DplayerManager.Instance.ShowEdge, true);
 		// With edges shown, the edge module hides the loading screen once they are drawn.
@@ -563,7 +577,9 @@ public class ControlerExternalViewer : AbstractControler
 			CurrentPage.m_sceneCameraModel.m_cameraPositions.Clear();
 		}
 
-		Scene.SetPOI(GetCurrentPageIndex(), true);
+		// Played again in place: opening the page anew would mark it as saved.
+		ReplayCurrentPage();
+		ViewExternalViewer.Instance.UpdateAllSettingsPanels();
 		ViewExternalViewer.Instance.SetHasModificationCurrentPage(true);
 	}
 
@@ -785,6 +801,7 @@ public class ControlerExternalViewer : AbstractControler
 		CurrentPage.m_scene3DModel.m_animations.Add(animation);
 		ReplayCurrentPage();
 		ViewExternalViewer.Instance.SetHasModificationCurrentPage(true);
+		UpdateSettingsPanelForType(animation.GetAnimationType());
 	}
 
 	/// <summary>
@@ -874,6 +891,35 @@ public class ControlerExternalViewer : AbstractControler
 		UpdateSettingsPanelForType(type);
 	}
 
+	/// <summary>
+	/// The parts moved with the gizmo keep their new place in the current page.
+	/// </summary>
+	public void SetTransformSettersForMovedParts()
+	{
+		if (CurrentPage == null)
+		{
+			return;
+		}
+
+		foreach (Transform target in _viewExternalViewer.GetTransformGizmoCurrentTragets())
+		{
+			string name = GetObject3DElementRecursiveNameForGameObject(target.gameObject);
+			TransformSetter setter = CurrentPage.m_scene3DModel.m_transformSetters.Find(s => s.IsForObject(name));
+			if (setter == null)
+			{
+				setter = new TransformSetter();
+				setter._fullName = name;
+				CurrentPage.m_scene3DModel.m_transformSetters.Add(setter);
+			}
+			setter._gameobject = target.gameObject;
+			setter._position = target.localPosition;
+			setter._rotation = target.localEulerAngles;
+			setter._scale = target.localScale;
+		}
+		ViewExternalViewer.Instance.SetHasModificationCurrentPage(true);
+		ViewExternalViewer.Instance.UpdateSettingsMenuPositionsPanel();
+	}
+
 	public void RemoveTransformSetterForIndexInCurrentPage(int index)
 	{
 		List<TransformSetter> setters = GetAllTransfromSettersInCurrentPage();
@@ -946,7 +992,25 @@ public class ControlerExternalViewer : AbstractControler
 		ResetTransformAssembly();
 		Shader.DisableKeyword("CLIP_PLANE");
 		StopSlicerModuleAndRemoveExistingSlicer();
-		_rulerModule?.DeleteAllRulers();
+	}
+
+	/// <summary>
+	/// Isolation typed in the tree view: only the parts whose name holds the text stay shown, until the
+	/// isolation is left (an empty text leaves it).
+	/// </summary>
+	public void IsolateObjects(string name)
+	{
+		if (string.IsNullOrEmpty(name))
+		{
+			StopIsolation();
+			return;
+		}
+
+		List<Object3DElement> elements = _modelExternalViewer.GetObject3DList().GetObject3DElements();
+		elements.FindAll(e => e.m_parent == null).ForEach(e => e.SetMasked(true));
+		elements.FindAll(e => e.GetName().IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0).ForEach(e => e.SetMasked(false));
+		_viewExternalViewer.ShowIsolationButton(true);
+		_viewExternalViewer.UpdateTreeView();
 	}
 
 	/// <summary>
@@ -959,9 +1023,20 @@ public class ControlerExternalViewer : AbstractControler
 		_viewExternalViewer.UpdateTreeView();
 	}
 
+	/// <summary>
+	/// A change made on the selected parts (e.g. their material) is written into the current page.
+	/// </summary>
+	public void ChangeSelection(Object3DElement.ObjectParam param)
+	{
+		_componentSelectionModule.ChangeSelection(param);
+	}
+
+	/// <summary>
+	/// A measure being drawn is dropped, a finished one is an animation of the page.
+	/// </summary>
 	private void StopAllModules()
 	{
-		StopRulerModule();
+		CancelRulerModule();
 		StopAnnotationModule();
 	}
 	#endregion

@@ -415,6 +415,7 @@ public class UIColorPanel : MonoBehaviour
         InitInputTilingScale();
         if (AbstractControler.IsExternalViewerMode == true)
         {
+            ControlerExternalViewer.Instance.ChangeSelection(Object3DElement.ObjectParam.material);
             ViewExternalViewer.Instance.SetHasModificationCurrentPage(true);
         }
        }
@@ -462,6 +463,7 @@ public class UIColorPanel : MonoBehaviour
                 }
                 else if (AbstractControler.IsExternalViewerMode)
                 {
+                    ControlerExternalViewer.Instance.ChangeSelection(Object3DElement.ObjectParam.material);
                     ViewExternalViewer.Instance.SetHasModificationCurrentPage(true);
                 }
 
@@ -669,6 +671,7 @@ public class UIColorPanel : MonoBehaviour
 
             if (AbstractControler.IsExternalViewerMode)
             {
+                ControlerExternalViewer.Instance.ChangeSelection(Object3DElement.ObjectParam.material);
                 ViewExternalViewer.Instance.SendNotification("INTERNALM3PSYSAZA_NOTIFColorDel");
             }
 

@@ -29,6 +29,7 @@ namespace UnityEngine
 					case "drag": return Drag(rest);
 					case "scroll": Input.DriverScroll(ParseFloat(Unquote(rest))); return 2;
 					case "send": return Send(rest);
+					case "file": FileBrowser.DriverAnswer(Unquote(rest)); return 1;
 					case "vr": return Vr(rest);
 					case "vraxis": return VrAxis(rest);
 					case "wait": return Wait(rest);
@@ -326,7 +327,7 @@ namespace UnityEngine
 				}
 			}
 			Input.DriverMouse(ParseFloat(t[0]), ParseFloat(t[1]), button);
-			return 2;
+			return Input.ClickFrames + 1;
 		}
 
 		// drag <x0> <y0> <x1> <y1> [left|right|middle]: pressed at the first point, moved over a few frames, released at the second
