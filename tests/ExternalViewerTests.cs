@@ -24,6 +24,13 @@ public class ExternalViewerTests
 		run.Wait(1f);
 	}
 
+	// a click where the part is seen on the screen, moved by that many pixels
+	static string Click(string part, float dx = 0f, float dy = 0f)
+	{
+		Vector3 point = Camera.main.WorldToScreenPoint(ModelScene3D.FindSceneObject("Assembly/" + part).GetComponent<Renderer>().bounds.center);
+		return "mouse " + (point.x + dx) + " " + (point.y + dy);
+	}
+
 	// driver lines, each followed by a short wait
 	static void Drive(SceneRunner run, params string[] lines)
 	{
@@ -211,9 +218,9 @@ public class ExternalViewerTests
 			Open(run);
 			Vector3 shaft = Part("Shaft").position, cover = Part("Cover").position;
 			// the shaft selected by a click, then moved up with the gizmo in transform mode; then the cover
-			Drive(run, "mouse 960 562", "call FooterControlsViewExternalViewer.OnClickTranformButton true");
+			Drive(run, Click("Shaft"), "call FooterControlsViewExternalViewer.OnClickTranformButton true");
 			Assert.True(ViewExternalViewer.Instance.IsTransformModeEnable());
-			Drive(run, "call TransformGizmo.Translate 0 0.1 0", "mouse 960 581", "call TransformGizmo.Translate 0.2 0 0");
+			Drive(run, "call TransformGizmo.Translate 0 0.1 0", Click("Cover"), "call TransformGizmo.Translate 0.2 0 0");
 			Assert.Equal(shaft + new Vector3(0f, 0.1f, 0f), Part("Shaft").position);
 			Assert.Equal(cover + new Vector3(0.2f, 0f, 0f), Part("Cover").position);
 			Assert.Equal(new[] { "Shaft", "Cover" }, Rows("_positionManagementgPanel"));
@@ -233,7 +240,7 @@ public class ExternalViewerTests
 	#endregion
 
 	#region X5 measures
-	static readonly string[] BetweenShaftAndBase = { "click " + Footer + "_betweenPointsModeRuler", "call FooterControlsViewExternalViewer.OnClickOnChangeToolMode 4", "mouse 960 562", "mouse 960 542" };
+	static string[] BetweenShaftAndBase => new[] { "click " + Footer + "_betweenPointsModeRuler", "call FooterControlsViewExternalViewer.OnClickOnChangeToolMode 4", Click("Shaft"), Click("Base") };
 
 	[Fact]
 	public void MeasuresAreTakenInEachToolModeListedInTheUnitAndRemoved()
@@ -245,12 +252,12 @@ public class ExternalViewerTests
 			// between two points: two clicks, then the offset
 			Drive(run, "call FooterControlsViewExternalViewer.OnClickMeasureButton true");
 			Drive(run, BetweenShaftAndBase);
-			Drive(run, "mouse 1000 552");
+			Drive(run, Click("Shaft", 40f, -10f));
 			// 3 axis: done on the second point; then an edge of the base in line mode, then its offset
 			Drive(run, "click " + Footer + "_betweenPointsModeRuler", "call FooterControlsViewExternalViewer.OnClickOnChangeToolMode 4",
-				"click " + Footer + "_3AxisModeRuler", "call FooterControlsViewExternalViewer.OnClickOn3AxisMode true", "mouse 960 562", "mouse 960 581",
+				"click " + Footer + "_3AxisModeRuler", "call FooterControlsViewExternalViewer.OnClickOn3AxisMode true", Click("Shaft"), Click("Cover"),
 				"click " + Footer + "_3AxisModeRuler", "call FooterControlsViewExternalViewer.OnClickOn3AxisMode false");
-			Drive(run, "click " + Footer + "_lineModeRuler", "call FooterControlsViewExternalViewer.OnClickOnChangeToolMode 3", "mouse 960 542", "mouse 1000 530");
+			Drive(run, "click " + Footer + "_lineModeRuler", "call FooterControlsViewExternalViewer.OnClickOnChangeToolMode 3", Click("Base"), Click("Base", 40f, -12f));
 			Assert.Equal(new[] { "Shaft - Base", "Shaft - Cover", "Base" }, Rows("_mesureManagementgPanel"));
 			Assert.Equal(new[] { RulerPreview.RulerType.BetweenPoints, RulerPreview.RulerType.BetweenPoints3Axis, RulerPreview.RulerType.LineEdge },
 				ControlerExternalViewer.Instance.AnimationManager.GetRulersParametersFromAnimations().Select(r => r._type));
@@ -260,14 +267,14 @@ public class ExternalViewerTests
 			Assert.Equal("mm", Text(Footer + "_mesureUnit/_mesureUnitText"));
 
 			// the edge modes need edges of their kind: a radius on a box measures nothing
-			Drive(run, "click " + Footer + "_radiusModeRuler", "call FooterControlsViewExternalViewer.OnClickOnChangeToolMode 2", "mouse 960 562");
+			Drive(run, "click " + Footer + "_radiusModeRuler", "call FooterControlsViewExternalViewer.OnClickOnChangeToolMode 2", Click("Shaft"));
 			Assert.Equal(3, Rows("_mesureManagementgPanel").Length);
 
 			// a measure being drawn is cancelled; one removed from the list while another is drawn; then all removed
 			Drive(run, "call FooterControlsViewExternalViewer.OnClickCancelRuler");
 			Assert.False(ControlerExternalViewer.Instance.IsRulerModuleActive());
 			Drive(run, BetweenShaftAndBase);
-			Drive(run, "click " + Menu + "_mesureManagementgPanel/_prefabGameObjectGenericListExternalViewer(Clone)/_parentContainerList/_basicElementList(Clone)/_buttonRemove", "mouse 1000 552");
+			Drive(run, "click " + Menu + "_mesureManagementgPanel/_prefabGameObjectGenericListExternalViewer(Clone)/_parentContainerList/_basicElementList(Clone)/_buttonRemove", Click("Shaft", 40f, -10f));
 			Assert.Equal(new[] { "Shaft - Cover", "Base", "Shaft - Base" }, Rows("_mesureManagementgPanel"));
 			Drive(run, "call FooterControlsViewExternalViewer.OnClickOnResetRuler");
 			Assert.Empty(Rows("_mesureManagementgPanel"));
@@ -289,7 +296,7 @@ public class ExternalViewerTests
 			Assert.True(GameObject.Find(Footer + "_annotationUserNamePanel").activeSelf);
 			Drive(run, "type " + Footer + "_annotationUserNameInputField Alice", "call FooterControlsViewExternalViewer.OnClickValidateUserName",
 				"call FooterControlsViewExternalViewer.OnClickOnNewAnnotation", "call FooterControlsViewExternalViewer.OnClickPositionAnnotationButton true",
-				"mouse 960 562", "mouse 1100 600");
+				Click("Shaft"), Click("Shaft", 140f, 38f));
 			Assert.Equal("Shaft", Text(Footer + "_targetName"));
 			Assert.EndsWith(" - Alice", Text(Footer + "_creation"));
 
@@ -372,7 +379,7 @@ public class ExternalViewerTests
 			Open(run);
 			Color original = Part("Shaft").GetComponent<Renderer>().material.color;
 			// the shaft selected, the metals folder opened and its first material (steel) picked, then its tiling
-			Drive(run, "call HeaderViewExternalViewer.OnClickSwitchMinimalToGlobal", "mouse 960 562",
+			Drive(run, "call HeaderViewExternalViewer.OnClickSwitchMinimalToGlobal", Click("Shaft"),
 				"click " + Menu + "_colorPanel/MaterialsContainer/MaterialPrefab(Clone)/_button", "click " + Menu + "_colorPanel/MaterialsContainer/MaterialPrefab(Clone)/_button",
 				"call UIColorPanel.OnClickChangeValueOfTiling 5");
 			ModelScene3DMaterialAnimation material = (ModelScene3DMaterialAnimation)ControlerExternalViewer.Instance.GetAllAnimationsOfTypeInCurrentPage(AnimationType.Material).Single();
@@ -389,7 +396,7 @@ public class ExternalViewerTests
 			Assert.Equal(1f, (float)SavedPages(local)[0].Element("Scene3D").Element("Animations").Element("Material").Element("Material").Element("AlbedoColor").Element("b"));
 
 			// reset: the part gets its own colour back, the page no material
-			Drive(run, "mouse 960 562", "call UIColorPanel.OnClickReinitializeChangeColor");
+			Drive(run, Click("Shaft"), "call UIColorPanel.OnClickReinitializeChangeColor");
 			Assert.Equal(original, Part("Shaft").GetComponent<Renderer>().material.color);
 			Assert.Empty(ControlerExternalViewer.Instance.GetAllAnimationsOfTypeInCurrentPage(AnimationType.Material));
 			Assert.Empty(run.Exceptions);
