@@ -294,7 +294,7 @@ public class GlobalTests
 			BackendCommunicator backend = ResourcesManager.backendCommunicator;
 			run.Start(SceneList.Global);
 			Assert.Equal("", run.Ask(cb => backend.GetAllPlayersForCurrentUser(cb)));
-			Assert.Equal("", run.Ask(cb => backend.GetXMLSequenceListForPlayerId("102", cb)));
+			Assert.Equal("", run.Ask(cb => backend.GetXMLSequenceListForPlayerId("501", cb)));
 			Assert.Contains("SequenceTitle", run.Ask(cb => backend.GetXMLSequenceListForPlayerId("101", cb)));
 
 			run.LogIn("demo", "demo1234");

@@ -749,8 +749,12 @@ public class ControlerPreview : AbstractControler
         StartCoroutine(LoadModels(projectId, SEQUENCESELECTIONNAME));
     }
 
+    /// <summary>
+    /// Starts the slideshow, or stops it when it runs (the button again, or a touch).
+    /// </summary>
     private void OnClickSlideShowButton(bool state)
     {
+        _modelPreview.SwitchSlideShow(state && !_modelPreview.IsSlideshowing());
     }
 
     private void OnClickDeleteButton(string val)

@@ -466,10 +466,10 @@ public class LocalProjectsManager : MonoBehaviour
 
     void StartDownloadProject(ProjectModel tempProjectModel)
     {
-        // The publication code is put on the model before it is saved locally and before the
-        // online info request, then cleared for the next add.
+        // The publication code is put on the model before it is saved locally and before it joins
+        // the online list, then cleared for the next add.
         tempProjectModel.publicationId = _publicationCodeToDL;
-        ResourcesManager.backendCommunicator.GetPlayerInfoWithPublicationCode(tempProjectModel.publicationId, AddOnlineProjectInfo);
+        AddOnlineProjectInfo(tempProjectModel.Serialize());
         StartCoroutine(DownloadProject(tempProjectModel));
         // The local entry is written right away, while the download runs on in the coroutine.
         AddProjectToLocalFile(tempProjectModel);
@@ -843,15 +843,11 @@ public class LocalProjectsManager : MonoBehaviour
                 yield return new WaitForEndOfFrame();
             }
 
-            // With downloadGlb set, completion is broadcast here even for a child of a manual,
-            // because the model step below is told not to broadcast when isInManuel is true.
+            // Completion is broadcast once: by the model step for a player on its own, by
+            // DownloadManuel for the players of a manual.
             if (downloadGlb)
             {
-                // The second argument is false for manual children, so DownloadGltfAndSwMaterial
-                // does not broadcast a second time; OnDownloadPlayerComplete just below covers
-                // both cases.
                 yield return CheckDocumentInfoAndDownloadGltfAndSwMaterial(pmToDL, !isInManuel);
-                OnDownloadPlayerComplete();
             }
             else if (!isInManuel)
             {
@@ -1551,6 +1547,7 @@ public class LocalProjectsManager : MonoBehaviour
     private void UpdateLangProjectCSV(ProjectModel project)
     {
         string targetCSV = Utils.GetStreamingAssetPathForCurrentPlatform() + "/" + project.GetId() + "/" + project.GetId() + "_langs.csv";
+        Directory.CreateDirectory(Path.GetDirectoryName(targetCSV));
         File.Delete(targetCSV);
         SaveFile(targetCSV, "id;name\nFR;Français\nEN;English\nES;Espanol\nIT;Italiano\nDE;Deutsch");
 

@@ -523,9 +523,16 @@ public class ModelScene3D
 		_isPaused = true;
 	}
 
+	/// <summary>
+	/// Plays on; a step that is over plays again from its start (the replay).
+	/// </summary>
 	public void UnPauseAnimation()
 	{
 		_isPaused = false;
+		if (_isDone && !_isPlaying && HasNotNeverEndingAnimationsToPlay())
+		{
+			PlayAnims(true, true, false, false, -1f);
+		}
 	}
 
 	/// <summary>

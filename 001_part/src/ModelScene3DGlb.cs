@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
@@ -112,8 +113,20 @@ public class ModelScene3DGlb : ModelScene3DSource
 		}
 	}
 
+	/// <summary>
+	/// The preview reads the model stored with its project in the local library; a model that is not stored is
+	/// downloaded.
+	/// </summary>
 	public override IEnumerator LoadCoroutine(GameObject sceneObjects, Callback onError)
 	{
+		string storedXml;
+		MemoryStream stored = ReadStoredModel(out storedXml);
+		if (stored != null)
+		{
+			BuildModel(sceneObjects, stored, storedXml);
+			ApplyConfig();
+			yield break;
+		}
 		bool done = false;
 		bool error = false;
 		ResourcesManager.GLFTCommunicator.DownloadModelAndUnzip(m_fileName, () => { done = true; }, () => { error = true; done = true; }, GetModelVersionForCurrentDefinition());
@@ -167,6 +180,45 @@ public class ModelScene3DGlb : ModelScene3DSource
 	#endregion
 
 	#region private
+	/// <summary>
+	/// The zip of the definition chosen (else the SD one) and the zipped assembly XML stored in the local project
+	/// (StreamingAssets/&lt;project&gt;/Models3D/&lt;document&gt;_sd.zip, Assembly.zip); null outside the preview or when
+	/// the project holds none.
+	/// </summary>
+	private MemoryStream ReadStoredModel(out string assemblyXml)
+	{
+		assemblyXml = null;
+		if (!AbstractControler.IsPreviewMode)
+		{
+			return null;
+		}
+		string folder = Path.Combine(Utils.GetStreamingAssetPathForCurrentPlatform(), ModelPreview.Instance.ProjectName, "Models3D");
+		string zip = Path.Combine(folder, m_fileName + "_" + GetModelVersionForCurrentDefinition().ToString().ToLower() + ".zip");
+		if (!File.Exists(zip))
+		{
+			zip = Path.Combine(folder, m_fileName + "_sd.zip");
+		}
+		if (!File.Exists(zip))
+		{
+			return null;
+		}
+		MemoryStream glb = new MemoryStream();
+		using (ZipArchive archive = ZipFile.OpenRead(zip))
+		using (Stream entry = archive.Entries[0].Open())
+		{
+			entry.CopyTo(glb);
+		}
+		if (File.Exists(Path.Combine(folder, "Assembly.zip")))
+		{
+			using (ZipArchive archive = ZipFile.OpenRead(Path.Combine(folder, "Assembly.zip")))
+			using (StreamReader entry = new StreamReader(archive.Entries[0].Open()))
+			{
+				assemblyXml = entry.ReadToEnd();
+			}
+		}
+		return glb;
+	}
+
 	/// <summary>
 	/// Builds the parts (meshes, materials, hierarchy, metadata, edges) from the glb and the
 	/// assembly XML under the scene objects. The single root node of the glb is the root of the

@@ -5,5 +5,6 @@ public enum ProjectType
 {
 	Player,
 	Manuel,
-	Playlist
+	/// <summary> A player seen as the playlist of its sequences (the preview's name for it). </summary>
+	Playlist = Player
 }

@@ -285,13 +285,19 @@ public class VRManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The zone follows the 3D camera of the point of interest.
+	/// The zone follows the 3D camera of the point of interest. In a slideshow (a recording too)
+	/// nobody steps onto it: the avatar is put on it and the step plays.
 	/// </summary>
 	public void UpdatePoiZonePosition()
 	{
 		if (_zonePoi != null)
 			_zonePoi.UpdatePositionWithCamera();
 		_isAvatarOnPoiZone = false;
+		if (ModelPreview.Instance.IsSlideshowing())
+		{
+			SetAvatarPositionOnPoiZone(true);
+			ModelPreview.Instance.PlayAnimationIfNotAllreadyPlayed();
+		}
 	}
 
 	/// <summary>

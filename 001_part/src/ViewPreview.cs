@@ -184,9 +184,12 @@ public class ViewPreview : AbstractView
 			}
 			SequenceViewPreview sequence = Instantiate(_SequencePrefab, container.transform).GetComponent<SequenceViewPreview>();
 			sequence.gameObject.SetActive(true);
+			sequence.gameObject.name = "Sequence" + i;
 			sequence.SetSequence(sequences[i], i);
 			_sequences.Add(sequence);
 		}
+		// The list is ready: the loading screen of its scene goes.
+		ControlerPreview.Instance.HideLoadingScreen();
 	}
 
 	/// <summary>
@@ -294,6 +297,14 @@ public class ViewPreview : AbstractView
 	{
 		_timerCurrentPoi = 0f;
 		SetProgressBarValue(0f);
+	}
+
+	/// <summary>
+	/// The slideshow button of the 3D interface.
+	/// </summary>
+	public void OnClickSlideShowButton()
+	{
+		Messenger.Broadcast("_ON_CLICK_SLIDESHOW_BUTTON_");
 	}
 
 	public void UpdateSlideShowStateInfo(bool state)

@@ -16,6 +16,13 @@ namespace Paroxe.PdfRenderer
 
 		public PDFDocument Document { get { return _document; } }
 
+		// a viewer that stands for a prefab's sits in a panel of its own, which the scripts show and hide
+		void Awake()
+		{
+			if (gameObject.m_placeholder && transform.parent != null && transform.parent.name != name + "Panel")
+				transform.SetParent(Placeholders.MakeChild(name + "Panel", transform.parent.gameObject, gameObject.m_placeholderDepth, transform is RectTransform).transform, false);
+		}
+
 		public int CurrentPageIndex
 		{
 			get { return _currentPageIndex; }

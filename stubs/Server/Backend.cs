@@ -86,6 +86,8 @@ public partial class M3PServer
 			if (name.EndsWith("_texts.csv"))
 				_texts[id] = File.ReadAllText(file);
 		}
+		foreach (string file in Directory.GetFiles(Path.Combine(folder, "media")))
+			_mediaFiles[Path.GetFileName(file)] = File.ReadAllBytes(file);
 		foreach (JToken id in seed.SelectTokens("$..id"))
 			_nextId = Math.Max(_nextId, (int)id + 1);
 	}
@@ -229,8 +231,8 @@ public partial class M3PServer
 			["presemptionDate"] = _publicationExpiries.TryGetValue(pubCode, out double expiry) ? expiry : 0,
 			["cryptedPassword"] = _publicationPasswords.TryGetValue(pubCode, out string password) ? password : "",
 			["contractUnlimited"] = Granted("contractUnlimited"),
-			["localizedPlayerTitle"] = project["name"],
-			["localizedPlayerDescription"] = project["description"],
+			["localizedPlayerTitle"] = TextLine("project" + id + "_title", (string)project["name"]),
+			["localizedPlayerDescription"] = TextLine("project" + id + "_description", (string)project["description"]),
 			["loadingImageUrl"] = MediaUrl(_organisation["image"]),
 		};
 		if (isPlayer)
@@ -262,6 +264,14 @@ public partial class M3PServer
 		return string.IsNullOrEmpty(storageId) ? "" : Url + "/api/media/" + storageId;
 	}
 
+	/// <summary>
+	/// A published project shares its files, and a published manual those of its players.
+	/// </summary>
+	bool Shared(JObject project)
+	{
+		return project["publication"]?.Type == JTokenType.Object || _manuels.Any(m => m["publication"]?.Type == JTokenType.Object && ManuelPlayers(m).Contains(project));
+	}
+
 	IEnumerable<JObject> ManuelPlayers(JObject manuel)
 	{
 		return manuel["sequencesContainer"].Select(c => { JObject player; FindSequence((string)c["sequence_id"], out player); return player; }).Where(p => p != null).Distinct();
@@ -287,16 +297,29 @@ public partial class M3PServer
 	}
 
 	/// <summary>
-	/// The sequence selection of a player or a manual: a POI per sequence with its title and description.
+	/// The sequence selection page of a player or a manual: a POI per sequence ("player|sequence") with its title and
+	/// description.
 	/// </summary>
 	string SequencesXml(JObject project, IEnumerable<JObject> sequences)
 	{
 		StringBuilder xml = new StringBuilder("<Scene>");
-		xml.Append(Poi("-1", "PlayerProjectName", (string)project["name"], null, null, "DefaultState"));
+		xml.Append("<DefaultState><Id>-1</Id><Interface><InterfaceFileName>DefaultProjectPage</InterfaceFileName></Interface><Markers>" + Text("PlayerProjectName", (string)project["name"]) + "</Markers></DefaultState>");
 		xml.Append("<POIs>");
 		foreach (JObject sequence in sequences)
-			xml.Append(Poi((string)sequence["id"], "SequenceTitle", (string)sequence["name"], "SequenceDescription", (string)sequence["description"]));
+		{
+			FindSequence((string)sequence["id"], out JObject owner);
+			xml.Append(Poi(owner["id"] + "|" + sequence["id"], "SequenceTitle", (string)sequence["name"], "SequenceDescription", (string)sequence["description"]));
+		}
 		return xml.Append("</POIs></Scene>").ToString();
+	}
+
+	/// <summary>
+	/// A line of a texts file: the same text in each default language.
+	/// </summary>
+	string TextLine(string key, string text)
+	{
+		int languages = _defaultLangs.Split('\n').Skip(1).Count(l => l.Contains(';'));
+		return key + string.Concat(Enumerable.Repeat(";" + text, languages));
 	}
 
 	static string Poi(string id, string titleMarker, string title, string descriptionMarker, string description, string root = "POI")
@@ -369,7 +392,7 @@ public partial class M3PServer
 		if (!authorization.StartsWith("Bearer ") || !_tokens.TryGetValue(authorization.Substring(7), out me))
 		{
 			JObject shared = route.Length > 1 ? FindProject(route[0] == "players" ? _players : _manuels, id) : null;
-			if (method != "GET" || shared == null || shared["publication"]?.Type != JTokenType.Object || !(route.Last().EndsWith(".xml") || route.Last().EndsWith(".csv")))
+			if (method != "GET" || shared == null || !Shared(shared) || !(route.Last().EndsWith(".xml") || route.Last().EndsWith(".csv")))
 				return 401;
 			me = null;
 		}

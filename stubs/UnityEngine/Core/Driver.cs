@@ -153,7 +153,7 @@ namespace UnityEngine
 			return false;
 		}
 
-		// call <Component>.<Method> [args]
+		// call [<path>/]<Component>.<Method> [args]
 		static int Call(string rest)
 		{
 			string target = FirstToken(rest, out string argText);
@@ -168,9 +168,15 @@ namespace UnityEngine
 			List<string> args = AllTokens(argText);
 			bool quoted = argText.IndexOf('"') >= 0;
 
+			// <path>/<Component>: the component on that object
+			int slash = typeName.LastIndexOf('/');
+			GameObject at = slash > 0 ? GameObject.Find(typeName.Substring(0, slash)) : null;
+			typeName = typeName.Substring(slash + 1);
 			Component found = null;
 			foreach (GameObject go in Engine.AllSceneObjects(false))
 			{
+				if (slash > 0 && go != at)
+					continue;
 				foreach (Component c in go.m_components)
 					if (!c.m_destroyed && TypeMatches(c.GetType(), typeName))
 					{
