@@ -632,10 +632,10 @@ public class LocalProjectsManager : MonoBehaviour
                 }
 
                 // An expiry date in Unix seconds; 0 means none. Once it has passed, the project is
-                // shown as not online whatever its version.
+                // shown as expired whatever its version.
                 if ((double)DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalSeconds > pm.presemptionDate && pm.presemptionDate != 0)
                 {
-                    pm.m_State = ProjectModel.ProjectState.NotOnline;
+                    pm.m_State = ProjectModel.ProjectState.Obsolete;
                 }
 
                 m_MergedProjectList.m_Projects.Add(pm);
