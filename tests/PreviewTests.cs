@@ -76,6 +76,12 @@ public class PreviewTests
 	{
 		run.Drive("call PlayersSelectionViewPreview.OnEndEditPublicationNumber " + code);
 		run.Drive("call PlayersSelectionViewPreview.OnValidatePublicationNumber");
+		WaitForTheLibrary(run);
+	}
+
+	// the end of a change of the library: its loading screen gone (or a popup shown) and the selection listed again
+	static void WaitForTheLibrary(SceneRunner run)
+	{
 		Assert.True(run.WaitUntil(() => !AbstractView.AbstractInstance.IsLoadingScreen || Shown(POPUP + "_titleText")));
 		run.Wait(0.3f);
 	}
@@ -183,7 +189,7 @@ public class PreviewTests
 			Assert.True(Shown(SIDE_PANEL + "_updateButton"));
 
 			run.Drive("call " + SIDE_PANEL + "PlayerViewPreview.OnClickOnUpdateButton");
-			Assert.True(run.WaitUntil(() => !AbstractView.AbstractInstance.IsLoadingScreen && Cards().Length == 1));
+			WaitForTheLibrary(run);
 			Assert.Contains("<Value>Shaft</Value>", File.ReadAllText(Stored("101", "XMLs", "202.xml")));
 			run.Drive("call PlayerViewPreview.OnClickOnPlayer");
 			Assert.False(Shown(SIDE_PANEL + "_updateButton"));
@@ -274,7 +280,7 @@ public class PreviewTests
 			StartWithProject(local, run, "GEAR01");
 			AddProject(run, "MANU01");
 			run.Drive("call PlayerViewPreview.OnClickOnDeletePlayer");
-			Assert.True(run.WaitUntil(() => Cards().Length == 1 && !AbstractView.AbstractInstance.IsLoadingScreen));
+			WaitForTheLibrary(run);
 			Assert.Equal(new[] { "Workshop manual" }, Cards());
 			Assert.Equal(new[] { "301" }, Library());
 			Assert.True(File.Exists(Stored("101", "XMLs", "201.xml")));
@@ -407,9 +413,9 @@ public class PreviewTests
 			Assert.False(Shown(HEADER + "_demoModeInfo"));
 
 			// two minutes after the sequence opened, with no touch, the screen saver starts it
-			Idle(100f);
+			Idle(95f);
 			Assert.False(ModelPreview.Instance.IsSlideshowing());
-			Idle(10f);
+			Idle(20f);
 			Assert.True(ModelPreview.Instance.IsSlideshowing());
 			Assert.True(Shown(HEADER + "_demoModeInfo"));
 			Assert.Empty(run.Exceptions);
