@@ -195,7 +195,9 @@ public class GlobalEditingTests
 			Assert.Equal("pump.png", (string)player["thumbnail"]["name"]);
 			Assert.Equal("de", (string)player["language"]);
 
-			ControlerGlobal.Instance.UpdateCSVFile(System.Text.Encoding.UTF8.GetBytes("Id;de\nPump_title;Pumpe\n"));
+			string file = Path.Combine(run.DataFolder, "texts.csv");
+			File.WriteAllText(file, "Id;de\nPump_title;Pumpe\n");
+			SceneRunner.Active<PlayerSequencesPageViewGlobal>().OnSelectCsvFile(file);
 			run.Wait(0.5f);
 			string csv = null;
 			GlobalModelManager.Instance.GetCSVForCurrentProject(text => csv = text);
