@@ -73,10 +73,11 @@ public class InternalLangManager : MonoBehaviour
 	private void InitInternLangPlayerPrefs()
 	{
 		// With no stored choice, French maps to index 0 and every other system language to index
-		// 1; nothing is written back here, so the pick is made again on each start until something
-		// stores "InternLang".
+		// 1; only the store update is marked done (a choice stored from now on is in the new
+		// order), so the pick is made again on each start until something stores "InternLang".
 		if (PlayerPrefs.HasKey("InternLang") == false)
         {
+			PlayerPrefs.SetInt("UpdateLangStoreDone", 1);
             if (Application.systemLanguage == SystemLanguage.French)
             {
 				m_nCurrentLanguage = 0;

@@ -160,7 +160,8 @@ namespace UnityEngine
 
 		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 
-		public static SystemLanguage systemLanguage => SystemLanguage.English;
+		// the machine's interface language (English where the engine knows no such language)
+		public static SystemLanguage systemLanguage => Enum.TryParse(System.Globalization.CultureInfo.CurrentUICulture.EnglishName.Split(' ')[0], out SystemLanguage l) ? l : SystemLanguage.English;
 
 		public static event LogCallback logMessageReceived;
 

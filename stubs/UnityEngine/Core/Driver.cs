@@ -29,6 +29,7 @@ namespace UnityEngine
 					case "drag": return Drag(rest);
 					case "scroll": Input.DriverScroll(ParseFloat(Unquote(rest))); return 2;
 					case "send": return Send(rest);
+					case "broadcast": return BroadcastEvent(rest);
 					case "file": FileBrowser.DriverAnswer(Unquote(rest)); return 1;
 					case "vr": return Vr(rest);
 					case "vraxis": return VrAxis(rest);
@@ -367,6 +368,19 @@ namespace UnityEngine
 			arg = Unquote(arg);
 			go.SendMessage(t[1], arg.Length == 0 ? null : arg, SendMessageOptions.RequireReceiver);
 			Out("sent " + t[1] + " to " + t[0]);
+			return 1;
+		}
+
+		// broadcast <event> [arg]: a button of the missing scene that broadcasts a Messenger event
+		static int BroadcastEvent(string rest)
+		{
+			string name = FirstToken(rest, out string arg);
+			arg = Unquote(arg);
+			if (arg.Length == 0)
+				Messenger.Broadcast(name);
+			else
+				Messenger.Broadcast<string>(name, arg);
+			Out("broadcast " + name);
 			return 1;
 		}
 

@@ -44,6 +44,7 @@ namespace UnityEngine
 			Engine.ProcessDestroys();
 			Coroutines.RunEndOfFramePhase();
 			Engine.ProcessDestroys();
+			Screen.EndFrame();
 		}
 
 		static void RaiseBeforeUpdate()
@@ -100,11 +101,12 @@ namespace UnityEngine
 			Console.Out.Flush();
 		}
 
-		// OnApplicationQuit for every live behaviour
+		// OnApplicationQuit for every live behaviour, then OnDestroy for every object, as the player does when it stops
 		internal static void Quit()
 		{
 			Application.RaiseQuitting();
 			Engine.BroadcastAll(Messages.OnApplicationQuit);
+			Engine.Reset();
 		}
 
 		// destroys everything and resets time, input, scenes and driver state (for tests)

@@ -37,6 +37,8 @@ namespace UnityEngine
 		static int s_width = DefaultWidth;
 		static int s_height = DefaultHeight;
 		static FullScreenMode s_mode = FullScreenMode.FullScreenWindow;
+		// as in the engine, a change of resolution or mode takes effect when the current frame is finished
+		static FullScreenMode? s_pendingMode;
 
 		public static int width => s_width;
 
@@ -47,13 +49,13 @@ namespace UnityEngine
 		public static bool fullScreen
 		{
 			get => s_mode != FullScreenMode.Windowed;
-			set => s_mode = value ? (s_mode == FullScreenMode.Windowed ? FullScreenMode.FullScreenWindow : s_mode) : FullScreenMode.Windowed;
+			set => s_pendingMode = value ? (s_mode == FullScreenMode.Windowed ? FullScreenMode.FullScreenWindow : s_mode) : FullScreenMode.Windowed;
 		}
 
 		public static FullScreenMode fullScreenMode
 		{
 			get => s_mode;
-			set => s_mode = value;
+			set => s_pendingMode = value;
 		}
 
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
@@ -75,7 +77,13 @@ namespace UnityEngine
 				s_width = width;
 			if (height > 0)
 				s_height = height;
-			s_mode = fullscreenMode;
+			s_pendingMode = fullscreenMode;
+		}
+
+		internal static void EndFrame()
+		{
+			s_mode = s_pendingMode ?? s_mode;
+			s_pendingMode = null;
 		}
 
 		internal static void Reset()
@@ -83,6 +91,7 @@ namespace UnityEngine
 			s_width = DefaultWidth;
 			s_height = DefaultHeight;
 			s_mode = FullScreenMode.FullScreenWindow;
+			s_pendingMode = null;
 			orientation = ScreenOrientation.LandscapeLeft;
 		}
 	}
