@@ -165,4 +165,54 @@ public class SharedTests
 			Assert.Empty(run.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void TheStatisticsOfTheEditionsReachTheStatisticsServer()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			local.Server.Grant("canUseEditorFatClient");
+			run.Start(SceneList.Global);
+			run.LogIn("demo", "demo1234");
+			Assert.True(run.WaitUntil(() => local.Server.Statistics.Count == 1));
+			Assert.Contains("\"tool_name\":\"Global Editor\"", local.Server.Statistics[0]);
+			Assert.Contains("\"product_name\":\"my3dplayer\"", local.Server.Statistics[0]);
+
+			GlobalModelManager.Instance.SetPlayerId("101");
+			ControlerGlobal.Instance.OpenStepEditorSceneForCurrentPlayerAndSequence("201");
+			Assert.True(run.WaitUntil(() => local.Server.Statistics.Count == 2));
+			Assert.Contains("\"tool_name\":\"StepEditor\"", local.Server.Statistics[1]);
+			Assert.Contains("Statistic: ", run.Output.ToString());
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheMemoryCheckWarnsAtTheThresholdShowsItsPopupOutOfMemoryAndThenStops()
+	{
+		using (SceneRunner run = new SceneRunner())
+		{
+			run.Start(SceneList.Preview, 2f);
+			int thresholds = 0, outOfMemory = 0;
+			My3DplayerManager.Instance.SubscribeThresholdMemoryReachedWebgl(() => thresholds++, 1);
+			My3DplayerManager.Instance.SubscribeOutOfMemoryWebgl(() => outOfMemory++);
+			Assert.True(run.WaitUntil(() => thresholds == 1));
+			Assert.Contains("Memory threshold detected", run.Output.ToString());
+			Assert.InRange(My3DplayerManager.Instance.GetLastMemoryWebglValue(), 2u, 1800u);
+			Assert.False(Shown(POPUP + "_titleText"));
+
+			Assert.True(My3DplayerManager.Instance.IsOutOfMemoryWebgl(1));
+			run.Wait(0.2f);
+			Assert.Equal(1, outOfMemory);
+			Assert.Equal("File too heavy", Text(POPUP + "_titleText"));
+			Assert.Equal("Copy", Text(POPUP + "_validateText"));
+
+			// past the limit the check no longer runs, so no new threshold is reported
+			My3DplayerManager.Instance.SubscribeThresholdMemoryReachedWebgl(() => thresholds++, 1);
+			run.Wait(0.5f);
+			Assert.Equal(1, thresholds);
+			Assert.Empty(run.Exceptions);
+		}
+	}
 }

@@ -35,6 +35,7 @@ public class WebglMemoryChecker : MonoBehaviour
 
     private void Start()
     {
+        StartCoroutine(CheckMemoryCoroutine());
     }
 
     public bool ForceCheckOutOfMemoryAndReturnValue(int maxMemoryToCheck = -1)
