@@ -215,4 +215,27 @@ public class SharedTests
 			Assert.Empty(run.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void TheHelpPopupOpensOnTheFirstVisitOfItsPageOnly()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			local.Server.Grant("canUseEditorFatClient");
+			run.Start(SceneList.Global);
+			run.LogIn("demo", "demo1234");
+			ControlerGlobal.Instance.OpenSequencesPageForPlayerId("101");
+			Assert.True(run.WaitUntil(() => SceneRunner.Active<HelpPopupView>() != null));
+			run.Drive("call HelpPopupView.OnClickCloseButton");
+			run.Wait(0.1f);
+			Assert.Null(SceneRunner.Active<HelpPopupView>());
+			Assert.Equal(1, PlayerPrefs.GetInt("GlobalSequencesInputFieldPageHelp"));
+
+			ControlerGlobal.Instance.OpenSequencesPageForPlayerId("101");
+			run.Wait(2f);
+			Assert.Null(SceneRunner.Active<HelpPopupView>());
+			Assert.Empty(run.Exceptions);
+		}
+	}
 }
