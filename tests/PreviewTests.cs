@@ -353,6 +353,11 @@ public class PreviewTests
 			run.Drive("call Footer3DViewPreview.OnClickNextButton");
 			Assert.True(run.WaitUntil(() => Text(FOOTER + "_InfoStepPCText") == "Step 2/2"));
 			Assert.Equal("Shaft", StepTitle());
+			// the project's text language switched: its texts file gives the step's title in German, then back
+			run.Drive("broadcast _ON_CLICK_CHANGE_LANG_ 4");
+			Assert.True(run.WaitUntil(() => StepTitle() == "Welle"));
+			run.Drive("broadcast _ON_CLICK_CHANGE_LANG_ 0");
+			Assert.True(run.WaitUntil(() => StepTitle() == "Shaft"));
 			run.Drive("call Footer3DViewPreview.OnClickPreviousButton");
 			Assert.True(run.WaitUntil(() => Text(FOOTER + "_InfoStepPCText") == "Step 1/2"));
 			Assert.Equal("Base", StepTitle());
