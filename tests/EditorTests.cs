@@ -168,4 +168,21 @@ public class EditorTests
 			Assert.Empty(run.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void TheStepsEditorSwitchesTheProjectsLanguageAndOpensAgain()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			OpenStepsEditor(local, run);
+			run.Drive("call ControlerEditor.UpdateLanguageCurrentProject de");
+			Assert.True(run.WaitUntil(() => ModelScene3D.SceneObjects == null));
+			Assert.True(run.WaitUntil(() => ModelScene3D.SceneObjects != null && !AbstractView.AbstractInstance.IsLoadingScreen));
+			Assert.Equal("de", GlobalModelManager.Instance.CurrentProject.language);
+			Assert.Contains("\"language\":\"de\"", run.Ask(cb => ResourcesManager.backendCommunicator.GetPlayerbyID("101", cb)));
+			Assert.Equal("201", GlobalModelManager.Instance.SequenceId);
+			Assert.Empty(run.Exceptions);
+		}
+	}
 }
