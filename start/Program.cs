@@ -1,4 +1,4 @@
-// The start: does the host's part (data folder, first scene, scene list) and runs the player loop on standard input.
+// The start: does the host's part (data folder, first scene, headset plugged in, scene list) and runs the player loop on standard input.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,6 +15,8 @@ public static class Program
 				Application.SetDataFolder(args[++i]);
 			else if (a.StartsWith("--data="))
 				Application.SetDataFolder(a.Substring("--data=".Length));
+			else if (a == "--headset" && i + 1 < args.Length)
+				DriverState.ConnectHeadset(args[++i]);
 			else if (!a.StartsWith("--") && firstScene == null)
 				firstScene = a;
 		}

@@ -1,4 +1,5 @@
 // The scene list: for each scene, the root objects it holds (the scenes themselves are not in the repository).
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -35,7 +36,8 @@ public static class SceneList
 	static void BuildPreview()
 	{
 		AddControler<ControlerPreview>(UserMode.Preview);
-		AddView<ViewPreview>();
+		SetSecondaryHandMenuButtons(AddView<ViewPreview>());
+		SetLaserLayers();
 		AddCanvas();
 		AddEventSystem();
 		AddMainCamera();
@@ -90,6 +92,44 @@ public static class SceneList
 		GameObject panel = new GameObject("_printScreenPanel", typeof(RectTransform));
 		panel.transform.SetParent(menu.transform, false);
 		field.SetValue(menu, panel.AddComponent<UIPrintScreenExternalViewerPanel>());
+	}
+
+	// the radial menu prefab of the secondary hand holds its eight buttons per menu, and its media count in a badge
+	static void SetSecondaryHandMenuButtons(ViewPreview view)
+	{
+		UISecondaryHandMenu menu = Prefab<UISecondaryHandMenu>(view, "_SecondaryHandMenuPrefab");
+		menu.gameObject.AddComponent<Animator>();
+		foreach (string list in new[] { "_buttonsClassicMenu", "_buttonsSandboxMenu", "_buttonsCrossSectionMenu" })
+		{
+			FieldInfo field = typeof(UISecondaryHandMenu).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance);
+			Object.DestroyImmediate(((List<GameObject>)field.GetValue(menu))[0]);
+			GameObject container = new GameObject(list, typeof(RectTransform));
+			container.transform.SetParent(menu.transform, false);
+			List<GameObject> buttons = new List<GameObject>();
+			for (int i = 0; i < 8; i++)
+			{
+				buttons.Add(new GameObject("_button" + i, typeof(RectTransform), typeof(Animator)));
+				buttons[i].transform.SetParent(container.transform, false);
+			}
+			field.SetValue(menu, buttons);
+		}
+		GameObject badge = new GameObject("_mediaNb", typeof(RectTransform));
+		badge.transform.SetParent(menu.transform, false);
+		menu.transform.Find("_currentMediaNb").SetParent(badge.transform, false);
+	}
+
+	// the laser prefab of the VR hand hits the room's floor, the POI zone and, when it does not go through, the model
+	static void SetLaserLayers()
+	{
+		LaserPointerMy3dPlayer laser = ((GameObject)Resources.Load("Interface/Prefabs/VR/Laser")).GetComponent<LaserPointerMy3dPlayer>();
+		SetField(laser, "_layerMaskIncludeThrough", (LayerMask)LayerMask.GetMask("VREnvironment", "VRZonePoi", "VRTP"));
+		SetField(laser, "_layerMaskIncludeCollide", (LayerMask)LayerMask.GetMask("VREnvironment", "VRZonePoi", "VRTP", "Default"));
+		SetField(laser, "_layerMaskObject3DOnly", (LayerMask)LayerMask.GetMask("Default"));
+	}
+
+	static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
 	}
 
 	// a prefab of the view written here in part: an inactive object with its component, in place of the blank one

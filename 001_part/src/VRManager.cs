@@ -85,7 +85,7 @@ public class VRManager : MonoBehaviour
 	#region Init
 
 	/// <summary>
-	/// Builds the rig (a SteamVR rig when a headset is present, an emulated one otherwise, unless
+	/// Builds the rig (a SteamVR or Oculus rig for the headset present, an emulated one otherwise, unless
 	/// the scene already holds a controller), the room and the zone, and applies the stored VR
 	/// options.
 	/// </summary>
@@ -97,6 +97,10 @@ public class VRManager : MonoBehaviour
 
 		InitHeadCamera();
 		InitEnvironment();
+
+		// The gaze pointer of the rig: the hand points at the interface through it.
+		if (VRGazePointer.instance == null)
+			new GameObject("VRGazePointer").AddComponent<VRGazePointer>();
 
 		if (_primaryHandInput != null && VRGazePointer.instance != null)
 		{
@@ -116,7 +120,7 @@ public class VRManager : MonoBehaviour
 			return existing;
 
 		if (UnityEngine.XR.XRDevice.isPresent)
-			return CreateViveRig();
+			return UnityEngine.XR.XRSettings.loadedDeviceName == "Oculus" ? CreateOculusRig() : CreateViveRig();
 
 		GameObject rig = new GameObject("EmulatorRig");
 		rig.transform.SetParent(transform, false);
@@ -143,6 +147,16 @@ public class VRManager : MonoBehaviour
 		ViveController controller = rig.AddComponent<ViveController>();
 		rig.SetActive(true);
 		return controller;
+	}
+
+	/// <summary>
+	/// Oculus rig: the avatar of the Oculus integration holds the two Touch controllers.
+	/// </summary>
+	private AbstractVRController CreateOculusRig()
+	{
+		GameObject rig = new GameObject("OculusRig");
+		rig.transform.SetParent(transform, false);
+		return rig.AddComponent<OculusController>();
 	}
 
 	private void CreateTrackedController(Transform parent, string name, SteamVR_Input_Sources source)
@@ -179,15 +193,16 @@ public class VRManager : MonoBehaviour
 	{
 		if (_environment == null)
 			return;
-		int layer = LayerMask.NameToLayer("VREnvironment");
+		// The floor is where the teleport laser lands.
+		int layer = LayerMask.NameToLayer("VRTP");
 		if (layer >= 0)
 			_environment.gameObject.layer = layer;
-		if (_environment.GetComponent<BoxCollider>() == null)
-		{
-			// The floor the teleport laser lands on.
-			BoxCollider floor = _environment.gameObject.AddComponent<BoxCollider>();
-			floor.size = new Vector3(1f, 0.001f, 1f);
-		}
+		BoxCollider floor = _environment.GetComponent<BoxCollider>();
+		if (floor == null)
+			floor = _environment.gameObject.AddComponent<BoxCollider>();
+		floor.size = new Vector3(1f, 0.001f, 1f);
+		// The room stays where it is when the avatar moves.
+		_environment.transform.SetParent(null, false);
 		PlaceEnvironment();
 	}
 
@@ -235,6 +250,9 @@ public class VRManager : MonoBehaviour
 		if (_environment != null)
 		{
 			float halfExtent = Mathf.Max(Mathf.Max(Mathf.Abs(bounds.min.x), Mathf.Abs(bounds.max.x)), Mathf.Max(Mathf.Abs(bounds.min.z), Mathf.Abs(bounds.max.z)));
+			// The room holds the place of the 3D camera too, where the avatar is put.
+			Vector3 camera = CameraManager.Instance.GetCamPos();
+			halfExtent = Mathf.Max(halfExtent, Mathf.Max(Mathf.Abs(camera.x), Mathf.Abs(camera.z)));
 			float side = Mathf.Max(halfExtent * 2f, modelSize) * ENVIRONMENT_FACTOR;
 			_environment.SizeX = side;
 			_environment.SizeZ = side;

@@ -55,6 +55,7 @@ public class ViewPreview : AbstractView
 	[SerializeField] private GameObject _FooterHeaderMinimalPrefab;
 	[SerializeField] private GameObject _RecorderUIPrefab;
 	[SerializeField] private GameObject _UI3DVRPrefab;
+	[SerializeField] private GameObject _SecondaryHandMenuPrefab;
 	#endregion
 
 	#region Fields
@@ -256,7 +257,13 @@ public class ViewPreview : AbstractView
 		}
 		_ui3DVR.InitListPOI(pois);
 
-		_secondaryHandMenu = FindObjectOfType<UISecondaryHandMenu>();
+		// The radial menu is carried by the secondary hand of the rig.
+		if (_secondaryHandMenu == null)
+		{
+			_secondaryHandMenu = Instantiate(_SecondaryHandMenuPrefab, VRManager.Instance.VrController.GetSecondaryHand().transform).GetComponent<UISecondaryHandMenu>();
+			_secondaryHandMenu.gameObject.SetActive(true);
+			_secondaryHandMenu.Init();
+		}
 
 		_timerCurrentPoi = 0f;
 		ShowHideScene3DUI(_currentSceneType == ModelScene.SceneType.Scene3D);

@@ -1,4 +1,5 @@
-// Stand-in for the SteamVR runtime (Valve.VR): SteamVR_Behaviour_Pose, a tracked hand; its transform is left as it is.
+// Stand-in for the SteamVR runtime (Valve.VR): SteamVR_Behaviour_Pose, a tracked hand; it is tracked where a standing user holds it
+// (a metre up, beside the body, pointing 30 degrees down), then left as it is.
 using UnityEngine;
 
 namespace Valve.VR
@@ -10,6 +11,8 @@ namespace Valve.VR
 		protected virtual void Awake()
 		{
 			SteamVR_Devices.Start();
+			transform.localPosition = new Vector3(inputSource == SteamVR_Input_Sources.LeftHand ? -0.2f : 0.2f, 1f, 0.3f);
+			transform.localRotation = Quaternion.Euler(30f, 0f, 0f);
 		}
 
 		// 1 for the left hand, 2 for the right hand while the headset is connected; -1 otherwise.

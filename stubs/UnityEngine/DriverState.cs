@@ -9,6 +9,15 @@ namespace UnityEngine
 		// no headset is connected until the driver says so
 		public static bool VRConnected;
 
+		// the headset plugged in before the start (`--headset Vive|Oculus`), null when none
+		public static string Headset { get; private set; }
+
+		public static void ConnectHeadset(string headset)
+		{
+			Headset = headset;
+			VRConnected = headset != null;
+		}
+
 		static readonly ButtonStates<string> s_buttons = new ButtonStates<string>(StringComparer.OrdinalIgnoreCase);
 		static readonly Dictionary<string, Vector2> s_axes = new Dictionary<string, Vector2>(StringComparer.OrdinalIgnoreCase);
 
@@ -46,6 +55,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			VRConnected = false;
+			Headset = null;
 			s_buttons.Clear();
 			s_axes.Clear();
 		}

@@ -27,6 +27,8 @@ namespace UnityEngine
 
 		public static implicit operator int(LayerMask mask) => mask.m_Mask;
 
+		public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+
 		public static int NameToLayer(string layerName)
 		{
 			if (string.IsNullOrEmpty(layerName)) return -1;

@@ -10,6 +10,9 @@ namespace UnityEngine.XR
 		}
 
 		public static float renderViewportScale { get; set; } = 1f;
+
+		// the plug-in of the connected headset: "Oculus" for an Oculus headset, "OpenVR" for any other
+		public static string loadedDeviceName => !DriverState.VRConnected ? "" : string.Equals(DriverState.Headset, "Oculus", System.StringComparison.OrdinalIgnoreCase) ? "Oculus" : "OpenVR";
 	}
 
 	public static class XRDevice

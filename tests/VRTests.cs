@@ -1,0 +1,194 @@
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// VR in the Preview edition on a downloaded project: the rig of the headset connected before the start, its buttons
+/// and sticks handed to the primary and secondary hand, the moves, the secondary hand's radial menu and the sandbox.
+/// The controllers are used as the driver's `vr` and `vraxis` do.
+/// </summary>
+public class VRTests
+{
+	const string SEQUENCES = "Canvas/_SequencesSelectionPrefab(Clone)/";
+	const string SIDE_PANEL = "Canvas/_PlayersSelectionPrefab(Clone)/_SidePanelPlayerVR/";
+
+	// the Preview started with that headset and the contract granted, the project GEAR01 downloaded and its first
+	// sequence playing
+	static void StartSequence(LocalServer local, SceneRunner run, string headset)
+	{
+		DriverState.ConnectHeadset(headset);
+		local.Server.Grant("contractUnlimited");
+		run.Start(SceneList.Preview, 2f);
+		run.Drive("call PlayersSelectionViewPreview.OnEndEditPublicationNumber GEAR01");
+		run.Drive("call PlayersSelectionViewPreview.OnValidatePublicationNumber");
+		Assert.True(run.WaitUntil(() => !AbstractView.AbstractInstance.IsLoadingScreen));
+		run.Wait(0.3f);
+		run.Drive("call PlayerViewPreview.OnClickOnPlayer");
+		run.Drive("call " + SIDE_PANEL + "PlayerViewPreview.OnClickOnPlayer");
+		Assert.True(run.WaitUntil(() => GameObject.Find(SEQUENCES + "Sequence0") != null && !AbstractView.AbstractInstance.IsLoadingScreen));
+		run.Drive("call " + SEQUENCES + "Sequence0/SequenceViewPreview.OnClickOnSequence");
+		Assert.True(run.WaitUntil(() => ModelScene3D.FindSceneObject("Assembly/Cover") != null && !AbstractView.AbstractInstance.IsLoadingScreen));
+		run.Wait(0.5f);
+	}
+
+	static AbstractVRController Rig => VRManager.Instance.VrController;
+
+	static UISecondaryHandMenu Menu => Object.FindObjectOfType<UISecondaryHandMenu>();
+
+	static bool Pressed(AbstractVRController.ButtonTypes button, AbstractVRController.HandType hand)
+	{
+		return Rig.GetControllerButtonState(button, AbstractVRController.ButtonPressTypes.Press, hand);
+	}
+
+	// the secondary hand's stick pushed towards an entry of the radial menu, then the entry validated
+	static void ChooseInMenu(SceneRunner run, float x, float y, string validate)
+	{
+		run.Drive("vraxis Left " + x + " " + y);
+		run.Wait(0.2f);
+		run.Drive("vr Left " + validate);
+		run.Wait(0.2f);
+		run.Drive("vraxis Left 0 0");
+		run.Wait(0.3f);
+	}
+
+	#region V1 rigs
+
+	[Fact]
+	public void TheViveRigHandsItsTriggerToThePrimaryHandAndItsTouchpadToTheRadialMenu()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Vive");
+			Assert.IsType<ViveController>(Rig);
+			Assert.Equal(HeadsetType.Vive, VRManager.Instance.CurrentHeadset);
+			Assert.Equal("Controller (right)", Rig.GetPrimaryHand().name);
+			Assert.Equal("Controller (left)", Rig.GetSecondaryHand().name);
+			Assert.Same(Rig.Head, Camera.main.gameObject);
+
+			run.Drive("vr Right trigger down");
+			run.Wait(0.1f);
+			Assert.True(Pressed(AbstractVRController.ButtonTypes.IndexTrigger, AbstractVRController.HandType.PrimaryHand));
+			Assert.False(Pressed(AbstractVRController.ButtonTypes.IndexTrigger, AbstractVRController.HandType.SecondaryHand));
+			Assert.True(Rig.GetPrimaryHand().GetComponentInChildren<LineRenderer>().enabled);
+			run.Drive("vr Right trigger up");
+
+			Assert.False(Menu.IsMenuOpen);
+			run.Drive("vraxis Left 0 1");
+			run.Wait(0.1f);
+			Assert.Equal(new Vector2(0f, 1f), Rig.GetAxis(AbstractVRController.HandType.SecondaryHand));
+			Assert.True(Menu.IsMenuOpen);
+			Assert.Same(Rig.GetSecondaryHand().transform, Menu.transform.parent);
+			run.Drive("vraxis Left 0 0");
+			run.Wait(0.1f);
+			Assert.False(Menu.IsMenuOpen);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheOculusRigReadsItsTouchControllersAndNoHeadsetGivesTheEmulatedRig()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Oculus");
+			Assert.IsType<OculusController>(Rig);
+			Assert.Equal(HeadsetType.OculusRift, VRManager.Instance.CurrentHeadset);
+			Assert.Equal("controller_right", Rig.GetPrimaryHand().name);
+
+			run.Drive("vr Left x down");
+			run.Drive("vraxis Right 0.5 0.5");
+			run.Wait(0.1f);
+			Assert.True(Pressed(AbstractVRController.ButtonTypes.ButtonA, AbstractVRController.HandType.SecondaryHand));
+			Assert.False(Pressed(AbstractVRController.ButtonTypes.ButtonA, AbstractVRController.HandType.PrimaryHand));
+			Assert.Equal(new Vector2(0.5f, 0.5f), Rig.GetAxis(AbstractVRController.HandType.PrimaryHand));
+			Assert.True(Rig.IsAxisTouched(AbstractVRController.HandType.PrimaryHand));
+			Assert.Empty(run.Exceptions);
+
+			run.Restart();
+			run.Start(SceneList.Preview, 1f);
+			Assert.IsType<EmulatorController>(Rig);
+			Assert.Equal(HeadsetType.Emulated, VRManager.Instance.CurrentHeadset);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	#endregion
+
+	#region V2 moves
+
+	[Fact]
+	public void TheTriggerTeleportsTheAvatarWhereTheLaserLandsOnTheFloor()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Vive");
+			Vector3 before = VRManager.Instance.transform.position;
+			run.Drive("vr Right trigger down");
+			run.Wait(0.3f);
+			LineRenderer laser = Rig.GetPrimaryHand().GetComponentInChildren<LineRenderer>();
+			Vector3 landing = laser.GetPosition(laser.positionCount - 1);
+			run.Drive("vr Right trigger up");
+			run.Wait(0.5f);
+
+			Vector3 after = VRManager.Instance.transform.position;
+			Assert.NotEqual(before, after);
+			Assert.Equal(landing.x, after.x, 3);
+			Assert.Equal(landing.z, after.z, 3);
+			Assert.Equal(VRManager.Instance.YFloorPosition, after.y, 3);
+			Assert.False(laser.enabled);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	#endregion
+
+	#region V3 radial menu
+
+	[Fact]
+	public void TheRadialMenuGoesToTheNextStepAndShowsTheCurrentPoi()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Vive");
+			Assert.Equal(0, ModelPreview.Instance.Scene.GetCurrentPOIindex());
+			CurrentPOIVR poi = Object.FindObjectOfType<CurrentPOIVR>();
+			Assert.True(poi.gameObject.activeInHierarchy);
+			Assert.Equal("1", poi.transform.Find("_nbPOI").GetComponent<TMP_Text>().text);
+
+			// Next is on the left of the stick's circle, validated by the touchpad's click
+			ChooseInMenu(run, -1f, 0f, "touchpad");
+			Assert.True(run.WaitUntil(() => ModelPreview.Instance.Scene.GetCurrentPOIindex() == 1));
+			run.Wait(0.3f);
+			Assert.Equal("2", poi.transform.Find("_nbPOI").GetComponent<TMP_Text>().text);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	#endregion
+
+	#region V6 sandbox
+
+	[Fact]
+	public void TheSandboxIsEnteredAndLeftFromTheRadialMenu()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Vive");
+			// Sandbox is down-right of the stick's circle
+			ChooseInMenu(run, 0.7f, -0.7f, "touchpad");
+			Assert.True(run.WaitUntil(() => AbstractControler.IsPreviewSandBoxVRMode));
+
+			// back to the classic menu: bottom of the sandbox menu
+			ChooseInMenu(run, 0f, -1f, "touchpad");
+			Assert.True(run.WaitUntil(() => AbstractControler.IsPreviewMode));
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	#endregion
+}
