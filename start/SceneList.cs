@@ -36,7 +36,9 @@ public static class SceneList
 	static void BuildPreview()
 	{
 		AddControler<ControlerPreview>(UserMode.Preview);
-		SetSecondaryHandMenuButtons(AddView<ViewPreview>());
+		ViewPreview view = AddView<ViewPreview>();
+		SetSecondaryHandMenuButtons(view);
+		SetVROptionsPanel(view);
 		SetLaserLayers();
 		AddCanvas();
 		AddEventSystem();
@@ -116,6 +118,15 @@ public static class SceneList
 		GameObject badge = new GameObject("_mediaNb", typeof(RectTransform));
 		badge.transform.SetParent(menu.transform, false);
 		menu.transform.Find("_currentMediaNb").SetParent(badge.transform, false);
+	}
+
+	// the VR interface prefab holds the VR options in the panel that its menu animator opens, closed at first
+	static void SetVROptionsPanel(ViewPreview view)
+	{
+		UI3DVR ui = Prefab<UI3DVR>(view, "_UI3DVRPrefab");
+		GameObject options = ((Component)typeof(UI3DVR).GetField("_menuAnimator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ui)).gameObject;
+		options.AddComponent<MenuOptionsVR>();
+		options.SetActive(false);
 	}
 
 	// the laser prefab of the VR hand hits the room's floor, the POI zone and, when it does not go through, the model

@@ -23,12 +23,24 @@ public class VRTests
 		run.Drive("call PlayersSelectionViewPreview.OnValidatePublicationNumber");
 		Assert.True(run.WaitUntil(() => !AbstractView.AbstractInstance.IsLoadingScreen));
 		run.Wait(0.3f);
+		OpenSequence(run);
+	}
+
+	static void OpenSequence(SceneRunner run)
+	{
 		run.Drive("call PlayerViewPreview.OnClickOnPlayer");
 		run.Drive("call " + SIDE_PANEL + "PlayerViewPreview.OnClickOnPlayer");
 		Assert.True(run.WaitUntil(() => GameObject.Find(SEQUENCES + "Sequence0") != null && !AbstractView.AbstractInstance.IsLoadingScreen));
 		run.Drive("call " + SEQUENCES + "Sequence0/SequenceViewPreview.OnClickOnSequence");
 		Assert.True(run.WaitUntil(() => ModelScene3D.FindSceneObject("Assembly/Cover") != null && !AbstractView.AbstractInstance.IsLoadingScreen));
 		run.Wait(0.5f);
+	}
+
+	const string OPTIONS = "Canvas/_UI3DVRPrefab(Clone)/_menuAnimator/";
+
+	static bool IsOn(string toggle)
+	{
+		return GameObject.Find(OPTIONS + toggle).GetComponent<UnityEngine.UI.Toggle>().isOn;
 	}
 
 	static AbstractVRController Rig => VRManager.Instance.VrController;
@@ -41,13 +53,13 @@ public class VRTests
 	}
 
 	// the secondary hand's stick pushed towards an entry of the radial menu, then the entry validated
-	static void ChooseInMenu(SceneRunner run, float x, float y, string validate)
+	static void ChooseInMenu(SceneRunner run, float x, float y, string validate, string hand = "Left")
 	{
-		run.Drive("vraxis Left " + x + " " + y);
+		run.Drive("vraxis " + hand + " " + x + " " + y);
 		run.Wait(0.2f);
-		run.Drive("vr Left " + validate);
+		run.Drive("vr " + hand + " " + validate);
 		run.Wait(0.2f);
-		run.Drive("vraxis Left 0 0");
+		run.Drive("vraxis " + hand + " 0 0");
 		run.Wait(0.3f);
 	}
 
@@ -139,6 +151,74 @@ public class VRTests
 			Assert.Equal(landing.z, after.z, 3);
 			Assert.Equal(VRManager.Instance.YFloorPosition, after.y, 3);
 			Assert.False(laser.enabled);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void FlyAndWalkMoveTheAvatarWithTheStickOfThePrimaryHand()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Vive");
+			ChooseInMenu(run, -0.7f, 0.7f, "touchpad");
+			run.Drive("call MenuOptionsVR.OnDisplacementFlyThroughClick true");
+			Vector3 start = VRManager.Instance.transform.position;
+			run.Drive("vraxis Right 0 1");
+			run.Wait(0.5f);
+			run.Drive("vraxis Right 0 0");
+			Vector3 flown = VRManager.Instance.transform.position;
+			Assert.True(flown.z > start.z);
+
+			run.Drive("call MenuOptionsVR.OnDisplacementWalkThroughClick true");
+			run.Wait(0.1f);
+			run.Drive("vraxis Right 0 1");
+			run.Wait(0.5f);
+			run.Drive("vraxis Right 0 0");
+			Vector3 walked = VRManager.Instance.transform.position;
+			Assert.True(walked.z > flown.z);
+			Assert.Equal(flown.y, walked.y, 3);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	#endregion
+
+	#region V4 options
+
+	[Fact]
+	public void TheVROptionsChosenInTheMenuAreStoredAndAppliedAtTheNextStart()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Vive");
+			Assert.Null(SceneRunner.Active<MenuOptionsVR>());
+			// Options are up-left of the stick's circle
+			ChooseInMenu(run, -0.7f, 0.7f, "touchpad");
+			Assert.NotNull(SceneRunner.Active<MenuOptionsVR>());
+			run.Drive("call MenuOptionsVR.OnLeftHandPrimaryChange true");
+			run.Drive("call MenuOptionsVR.OnCollisionCollideChange true");
+			run.Drive("call MenuOptionsVR.OnForcedTeleportationChange true");
+			run.Drive("call MenuOptionsVR.OnRayCastRayStraightModeChange true");
+			Assert.Equal("Controller (left)", Rig.GetPrimaryHand().name);
+			// back closes the options: the menu's buttons are now those of the right hand
+			run.Drive("vr Right trigger");
+			run.Wait(0.2f);
+			Assert.Null(SceneRunner.Active<MenuOptionsVR>());
+
+			run.Restart();
+			DriverState.ConnectHeadset("Vive");
+			run.Start(SceneList.Preview, 2f);
+			OpenSequence(run);
+			Assert.Equal("Controller (left)", Rig.GetPrimaryHand().name);
+			// the menu is now on the right hand
+			ChooseInMenu(run, -0.7f, 0.7f, "touchpad", "Right");
+			Assert.True(IsOn("_toggleGaucher"));
+			Assert.True(IsOn("_toggleCollide"));
+			Assert.True(IsOn("_toggleMove"));
+			Assert.True(IsOn("_toggleStraight"));
 			Assert.Empty(run.Exceptions);
 		}
 	}

@@ -95,6 +95,20 @@ public class MenuOptionsVR : MonoBehaviour
             }
         }
 
+        // Collision with the model on teleport
+        if (PlayerPrefs.HasKey("CollisionVR"))
+        {
+            switch ((TeleportCollisionMode)PlayerPrefs.GetInt("CollisionVR"))
+            {
+                case TeleportCollisionMode.Collide:
+                    _toggleCollide.Set(true, false);
+                    break;
+                case TeleportCollisionMode.Through:
+                    _toggleThrough.Set(true, false);
+                    break;
+            }
+        }
+
         // Edge visibility comes from the manager, not from PlayerPrefs.
         _toggleShowEdge.Set(My3DplayerManager.Instance.ShowEdge, false);
         _toggleHideEdge.Set(!My3DplayerManager.Instance.ShowEdge, false);

@@ -395,7 +395,13 @@ public class ViewPreview : AbstractView
 
 	public void OpenCloseMenuOptionsVR(bool open)
 	{
-		_ui3DVR?.OpenCloseMenuOptions(open);
+		if (_ui3DVR == null)
+		{
+			return;
+		}
+		_ui3DVR.OpenCloseMenuOptions(open);
+		// The panel the animator opens holds the VR options; they load the stored values when it shows.
+		_ui3DVR.gameObject.GetComponentInChildren<MenuOptionsVR>(true).gameObject.SetActive(open);
 	}
 
 	public void CloseAllMenuVR()

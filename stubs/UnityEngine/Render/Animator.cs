@@ -46,6 +46,8 @@ namespace UnityEngine
 			int id = StringToHash(name);
 			m_Parameters[id] = value;
 			m_ParameterNames[id] = name;
+			if (value is Trigger)
+				m_LastTrigger = name;
 		}
 
 		public void SetBool(string name, bool value) => Set(name, value);
@@ -56,5 +58,19 @@ namespace UnityEngine
 		private static readonly Trigger s_Trigger = new Trigger();
 
 		public void SetTrigger(string name) => Set(name, s_Trigger);
+
+		// `show`: the bool and integer parameters set (what the missing clips would show), the last trigger
+		private string m_LastTrigger;
+
+		internal override string DriverShow()
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (KeyValuePair<int, object> p in m_Parameters)
+				if (!(p.Value is Trigger))
+					sb.Append(sb.Length == 0 ? "[" : " ").Append(m_ParameterNames[p.Key]).Append('=').Append(p.Value is bool b ? (b ? "on" : "off") : p.Value.ToString());
+			if (m_LastTrigger != null)
+				sb.Append(sb.Length == 0 ? "[" : " ").Append(m_LastTrigger);
+			return sb.Length == 0 ? null : sb.Append(']').ToString();
+		}
 	}
 }

@@ -69,6 +69,14 @@ namespace UnityEngine
 			}
 		}
 
+		// `show`: where the main camera looks from (in VR, the headset's place)
+		internal override string DriverShow()
+		{
+			if (this != main) return null;
+			Vector3 p = transform.position;
+			return "[main camera at " + p.x.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + " " + p.z.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + "]";
+		}
+
 		#region Viewport
 
 		// the normalized viewport rectangle
