@@ -252,6 +252,87 @@ public class VRTests
 
 	#region V6 sandbox
 
+	// the tracked hand turned by the user towards that point
+	static void PointAt(Vector3 point)
+	{
+		Rig.GetPrimaryHand().transform.LookAt(point);
+	}
+
+	static Vector3 Centre(string part)
+	{
+		return ModelScene3D.FindSceneObject(part).GetComponentInChildren<Renderer>().bounds.center;
+	}
+
+	[Fact]
+	public void TheSandboxToolsExplodeCutGrabAndResetTheAssembly()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Vive");
+			ChooseInMenu(run, 0.7f, -0.7f, "touchpad");
+			Assert.True(run.WaitUntil(() => AbstractControler.IsPreviewSandBoxVRMode));
+			run.Wait(0.5f);
+			Vector3 cover = Centre("Assembly/Cover");
+
+			// exploded view (top of the sandbox menu), spread by the primary hand's stick, then left by a click
+			ChooseInMenu(run, 0f, 1f, "touchpad");
+			Assert.True(ControlerPreview.Instance.IsExplodedViewModuleActive());
+			run.Drive("vraxis Right 0 1");
+			run.Wait(0.5f);
+			run.Drive("vraxis Right 0 0");
+			Assert.NotEqual(cover, Centre("Assembly/Cover"));
+			run.Drive("vr Left touchpad");
+			run.Wait(0.2f);
+			Assert.False(ControlerPreview.Instance.IsExplodedViewModuleActive());
+
+			// cross section (up-right), its axis changed to Z (top), then back to the sandbox menu (bottom)
+			ChooseInMenu(run, 0.7f, 0.7f, "touchpad");
+			Assert.True(ControlerPreview.Instance.IsCrossSectionModuleActive());
+			Assert.True(Shader.IsKeywordEnabled("CLIP_PLANE"));
+			ChooseInMenu(run, 0f, 1f, "touchpad");
+			Vector4 plane = Shader.GetGlobalVector("_SectionPlane");
+			Assert.Equal(1f, Mathf.Abs(plane.z), 3);
+			ChooseInMenu(run, 0f, -1f, "touchpad");
+
+			// the ruler (right): two points taken with the laser's trigger, a third click lays it; then all rulers
+			// removed (down-right)
+			ChooseInMenu(run, 1f, 0f, "touchpad");
+			Assert.True(ControlerPreview.Instance.IsRulerModuleActive());
+			foreach (string part in new[] { "Assembly/Cover", "Assembly/Shaft", "Assembly/Shaft" })
+			{
+				PointAt(Centre(part));
+				run.Wait(0.1f);
+				run.Drive("vr Right trigger");
+				run.Wait(0.2f);
+			}
+			Assert.False(ControlerPreview.Instance.IsRulerModuleActive());
+			Assert.Single(Object.FindObjectsOfType<RulerPreview>());
+			run.Drive("vr Left touchpad");
+			ChooseInMenu(run, 0.7f, -0.7f, "touchpad");
+			run.Wait(0.1f);
+			Assert.Empty(Object.FindObjectsOfType<RulerPreview>());
+
+			// a part chosen with the laser, grabbed with the grip and moved with the hand
+			Vector3 before = ModelScene3D.FindSceneObject("Assembly/Cover").transform.position;
+			PointAt(Centre("Assembly/Cover"));
+			run.Drive("vr Right trigger");
+			run.Wait(0.2f);
+			run.Drive("vr Right grip down");
+			run.Wait(0.1f);
+			Rig.GetPrimaryHand().transform.position += Vector3.up;
+			run.Wait(0.2f);
+			run.Drive("vr Right grip up");
+			Vector3 moved = ModelScene3D.FindSceneObject("Assembly/Cover").transform.position;
+			Assert.Equal(before.y + 1f, moved.y, 2);
+
+			// the assembly reset (down-left)
+			ChooseInMenu(run, -0.7f, -0.7f, "touchpad");
+			Assert.Equal(before, ModelScene3D.FindSceneObject("Assembly/Cover").transform.position);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
 	[Fact]
 	public void TheSandboxIsEnteredAndLeftFromTheRadialMenu()
 	{
