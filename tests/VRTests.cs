@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -14,7 +15,7 @@ public class VRTests
 
 	// the Preview started with that headset and the contract granted, the project GEAR01 downloaded and its first
 	// sequence playing
-	static void StartSequence(LocalServer local, SceneRunner run, string headset)
+	static void StartSequence(LocalServer local, SceneRunner run, string headset, int sequence = 0)
 	{
 		DriverState.ConnectHeadset(headset);
 		local.Server.Grant("contractUnlimited");
@@ -23,20 +24,29 @@ public class VRTests
 		run.Drive("call PlayersSelectionViewPreview.OnValidatePublicationNumber");
 		Assert.True(run.WaitUntil(() => !AbstractView.AbstractInstance.IsLoadingScreen));
 		run.Wait(0.3f);
-		OpenSequence(run);
+		OpenSequence(run, sequence);
 	}
 
-	static void OpenSequence(SceneRunner run)
+	static void OpenSequence(SceneRunner run, int sequence = 0)
 	{
 		run.Drive("call PlayerViewPreview.OnClickOnPlayer");
 		run.Drive("call " + SIDE_PANEL + "PlayerViewPreview.OnClickOnPlayer");
 		Assert.True(run.WaitUntil(() => GameObject.Find(SEQUENCES + "Sequence0") != null && !AbstractView.AbstractInstance.IsLoadingScreen));
-		run.Drive("call " + SEQUENCES + "Sequence0/SequenceViewPreview.OnClickOnSequence");
+		run.Drive("call " + SEQUENCES + "Sequence" + sequence + "/SequenceViewPreview.OnClickOnSequence");
 		Assert.True(run.WaitUntil(() => ModelScene3D.FindSceneObject("Assembly/Cover") != null && !AbstractView.AbstractInstance.IsLoadingScreen));
 		run.Wait(0.5f);
 	}
 
-	const string OPTIONS = "Canvas/_UI3DVRPrefab(Clone)/_menuAnimator/";
+	const string UI3DVR = "Canvas/_UI3DVRPrefab(Clone)/";
+	const string OPTIONS = UI3DVR + "_menuAnimator/";
+
+	// what the driver's show prints of that object
+	static string Show(SceneRunner run, string path)
+	{
+		int from = run.Output.ToString().Length;
+		run.Drive("show " + path);
+		return run.Output.ToString().Substring(from);
+	}
 
 	static bool IsOn(string toggle)
 	{
@@ -244,6 +254,36 @@ public class VRTests
 			Assert.True(run.WaitUntil(() => ModelPreview.Instance.Scene.GetCurrentPOIindex() == 1));
 			run.Wait(0.3f);
 			Assert.Equal("2", poi.transform.Find("_nbPOI").GetComponent<TMP_Text>().text);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
+	#endregion
+
+	#region V5 POIs and medias
+
+	[Fact]
+	public void APoiChosenInTheListShowsItsPictureInTheMediaPanel()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Vive", 1);
+			// the POI list (top of the stick's circle), its entry chosen as the laser's click would
+			ChooseInMenu(run, 0f, 1f, "touchpad");
+			Assert.Contains("[State=on]", Show(run, UI3DVR + "_poiListAnimator"));
+			run.Drive("call " + UI3DVR + "_listPoisContainer/_poiPrefab(Clone)/PoiElementViewPreview.OnClickPoi");
+			run.Wait(0.3f);
+			Assert.Contains("[State=off]", Show(run, UI3DVR + "_poiListAnimator"));
+			run.Drive("vr Left trigger");
+
+			// the medias (up-right): the step's description and its picture
+			ChooseInMenu(run, 0.7f, 0.7f, "touchpad");
+			Assert.Contains("[State=on]", Show(run, UI3DVR + "_mediaAnimator"));
+			run.Drive("call " + UI3DVR + "_listMediaContainer/Mediacover/MediaViewElement.OnClickMedia");
+			RawImage picture = GameObject.Find(UI3DVR + "_mediaImageDisplay").GetComponent<RawImage>();
+			Assert.True(run.WaitUntil(() => picture.texture != null && picture.gameObject.activeInHierarchy));
+			Assert.True(picture.texture.width > 0);
 			Assert.Empty(run.Exceptions);
 		}
 	}
