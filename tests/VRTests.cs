@@ -193,6 +193,47 @@ public class VRTests
 		}
 	}
 
+	// where the primary hand's laser ends while its trigger is held
+	static Vector3 LaserEnd(SceneRunner run)
+	{
+		run.Drive("vr Right trigger down");
+		run.Wait(0.3f);
+		LineRenderer laser = Rig.GetPrimaryHand().GetComponentInChildren<LineRenderer>();
+		Vector3 end = laser.GetPosition(laser.positionCount - 1);
+		run.Drive("vr Right trigger up");
+		run.Wait(0.5f);
+		return end;
+	}
+
+	[Fact]
+	public void TheStraightLaserGoesThroughTheModelToTheFloorOrStopsOnItWhenItCollides()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Vive");
+			ChooseInMenu(run, -0.7f, 0.7f, "touchpad");
+			run.Drive("call MenuOptionsVR.OnRayCastRayStraightModeChange true");
+			run.Drive("vr Left trigger");
+			Vector3 cover = Centre("Assembly/Cover");
+			PointAt(cover);
+			Vector3 hand = Rig.GetPrimaryHand().transform.position;
+			Vector3 through = LaserEnd(run);
+			Assert.Equal(VRManager.Instance.YFloorPosition, through.y, 3);
+			Assert.True(Vector3.Distance(hand, through) > Vector3.Distance(hand, cover));
+			Assert.Equal(through.x, VRManager.Instance.transform.position.x, 3);
+
+			ChooseInMenu(run, -0.7f, 0.7f, "touchpad");
+			run.Drive("call MenuOptionsVR.OnCollisionCollideChange true");
+			run.Drive("vr Left trigger");
+			PointAt(cover);
+			Vector3 onModel = LaserEnd(run);
+			Assert.True(onModel.y > VRManager.Instance.YFloorPosition);
+			Assert.Equal(onModel.z, VRManager.Instance.transform.position.z, 3);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
 	#endregion
 
 	#region V4 options
@@ -238,7 +279,7 @@ public class VRTests
 	#region V3 radial menu
 
 	[Fact]
-	public void TheRadialMenuGoesToTheNextStepAndShowsTheCurrentPoi()
+	public void TheRadialMenuGoesToTheNextAndPreviousStepsAndShowsTheCurrentPoi()
 	{
 		using (LocalServer local = new LocalServer())
 		using (SceneRunner run = new SceneRunner())
@@ -254,6 +295,12 @@ public class VRTests
 			Assert.True(run.WaitUntil(() => ModelPreview.Instance.Scene.GetCurrentPOIindex() == 1));
 			run.Wait(0.3f);
 			Assert.Equal("2", poi.transform.Find("_nbPOI").GetComponent<TMP_Text>().text);
+
+			// Previous is on the right
+			ChooseInMenu(run, 1f, 0f, "touchpad");
+			Assert.True(run.WaitUntil(() => ModelPreview.Instance.Scene.GetCurrentPOIindex() == 0));
+			run.Wait(0.3f);
+			Assert.Equal("1", poi.transform.Find("_nbPOI").GetComponent<TMP_Text>().text);
 			Assert.Empty(run.Exceptions);
 		}
 	}
