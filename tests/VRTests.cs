@@ -193,6 +193,29 @@ public class VRTests
 		}
 	}
 
+	[Fact]
+	public void InASlideshowTheAvatarIsPutOnThePoiZoneWhenTheStepChanges()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Vive");
+			run.Drive("vr Right trigger down");
+			run.Wait(0.3f);
+			run.Drive("vr Right trigger up");
+			run.Wait(0.5f);
+			Transform zone = Object.FindObjectOfType<VRZonePoi>().transform;
+			Assert.NotEqual(zone.position.z, VRManager.Instance.transform.position.z, 3);
+
+			Messenger.Broadcast("_ON_CLICK_SLIDESHOW_BUTTON_");
+			Assert.True(run.WaitUntil(() => ModelPreview.Instance.Scene.GetCurrentPOIindex() == 1));
+			run.Wait(0.5f);
+			Assert.Equal(zone.position.x, VRManager.Instance.transform.position.x, 3);
+			Assert.Equal(zone.position.z, VRManager.Instance.transform.position.z, 3);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
 	// where the primary hand's laser ends while its trigger is held
 	static Vector3 LaserEnd(SceneRunner run)
 	{

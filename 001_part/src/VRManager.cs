@@ -201,8 +201,10 @@ public class VRManager : MonoBehaviour
 		if (floor == null)
 			floor = _environment.gameObject.AddComponent<BoxCollider>();
 		floor.size = new Vector3(1f, 0.001f, 1f);
-		// The room stays where it is when the avatar moves.
+		// The room and the zone stay where they are when the avatar moves.
 		_environment.transform.SetParent(null, false);
+		if (_zonePoi != null)
+			_zonePoi.transform.SetParent(null, false);
 		PlaceEnvironment();
 	}
 
