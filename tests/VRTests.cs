@@ -358,6 +358,40 @@ public class VRTests
 		}
 	}
 
+	[Fact]
+	public void APdfIsShownPageByPageAndAVideoPlaysInTheMediaPanel()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Vive", 1);
+			string medias = System.IO.Path.Combine(Application.streamingAssetsPath, "101", "Interface", "Medias");
+			System.IO.File.WriteAllText(System.IO.Path.Combine(medias, "guide.pdf"), "%PDF-1.4\n1 0 obj << /Type /Page >> endobj\n2 0 obj << /Type /Page >> endobj\n3 0 obj << /Type /Pages /Count 2 >> endobj\n%%EOF\n");
+			System.IO.File.WriteAllBytes(System.IO.Path.Combine(medias, "clip.mp4"), new byte[16]);
+
+			// the medias of a project, as their entries in the media list open them
+			run.Drive("call ViewPreview.OpenMedia guide application/pdf");
+			run.Wait(0.1f);
+			Assert.Contains("page 1/2", Show(run, UI3DVR + "_mediaPdfDisplayPanel/_mediaPdfDisplay"));
+			Assert.True(GameObject.Find(UI3DVR + "_mediaPdfNextArrow") != null);
+			Assert.Null(GameObject.Find(UI3DVR + "_mediaPdfPreviousArrow"));
+			// the next arrow turns the page
+			run.Drive("call PDFViewer.GoToPage 1");
+			run.Drive("call UI3DVR.UpdatePDFNextPrevious");
+			run.Wait(0.1f);
+			Assert.Contains("page 2/2", Show(run, UI3DVR + "_mediaPdfDisplayPanel/_mediaPdfDisplay"));
+			Assert.Null(GameObject.Find(UI3DVR + "_mediaPdfNextArrow"));
+			Assert.True(GameObject.Find(UI3DVR + "_mediaPdfPreviousArrow") != null);
+
+			run.Drive("call ViewPreview.OpenMedia clip video/mp4");
+			run.Wait(0.2f);
+			Assert.Null(GameObject.Find(UI3DVR + "_mediaPdfDisplayPanel"));
+			// the decoder started on the video
+			Assert.Contains("START", Show(run, UI3DVR + "_mediaImageDisplay"));
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
 	#endregion
 
 	#region V6 sandbox

@@ -13,6 +13,9 @@ namespace UnityEngine.UI
 			set => m_Texture = value;
 		}
 
-		public override Texture mainTexture => m_Texture;
+		// like Unity, a raw image without a texture draws the white texture
+		static Texture2D s_WhiteTexture;
+
+		public override Texture mainTexture => m_Texture != null ? m_Texture : s_WhiteTexture != null ? s_WhiteTexture : (s_WhiteTexture = new Texture2D(4, 4));
 	}
 }
