@@ -197,7 +197,7 @@ public class GlobalEditingTests
 
 			string file = Path.Combine(run.DataFolder, "texts.csv");
 			File.WriteAllText(file, "Id;de\nPump_title;Pumpe\n");
-			SceneRunner.Active<PlayerSequencesPageViewGlobal>().OnSelectCsvFile(file);
+			ControlerGlobal.Instance.UpdateCSVFileFromPath(file);
 			run.Wait(0.5f);
 			string csv = null;
 			GlobalModelManager.Instance.GetCSVForCurrentProject(text => csv = text);

@@ -852,6 +852,15 @@ public class ControlerGlobal : AbstractControler
         GlobalModelManager.Instance.UpdateCSVForCurrentProject(csvContent, EndUpdateCSVFile);
     }
 
+    /// <summary>
+    /// The language file of the current project picked in the file browser of its page.
+    /// </summary>
+    public void UpdateCSVFileFromPath(string csvPath)
+    {
+        if (!string.IsNullOrEmpty(csvPath))
+            UpdateCSVFile(File.ReadAllBytes(csvPath));
+    }
+
     public void EndUpdateCsvWeb()
     {
         if (GlobalModelManager.Instance.CurrentProjectType == ProjectType.Manuel)

@@ -124,17 +124,6 @@ public class ManuelSequencesPageViewGlobal : MonoBehaviour
 	{
 		ControlerGlobal.Instance.OpenHomePage();
 	}
-
-	/// <summary>
-	/// Picked language file of the project (texts CSV, from the file browser of the page).
-	/// </summary>
-	public void OnSelectCsvFile(string path)
-	{
-		if (!string.IsNullOrEmpty(path))
-		{
-			ControlerGlobal.Instance.UpdateCSVFile(System.IO.File.ReadAllBytes(path));
-		}
-	}
 	#endregion
 
 	#region Private

@@ -143,16 +143,5 @@ public class PlayerSequencesPageViewGlobal : MonoBehaviour
 	{
 		ControlerGlobal.Instance.OpenHomePage();
 	}
-
-	/// <summary>
-	/// Picked language file of the project (texts CSV, from the file browser of the page).
-	/// </summary>
-	public void OnSelectCsvFile(string path)
-	{
-		if (!string.IsNullOrEmpty(path))
-		{
-			ControlerGlobal.Instance.UpdateCSVFile(System.IO.File.ReadAllBytes(path));
-		}
-	}
 	#endregion
 }

@@ -28,12 +28,10 @@ public partial class M3PServer
 	string _defaultLangs = "";
 	Dictionary<string, string> _defaultStates = new Dictionary<string, string>();
 	Dictionary<string, string> _texts = new Dictionary<string, string>();
-	Dictionary<string, string> _langs = new Dictionary<string, string>();
 	Dictionary<string, string> _publicationPasswords = new Dictionary<string, string>();
 	Dictionary<string, double> _publicationExpiries = new Dictionary<string, double>();
 	Dictionary<string, JObject> _tokens = new Dictionary<string, JObject>();
 	Dictionary<string, byte[]> _mediaFiles = new Dictionary<string, byte[]>();
-	Dictionary<string, JObject> _media = new Dictionary<string, JObject>();
 	HashSet<string> _granted = new HashSet<string>();
 	int _nextId = 1000;
 
@@ -211,8 +209,6 @@ public partial class M3PServer
 	{
 		if (_texts.ContainsKey(from))
 			_texts[to] = _texts[from];
-		if (_langs.ContainsKey(from))
-			_langs[to] = _langs[from];
 		if (_defaultStates.ContainsKey(from))
 			_defaultStates[to] = _defaultStates[from];
 	}
@@ -475,11 +471,10 @@ public partial class M3PServer
 			string name = request.Query["filename"].ToString();
 			JObject attachment = new JObject { ["id"] = NewId(), ["name"] = name, ["storageId"] = storageId, ["mimeType"] = MimeType(name), ["progress"] = 100 };
 			_mediaFiles[storageId] = body;
-			_media[storageId] = attachment;
 			return attachment;
 		}
 		if (r == "DELETE media/*")
-			return _mediaFiles.Remove(id) && _media.Remove(id) ? 200 : 404;
+			return _mediaFiles.Remove(id) ? 200 : 404;
 		if (r == "POST publications/mail")
 		{
 			string mail = "Mail to " + json["recipients"] + " (" + json["language"] + "): " + json["pubUrl"];
@@ -547,7 +542,7 @@ public partial class M3PServer
 				return text;
 			case "GET players/*/langs.csv":
 			case "GET manuels/*/langs.csv":
-				return _langs.TryGetValue(id, out string langs) ? langs : _defaultLangs;
+				return _defaultLangs;
 			case "POST players/*/sequences":
 				JObject newSequence = NewSequence((string)json["name"], (string)json["description"], json["thumbnail"], null);
 				((JArray)project["sequences"]).Add(newSequence);
