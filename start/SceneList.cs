@@ -75,7 +75,7 @@ public static class SceneList
 	}
 
 	// the footer prefab is a canvas of its own and holds its measure unit label in a box that the footer shows
-	// and hides, not at its top
+	// and hides, not at its top; its exploded view slider runs from 1 (the parts in place) upward
 	static void NestFooterUnitLabel(ViewExternalViewer view)
 	{
 		Transform prefab = Prefab<FooterControlsViewExternalViewer>(view, "_FooterControlsExternalViewerPrefab").transform;
@@ -83,6 +83,9 @@ public static class SceneList
 		GameObject box = new GameObject("_mesureUnit", typeof(RectTransform));
 		box.transform.SetParent(prefab, false);
 		prefab.Find("_mesureUnitText").SetParent(box.transform, false);
+		Slider exploded = prefab.Find("_explodedViewSlider").GetComponent<Slider>();
+		exploded.minValue = 1f;
+		exploded.maxValue = 3f;
 	}
 
 	// the settings menu prefab holds the thumbnail panel of the ExternalViewer
@@ -129,10 +132,12 @@ public static class SceneList
 		options.SetActive(false);
 	}
 
-	// the laser prefab of the VR hand hits the room's floor, the POI zone and, when it does not go through, the model
+	// the laser prefab of the VR hand hits the room's floor, the POI zone and, when it does not go through, the model;
+	// its arc reaches across a room of a model in millimetres
 	static void SetLaserLayers()
 	{
 		LaserPointerMy3dPlayer laser = ((GameObject)Resources.Load("Interface/Prefabs/VR/Laser")).GetComponent<LaserPointerMy3dPlayer>();
+		SetField(laser, "_pointSpacing", 100f);
 		SetField(laser, "_layerMaskIncludeThrough", (LayerMask)LayerMask.GetMask("VREnvironment", "VRZonePoi", "VRTP"));
 		SetField(laser, "_layerMaskIncludeCollide", (LayerMask)LayerMask.GetMask("VREnvironment", "VRZonePoi", "VRTP", "Default"));
 		SetField(laser, "_layerMaskObject3DOnly", (LayerMask)LayerMask.GetMask("Default"));

@@ -36,7 +36,7 @@ public class EditorTests
 			Assert.Equal(new[] { "Assembly/Base", "Assembly/Shaft", "Assembly/Cover" }, Parts());
 			MeshFilter shaft = ModelScene3D.FindSceneObject("Assembly/Shaft").GetComponent<MeshFilter>();
 			Assert.Equal(24, shaft.sharedMesh.vertexCount);
-			Assert.Equal(0.15f, shaft.GetComponent<Renderer>().bounds.size.y, 3);
+			Assert.Equal(150f, shaft.GetComponent<Renderer>().bounds.size.y, 3);
 			Assert.Equal(new Color(0.8f, 0.55f, 0.2f, 1f), shaft.GetComponent<Renderer>().sharedMaterials[0].color);
 			Assert.Equal(new[] { "Base", "Shaft" }, ModelEditor.Instance.Scene.m_poisModel.Select(poi => poi.m_sceneMarkerModel.CheckPOITitle()));
 

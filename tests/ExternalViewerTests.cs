@@ -240,6 +240,12 @@ public class ExternalViewerTests
 	#endregion
 
 	#region X5 measures
+	// the labels of the measures shown in the scene
+	static string[] Labels()
+	{
+		return Object.FindObjectsOfType<RulerPreview>().Select(r => r.gameObject.GetComponentInChildren<TMPro.TMP_Text>().text).ToArray();
+	}
+
 	static string[] BetweenShaftAndBase => new[] { "click " + Footer + "_betweenPointsModeRuler", "call FooterControlsViewExternalViewer.OnClickOnChangeToolMode 4", Click("Shaft"), Click("Base") };
 
 	[Fact]
@@ -257,14 +263,17 @@ public class ExternalViewerTests
 			Drive(run, "click " + Footer + "_betweenPointsModeRuler", "call FooterControlsViewExternalViewer.OnClickOnChangeToolMode 4",
 				"click " + Footer + "_3AxisModeRuler", "call FooterControlsViewExternalViewer.OnClickOn3AxisMode true", Click("Shaft"), Click("Cover"),
 				"click " + Footer + "_3AxisModeRuler", "call FooterControlsViewExternalViewer.OnClickOn3AxisMode false");
-			Drive(run, "click " + Footer + "_lineModeRuler", "call FooterControlsViewExternalViewer.OnClickOnChangeToolMode 3", Click("Base"), Click("Base", 40f, -12f));
+			Drive(run, "click " + Footer + "_lineModeRuler", "call FooterControlsViewExternalViewer.OnClickOnChangeToolMode 3", Click("Base", 200f, 44f), Click("Base", 40f, 80f));
 			Assert.Equal(new[] { "Shaft - Base", "Shaft - Cover", "Base" }, Rows("_mesureManagementgPanel"));
 			Assert.Equal(new[] { RulerPreview.RulerType.BetweenPoints, RulerPreview.RulerType.BetweenPoints3Axis, RulerPreview.RulerType.LineEdge },
 				ControlerExternalViewer.Instance.AnimationManager.GetRulersParametersFromAnimations().Select(r => r._type));
 			Assert.Equal("3", Text(Footer + "_rulerCounterText"));
-			Assert.Equal("m", Text(Footer + "_mesureUnit/_mesureUnitText"));
-			Drive(run, "call ControlerExternalViewer.SetMeasureUnit mm");
+			// the model's real lengths, in mm and in m: the base's front edge is 200 mm long
 			Assert.Equal("mm", Text(Footer + "_mesureUnit/_mesureUnitText"));
+			Assert.Equal(("91.7", "200"), (Labels()[0], Labels()[2]));
+			Drive(run, "call ControlerExternalViewer.SetMeasureUnit m");
+			Assert.Equal("m", Text(Footer + "_mesureUnit/_mesureUnitText"));
+			Assert.Equal(("0.1", "0.2"), (Labels()[0], Labels()[2]));
 
 			// the edge modes need edges of their kind: a radius on a box measures nothing
 			Drive(run, "click " + Footer + "_radiusModeRuler", "call FooterControlsViewExternalViewer.OnClickOnChangeToolMode 2", Click("Shaft"));
@@ -279,6 +288,7 @@ public class ExternalViewerTests
 			Drive(run, "call FooterControlsViewExternalViewer.OnClickOnResetRuler");
 			Assert.Empty(Rows("_mesureManagementgPanel"));
 			Assert.Empty(ControlerExternalViewer.Instance.GetAllAnimationsOfTypeInCurrentPage(AnimationType.Ruler));
+			Assert.Empty(Object.FindObjectsOfType<RulerPreview>());
 			Assert.Empty(run.Exceptions);
 		}
 	}
@@ -315,6 +325,7 @@ public class ExternalViewerTests
 
 			Drive(run, "click " + Menu + "_annotationManagementgPanel/_prefabGameObjectGenericListExternalViewer(Clone)/_parentContainerList/_basicElementList(Clone)/_buttonRemove");
 			Assert.Empty(Rows("_annotationManagementgPanel"));
+			Assert.Empty(Object.FindObjectsOfType<AnnotationAnimation>());
 			Assert.Empty(ControlerExternalViewer.Instance.GetAllAnimationsOfTypeInCurrentPage(AnimationType.Annotation));
 			Assert.Empty(run.Exceptions);
 		}
@@ -340,7 +351,7 @@ public class ExternalViewerTests
 			Assert.True(section.m_isInversed);
 			// the shaders cut at the plane, and at the end of the animation the meshes are cut there too
 			Assert.True(Shader.IsKeywordEnabled("CLIP_PLANE"));
-			Assert.Equal((Vector4)section.m_finalPosition, Shader.GetGlobalVector("_SectionPoint"));
+			Assert.True(Vector3.Distance(section.m_finalPosition, Shader.GetGlobalVector("_SectionPoint")) < 1e-3f);
 			Assert.Equal((Vector4)Vector3.up, Shader.GetGlobalVector("_SectionPlane"));
 			Assert.NotNull(Object.FindObjectOfType<SlicerModule>());
 
@@ -351,11 +362,11 @@ public class ExternalViewerTests
 			Assert.True(section.m_sectionOnly);
 			Assert.Equal((Vector4)section.m_startPosition, Shader.GetGlobalVector("_SectionPoint"));
 
-			// exploded view: the parts at half their distance from the assembly's centre
-			Drive(run, "call FooterControlsViewExternalViewer.OnClickExplodedViewButton true", "type " + Footer + "_explodedViewSlider 0.5", "call FooterControlsViewExternalViewer.UpdateExplodedView");
+			// exploded view: the parts at twice their distance from the assembly's centre
+			Drive(run, "call FooterControlsViewExternalViewer.OnClickExplodedViewButton true", "type " + Footer + "_explodedViewSlider 2", "call FooterControlsViewExternalViewer.UpdateExplodedView");
 			run.Wait(1.5f);
-			Assert.Equal(coverY / 2, Part("Cover").position.y, 4);
-			Assert.Equal(0.5f, ((ModelScene3DExplodedViewAnimation)ControlerExternalViewer.Instance.GetAllAnimationsOfTypeInCurrentPage(AnimationType.Exploded).Single()).m_distance);
+			Assert.Equal(coverY * 2, Part("Cover").position.y, 3);
+			Assert.Equal(2f, ((ModelScene3DExplodedViewAnimation)ControlerExternalViewer.Instance.GetAllAnimationsOfTypeInCurrentPage(AnimationType.Exploded).Single()).m_distance);
 			Drive(run, "call FooterControlsViewExternalViewer.OnClickOnCloseParametersPanel", "call HeaderViewExternalViewer.OnClickSwitchMinimalToGlobal", "call UIInformationsPanelExternalViewer.OnClickSavePageButton");
 			Assert.True(run.WaitUntil(() => SavedPages(local)[0].Element("Scene3D").Element("Animations").Elements().Select(a => a.Name.LocalName).SequenceEqual(new[] { "CrossSection", "Exploded" })));
 
@@ -395,10 +406,20 @@ public class ExternalViewerTests
 			Assert.Equal(Color.blue, Part("Shaft").GetComponent<Renderer>().material.color);
 			Assert.Equal(1f, (float)SavedPages(local)[0].Element("Scene3D").Element("Animations").Element("Material").Element("Material").Element("AlbedoColor").Element("b"));
 
-			// reset: the part gets its own colour back, the page no material
-			Drive(run, Click("Shaft"), "call UIColorPanel.OnClickReinitializeChangeColor");
+			// after a new start, the page's colour has its reset button, which gives the part its own colour back and
+			// the page no material; a part without colour has none
+			run.Restart();
+			Open(run);
+			Drive(run, "call HeaderViewExternalViewer.OnClickSwitchMinimalToGlobal", Click("Cover"));
+			Assert.Null(GameObject.Find(Menu + "_colorPanel/RenitializeButton"));
+			Drive(run, Click("Shaft"));
+			Assert.NotNull(GameObject.Find(Menu + "_colorPanel/RenitializeButton"));
+			Assert.Equal("1.5", GameObject.Find(Menu + "_colorPanel/InputTilingScale").GetComponent<TMPro.TMP_InputField>().text);
+			Drive(run, "call UIColorPanel.OnClickReinitializeChangeColor");
 			Assert.Equal(original, Part("Shaft").GetComponent<Renderer>().material.color);
 			Assert.Empty(ControlerExternalViewer.Instance.GetAllAnimationsOfTypeInCurrentPage(AnimationType.Material));
+			// then a quit, without an error
+			PlayerLoop.Run(new System.IO.StringReader("quit"));
 			Assert.Empty(run.Exceptions);
 		}
 	}

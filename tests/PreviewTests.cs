@@ -376,17 +376,17 @@ public class PreviewTests
 			Assert.True(Shown(FOOTER + "_PlayPCButton"));
 			float paused = CoverHeight();
 			float progress = Progress();
-			Assert.InRange(paused, start + 0.05f, start + 0.4f);
+			Assert.InRange(paused, start + 5f, start + 40f);
 			run.Wait(0.5f);
 			Assert.Equal(paused, CoverHeight());
 			Assert.Equal(progress, Progress());
 			run.Drive("call Footer3DViewPreview.OnClickOnPlayButton");
 			Assert.True(run.WaitUntil(() => Shown(FOOTER + "_ReplayPCButton"), 3f));
-			Assert.Equal(start + 0.5f, CoverHeight(), 3);
+			Assert.Equal(start + 50f, CoverHeight(), 3);
 			Assert.Equal(1f, Progress(), 3);
 			run.Drive("call Footer3DViewPreview.OnClickOnReplayButton");
 			run.Wait(0.5f);
-			Assert.InRange(CoverHeight(), start, start + 0.4f);
+			Assert.InRange(CoverHeight(), start, start + 40f);
 			Assert.True(Shown(FOOTER + "_PausePCButton"));
 
 			run.Click(FOOTER + "_mediaContainer/Mediacover/_button");
@@ -489,7 +489,7 @@ public class PreviewTests
 			Assert.False(Shown(FOOTER + "_InfoStepPCText"));
 			Assert.Equal(1280, Camera.main.targetTexture.width);
 			float start = CoverHeight();
-			Assert.True(run.WaitUntil(() => CoverHeight() >= start + 0.5f - 0.001f, 5f));
+			Assert.True(run.WaitUntil(() => CoverHeight() >= start + 50f - 0.001f, 5f));
 
 			Assert.True(run.WaitUntil(() => InScene(SceneList.Global) && SceneRunner.Active<PlayerSequencesPageViewGlobal>() != null, 15f));
 			Assert.False(My3DplayerManager.Instance.RecordCurrentSequence);

@@ -158,8 +158,8 @@ public abstract class AbstractControler : MonoBehaviour
         if (!IsGlobalMode)
         {
             InstantiateEdgeModule();
-            // The scene's main camera is the one that the camera manager moves.
-            if (Camera.main != null)
+            // The scene's main camera is the one that the camera manager moves (the Preview's is replaced by its VR rig).
+            if (Camera.main != null && !IsPreviewMode)
                 CameraManager.Instance.SetCamera(Camera.main);
         }
 

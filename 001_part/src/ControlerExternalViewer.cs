@@ -25,7 +25,8 @@ public class ControlerExternalViewer : AbstractControler
 	{
 		get
 		{
-			if (instance == null)
+			// At a quit, the views destroyed after the controller still reach the one they knew.
+			if (instance == null && GameObject.Find("ControlerExternalViewer") != null)
 			{
 				instance = GameObject.Find("ControlerExternalViewer").GetComponent<ControlerExternalViewer>();
 			}
@@ -782,6 +783,7 @@ public class ControlerExternalViewer : AbstractControler
 			}
 			foreach (ModelScene3DAnimation existing in GetAllAnimationsOfTypeInCurrentPage(type.Value))
 			{
+				existing.Kill();
 				CurrentPage.m_scene3DModel.m_animations.Remove(existing);
 			}
 		}
@@ -828,6 +830,7 @@ public class ControlerExternalViewer : AbstractControler
 		}
 
 		int listIndex = CurrentPage.m_scene3DModel.m_animations.IndexOf(sameType[index]);
+		sameType[index].Kill();
 		CurrentPage.m_scene3DModel.m_animations[listIndex] = animation;
 		ReplayCurrentPage();
 		ViewExternalViewer.Instance.SetHasModificationCurrentPage(true);
@@ -853,6 +856,7 @@ public class ControlerExternalViewer : AbstractControler
 		List<ModelScene3DAnimation> all = new List<ModelScene3DAnimation>(CurrentPage.m_scene3DModel.m_animations);
 		foreach (ModelScene3DAnimation anim in removed)
 		{
+			anim.Kill();
 			CurrentPage.m_scene3DModel.m_animations.Remove(anim);
 		}
 		ReplayCurrentPage();
@@ -868,6 +872,7 @@ public class ControlerExternalViewer : AbstractControler
 			return;
 		}
 
+		sameType[index].Kill();
 		CurrentPage.m_scene3DModel.m_animations.Remove(sameType[index]);
 		ReplayCurrentPage();
 		ViewExternalViewer.Instance.SetHasModificationCurrentPage(true);
@@ -884,6 +889,7 @@ public class ControlerExternalViewer : AbstractControler
 
 		foreach (ModelScene3DAnimation anim in sameType)
 		{
+			anim.Kill();
 			CurrentPage.m_scene3DModel.m_animations.Remove(anim);
 		}
 		ReplayCurrentPage();

@@ -160,7 +160,7 @@ public class ModelExternalViewer : AbstractModel
 	}
 
 	/// <summary>
-	/// Applies the default state's, then the current page's object parameters (visibility) on the 3D
+	/// Applies the default state's, then the current page's object parameters (visibility, materials) on the 3D
 	/// elements, so that what the user hid or isolated is shown again.
 	/// </summary>
 	public void InitObject3DElementsParametersWithCurrentPOI()
@@ -171,10 +171,12 @@ public class ModelExternalViewer : AbstractModel
 		}
 
 		_scene3d.LoadPOIState(m_scene.m_defaultStateModel.m_scene3DModel, true);
+		_scene3d.LoadMaterialState(m_scene.m_defaultStateModel.m_scene3DModel, true);
 		ModelScenePOI poi = m_scene.GetCurrentPOIModel();
 		if (poi != null && poi.m_scene3DModel != null)
 		{
 			_scene3d.LoadPOIState(poi.m_scene3DModel, false);
+			_scene3d.LoadMaterialState(poi.m_scene3DModel, false);
 		}
 	}
 	#endregion

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -19,6 +20,12 @@ using Material = UnityEngine.Material;
 [Serializable]
 public class ModelScene3DGlb : ModelScene3DSource
 {
+	/// <summary>
+	/// glTF lengths (and the converter's edges) are metres; the scripts' lengths are millimetres
+	/// (AbstractControler.GetFactorCurrentUnitMeasure).
+	/// </summary>
+	private const float MILLIMETRES_PER_METRE = 1000f;
+
 	#region public fields
 	[XmlElement("Position")]
 	public Vector3 m_position = Vector3.zero;
@@ -240,6 +247,7 @@ public class ModelScene3DGlb : ModelScene3DSource
 			AddNodes(roots, m_rootObject.transform);
 		}
 		ReadAssemblyXml(assemblyXml);
+		ModelLimits.RecalculateLimits();
 	}
 
 	private void AddNodes(IEnumerable<Node> nodes, Transform parent)
@@ -265,7 +273,7 @@ public class ModelScene3DGlb : ModelScene3DSource
 		GameObject go = new GameObject(uniqueName);
 		go.transform.SetParent(parent, false);
 		SharpGLTF.Transforms.AffineTransform local = node.LocalTransform;
-		go.transform.localPosition = new Vector3(local.Translation.X, local.Translation.Y, local.Translation.Z);
+		go.transform.localPosition = new Vector3(local.Translation.X, local.Translation.Y, local.Translation.Z) * MILLIMETRES_PER_METRE;
 		go.transform.localRotation = new Quaternion(local.Rotation.X, local.Rotation.Y, local.Rotation.Z, local.Rotation.W);
 		go.transform.localScale = new Vector3(local.Scale.X, local.Scale.Y, local.Scale.Z);
 		if (node.Mesh != null)
@@ -293,7 +301,7 @@ public class ModelScene3DGlb : ModelScene3DSource
 				continue;
 			}
 			int first = vertices.Count;
-			vertices.AddRange(primitive.GetVertexAccessor("POSITION").AsVector3Array().Select(v => new Vector3(v.X, v.Y, v.Z)));
+			vertices.AddRange(primitive.GetVertexAccessor("POSITION").AsVector3Array().Select(v => new Vector3(v.X, v.Y, v.Z) * MILLIMETRES_PER_METRE));
 			Accessor normalAccessor = primitive.GetVertexAccessor("NORMAL");
 			normals.AddRange(normalAccessor != null ? normalAccessor.AsVector3Array().Select(n => new Vector3(n.X, n.Y, n.Z)) : Enumerable.Repeat(Vector3.zero, vertices.Count - first));
 			subMeshes.Add(primitive.GetIndices().Select(index => first + (int)index).ToArray());
@@ -350,6 +358,10 @@ public class ModelScene3DGlb : ModelScene3DSource
 			XElement partEdges = part.Element("Edges");
 			if (partEdges != null)
 			{
+				foreach (XElement length in partEdges.Descendants().Where(e => e.Name == "Radius" || e.Parent.Name == "Point" || e.Parent.Name == "Center" || e.Parent.Name == "StartEndPoint"))
+				{
+					length.Value = (float.Parse(length.Value, CultureInfo.InvariantCulture) * MILLIMETRES_PER_METRE).ToString(CultureInfo.InvariantCulture);
+				}
 				EdgeDataGltf edgeData = new EdgeDataGltf();
 				edgeData._edgesXml = partEdges.ToString();
 				edgeData.LinkedgameObjects.Add(go);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -88,14 +89,31 @@ public class Object3DList
 		{
 			return;
 		}
-		foreach (ModelScene3DAnimation anim in scene.m_defaultStateModel.m_scene3DModel.m_animations)
+		LoadMaterialState(scene.m_defaultStateModel.m_scene3DModel, true);
+	}
+
+	/// <summary>
+	/// The parts that a POI gives a material are marked so (for the default state, the marks of
+	/// another POI are first removed).
+	/// </summary>
+	public void LoadMaterialState(ModelScene3D scene3D, bool isDefault)
+	{
+		if (isDefault)
+		{
+			foreach (Object3DElementEditor element in _elements.OfType<Object3DElementEditor>())
+			{
+				element.SetHasMaterialAnimation(false);
+				element.SetIsMaterialed(false);
+			}
+		}
+		foreach (ModelScene3DAnimation anim in scene3D.m_animations)
 		{
 			ModelScene3DMaterialAnimation materialAnim = anim as ModelScene3DMaterialAnimation;
 			if (materialAnim == null)
 			{
 				continue;
 			}
-			Object3DElementEditor element = GetModelOf(scene.m_defaultStateModel.m_scene3DModel.GetGameObjectFromHash(anim.m_hashNameObject)) as Object3DElementEditor;
+			Object3DElementEditor element = GetModelOf(scene3D.GetGameObjectFromHash(anim.m_hashNameObject)) as Object3DElementEditor;
 			if (element == null)
 			{
 				continue;
