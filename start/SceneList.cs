@@ -27,7 +27,8 @@ public static class SceneList
 	static void BuildGlobal()
 	{
 		AddControler<ControlerGlobal>(UserMode.Global);
-		AddView<ViewGlobal>();
+		ViewGlobal view = AddView<ViewGlobal>();
+		NestPublicationOptions(view);
 		AddCanvas();
 		AddEventSystem();
 		AddMainCamera();
@@ -72,6 +73,14 @@ public static class SceneList
 		AddCanvas();
 		AddEventSystem();
 		AddMainCamera();
+	}
+
+	// the publication page prefab holds its password and expiry options in the box that it shows to unlimited organisations
+	static void NestPublicationOptions(ViewGlobal view)
+	{
+		Transform prefab = Prefab<PublicationPageViewGlobal>(view, "_PublicationPagePrefab").transform;
+		foreach (string option in new[] { "_passwordInputField", "_timeoutInputField", "_applyOptionsButton" })
+			prefab.Find(option).SetParent(prefab.Find("_unlimitedOptionsContainer"), false);
 	}
 
 	// the footer prefab is a canvas of its own and holds its measure unit label in a box that the footer shows

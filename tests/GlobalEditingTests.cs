@@ -215,6 +215,16 @@ public class GlobalEditingTests
 		}
 	}
 
+	// the password and expiry typed on the publication page, then applied
+	static void ApplyOptions(SceneRunner run, string password, string days)
+	{
+		const string OPTIONS = "Canvas/_PublicationPagePrefab(Clone)/_unlimitedOptionsContainer/";
+		run.Type(OPTIONS + "_passwordInputField", password);
+		run.Type(OPTIONS + "_timeoutInputField", days);
+		run.Click(OPTIONS + "_applyOptionsButton");
+		run.Wait(0.3f);
+	}
+
 	[Fact]
 	public void ThePublicationPagePublishesChangesTheCodeAppliesOptionsMailsAndUnpublishes()
 	{
@@ -226,20 +236,27 @@ public class GlobalEditingTests
 			run.Wait(0.5f);
 			string code = GlobalModelManager.Instance.CurrentProject.publication.pubCode;
 			Assert.Equal(code, GameObject.Find("Canvas/_PublicationPagePrefab(Clone)/_publicationCodeText").GetComponent<TMPro.TMP_Text>().text);
-			// the password and expiry options are kept for unlimited organisations
+			// the password and expiry options are kept for unlimited organisations: no control of the page sets them
 			Assert.False(SceneRunner.Active<PublicationPageViewGlobal>().transform.Find("_unlimitedOptionsContainer").gameObject.activeSelf);
+			ApplyOptions(run, "secret", "30");
+			ProjectModel shared = ProjectModel.Deserialize(run.Ask(cb => ResourcesManager.backendCommunicator.GetPlayerInfoWithPublicationCode(code, cb)));
+			Assert.Equal("", shared.cryptedPassword);
+			Assert.Equal(0, shared.presemptionDate);
+
+			run.Restart();
+			LogIn(local, run, "unlimited");
+			ControlerGlobal.Instance.OpenPublicationPageForPlayerId("102");
+			run.Wait(0.5f);
 			ControlerGlobal.Instance.UpdatePublicationCodeForCurrentPlayer();
 			run.Wait(0.3f);
 			string newCode = GlobalModelManager.Instance.CurrentProject.publication.pubCode;
 			Assert.NotEqual(code, newCode);
 
-			ControlerGlobal.Instance.UpdatePublicationWithParameters(30, "secret");
-			run.Wait(0.3f);
-			ProjectModel shared = ProjectModel.Deserialize(run.Ask(cb => ResourcesManager.backendCommunicator.GetPlayerInfoWithPublicationCode(newCode, cb)));
+			ApplyOptions(run, "secret", "30");
+			shared = ProjectModel.Deserialize(run.Ask(cb => ResourcesManager.backendCommunicator.GetPlayerInfoWithPublicationCode(newCode, cb)));
 			Assert.Equal(Encryption.sha256_hash("secret"), shared.cryptedPassword);
 			Assert.True(shared.presemptionDate > System.DateTimeOffset.UtcNow.AddDays(29).ToUnixTimeSeconds());
-			ControlerGlobal.Instance.UpdatePublicationWithParameters();
-			run.Wait(0.3f);
+			ApplyOptions(run, "", "");
 			shared = ProjectModel.Deserialize(run.Ask(cb => ResourcesManager.backendCommunicator.GetPlayerInfoWithPublicationCode(newCode, cb)));
 			Assert.Equal("", shared.cryptedPassword);
 			Assert.Equal(0, shared.presemptionDate);
