@@ -393,6 +393,14 @@ public class PreviewTests
 			RawImage picture = GameObject.Find("Canvas/_UI3DVRPrefab(Clone)/_mediaImageDisplay").GetComponent<RawImage>();
 			Assert.True(run.WaitUntil(() => picture.texture != null));
 			Assert.Equal(8, picture.texture.width);
+
+			// the first sequence opened again, at the same step index: the footer shows its own step
+			run.Drive("call Header3DViewPreview.OnClickOnHomeButton");
+			Assert.True(run.WaitUntil(() => Shown(SEQUENCES + "Sequence0") && !AbstractView.AbstractInstance.IsLoadingScreen));
+			OpenSequence(run, 0);
+			Assert.Equal("Step 1/2", Text(FOOTER + "_InfoStepPCText"));
+			Assert.Equal("Base", StepTitle());
+			Assert.False(Shown(FOOTER + "_mediaContainer/Mediacover"));
 			Assert.Empty(run.Exceptions);
 		}
 	}
