@@ -143,9 +143,11 @@ public class GlobalEditingTests
 			ControlerGlobal.Instance.DuplicateSequenceForCurrentPlayer("202");
 			run.Wait(0.5f);
 			Assert.Equal(2, Project(run, "players", "Gearbox")["sequences"].Count(s => (string)s["name"] == "Maintenance"));
-			ControlerGlobal.Instance.DeleteSequenceForCurrentProject("202");
+			// a sequence that a manual holds: the manual holds it no more
+			ControlerGlobal.Instance.DeleteSequenceForCurrentProject("201");
 			ValidatePopup(run);
-			Assert.Equal(new[] { "Assembly A", "Maintenance" }, Project(run, "players", "Gearbox")["sequences"].Select(s => (string)s["name"]));
+			Assert.Equal(new[] { "Maintenance", "Maintenance" }, Project(run, "players", "Gearbox")["sequences"].Select(s => (string)s["name"]));
+			Assert.Equal(new[] { "203" }, Project(run, "manuels", "Workshop manual")["sequencesContainer"].Select(c => (string)c["sequence_id"]));
 			Assert.Empty(run.Exceptions);
 		}
 	}

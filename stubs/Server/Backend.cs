@@ -561,6 +561,11 @@ public partial class M3PServer
 			case "DELETE players/*/sequences/*":
 				sequence.Remove();
 				Touch(project);
+				foreach (JObject manuel in _manuels.Where(m => m["sequencesContainer"].Any(c => (string)c["sequence_id"] == sub)))
+				{
+					manuel["sequencesContainer"].Where(c => (string)c["sequence_id"] == sub).ToList().ForEach(c => c.Remove());
+					Touch(manuel);
+				}
 				return 200;
 			case "POST players/*/sequences/*/duplicate":
 				JObject sequenceCopy = NewSequence((string)sequence["name"] + (string)json["suffix"], (string)sequence["description"], sequence["thumbnail"], (JArray)sequence["steps"].DeepClone());
