@@ -204,7 +204,8 @@ public class GlobalEditingTests
 			string csv = null;
 			GlobalModelManager.Instance.GetCSVForCurrentProject(text => csv = text);
 			Assert.True(run.WaitUntil(() => csv != null));
-			Assert.Equal("Id;de\nPump_title;Pumpe\n", csv);
+			// the uploaded translations, then the project's names in the file's languages
+			Assert.StartsWith("Id;de\nPump_title;Pumpe\nPump unit;Pump unit\n", csv);
 
 			// a project deleted meanwhile in another session: its change is refused and nothing breaks
 			string done = null;

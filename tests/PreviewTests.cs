@@ -515,24 +515,29 @@ public class PreviewTests
 			run.Start(SceneList.Global);
 			run.LogIn("demo", "demo1234");
 			Assert.True(run.WaitUntil(() => !AbstractView.AbstractInstance.IsLoadingScreen, 30f));
-			Backend(local, HttpMethod.Put, "players/101/sequences/201", "{\"name\":\"Assembly\",\"steps\":[{\"id\":0,\"name\":\"Cover\",\"xml\":\"\",\"medias\":[],\"annotations\":[]}]}");
+			Backend(local, HttpMethod.Put, "players/101/sequences/201", "{\"name\":\"Fitting\",\"steps\":[{\"id\":0,\"name\":\"Lid\",\"xml\":\"\",\"medias\":[],\"annotations\":[]}]}");
 
 			ControlerGlobal.Instance.OpenSequencesPageForPlayerId("101");
 			SceneRunner.Active<PlayerSequencesPageViewGlobal>().OnClickPreview();
 			Assert.True(run.WaitUntil(() => InScene(SceneList.Preview) && Shown(SEQUENCES + "Sequence0") && !AbstractView.AbstractInstance.IsLoadingScreen, 30f));
-			Assert.Contains("<Value>Cover</Value>", File.ReadAllText(Stored("101", "XMLs", "201.xml")));
+			Assert.Contains("<Value>Lid</Value>", File.ReadAllText(Stored("101", "XMLs", "201.xml")));
+			// the renamed sequence and its new step are titled as the project now names them
+			Assert.Equal("Fitting", Text(SEQUENCES + "Sequence0/_title"));
 			OpenSequence(run, 0);
+			Assert.Equal("Fitting", Text(HEADER + "_title"));
 			Assert.Equal("Step 1/1", Text(FOOTER + "_InfoStepPCText"));
-			Assert.Equal("Cover", StepTitle());
+			Assert.Equal("Lid", StepTitle());
 			run.Drive("call Header3DViewPreview.OnClickOnHomeButton");
 			Assert.True(run.WaitUntil(() => Shown(SEQUENCES + "Sequence0") && !AbstractView.AbstractInstance.IsLoadingScreen));
 			run.Drive("call ControlerPreview.BackToMainMenu");
 			Assert.True(run.WaitUntil(() => InScene(SceneList.Global) && SceneRunner.Active<PlayerSequencesPageViewGlobal>() != null));
 
+			// a sequence added to the manual is titled too
+			Backend(local, HttpMethod.Post, "manuels/301/sequences", "{\"sequence_id\":\"202\"}");
 			ControlerGlobal.Instance.OpenSequencesPageForManuelId("301");
 			SceneRunner.Active<ManuelSequencesPageViewGlobal>().OnClickPreview();
-			Assert.True(run.WaitUntil(() => InScene(SceneList.Preview) && Shown(SEQUENCES + "Sequence1") && !AbstractView.AbstractInstance.IsLoadingScreen, 30f));
-			Assert.Equal("Overview", Text(SEQUENCES + "Sequence1/_title"));
+			Assert.True(run.WaitUntil(() => InScene(SceneList.Preview) && Shown(SEQUENCES + "Sequence2") && !AbstractView.AbstractInstance.IsLoadingScreen, 30f));
+			Assert.Equal(new[] { "Fitting", "Overview", "Maintenance" }, Enumerable.Range(0, 3).Select(i => Text(SEQUENCES + "Sequence" + i + "/_title")));
 			OpenSequence(run, 1);
 			Assert.Equal("Overview", StepTitle());
 			Assert.Empty(run.Exceptions);

@@ -310,6 +310,27 @@ public partial class M3PServer
 	}
 
 	/// <summary>
+	/// The texts file of a project: the lines uploaded (or seeded) for it, then a line in each of its languages for every
+	/// name and description of the project, its sequences and their steps that it has none for, and the header's title of
+	/// each sequence ("STex" and its id) as its name's line gives it.
+	/// </summary>
+	string Texts(JObject project, bool isPlayer)
+	{
+		List<JObject> sequences = (isPlayer ? project["sequences"].Cast<JObject>() : project["sequencesContainer"].Select(c => FindSequence((string)c["sequence_id"], out JObject owner))).Where(s => s != null).ToList();
+		string stored = _texts.TryGetValue((string)project["id"], out string texts) ? texts : "Id;" + string.Join(";", _defaultLangs.Split('\n').Skip(1).Where(l => l.Contains(';')).Select(l => l.Split(';')[0]));
+		List<string> lines = stored.Replace("\r", "").Split('\n').Where(l => l != "" && !sequences.Any(s => l.StartsWith("STex" + s["id"] + ";"))).ToList();
+		Dictionary<string, string> translations = new Dictionary<string, string>();
+		foreach (string line in lines.Skip(1))
+			translations.TryAdd(line.Split(';')[0], line.Substring(line.Split(';')[0].Length));
+		IEnumerable<JToken> named = new[] { project }.Concat(sequences).Concat(sequences.SelectMany(s => s["steps"]));
+		foreach (string text in named.SelectMany(n => new[] { (string)n["name"], (string)n["description"] }).Where(t => !string.IsNullOrEmpty(t)))
+			if (translations.TryAdd(text, string.Concat(Enumerable.Repeat(";" + text, lines[0].Split(';').Length - 1))))
+				lines.Add(text + translations[text]);
+		lines.AddRange(sequences.Where(s => (string)s["name"] != "").Select(s => "STex" + s["id"] + translations[(string)s["name"]]));
+		return string.Join("\n", lines) + "\n";
+	}
+
+	/// <summary>
 	/// A line of a texts file: the same text in each default language.
 	/// </summary>
 	string TextLine(string key, string text)
@@ -534,7 +555,7 @@ public partial class M3PServer
 				return SequencesXml(project, project["sequencesContainer"].OrderBy(c => (int)c["order_id"]).Select(c => { JObject owner; return FindSequence((string)c["sequence_id"], out owner); }).Where(s => s != null));
 			case "GET players/*/texts.csv":
 			case "GET manuels/*/texts.csv":
-				return _texts.TryGetValue(id, out string texts) ? texts : "Id;" + string.Join(";", _defaultLangs.Split('\n').Skip(1).Where(l => l.Contains(';')).Select(l => l.Split(';')[0]));
+				return Texts(project, isPlayer);
 			case "PUT players/*/texts.csv":
 			case "PUT manuels/*/texts.csv":
 				_texts[id] = text;
