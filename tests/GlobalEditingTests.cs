@@ -143,9 +143,11 @@ public class GlobalEditingTests
 			ControlerGlobal.Instance.DuplicateSequenceForCurrentPlayer("202");
 			run.Wait(0.5f);
 			Assert.Equal(2, Project(run, "players", "Gearbox")["sequences"].Count(s => (string)s["name"] == "Maintenance"));
-			ControlerGlobal.Instance.DeleteSequenceForCurrentProject("202");
+			// a sequence that a manual holds: the manual holds it no more
+			ControlerGlobal.Instance.DeleteSequenceForCurrentProject("201");
 			ValidatePopup(run);
-			Assert.Equal(new[] { "Assembly A", "Maintenance" }, Project(run, "players", "Gearbox")["sequences"].Select(s => (string)s["name"]));
+			Assert.Equal(new[] { "Maintenance", "Maintenance" }, Project(run, "players", "Gearbox")["sequences"].Select(s => (string)s["name"]));
+			Assert.Equal(new[] { "203" }, Project(run, "manuels", "Workshop manual")["sequencesContainer"].Select(c => (string)c["sequence_id"]));
 			Assert.Empty(run.Exceptions);
 		}
 	}
@@ -202,7 +204,8 @@ public class GlobalEditingTests
 			string csv = null;
 			GlobalModelManager.Instance.GetCSVForCurrentProject(text => csv = text);
 			Assert.True(run.WaitUntil(() => csv != null));
-			Assert.Equal("Id;de\nPump_title;Pumpe\n", csv);
+			// the uploaded translations, then the project's names in the file's languages
+			Assert.StartsWith("Id;de\nPump_title;Pumpe\nPump unit;Pump unit\n", csv);
 
 			// a project deleted meanwhile in another session: its change is refused and nothing breaks
 			string done = null;
@@ -213,6 +216,16 @@ public class GlobalEditingTests
 			Assert.Null(GlobalModelManager.Instance.CurrentProject);
 			Assert.Empty(run.Exceptions);
 		}
+	}
+
+	// the password and expiry typed on the publication page, then applied
+	static void ApplyOptions(SceneRunner run, string password, string days)
+	{
+		const string OPTIONS = "Canvas/_PublicationPagePrefab(Clone)/_unlimitedOptionsContainer/";
+		run.Type(OPTIONS + "_passwordInputField", password);
+		run.Type(OPTIONS + "_timeoutInputField", days);
+		run.Click(OPTIONS + "_applyOptionsButton");
+		run.Wait(0.3f);
 	}
 
 	[Fact]
@@ -226,20 +239,27 @@ public class GlobalEditingTests
 			run.Wait(0.5f);
 			string code = GlobalModelManager.Instance.CurrentProject.publication.pubCode;
 			Assert.Equal(code, GameObject.Find("Canvas/_PublicationPagePrefab(Clone)/_publicationCodeText").GetComponent<TMPro.TMP_Text>().text);
-			// the password and expiry options are kept for unlimited organisations
+			// the password and expiry options are kept for unlimited organisations: no control of the page sets them
 			Assert.False(SceneRunner.Active<PublicationPageViewGlobal>().transform.Find("_unlimitedOptionsContainer").gameObject.activeSelf);
+			ApplyOptions(run, "secret", "30");
+			ProjectModel shared = ProjectModel.Deserialize(run.Ask(cb => ResourcesManager.backendCommunicator.GetPlayerInfoWithPublicationCode(code, cb)));
+			Assert.Equal("", shared.cryptedPassword);
+			Assert.Equal(0, shared.presemptionDate);
+
+			run.Restart();
+			LogIn(local, run, "unlimited");
+			ControlerGlobal.Instance.OpenPublicationPageForPlayerId("102");
+			run.Wait(0.5f);
 			ControlerGlobal.Instance.UpdatePublicationCodeForCurrentPlayer();
 			run.Wait(0.3f);
 			string newCode = GlobalModelManager.Instance.CurrentProject.publication.pubCode;
 			Assert.NotEqual(code, newCode);
 
-			ControlerGlobal.Instance.UpdatePublicationWithParameters(30, "secret");
-			run.Wait(0.3f);
-			ProjectModel shared = ProjectModel.Deserialize(run.Ask(cb => ResourcesManager.backendCommunicator.GetPlayerInfoWithPublicationCode(newCode, cb)));
+			ApplyOptions(run, "secret", "30");
+			shared = ProjectModel.Deserialize(run.Ask(cb => ResourcesManager.backendCommunicator.GetPlayerInfoWithPublicationCode(newCode, cb)));
 			Assert.Equal(Encryption.sha256_hash("secret"), shared.cryptedPassword);
 			Assert.True(shared.presemptionDate > System.DateTimeOffset.UtcNow.AddDays(29).ToUnixTimeSeconds());
-			ControlerGlobal.Instance.UpdatePublicationWithParameters();
-			run.Wait(0.3f);
+			ApplyOptions(run, "", "");
 			shared = ProjectModel.Deserialize(run.Ask(cb => ResourcesManager.backendCommunicator.GetPlayerInfoWithPublicationCode(newCode, cb)));
 			Assert.Equal("", shared.cryptedPassword);
 			Assert.Equal(0, shared.presemptionDate);
