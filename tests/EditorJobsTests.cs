@@ -181,6 +181,11 @@ public class EditorJobsTests
 			ModelScene3D.FindSceneObject("Assembly/Shaft").transform.position += Vector3.up;
 			run.Wait(0.1f);
 			Assert.Equal(ModelScene3D.FindSceneObject("Assembly/Shaft").transform.position, target.position);
+
+			// the seed player opens again on its saved view
+			run.Restart();
+			OpenStepsEditor(local, run);
+			Assert.Equal(180f, GameObject.Find("CameraTarget").transform.eulerAngles.y, 1);
 			Assert.Empty(run.Exceptions);
 		}
 	}
