@@ -93,20 +93,23 @@ public class EditorTests
 			Assert.False(edge.gameObject.activeInHierarchy);
 			Assert.False(My3DplayerManager.Instance.ShowEdge);
 
-			// Tab moves between the fields of the open window
-			Selectable first = new GameObject("First", typeof(RectTransform)).AddComponent<Button>();
-			Selectable second = new GameObject("Second", typeof(RectTransform)).AddComponent<Button>();
-			first.transform.SetParent(edges.transform.parent, false);
-			second.transform.SetParent(edges.transform.parent, false);
-			second.transform.localPosition = new Vector3(0f, -40f, 0f);
-			EventSystem.current.SetSelectedGameObject(first.gameObject);
+			// Tab moves down the fields of the open window, Shift+Tab up; the appearance panel's fields too
+			run.Click("Canvas/_OptionsPopupViewPrefab(Clone)/_toggleAntiAliasing");
+			run.Drive("key LeftShift down");
 			run.Drive("key Tab");
-			Assert.Equal(second.gameObject, EventSystem.current.currentSelectedGameObject);
-			EventSystem.current.SetSelectedGameObject(edges.transform.parent.gameObject);
+			run.Drive("key LeftShift up");
+			Assert.Equal("_togglePerformance", EventSystem.current.currentSelectedGameObject.name);
 			run.Drive("key Tab");
+			Assert.Equal("_toggleAntiAliasing", EventSystem.current.currentSelectedGameObject.name);
+			Object.FindObjectOfType<OptionsPopupView>().OnClickCloseWindow();
+			run.Drive("call ViewEditor.OpenPropertyManagerPanel Appearance");
+			run.Drive("call PropertyManagerViewEditor.SetInsideWindow true");
+			EventSystem.current.SetSelectedGameObject(GameObject.Find("Canvas/_PropertyManagerPrefab(Clone)/_appearancePanel/_positionXInputField"));
+			run.Drive("key Tab");
+			Assert.Equal("_positionYInputField", EventSystem.current.currentSelectedGameObject.name);
+			run.Drive("call PropertyManagerViewEditor.SetInsideWindow false");
 
 			// L switches the quality once the windows are closed
-			Object.FindObjectOfType<OptionsPopupView>().OnClickCloseWindow();
 			bool performance = My3DplayerManager.Instance.PerformanceSettings;
 			run.Drive("key L");
 			Assert.Equal(!performance, My3DplayerManager.Instance.PerformanceSettings);

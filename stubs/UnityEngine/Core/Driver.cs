@@ -248,6 +248,9 @@ namespace UnityEngine
 			foreach (Component c in go.m_components.ToArray())
 				if (!c.m_destroyed && c.DriverClick())
 				{
+					// the press selects the control, as Unity's pointer down does
+					if (c is UI.Selectable && EventSystems.EventSystem.current != null)
+						EventSystems.EventSystem.current.SetSelectedGameObject(go);
 					Out("clicked " + path);
 					return 1;
 				}

@@ -28,6 +28,7 @@ namespace UnityEngine
 			int depth = go.m_placeholderDepth;
 			if (depth >= MaxDepth)
 				return;
+			UI.Selectable previous = null;
 			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && !Engine.IsStandIn(t); t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(Declared))
@@ -37,6 +38,8 @@ namespace UnityEngine
 					try
 					{
 						FillField(c, f, go, depth + 1);
+						if (f.GetValue(c) is UI.Selectable field)
+							previous = Chain(previous, field);
 					}
 					catch (Exception e)
 					{
@@ -44,6 +47,20 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		// the prefab's fields follow one another in their declaration order: down (Tab) is the next, up the previous
+		static UI.Selectable Chain(UI.Selectable previous, UI.Selectable next)
+		{
+			if (previous == null)
+				return next;
+			UI.Navigation down = previous.navigation, up = next.navigation;
+			down.mode = up.mode = UI.Navigation.Mode.Explicit;
+			down.selectOnDown = next;
+			up.selectOnUp = previous;
+			previous.navigation = down;
+			next.navigation = up;
+			return next;
 		}
 
 		static bool IsFillable(Type type)

@@ -65,6 +65,8 @@ namespace UnityEngine.EventSystems
 			SetSelectedGameObject(selected, new BaseEventData(this));
 		}
 
+		internal override string DriverShow() => m_CurrentSelected != null ? "[selected " + m_CurrentSelected.name + "]" : null;
+
 		protected override void OnEnable()
 		{
 			base.OnEnable();
