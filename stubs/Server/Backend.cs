@@ -275,13 +275,13 @@ public partial class M3PServer
 
 	/// <summary>
 	/// The steps of a sequence as a scene: the player's default state (as the model viewer saved it, or the
-	/// camera and converted model of a new player), then a POI per step (the POI the editor saved, or one with the step's texts).
+	/// default camera and the converted model), then a POI per step (the POI the editor saved, or one with the step's texts).
 	/// </summary>
 	string StepsXml(JObject player, JObject sequence)
 	{
 		StringBuilder xml = new StringBuilder("<Scene><DefaultState>");
 		string document = System.Security.SecurityElement.Escape((string)player["documentId"]);
-		xml.Append(_defaultStates.TryGetValue((string)player["id"], out string state) && state.Trim() != "" ? state : "<Id>-1</Id><Camera><Background><Skybox>Degrade11</Skybox></Background></Camera><Scene3D><Sources><Glb><Id>" + document + "</Id><FileName>" + document + "</FileName></Glb></Sources></Scene3D>");
+		xml.Append(_defaultStates.TryGetValue((string)player["id"], out string state) && state.Trim() != "" ? state : "<Id>-1</Id><Camera><SlideShowTime>10</SlideShowTime></Camera><Scene3D><Sources><Glb><Id>" + document + "</Id><FileName>" + document + "</FileName></Glb></Sources></Scene3D>");
 		xml.Append("</DefaultState>");
 		xml.Append("<POIs>");
 		foreach (JObject step in sequence["steps"].OrderBy(s => (int)s["id"]))
