@@ -470,9 +470,10 @@ public class VRTests
 			Vector3 moved = ModelScene3D.FindSceneObject("Assembly/Cover").transform.position;
 			Assert.Equal(before.y + 1f, moved.y, 2);
 
-			// the assembly reset (down-left)
+			// the assembly reset (down-left), its parts shown
 			ChooseInMenu(run, -0.7f, -0.7f, "touchpad");
 			Assert.Equal(before, ModelScene3D.FindSceneObject("Assembly/Cover").transform.position);
+			Assert.True(ModelScene3D.FindSceneObject("Assembly/Cover").GetComponent<Renderer>().enabled);
 			Assert.Empty(run.Exceptions);
 		}
 	}

@@ -100,7 +100,7 @@ public class Object3DElementPreview : Object3DElement
             m_ref3DObject.transform.localScale = _scale;
             // This runs while _modified is still true, so the SaveTransform inside SetMasked does
             // not overwrite the saved state.
-            SetMasked(_visible);
+            SetMasked(!_visible);
             _modified = false;
         }
     }
