@@ -40,6 +40,8 @@ public static class SceneList
 		SetSecondaryHandMenuButtons(view);
 		SetVROptionsPanel(view);
 		SetLaserLayers();
+		NestFooterUnitLabel<Footer3DViewPreview>(view, "_Footer3DPrefab");
+		NestFooterUnitLabel<FooterHeaderMinimalViewPreview>(view, "_FooterHeaderMinimalPrefab");
 		AddCanvas();
 		AddEventSystem();
 		AddMainCamera();
@@ -49,7 +51,7 @@ public static class SceneList
 	{
 		AddControler<ControlerExternalViewer>(UserMode.ExternalViewer);
 		ViewExternalViewer view = AddView<ViewExternalViewer>();
-		NestFooterUnitLabel(view);
+		NestFooterUnitLabel<FooterControlsViewExternalViewer>(view, "_FooterControlsExternalViewerPrefab").gameObject.AddComponent<Canvas>();
 		SetSettingsMenuThumbnailPanel(view);
 		AddCanvas();
 		AddEventSystem();
@@ -74,15 +76,15 @@ public static class SceneList
 		AddMainCamera();
 	}
 
-	// the footer prefab is a canvas of its own and holds its measure unit label in a box that the footer shows
-	// and hides, not at its top
-	static void NestFooterUnitLabel(ViewExternalViewer view)
+	// a footer prefab holds its measure unit label in a box that the footer shows and hides, not at its top (the
+	// ExternalViewer's footer is a canvas of its own)
+	static Transform NestFooterUnitLabel<T>(AbstractView view, string name) where T : Component
 	{
-		Transform prefab = Prefab<FooterControlsViewExternalViewer>(view, "_FooterControlsExternalViewerPrefab").transform;
-		prefab.gameObject.AddComponent<Canvas>();
+		Transform prefab = Prefab<T>(view, name).transform;
 		GameObject box = new GameObject("_mesureUnit", typeof(RectTransform));
 		box.transform.SetParent(prefab, false);
 		prefab.Find("_mesureUnitText").SetParent(box.transform, false);
+		return prefab;
 	}
 
 	// the settings menu prefab holds the thumbnail panel of the ExternalViewer

@@ -452,6 +452,7 @@ public class VRTests
 			}
 			Assert.False(ControlerPreview.Instance.IsRulerModuleActive());
 			Assert.Single(Object.FindObjectsOfType<RulerPreview>());
+			Assert.NotNull(GameObject.Find("Canvas/_Footer3DPrefab(Clone)"));
 			run.Drive("vr Left touchpad");
 			ChooseInMenu(run, 0.7f, -0.7f, "touchpad");
 			run.Wait(0.1f);
