@@ -239,7 +239,7 @@ public class VRTests
 			run.Drive("call MenuOptionsVR.OnRayCastRayStraightModeChange true");
 			run.Drive("vr Left trigger");
 			Vector3 cover = Centre("Assembly/Cover");
-			PointAt(cover);
+			PointAt(run, cover);
 			Vector3 hand = Rig.GetPrimaryHand().transform.position;
 			Vector3 through = LaserEnd(run);
 			Assert.Equal(VRManager.Instance.YFloorPosition, through.y, 3);
@@ -249,7 +249,7 @@ public class VRTests
 			ChooseInMenu(run, -0.7f, 0.7f, "touchpad");
 			run.Drive("call MenuOptionsVR.OnCollisionCollideChange true");
 			run.Drive("vr Left trigger");
-			PointAt(cover);
+			PointAt(run, cover);
 			Vector3 onModel = LaserEnd(run);
 			Assert.True(onModel.y > VRManager.Instance.YFloorPosition);
 			Assert.Equal(onModel.z, VRManager.Instance.transform.position.z, 3);
@@ -396,10 +396,12 @@ public class VRTests
 
 	#region V6 sandbox
 
-	// the tracked hand turned by the user towards that point
-	static void PointAt(Vector3 point)
+	// the primary (right) hand held there, or where it is, and turned towards that point, as the driver's vrpose does
+	static void PointAt(SceneRunner run, Vector3 point, Vector3? from = null)
 	{
-		Rig.GetPrimaryHand().transform.LookAt(point);
+		Vector3 hand = from ?? Rig.GetPrimaryHand().transform.position;
+		Vector3 angles = Quaternion.LookRotation(point - hand).eulerAngles;
+		run.Drive("vrpose Right " + hand.x + " " + hand.y + " " + hand.z + " " + angles.y + " " + angles.x);
 	}
 
 	static Vector3 Centre(string part)
@@ -445,7 +447,7 @@ public class VRTests
 			Assert.True(ControlerPreview.Instance.IsRulerModuleActive());
 			foreach (string part in new[] { "Assembly/Cover", "Assembly/Shaft", "Assembly/Shaft" })
 			{
-				PointAt(Centre(part));
+				PointAt(run, Centre(part));
 				run.Wait(0.1f);
 				run.Drive("vr Right trigger");
 				run.Wait(0.2f);
@@ -460,12 +462,12 @@ public class VRTests
 
 			// a part chosen with the laser, grabbed with the grip and moved with the hand
 			Vector3 before = ModelScene3D.FindSceneObject("Assembly/Cover").transform.position;
-			PointAt(Centre("Assembly/Cover"));
+			PointAt(run, Centre("Assembly/Cover"));
 			run.Drive("vr Right trigger");
 			run.Wait(0.2f);
 			run.Drive("vr Right grip down");
 			run.Wait(0.1f);
-			Rig.GetPrimaryHand().transform.position += Vector3.up;
+			PointAt(run, Centre("Assembly/Cover") + Vector3.up, Rig.GetPrimaryHand().transform.position + Vector3.up);
 			run.Wait(0.2f);
 			run.Drive("vr Right grip up");
 			Vector3 moved = ModelScene3D.FindSceneObject("Assembly/Cover").transform.position;

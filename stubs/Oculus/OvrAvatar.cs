@@ -27,6 +27,7 @@ public class OvrAvatar : MonoBehaviour
 		go.transform.SetParent(transform, false);
 		go.transform.localPosition = new Vector3(side, 1f, 0.3f);
 		go.transform.localRotation = Quaternion.Euler(30f, 0f, 0f);
+		DriverState.TrackHand(side < 0f ? "Left" : "Right", go.transform);
 		return go.AddComponent<OvrAvatarTouchController>();
 	}
 }

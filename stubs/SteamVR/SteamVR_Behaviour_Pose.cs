@@ -13,6 +13,7 @@ namespace Valve.VR
 			SteamVR_Devices.Start();
 			transform.localPosition = new Vector3(inputSource == SteamVR_Input_Sources.LeftHand ? -0.2f : 0.2f, 1f, 0.3f);
 			transform.localRotation = Quaternion.Euler(30f, 0f, 0f);
+			DriverState.TrackHand(inputSource == SteamVR_Input_Sources.LeftHand ? "Left" : "Right", transform);
 		}
 
 		// 1 for the left hand, 2 for the right hand while the headset is connected; -1 otherwise.

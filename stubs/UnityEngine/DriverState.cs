@@ -1,4 +1,5 @@
-// Stand-in for the VR devices: controller state set by the driver commands `vr` and `vraxis`, read by the SteamVR/Oculus/Vive stand-ins.
+// Stand-in for the VR devices: controller state set by the driver commands `vr` and `vraxis`, read by the SteamVR/Oculus/Vive stand-ins;
+// the head and hands put in place by `vrpose`.
 using System;
 using System.Collections.Generic;
 
@@ -50,6 +51,24 @@ namespace UnityEngine
 			s_axes[hand] = value;
 		}
 
+		// the tracked hands that `vrpose` moves, as the rigs' stand-ins make them ("Left", "Right")
+		static readonly Dictionary<string, Transform> s_hands = new Dictionary<string, Transform>(StringComparer.OrdinalIgnoreCase);
+
+		internal static void TrackHand(string hand, Transform transform) => s_hands[hand] = transform;
+
+		// `vrpose <Head|Left|Right> <x> <y> <z> [<yaw> <pitch> [<roll>]]`: the headset (the main camera) or a
+		// controller held at that place of the world, turned by those degrees (pitch down, roll to the left)
+		internal static bool DriverPose(string device, Vector3 position, Vector3? angles)
+		{
+			Transform t = string.Equals(device, "Head", StringComparison.OrdinalIgnoreCase) ? Camera.main?.transform : s_hands.GetValueOrDefault(device);
+			if (t == null)
+				return false;
+			t.position = position;
+			if (angles.HasValue)
+				t.rotation = Quaternion.Euler(angles.Value);
+			return true;
+		}
+
 		internal static void BeginFrame() => s_buttons.BeginFrame();
 
 		internal static void Reset()
@@ -58,6 +77,7 @@ namespace UnityEngine
 			Headset = null;
 			s_buttons.Clear();
 			s_axes.Clear();
+			s_hands.Clear();
 		}
 	}
 }

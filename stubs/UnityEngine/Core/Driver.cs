@@ -33,6 +33,7 @@ namespace UnityEngine
 					case "file": FileBrowser.DriverAnswer(Unquote(rest)); return 1;
 					case "vr": return Vr(rest);
 					case "vraxis": return VrAxis(rest);
+					case "vrpose": return VrPose(rest);
 					case "wait": return Wait(rest);
 					case "show": Show(Unquote(rest)); return 1;
 					case "quit":
@@ -414,6 +415,21 @@ namespace UnityEngine
 				return 1;
 			}
 			DriverState.DriverAxis(Hand(t[0]), new Vector2(ParseFloat(t[1]), ParseFloat(t[2])));
+			return 1;
+		}
+
+		// vrpose <Head|Left|Right> <x> <y> <z> [<yaw> <pitch> [<roll>]]
+		static int VrPose(string rest)
+		{
+			List<string> t = AllTokens(rest);
+			if (t.Count < 4)
+			{
+				Out("vrpose: expected <Head|Left|Right> <x> <y> <z> [<yaw> <pitch> [<roll>]]");
+				return 1;
+			}
+			Vector3? angles = t.Count > 5 ? new Vector3(ParseFloat(t[5]), ParseFloat(t[4]), t.Count > 6 ? ParseFloat(t[6]) : 0f) : null;
+			if (!DriverState.DriverPose(Hand(t[0]), new Vector3(ParseFloat(t[1]), ParseFloat(t[2]), ParseFloat(t[3])), angles))
+				Out("vrpose: no tracked " + t[0]);
 			return 1;
 		}
 
