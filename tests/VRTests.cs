@@ -216,6 +216,24 @@ public class VRTests
 		}
 	}
 
+	[Fact]
+	public void ATeleportOntoThePoiZoneStartsItsStep()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Vive");
+			Vector3 zone = Object.FindObjectOfType<VRZonePoi>().transform.position;
+			Assert.False(ModelPreview.Instance.Scene.CurrentPOI.allreadyPlayAnimation);
+			PointAt(run, zone, zone + Vector3.up);
+			LaserEnd(run);
+			Assert.Equal(zone.x, VRManager.Instance.transform.position.x, 3);
+			Assert.Equal(zone.z, VRManager.Instance.transform.position.z, 3);
+			Assert.True(ModelPreview.Instance.Scene.CurrentPOI.allreadyPlayAnimation);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
 	// where the primary hand's laser ends while its trigger is held
 	static Vector3 LaserEnd(SceneRunner run)
 	{

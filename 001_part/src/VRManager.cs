@@ -201,10 +201,15 @@ public class VRManager : MonoBehaviour
 		if (floor == null)
 			floor = _environment.gameObject.AddComponent<BoxCollider>();
 		floor.size = new Vector3(1f, 0.001f, 1f);
-		// The room and the zone stay where they are when the avatar moves.
+		// The room and the zone stay where they are when the avatar moves; the zone is a target of the laser too.
 		_environment.transform.SetParent(null, false);
 		if (_zonePoi != null)
+		{
+			_zonePoi.gameObject.layer = LayerMask.NameToLayer("VRZonePoi");
+			if (_zonePoi.GetComponent<BoxCollider>() == null)
+				_zonePoi.gameObject.AddComponent<BoxCollider>();
 			_zonePoi.transform.SetParent(null, false);
+		}
 		PlaceEnvironment();
 	}
 
