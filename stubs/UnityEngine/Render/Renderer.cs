@@ -11,6 +11,9 @@ namespace UnityEngine
 
 		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
 
+		// `show`: a renderer switched off is not seen
+		internal override string DriverShow() => m_Enabled ? null : "[hidden]";
+
 		public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
 
 		public Material sharedMaterial
