@@ -41,6 +41,8 @@ public static class SceneList
 		SetSecondaryHandMenuButtons(view);
 		SetVROptionsPanel(view);
 		SetLaserLayers();
+		NestFooterUnitLabel<Footer3DViewPreview>(view, "_Footer3DPrefab");
+		NestFooterUnitLabel<FooterHeaderMinimalViewPreview>(view, "_FooterHeaderMinimalPrefab");
 		AddCanvas();
 		AddEventSystem();
 		AddMainCamera();
@@ -50,7 +52,11 @@ public static class SceneList
 	{
 		AddControler<ControlerExternalViewer>(UserMode.ExternalViewer);
 		ViewExternalViewer view = AddView<ViewExternalViewer>();
-		NestFooterUnitLabel(view);
+		// the footer is a canvas of its own; its exploded view slider runs from 1 (the parts in place) upward
+		Transform footer = NestFooterUnitLabel<FooterControlsViewExternalViewer>(view, "_FooterControlsExternalViewerPrefab");
+		footer.gameObject.AddComponent<Canvas>();
+		footer.Find("_explodedViewSlider").GetComponent<Slider>().minValue = 1f;
+		footer.Find("_explodedViewSlider").GetComponent<Slider>().maxValue = 3f;
 		SetSettingsMenuThumbnailPanel(view);
 		AddCanvas();
 		AddEventSystem();
@@ -83,18 +89,14 @@ public static class SceneList
 			prefab.Find(option).SetParent(prefab.Find("_unlimitedOptionsContainer"), false);
 	}
 
-	// the footer prefab is a canvas of its own and holds its measure unit label in a box that the footer shows
-	// and hides, not at its top; its exploded view slider runs from 1 (the parts in place) upward
-	static void NestFooterUnitLabel(ViewExternalViewer view)
+	// a footer prefab holds its measure unit label in a box that the footer shows and hides, not at its top
+	static Transform NestFooterUnitLabel<T>(AbstractView view, string name) where T : Component
 	{
-		Transform prefab = Prefab<FooterControlsViewExternalViewer>(view, "_FooterControlsExternalViewerPrefab").transform;
-		prefab.gameObject.AddComponent<Canvas>();
+		Transform prefab = Prefab<T>(view, name).transform;
 		GameObject box = new GameObject("_mesureUnit", typeof(RectTransform));
 		box.transform.SetParent(prefab, false);
 		prefab.Find("_mesureUnitText").SetParent(box.transform, false);
-		Slider exploded = prefab.Find("_explodedViewSlider").GetComponent<Slider>();
-		exploded.minValue = 1f;
-		exploded.maxValue = 3f;
+		return prefab;
 	}
 
 	// the settings menu prefab holds the thumbnail panel of the ExternalViewer

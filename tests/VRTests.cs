@@ -216,6 +216,24 @@ public class VRTests
 		}
 	}
 
+	[Fact]
+	public void ATeleportOntoThePoiZoneStartsItsStep()
+	{
+		using (LocalServer local = new LocalServer())
+		using (SceneRunner run = new SceneRunner())
+		{
+			StartSequence(local, run, "Vive");
+			Vector3 zone = Object.FindObjectOfType<VRZonePoi>().transform.position;
+			Assert.False(ModelPreview.Instance.Scene.CurrentPOI.allreadyPlayAnimation);
+			PointAt(run, zone, zone + Vector3.up);
+			LaserEnd(run);
+			Assert.Equal(zone.x, VRManager.Instance.transform.position.x, 3);
+			Assert.Equal(zone.z, VRManager.Instance.transform.position.z, 3);
+			Assert.True(ModelPreview.Instance.Scene.CurrentPOI.allreadyPlayAnimation);
+			Assert.Empty(run.Exceptions);
+		}
+	}
+
 	// where the primary hand's laser ends while its trigger is held
 	static Vector3 LaserEnd(SceneRunner run)
 	{
@@ -239,7 +257,7 @@ public class VRTests
 			run.Drive("call MenuOptionsVR.OnRayCastRayStraightModeChange true");
 			run.Drive("vr Left trigger");
 			Vector3 cover = Centre("Assembly/Cover");
-			PointAt(cover);
+			PointAt(run, cover);
 			Vector3 hand = Rig.GetPrimaryHand().transform.position;
 			Vector3 through = LaserEnd(run);
 			Assert.Equal(VRManager.Instance.YFloorPosition, through.y, 3);
@@ -249,7 +267,7 @@ public class VRTests
 			ChooseInMenu(run, -0.7f, 0.7f, "touchpad");
 			run.Drive("call MenuOptionsVR.OnCollisionCollideChange true");
 			run.Drive("vr Left trigger");
-			PointAt(cover);
+			PointAt(run, cover);
 			Vector3 onModel = LaserEnd(run);
 			Assert.True(onModel.y > VRManager.Instance.YFloorPosition);
 			Assert.Equal(onModel.z, VRManager.Instance.transform.position.z, 3);
@@ -396,10 +414,12 @@ public class VRTests
 
 	#region V6 sandbox
 
-	// the tracked hand turned by the user towards that point
-	static void PointAt(Vector3 point)
+	// the primary (right) hand held there, or where it is, and turned towards that point, as the driver's vrpose does
+	static void PointAt(SceneRunner run, Vector3 point, Vector3? from = null)
 	{
-		Rig.GetPrimaryHand().transform.LookAt(point);
+		Vector3 hand = from ?? Rig.GetPrimaryHand().transform.position;
+		Vector3 angles = Quaternion.LookRotation(point - hand).eulerAngles;
+		run.Drive("vrpose Right " + hand.x + " " + hand.y + " " + hand.z + " " + angles.y + " " + angles.x);
 	}
 
 	static Vector3 Centre(string part)
@@ -445,13 +465,14 @@ public class VRTests
 			Assert.True(ControlerPreview.Instance.IsRulerModuleActive());
 			foreach (string part in new[] { "Assembly/Cover", "Assembly/Shaft", "Assembly/Shaft" })
 			{
-				PointAt(Centre(part));
+				PointAt(run, Centre(part));
 				run.Wait(0.1f);
 				run.Drive("vr Right trigger");
 				run.Wait(0.2f);
 			}
 			Assert.False(ControlerPreview.Instance.IsRulerModuleActive());
 			Assert.Single(Object.FindObjectsOfType<RulerPreview>());
+			Assert.NotNull(GameObject.Find("Canvas/_Footer3DPrefab(Clone)"));
 			run.Drive("vr Left touchpad");
 			ChooseInMenu(run, 0.7f, -0.7f, "touchpad");
 			run.Wait(0.1f);
@@ -459,20 +480,21 @@ public class VRTests
 
 			// a part chosen with the laser, grabbed with the grip and moved with the hand
 			Vector3 before = ModelScene3D.FindSceneObject("Assembly/Cover").transform.position;
-			PointAt(Centre("Assembly/Cover"));
+			PointAt(run, Centre("Assembly/Cover"));
 			run.Drive("vr Right trigger");
 			run.Wait(0.2f);
 			run.Drive("vr Right grip down");
 			run.Wait(0.1f);
-			Rig.GetPrimaryHand().transform.position += Vector3.up;
+			PointAt(run, Centre("Assembly/Cover") + Vector3.up, Rig.GetPrimaryHand().transform.position + Vector3.up);
 			run.Wait(0.2f);
 			run.Drive("vr Right grip up");
 			Vector3 moved = ModelScene3D.FindSceneObject("Assembly/Cover").transform.position;
 			Assert.Equal(before.y + 1f, moved.y, 2);
 
-			// the assembly reset (down-left)
+			// the assembly reset (down-left), its parts shown
 			ChooseInMenu(run, -0.7f, -0.7f, "touchpad");
 			Assert.Equal(before, ModelScene3D.FindSceneObject("Assembly/Cover").transform.position);
+			Assert.True(ModelScene3D.FindSceneObject("Assembly/Cover").GetComponent<Renderer>().enabled);
 			Assert.Empty(run.Exceptions);
 		}
 	}
