@@ -55,8 +55,9 @@ public static class SceneList
 		// the footer is a canvas of its own; its exploded view slider runs from 1 (the parts in place) upward
 		Transform footer = NestFooterUnitLabel<FooterControlsViewExternalViewer>(view, "_FooterControlsExternalViewerPrefab");
 		footer.gameObject.AddComponent<Canvas>();
-		footer.Find("_explodedViewSlider").GetComponent<Slider>().minValue = 1f;
-		footer.Find("_explodedViewSlider").GetComponent<Slider>().maxValue = 3f;
+		Slider exploded = footer.Find("_explodedViewSlider").GetComponent<Slider>();
+		exploded.minValue = 1f;
+		exploded.maxValue = 3f;
 		SetSettingsMenuThumbnailPanel(view);
 		AddCanvas();
 		AddEventSystem();

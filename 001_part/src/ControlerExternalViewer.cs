@@ -26,9 +26,10 @@ public class ControlerExternalViewer : AbstractControler
 		get
 		{
 			// At a quit, the views destroyed after the controller still reach the one they knew.
-			if (instance == null && GameObject.Find("ControlerExternalViewer") != null)
+			GameObject controler = instance == null ? GameObject.Find("ControlerExternalViewer") : null;
+			if (controler != null)
 			{
-				instance = GameObject.Find("ControlerExternalViewer").GetComponent<ControlerExternalViewer>();
+				instance = controler.GetComponent<ControlerExternalViewer>();
 			}
 			return instance;
 		}
