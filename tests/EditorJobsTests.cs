@@ -119,6 +119,8 @@ public class EditorJobsTests
 			run.Drive("call ControlerEditor.SaveCurrentPOI");
 			run.Wait(0.5f);
 			Assert.Matches("<ObjectName>Assembly/Cover</ObjectName>.*<IsMasked>false</IsMasked>", (string)ServerSequence(run)["steps"][0]["xml"]);
+			// with the pointer out of the tree, Tab is the shortcut
+			run.Drive("mouse 40 40 none");
 			run.Drive("key Tab");
 			Assert.True(cover.enabled);
 

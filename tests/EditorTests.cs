@@ -101,13 +101,20 @@ public class EditorTests
 			Assert.Equal("_togglePerformance", EventSystem.current.currentSelectedGameObject.name);
 			run.Drive("key Tab");
 			Assert.Equal("_toggleAntiAliasing", EventSystem.current.currentSelectedGameObject.name);
+			// a click on a field puts the pointer over its window, so Tab there leaves the selected part shown
 			Object.FindObjectOfType<OptionsPopupView>().OnClickCloseWindow();
+			run.Drive("call TreeView.FoldUpTreeListView false");
+			run.Click("Canvas/_TreeViewPrefab(Clone)/_nodesContainer/NodeShaft/_selectButton");
 			run.Drive("call ViewEditor.OpenPropertyManagerPanel Appearance");
-			run.Drive("call PropertyManagerViewEditor.SetInsideWindow true");
-			EventSystem.current.SetSelectedGameObject(GameObject.Find("Canvas/_PropertyManagerPrefab(Clone)/_appearancePanel/_positionXInputField"));
+			run.Click("Canvas/_PropertyManagerPrefab(Clone)/_appearancePanel/_positionXInputField");
 			run.Drive("key Tab");
 			Assert.Equal("_positionYInputField", EventSystem.current.currentSelectedGameObject.name);
-			run.Drive("call PropertyManagerViewEditor.SetInsideWindow false");
+			run.Drive("key LeftShift down");
+			run.Drive("key Tab");
+			run.Drive("key LeftShift up");
+			Assert.Equal("_positionXInputField", EventSystem.current.currentSelectedGameObject.name);
+			Assert.True(ModelScene3D.FindSceneObject("Assembly/Shaft").GetComponent<Renderer>().enabled);
+			run.Drive("mouse 40 40 none");
 
 			// L switches the quality once the windows are closed
 			bool performance = My3DplayerManager.Instance.PerformanceSettings;

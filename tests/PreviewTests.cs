@@ -532,12 +532,22 @@ public class PreviewTests
 			run.Drive("call ControlerPreview.BackToMainMenu");
 			Assert.True(run.WaitUntil(() => InScene(SceneList.Global) && SceneRunner.Active<PlayerSequencesPageViewGlobal>() != null));
 
+			// renamed and described again: the manual that holds it lists it so
+			Backend(local, HttpMethod.Put, "players/101/sequences/201", "{\"name\":\"Refitting\",\"description\":\"Lid first\"}");
+			ControlerGlobal.Instance.OpenSequencesPageForManuelId("301");
+			SceneRunner.Active<ManuelSequencesPageViewGlobal>().OnClickPreview();
+			Assert.True(run.WaitUntil(() => InScene(SceneList.Preview) && Shown(SEQUENCES + "Sequence1") && !AbstractView.AbstractInstance.IsLoadingScreen, 30f));
+			Assert.Equal("Refitting", Text(SEQUENCES + "Sequence0/_title"));
+			Assert.Equal("Lid first", Text(SEQUENCES + "Sequence0/_description"));
+			run.Drive("call ControlerPreview.BackToMainMenu");
+			Assert.True(run.WaitUntil(() => InScene(SceneList.Global) && SceneRunner.Active<ManuelSequencesPageViewGlobal>() != null));
+
 			// a sequence added to the manual is titled too
 			Backend(local, HttpMethod.Post, "manuels/301/sequences", "{\"sequence_id\":\"202\"}");
 			ControlerGlobal.Instance.OpenSequencesPageForManuelId("301");
 			SceneRunner.Active<ManuelSequencesPageViewGlobal>().OnClickPreview();
 			Assert.True(run.WaitUntil(() => InScene(SceneList.Preview) && Shown(SEQUENCES + "Sequence2") && !AbstractView.AbstractInstance.IsLoadingScreen, 30f));
-			Assert.Equal(new[] { "Fitting", "Overview", "Maintenance" }, Enumerable.Range(0, 3).Select(i => Text(SEQUENCES + "Sequence" + i + "/_title")));
+			Assert.Equal(new[] { "Refitting", "Overview", "Maintenance" }, Enumerable.Range(0, 3).Select(i => Text(SEQUENCES + "Sequence" + i + "/_title")));
 			OpenSequence(run, 1);
 			Assert.Equal("Overview", StepTitle());
 			Assert.Empty(run.Exceptions);
@@ -556,11 +566,18 @@ public class PreviewTests
 		{
 			StartWithProject(local, run, "GEAR01");
 			OpenFirstProject(run);
-			OpenSequence(run, 0);
+			OpenSequence(run, 1);
 			run.Drive("call ViewPreview.ActiveMinimalUI");
 			Assert.True(Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_titleMinimalLanguageText"));
 			Assert.False(Shown(FOOTER + "_InfoStepPCText"));
 			Assert.False(Shown(HEADER + "_title"));
+			// another sequence, from the list: the minimal footer shows its first step
+			run.Drive("broadcast _ON_CLICK_HOME_BUTTON_");
+			Assert.True(run.WaitUntil(() => Shown(SEQUENCES + "Sequence0") && !AbstractView.AbstractInstance.IsLoadingScreen));
+			run.Drive("call " + SEQUENCES + "Sequence0/SequenceViewPreview.OnClickOnSequence");
+			Assert.True(run.WaitUntil(() => !AbstractView.AbstractInstance.IsLoadingScreen && ModelPreview.Instance.Scene.GetCurrentPOIindex() == 0));
+			Assert.True(run.WaitUntil(() => Text("Canvas/_FooterHeaderMinimalPrefab(Clone)/_nextTitleMinimalLanguageText") == "Base"));
+			Assert.False(Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_mediaContainer/Mediacover"));
 			bool options = Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_popupOptions");
 			run.Drive("call FooterHeaderMinimalViewPreview.OnClickOnOptionsButton");
 			Assert.NotEqual(options, Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_popupOptions"));

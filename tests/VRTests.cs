@@ -427,6 +427,11 @@ public class VRTests
 		return ModelScene3D.FindSceneObject(part).GetComponentInChildren<Renderer>().bounds.center;
 	}
 
+	static Vector3[] Places()
+	{
+		return System.Array.ConvertAll(new[] { "Assembly/Base", "Assembly/Shaft", "Assembly/Cover" }, part => ModelScene3D.FindSceneObject(part).transform.position);
+	}
+
 	[Fact]
 	public void TheSandboxToolsExplodeCutGrabAndResetTheAssembly()
 	{
@@ -438,6 +443,7 @@ public class VRTests
 			Assert.True(run.WaitUntil(() => AbstractControler.IsPreviewSandBoxVRMode));
 			run.Wait(0.5f);
 			Vector3 cover = Centre("Assembly/Cover");
+			Vector3[] places = Places();
 
 			// exploded view (top of the sandbox menu), spread by the primary hand's stick, then left by a click
 			ChooseInMenu(run, 0f, 1f, "touchpad");
@@ -491,9 +497,9 @@ public class VRTests
 			Vector3 moved = ModelScene3D.FindSceneObject("Assembly/Cover").transform.position;
 			Assert.Equal(before.y + 1f, moved.y, 2);
 
-			// the assembly reset (down-left), its parts shown
+			// the assembly reset (down-left): the exploded and moved parts back at their places, shown
 			ChooseInMenu(run, -0.7f, -0.7f, "touchpad");
-			Assert.Equal(before, ModelScene3D.FindSceneObject("Assembly/Cover").transform.position);
+			Assert.Equal(places, Places());
 			Assert.True(ModelScene3D.FindSceneObject("Assembly/Cover").GetComponent<Renderer>().enabled);
 			Assert.Empty(run.Exceptions);
 		}

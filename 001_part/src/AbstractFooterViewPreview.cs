@@ -64,6 +64,8 @@ public class AbstractFooterViewPreview : AbstractWindowView
     {
         ResetBlinkTweener();
         _isOpenDescriptionFooter = false;
+        // A new sequence starts with no step shown, so its first step fills the footer.
+        _indexCurrentPoi = -1;
         // A null pois list throws here.
         _totalStep = pois.Count;
     }

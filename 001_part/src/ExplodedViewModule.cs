@@ -82,8 +82,11 @@ public class ExplodedViewModule : MonoBehaviour
 			return;
 		foreach (Transform part in _parts)
 		{
-			if (part != null)
-				part.position = _startPositions[part] + _offsets[part] * _factor;
+			if (part == null)
+				continue;
+			// kept for the sandbox's reset, which puts back the saved parts
+			ControlerPreview.Instance.SaveAssemblyTransformForGameObjectChildren(part.gameObject);
+			part.position = _startPositions[part] + _offsets[part] * _factor;
 		}
 	}
 }

@@ -156,7 +156,7 @@ public class Footer3DViewPreview : AbstractFooterViewPreview
         this.ResetBlinkTweener();
         this.InstantiatePOIList(pois);
         _isOpenDescriptionFooter = false;
-        _indexCurrentPoi = -1;
+        base.Init(pois);
         // Used as the denominator of the step text, so it must match the number of rows just
         // built.
         _totalStep = pois.Count;

@@ -119,6 +119,16 @@ public partial class M3PServer
 		_organisation["lastUpdated"] = Math.Max(now, (double)_organisation["lastUpdated"] + 1);
 	}
 
+	/// <summary>
+	/// A change to a sequence: its player's and those of the manuals that hold it, whose lists and texts are built from it.
+	/// </summary>
+	void Touch(JObject player, string sequenceId)
+	{
+		Touch(player);
+		foreach (JObject manuel in _manuels.Where(m => m["sequencesContainer"].Any(c => (string)c["sequence_id"] == sequenceId)))
+			Touch(manuel);
+	}
+
 	JObject FindProject(List<JObject> list, string id)
 	{
 		return list.FirstOrDefault(p => (string)p["id"] == id);
@@ -458,7 +468,7 @@ public partial class M3PServer
 			if (sequence == null)
 				return 404;
 			JArray steps = (JArray)sequence["steps"];
-			Touch(owner);
+			Touch(owner, id);
 			if (r == "POST sequences/*/steps")
 			{
 				int index = (int)json["index"];
@@ -577,16 +587,12 @@ public partial class M3PServer
 				sequence["thumbnail"] = json["thumbnail"];
 				if (json["steps"] is JArray sentSteps)
 					sequence["steps"] = sentSteps;
-				Touch(project);
+				Touch(project, sub);
 				return sequence;
 			case "DELETE players/*/sequences/*":
 				sequence.Remove();
-				Touch(project);
-				foreach (JObject manuel in _manuels.Where(m => m["sequencesContainer"].Any(c => (string)c["sequence_id"] == sub)))
-				{
-					manuel["sequencesContainer"].Where(c => (string)c["sequence_id"] == sub).ToList().ForEach(c => c.Remove());
-					Touch(manuel);
-				}
+				Touch(project, sub);
+				_manuels.SelectMany(m => m["sequencesContainer"]).Where(c => (string)c["sequence_id"] == sub).ToList().ForEach(c => c.Remove());
 				return 200;
 			case "POST players/*/sequences/*/duplicate":
 				JObject sequenceCopy = NewSequence((string)sequence["name"] + (string)json["suffix"], (string)sequence["description"], sequence["thumbnail"], (JArray)sequence["steps"].DeepClone());

@@ -237,6 +237,25 @@ namespace UnityEngine
 			return 1;
 		}
 
+		// the components under the pointer that take its enter and exit (the windows that hold the last clicked control)
+		static List<Component> s_pointerOver = new List<Component>();
+
+		// moves the pointer over that object and the objects above it (null: outside every window)
+		static void PointerOver(GameObject go)
+		{
+			List<Component> over = new List<Component>();
+			for (Transform t = go?.transform; t != null; t = t.parent)
+				over.AddRange(t.gameObject.m_components.FindAll(c => !c.m_destroyed && c is EventSystems.IPointerEnterHandler));
+			EventSystems.PointerEventData data = new EventSystems.PointerEventData(EventSystems.EventSystem.current);
+			foreach (Component c in s_pointerOver)
+				if (!c.m_destroyed && !over.Contains(c) && c is EventSystems.IPointerExitHandler exit)
+					exit.OnPointerExit(data);
+			foreach (Component c in over)
+				if (!s_pointerOver.Contains(c))
+					((EventSystems.IPointerEnterHandler)c).OnPointerEnter(data);
+			s_pointerOver = over;
+		}
+
 		// click <path>
 		static int Click(string path)
 		{
@@ -246,6 +265,7 @@ namespace UnityEngine
 				Out("click: no active object " + path);
 				return 1;
 			}
+			PointerOver(go);
 			foreach (Component c in go.m_components.ToArray())
 				if (!c.m_destroyed && c.DriverClick())
 				{
@@ -337,6 +357,7 @@ namespace UnityEngine
 					default: button = 0; break;
 				}
 			}
+			PointerOver(null);
 			Input.DriverMouse(ParseFloat(t[0]), ParseFloat(t[1]), button);
 			return Input.ClickFrames + 1;
 		}

@@ -56,6 +56,9 @@ namespace UnityEngine.UI
 			}
 		}
 
+		// a click on a control that does nothing else (an input field, a slider) selects it
+		internal override bool DriverClick() => IsActive() && IsInteractable();
+
 		// Interactable itself and allowed by the canvas groups above it.
 		public virtual bool IsInteractable()
 		{
