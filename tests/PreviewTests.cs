@@ -477,6 +477,14 @@ public class PreviewTests
 
 	#region P6 P7 from the Global edition
 
+	// the Preview of the manual MANU01 opened from its page in Global, until its list shows that last row
+	static void PreviewManual(SceneRunner run, int lastRow)
+	{
+		ControlerGlobal.Instance.OpenSequencesPageForManuelId("301");
+		SceneRunner.Active<ManuelSequencesPageViewGlobal>().OnClickPreview();
+		Assert.True(run.WaitUntil(() => InScene(SceneList.Preview) && Shown(SEQUENCES + "Sequence" + lastRow) && !AbstractView.AbstractInstance.IsLoadingScreen, 30f));
+	}
+
 	[Fact]
 	public void TheRecorderSettingsOpenPreviewThatRecordsTheSequenceThroughAndEndsBackInGlobal()
 	{
@@ -534,9 +542,7 @@ public class PreviewTests
 
 			// renamed and described again: the manual that holds it lists it so
 			Backend(local, HttpMethod.Put, "players/101/sequences/201", "{\"name\":\"Refitting\",\"description\":\"Lid first\"}");
-			ControlerGlobal.Instance.OpenSequencesPageForManuelId("301");
-			SceneRunner.Active<ManuelSequencesPageViewGlobal>().OnClickPreview();
-			Assert.True(run.WaitUntil(() => InScene(SceneList.Preview) && Shown(SEQUENCES + "Sequence1") && !AbstractView.AbstractInstance.IsLoadingScreen, 30f));
+			PreviewManual(run, 1);
 			Assert.Equal("Refitting", Text(SEQUENCES + "Sequence0/_title"));
 			Assert.Equal("Lid first", Text(SEQUENCES + "Sequence0/_description"));
 			run.Drive("call ControlerPreview.BackToMainMenu");
@@ -544,9 +550,7 @@ public class PreviewTests
 
 			// a sequence added to the manual is titled too
 			Backend(local, HttpMethod.Post, "manuels/301/sequences", "{\"sequence_id\":\"202\"}");
-			ControlerGlobal.Instance.OpenSequencesPageForManuelId("301");
-			SceneRunner.Active<ManuelSequencesPageViewGlobal>().OnClickPreview();
-			Assert.True(run.WaitUntil(() => InScene(SceneList.Preview) && Shown(SEQUENCES + "Sequence2") && !AbstractView.AbstractInstance.IsLoadingScreen, 30f));
+			PreviewManual(run, 2);
 			Assert.Equal(new[] { "Refitting", "Overview", "Maintenance" }, Enumerable.Range(0, 3).Select(i => Text(SEQUENCES + "Sequence" + i + "/_title")));
 			OpenSequence(run, 1);
 			Assert.Equal("Overview", StepTitle());

@@ -24,6 +24,15 @@ public class ExplodedViewModule : MonoBehaviour
 		_isModuleActive = active;
 		if (active && (_parts == null || _factor == 0f))
 			CaptureParts();
+		// the places before the explosion are kept for the sandbox's reset, which puts back the saved parts
+		if (active)
+		{
+			foreach (Transform part in _parts)
+			{
+				if (part != null)
+					ControlerPreview.Instance.SaveAssemblyTransformForGameObjectChildren(part.gameObject);
+			}
+		}
 	}
 
 	/// <summary>
@@ -82,11 +91,8 @@ public class ExplodedViewModule : MonoBehaviour
 			return;
 		foreach (Transform part in _parts)
 		{
-			if (part == null)
-				continue;
-			// kept for the sandbox's reset, which puts back the saved parts
-			ControlerPreview.Instance.SaveAssemblyTransformForGameObjectChildren(part.gameObject);
-			part.position = _startPositions[part] + _offsets[part] * _factor;
+			if (part != null)
+				part.position = _startPositions[part] + _offsets[part] * _factor;
 		}
 	}
 }

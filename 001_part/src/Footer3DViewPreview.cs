@@ -152,14 +152,10 @@ public class Footer3DViewPreview : AbstractFooterViewPreview
     public override void Init(List<ModelScenePOI> pois)
     {
         // Called again for every launched sequence, so the old rows are destroyed before new ones
-        // are built, and the description panel starts closed.
-        this.ResetBlinkTweener();
+        // are built; the base closes the description panel and counts the steps, the denominator
+        // of the step text, so it matches the number of rows just built.
         this.InstantiatePOIList(pois);
-        _isOpenDescriptionFooter = false;
         base.Init(pois);
-        // Used as the denominator of the step text, so it must match the number of rows just
-        // built.
-        _totalStep = pois.Count;
     }
 
     /// <summary>
