@@ -309,7 +309,9 @@ public abstract class AbstractComponentSelectionModule : MonoBehaviour
         {
             foreach (Object3DElement elem in _selectionList)
             {
-                // GetGameObject is called on every entry, so a null entry in the list fails here.
+                // Null entries (an empty selection slot) are skipped.
+                if (elem == null)
+                    continue;
                 l_go.Add(elem.GetGameObject());
                 if (getChildToo)
                     elem.GetAllChildGameObjects(l_go);
@@ -366,7 +368,7 @@ public abstract class AbstractComponentSelectionModule : MonoBehaviour
             Bounds? objectBounds = new Bounds?();
             foreach (Object3DElement element in _selectionList)
             {
-                objectBounds = GetObjectBounds(element);
+                objectBounds = element != null ? GetObjectBounds(element) : null;
                 if (objectBounds != null)
                 {
                     if (firstTime)
