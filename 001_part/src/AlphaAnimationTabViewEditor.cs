@@ -12,7 +12,7 @@ public class AlphaAnimationTabViewEditor : AbstractAnimationTabViewEditor {
     }
     public override void FreezeTab(bool freeze) {
         base.FreezeTab(freeze);
-        InputFieldValueAlpha.interactable = freeze;
+        InputFieldValueAlpha.interactable = !freeze;
     }
     protected override void UpdateMainValue() {
         // Shows transparency, not alpha, as a percentage: alpha 0.25 gives |25 - 100| = 75.
