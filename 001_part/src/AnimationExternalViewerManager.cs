@@ -143,9 +143,9 @@ public class AnimationExternalViewerManager
     /// </summary>
     float GetUpdatedCurrentCrossSectionPositionWithUpdatedCurrentLimits(Vector3 axisCrossSectionAnim, Vector3 positionCrossSection)
     {
-        // This also overwrites the cached extreme points without updating the cached axis, so the
-        // next generate call may reuse limits computed for this axis.
+        // This also overwrites the cached extreme points, so the cached axis is updated to match.
         UpdateModelLimitsAndExtremePointForAxis(axisCrossSectionAnim);
+        _currentAxisModelLimitsCrossSection = axisCrossSectionAnim;
         return Mathf.Clamp(Utils.InverseLerp(_minMaxModelsLimitsForCrossectionAxis[0], _minMaxModelsLimitsForCrossectionAxis[1], positionCrossSection), 0f, 1f);
     }
 
