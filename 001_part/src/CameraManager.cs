@@ -610,7 +610,7 @@ public class CameraManager : MonoBehaviour
         CalcAnimParams();
 
         // encapsulate change to Anim Type
-        m_tgtPosTweener = m_camTgtTransfo.DOMove(m_newTargetPos, m_maxAnimTime, false).SetAs(new TweenParams().SetEase(Ease.InOutCubic).OnComplete(CameraMouvementComplete).OnComplete(UnlockInputs));
+        m_tgtPosTweener = m_camTgtTransfo.DOMove(m_newTargetPos, m_maxAnimTime, false).SetAs(new TweenParams().SetEase(Ease.InOutCubic).OnComplete(() => { CameraMouvementComplete(); UnlockInputs(); }));
     }
 
     public void CenterViewOnSelection(Bounds bds)
@@ -629,7 +629,7 @@ public class CameraManager : MonoBehaviour
         float targetZoom = targetSize / (Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad));
         
         // encapsulate change to Anim Type
-        m_tgtPosTweener = m_camTgtTransfo.DOLocalMove(bds.center, 0.5f, false).SetAs(new TweenParams().SetEase(Ease.InOutCubic).OnComplete(CameraMouvementComplete).OnComplete(UnlockInputs));
+        m_tgtPosTweener = m_camTgtTransfo.DOLocalMove(bds.center, 0.5f, false).SetAs(new TweenParams().SetEase(Ease.InOutCubic).OnComplete(() => { CameraMouvementComplete(); UnlockInputs(); }));
         m_tgtPosTweener = m_camTransfo.DOLocalMoveZ(-targetZoom, 0.5f, false).SetEase(Ease.InOutCubic);
     }
 
@@ -717,7 +717,7 @@ public class CameraManager : MonoBehaviour
         }
 
         // encapsulate change to Anim Type
-        m_tgtPosTweener = m_camTgtTransfo.DOLocalMove(targetLimits.center, 0.5f, false).SetAs(new TweenParams().SetEase(Ease.InOutCubic).OnComplete(CameraMouvementComplete).OnComplete(UnlockInputs));
+        m_tgtPosTweener = m_camTgtTransfo.DOLocalMove(targetLimits.center, 0.5f, false).SetAs(new TweenParams().SetEase(Ease.InOutCubic).OnComplete(() => { CameraMouvementComplete(); UnlockInputs(); }));
         m_tgtPosTweener = m_camTgtTransfo.DOLocalRotate(newEulerAngles, 0.5f, RotateMode.Fast).SetAs(new TweenParams().SetEase(Ease.InOutCubic).OnComplete(CameraMouvementComplete).OnComplete(UnlockInputs));
         // Any local rotation on the camera is cleared, so the whole view angle comes from the
         // target.
@@ -746,7 +746,7 @@ public class CameraManager : MonoBehaviour
         targetZoom = Mathf.Clamp(targetZoom, -m_currentLimitsMdl.GetMaxZoom(), m_currentLimitsMdl.GetMaxZoom());
 
         // encapsulate change to Anim Type
-        m_tgtPosTweener = m_camTgtTransfo.DOLocalMove(bds.center, 0.5f, false).SetAs(new TweenParams().SetEase(Ease.InOutCubic).OnComplete(CameraMouvementComplete).OnComplete(UnlockInputs));
+        m_tgtPosTweener = m_camTgtTransfo.DOLocalMove(bds.center, 0.5f, false).SetAs(new TweenParams().SetEase(Ease.InOutCubic).OnComplete(() => { CameraMouvementComplete(); UnlockInputs(); }));
         m_tgtPosTweener = m_camTransfo.DOLocalMoveZ(-targetZoom, 0.5f, false).SetEase(Ease.InOutCubic);
     }
 
