@@ -462,6 +462,11 @@ public class ControlerGlobal : AbstractControler
     
     public void OnReceiveId(string id, string playername = "")
     {
+        if (id == null)
+        {
+            ViewGlobal.Instance.ShowErrorMessage("INTERNALM3PSYSAZA_ErrorMessage", null);
+            return;
+        }
         // The name given by the converter wins over the typed name. Dots are stripped so that a
         // name like "a.b" is not later taken as name plus extension. An empty result falls back to
         // _nameNewPlayer.
@@ -888,7 +893,7 @@ public class ControlerGlobal : AbstractControler
 
     public void OpenStepEditorForSequenceFromManuel(string sequenceId)
     {
-        ModelBackEndPlayer pFound = GlobalModelManager.Instance.CurrentUserPlayers.players.Find(p => p.sequences.Exists(s=>s.id.ToString() == sequenceId));
+        ModelBackEndPlayer pFound = GlobalModelManager.Instance.CurrentUserPlayers.players.Find(p => p.sequences != null && p.sequences.Exists(s=>s.id.ToString() == sequenceId));
         if (pFound != null)
         {
             My3DplayerManager.Instance.SetManuel(GlobalModelManager.Instance.CurrentProject.id.ToString());
