@@ -140,9 +140,9 @@ public class ControlerPreview : AbstractControler
 
         var lpm = LocalProjectsManager.Instance;
 
-        // Both checks must pass before Init runs; otherwise each failing check starts its own
-        // coroutine, and each ends by calling Init only while _isInit is still false, so Init runs
-        // once even if both coroutines finish.
+        // Both checks must pass before Init runs; otherwise the failing checks run one after the
+        // other (materials first), and each ends by calling Init only while _isInit is still false,
+        // so Init runs once even if both checks run.
         bool checkUpdateMaterial = MaterialsHasBeenUpdated();
         bool checkUpdateTFTtoGlbConversion = TftModelsHasBeenUpdated();
 
@@ -160,7 +160,7 @@ public class ControlerPreview : AbstractControler
                 StartCoroutine(CheckMaterialHasBeenUpdated());
             }
 
-            if (!checkUpdateTFTtoGlbConversion)
+            else if (!checkUpdateTFTtoGlbConversion)
             {
                 StartCoroutine(CheckTftModelsHasBeenUpdated());
             }
@@ -967,10 +967,11 @@ public class ControlerPreview : AbstractControler
         {
             if (LocalProjectsManager.Instance.IsMergedListNotEmpty())
             {
-                // Offline with local projects, the popup's close button calls Init directly, so
-                // the Textures folder is not created and the check runs again at next start.
+                // Offline with local projects, the popup's close button goes on to the model check,
+                // or calls Init once that is done, so the Textures folder is not created and the
+                // check runs again at next start.
                 AbstractView.AbstractInstance.ShowMessagePopupSimpleButton("INTERNALM3PSYSAZA_NoInternetTitle",
-                    "INTERNALM3PSYSAZA_NoInternetMaterialUpdatedMessage", Init, "INTERNALM3PSYSAZA_Close");
+                    "INTERNALM3PSYSAZA_NoInternetMaterialUpdatedMessage", () => { if (TftModelsHasBeenUpdated()) Init(); else StartCoroutine(CheckTftModelsHasBeenUpdated()); }, "INTERNALM3PSYSAZA_Close");
             }
             else
             {
@@ -1064,7 +1065,11 @@ public class ControlerPreview : AbstractControler
         }
 
 
-        if (!_isInit)
+        if (!_isInit && !TftModelsHasBeenUpdated())
+        {
+            StartCoroutine(CheckTftModelsHasBeenUpdated());
+        }
+        else if (!_isInit)
         {
             Init();
         }
