@@ -197,10 +197,11 @@ public class CrossSectionModule : MonoBehaviour
         float sliderPosition = 0;
         if (_axisModelLimits != Vector3.zero)
         {
+            var planePosition = Vector3.Lerp(_minMaxModelsLimits[0], _minMaxModelsLimits[1], _sliderPosition);
             UpdateModelLimitsAndExtremePointForAxis(_axisModelLimits);
             // Maps the last plane position back onto the new limits, clamped to 0..1, so the plane
             // stays put when limits change.
-            sliderPosition = Utils.InverseLerp(_minMaxModelsLimits[0], _minMaxModelsLimits[1], _finalPosition);
+            sliderPosition = Utils.InverseLerp(_minMaxModelsLimits[0], _minMaxModelsLimits[1], planePosition);
             sliderPosition = Mathf.Clamp(sliderPosition, 0, 1);
             _sliderPosition = sliderPosition;
             UpdateCrossSection(true);
@@ -273,14 +274,18 @@ public class CrossSectionModule : MonoBehaviour
                         if (meshRendered != null)
                         {
                             // A renderer keeps its collider disabled only if every material is in
-                            // mode 2 with alpha 0; colliders without a MeshRenderer are never
-                            // reenabled on this path.
+                            // mode 2 with alpha 0; colliders without a MeshRenderer are always
+                            // reenabled.
                             if (meshRendered.materials.ToList().Exists(mat =>
                                 mat.GetFloat("_Mode") != 2.0f ||
                                 mat.GetFloat("_Mode") == 2.0f && mat.color.a != 0))
                             {
                                 _disabledColliders[i].enabled = true;
                             }
+                        }
+                        else
+                        {
+                            _disabledColliders[i].enabled = true;
                         }
                     }
                     else
