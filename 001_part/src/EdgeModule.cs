@@ -395,9 +395,9 @@ public class EdgeModule : MonoBehaviour
                                     {
                                         closestEdgeSelected = curentEdgeSelected;
                                         currentEdgeFoundGltf = edges;
-                                        // This stores the shared 'points' array, not a copy, so
-                                        // later pairs of the same edge overwrite its contents.
-                                        currentLineFound = points;
+                                        // This stores a copy of the current pair, so later pairs
+                                        // of the same edge do not overwrite it.
+                                        currentLineFound = new Vector3[] { points[0], points[1] };
                                         closestclickpoint = projectedpoint;
                                     }
                                 }
