@@ -582,6 +582,14 @@ public class PreviewTests
 			Assert.True(run.WaitUntil(() => !AbstractView.AbstractInstance.IsLoadingScreen && ModelPreview.Instance.Scene.GetCurrentPOIindex() == 0));
 			Assert.True(run.WaitUntil(() => Text("Canvas/_FooterHeaderMinimalPrefab(Clone)/_nextTitleMinimalLanguageText") == "Base"));
 			Assert.False(Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_mediaContainer/Mediacover"));
+			// back to the one-step sequence: the second step's button is hidden
+			Assert.True(Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_stepsContainer/_stepProgressBar(Clone)"));
+			run.Drive("broadcast _ON_CLICK_HOME_BUTTON_");
+			Assert.True(run.WaitUntil(() => Shown(SEQUENCES + "Sequence1") && !AbstractView.AbstractInstance.IsLoadingScreen));
+			run.Drive("call " + SEQUENCES + "Sequence1/SequenceViewPreview.OnClickOnSequence");
+			Assert.True(run.WaitUntil(() => !AbstractView.AbstractInstance.IsLoadingScreen && ModelPreview.Instance.Scene.GetCurrentPOIindex() == 0));
+			Assert.True(run.WaitUntil(() => Text("Canvas/_FooterHeaderMinimalPrefab(Clone)/_nextTitleMinimalLanguageText") == "Cover"));
+			Assert.False(Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_stepsContainer/_stepProgressBar(Clone)"));
 			bool options = Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_popupOptions");
 			run.Drive("call FooterHeaderMinimalViewPreview.OnClickOnOptionsButton");
 			Assert.NotEqual(options, Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_popupOptions"));

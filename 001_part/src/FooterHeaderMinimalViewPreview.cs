@@ -309,17 +309,22 @@ public class FooterHeaderMinimalViewPreview : AbstractFooterViewPreview
             for (int i = _steps.Count; i < numberOfStep; i++)
             {
                 // One clickable step button per poi; spare buttons from a longer earlier sequence
-                // are not hidden here.
+                // are hidden below.
                 _steps.Add(Instantiate(_steps[0], _stepsContainer));
             }
         }
-        for (int i = 0; i < _steps.Count && i < numberOfStep; i++)
+        for (int i = 0; i < _steps.Count; i++)
         {
+            _steps[i].gameObject.SetActive(i < numberOfStep);
+            if (i >= numberOfStep)
+            {
+                continue;
+            }
             // The id is copied into a local so each lambda captures its own poi id and not the
             // loop variable.
             string id = pois[i].m_id;
-            // Listeners are added on every Init without removing earlier ones, so a reused button
-            // also calls every id it held before.
+            // Earlier listeners are removed so a reused button only calls its current id.
+            _steps[i].onClick.RemoveAllListeners();
             _steps[i].onClick.AddListener(() => OnClickOnStep(id));
         }
     }
