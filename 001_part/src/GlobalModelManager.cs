@@ -142,6 +142,7 @@ public class GlobalModelManager : MonoBehaviour
 
     private string _userId = string.Empty;
     Queue<Callback<ModelBackEndSequence>> _callbackSequence = new Queue<Callback<ModelBackEndSequence>>();
+    private bool _sequenceListReloaded = false;
     
 
     //Is premium user
@@ -466,12 +467,14 @@ public class GlobalModelManager : MonoBehaviour
 
     //GET CURRENT PLAYER FROM STORE
     Callback<ModelBackEndPlayer> _callbackPlayer;
+    private bool _playerListReloaded = false;
     public void GetCurrentPlayer(Callback<ModelBackEndPlayer> callback = null)
     {
         if (_callbackPlayer != null)
             Debug.LogWarning("Warning : a callback for ModelBackEndPlayer is already set ... check your computing order");
 
         _callbackPlayer = callback;
+        _playerListReloaded = false;
         GetPlayerForCurrentPlayerId();
     }
 
@@ -503,9 +506,11 @@ public class GlobalModelManager : MonoBehaviour
         }
 
         // With a known user the whole list is reloaded. ListModelBackendPlayersReceived then calls
-        // back into this method while _callbackPlayer and _projectId are still set.
-        if (_userId != string.Empty)
+        // back into this method while _callbackPlayer and _projectId are still set; the list is
+        // reloaded once per request, then the player is fetched by id.
+        if (_userId != string.Empty && !_playerListReloaded)
         {
+            _playerListReloaded = true;
             GetAllPlayerForCurrentUser();
             return;
         }
@@ -641,11 +646,13 @@ public class GlobalModelManager : MonoBehaviour
                 Callback<ModelBackEndPlayer> callbackEndFix = null;
                 if (_callbackPlayer != null)
                     callbackEndFix = _callbackPlayer;
+                _callbackPlayer = null;
 
                 gameObject.AddComponent<LanguageTextXmlFixer>().CheckPlayer(newModelBackendPlayer, () =>
                 {
                     Debug.Log("End Fix LanguageText annotation & media player");
-                    callbackEndFix(newModelBackendPlayer);
+                    if (callbackEndFix != null)
+                        callbackEndFix(newModelBackendPlayer);
                 });
             }
             else
@@ -750,7 +757,7 @@ public class GlobalModelManager : MonoBehaviour
 
     public void CopyManuel(string manuelId, Callback<ModelBackEndManuel> callback, string suffix = "")
     {
-        SetPlayerId(manuelId);
+        SetManuelId(manuelId);
         if (_callbackManuel != null)
             Debug.LogWarning("Warning : a callback for ModelBackEndManuel is already set ... check your computing order");
 
@@ -960,6 +967,7 @@ public class GlobalModelManager : MonoBehaviour
     {
         if (callback != null)
             _callbackSequence.Enqueue(callback);
+        _sequenceListReloaded = false;
         GetSequenceForCurrentSequenceId();
     }
 
@@ -975,8 +983,7 @@ public class GlobalModelManager : MonoBehaviour
             {
                 // Each sequence delivery answers one waiting caller and removes one entry from the
                 // queue, so one request enqueues at most one callback.
-                _callbackSequence.Last().Invoke(_sequence);
-                _callbackSequence.Dequeue();
+                _callbackSequence.Dequeue().Invoke(_sequence);
             }
 
             return;
@@ -987,20 +994,22 @@ public class GlobalModelManager : MonoBehaviour
             _sequence = CurrentPlayer.sequences.Find((s) => s.id.ToString() == _sequenceId);
             if (_callbackSequence != null && _callbackSequence.Count > 0)
             {
-                _callbackSequence.Last().Invoke(_sequence);
-                _callbackSequence.Dequeue();
+                _callbackSequence.Dequeue().Invoke(_sequence);
             }
             return;
         }
 
         // After the reload, ListModelBackendPlayersReceived calls this method again, because the
-        // queue still holds the callback and _sequenceId is still set.
-        if (_userId != string.Empty)
+        // queue still holds the callback and _sequenceId is still set; the list is reloaded once
+        // per request, then the sequence is fetched by id.
+        if (_userId != string.Empty && !_sequenceListReloaded)
         {
+            _sequenceListReloaded = true;
             GetAllPlayerForCurrentUser();
             return;
         }
 
+        _sequenceListReloaded = false;
         ResourcesManager.backendCommunicator.GetSequence(_projectId, _sequenceId, CurrentModelBackendSequenceReceived);
     }
 
@@ -1040,8 +1049,7 @@ public class GlobalModelManager : MonoBehaviour
             SetSequenceId(_sequence.id);
             if (_callbackSequence != null && _callbackSequence.Count > 0)
             {
-                _callbackSequence.Last().Invoke(_sequence);
-                _callbackSequence.Dequeue();
+                _callbackSequence.Dequeue().Invoke(_sequence);
             }
         }
     }
@@ -1070,8 +1078,7 @@ public class GlobalModelManager : MonoBehaviour
         }
         if (_callbackSequence != null && _callbackSequence.Count > 0)
         {
-            _callbackSequence.Last().Invoke(_sequence);
-            _callbackSequence.Dequeue();
+            _callbackSequence.Dequeue().Invoke(_sequence);
         }
     }
 
@@ -1134,22 +1141,21 @@ public class GlobalModelManager : MonoBehaviour
             Callback<ModelBackEndSequence> callbackEndFix = null;
             if (_callbackSequence != null && _callbackSequence.Count > 0)
             {
-                callbackEndFix = _callbackSequence.Last();
-                _callbackSequence.Dequeue();
+                callbackEndFix = _callbackSequence.Dequeue();
             }
 
             gameObject.AddComponent<LanguageTextXmlFixer>().CheckSequence(sequence, () =>
             {
                 Debug.Log("End check sequence");
-                callbackEndFix(sequence);
+                if (callbackEndFix != null)
+                    callbackEndFix(sequence);
             });
         }
         else
         {
             if (_callbackSequence != null && _callbackSequence.Count > 0)
             {
-                _callbackSequence.Last().Invoke(sequence);
-                _callbackSequence.Dequeue();
+                _callbackSequence.Dequeue().Invoke(sequence);
             }
         }
     }
@@ -1164,8 +1170,7 @@ public class GlobalModelManager : MonoBehaviour
 
         if (_callbackSequence != null && _callbackSequence.Count > 0)
         {
-            _callbackSequence.Last().Invoke(sequence);
-            _callbackSequence.Dequeue();
+            _callbackSequence.Dequeue().Invoke(sequence);
         }
 
         if (CurrentPlayer != null)
