@@ -294,7 +294,7 @@ public class LangManager : MonoBehaviour
                 {
 					string[] cells = lines[i].Replace("\\n", "\n").Split(';');
 					// si le tableau n'est pas vide et qu'il n'a pas déjà été ajouté (cas de sauvegardes multiples fautives)
-					if (cells.Length > 1 && !m_texts[0].ContainsKey(cells[0]))
+					if (cells.Length > 1 && m_texts.Count > 0 && !m_texts[0].ContainsKey(cells[0]))
                     {
 						for (int lang = 0; lang < m_texts.Count; lang++)
                         {
