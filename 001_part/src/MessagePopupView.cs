@@ -291,6 +291,7 @@ public class MessagePopupView : AbstractWindowView {
         if (checkBoxActive) {
             // The Toggle is expected as the container's first child; setting isOn may fire
             // OnClickOnToggle with the starting value.
+            _onCheckBoxCallback = null;
             _checkBoxContainer.transform.GetChild(0).GetComponent<Toggle>().isOn = checkBoxValue;
         }
     }
@@ -338,12 +339,15 @@ public class MessagePopupView : AbstractWindowView {
     public void SetPasswordPopup(string titleId, Callback<string> onSetPasswordCallback, string cancelId = "INTERNALM3PSYSAZA_Cancel", string validateId = "INTERNALM3PSYSAZA_OKValider") {
         UpdateUIWithPopupType(PopupType.PasswordSet);
 
+        _titleText.ChangeLanguageText(titleId);
+        _onCancelCallback = null;
         _cancelText.ChangeLanguageText(cancelId);
         _validateText.ChangeLanguageText(validateId);
         // Validate routes through SetNewPassword, which hands the raw typed text to the caller;
         // hashing is left to the callback.
         _onValidateCallback = SetNewPassword;
         _onSetPasswordCallback = onSetPasswordCallback;
+        _closePopupOnCancelButtonClick = true;
     }
 
     private void SetNewPassword() {
@@ -364,6 +368,7 @@ public class MessagePopupView : AbstractWindowView {
         _onValidateCallback = ComparePassword;
         _onCancelCallback = cancelCallback;
         _onGoodPasswordCallback = goodPasswordCallback;
+        _closePopupOnCancelButtonClick = true;
     }
 
     private void ComparePassword()
@@ -372,13 +377,13 @@ public class MessagePopupView : AbstractWindowView {
         // from an empty password.
         if (Encryption.sha256_hash(_passwordInputField.text)==_cryptedPasswordResult)
         {
+            // The popup is hidden before the callback runs, as the other close paths do.
+            AbstractView.AbstractInstance.HideMessagePopup();
+            gameObject.SetActive(false);
+
             if (_onGoodPasswordCallback != null) {
                 _onGoodPasswordCallback.Invoke();
             }
-
-            // Only the GameObject is deactivated here, without calling HideMessagePopup as the
-            // other close paths do.
-            gameObject.SetActive(false);
         }
         else
         {
