@@ -100,6 +100,7 @@ public class ModelEditor : AbstractModel
         {
             // The back-end request is started before the XML steps, and
             // WaitBackEndDataAndFinishLoad blocks on its reply through _modelReady.
+            _modelReady = false;
             GetModelBackEndForSequence();
         }
         // ResetAll above always sets m_scene to null, so this branch always runs.
@@ -143,8 +144,8 @@ public class ModelEditor : AbstractModel
     IEnumerator WaitBackEndDataAndFinishLoad(ModelScenePOI defaultTemp)
     {
         // Editor modes wait here until ModelBackendReceived sets _modelReady, so steps are merged
-        // only after the back-end sequence has arrived; the flag is never cleared in this class,
-        // so it stays set across later loads.
+        // only after the back-end sequence has arrived; LoadModels clears the flag before each
+        // step-editor back-end request.
         while (!_modelReady)
             yield return new WaitForEndOfFrame();
 
