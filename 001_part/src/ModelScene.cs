@@ -256,7 +256,10 @@ public class ModelScene
             // resumes on the next frame.
             yield return new WaitForChangedResult();
         }
-        SetPOI(0);
+        if (m_poisModel != null && m_poisModel.Count > 0)
+        {
+            SetPOI(0);
+        }
     }
 
 
@@ -910,7 +913,7 @@ public class ModelScene
         // The start depth marks the Scene element, and all children sit deeper than it.
         int currentDepth = reader.Depth;
         // The reader is moved past the Scene start tag, into its children.
-        while (reader.Depth == currentDepth)
+        while (reader.Depth == currentDepth && reader.NodeType != XmlNodeType.EndElement)
         {
              reader.Read();
         }
