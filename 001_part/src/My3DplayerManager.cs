@@ -355,7 +355,8 @@ public class My3DplayerManager : MonoBehaviour
     public void OnDestroy()
     {
         SceneManager.sceneLoaded -= OnSceneLoaded;
-        SavePlayerPrefs();
+        if (instance == this)
+            SavePlayerPrefs();
     }
 
     public void SetFirstLoadDone()
