@@ -89,7 +89,7 @@ public class NodeCallbackPool
                 _isWaiting = false;
                 StartCallbackIfFree();
             }
-            else if (!_isWaiting && _callbackPool.Count == 0)
+            else if (!_isWaiting && !_isCallbackRunning && _callbackPool.Count == 0)
             {
                 _nbCallbackRun++;
                 _isCallbackRunning = true;
