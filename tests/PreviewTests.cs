@@ -163,6 +163,7 @@ public class PreviewTests
 			Assert.Equal(new[] { "Gearbox" }, Cards());
 			run.Drive("call PlayerViewPreview.OnClickOnPlayer");
 			Assert.Equal("Gearbox", Text(SIDE_PANEL + "_titlePlayer"));
+			Assert.Equal("Gearbox assembly", Text(SIDE_PANEL + "_descriptionPlayerVR"));
 			Assert.True(GameObject.Find(SIDE_PANEL + "_launchButtonVR").GetComponent<Button>().interactable);
 			Assert.False(Shown(SIDE_PANEL + "_updateButton"));
 

@@ -48,8 +48,8 @@ public class PlayerViewPreview : MonoBehaviour
         _isSidePanelVR = isSidePanelPlayerVR;
         if (_isSidePanelVR)
         {
-            // Every space is removed from the localized description before display.
-            string description = LangManager.Instance.GetString(playerModel.GetLocalizedDescription().Split(';')[0]).Replace(" ", "");
+            // Carriage returns are removed from the localized description before display.
+            string description = LangManager.Instance.GetString(playerModel.GetLocalizedDescription().Split(';')[0]).Replace("\r", "");
             this._descriptionPlayerVR.SetText(string.IsNullOrEmpty(description) ? 
                 InternalLangManager.Instance.GetString("INTERNALM3PSYSAZA_UndefinedDescription") : description);
             // Launch is only possible for projects that are already downloaded, whether or not a
