@@ -71,7 +71,7 @@ public class PlayersSelectionViewPreview : MonoBehaviour {
 	public void DestroyExisitingPlayers() {
 		if (_players != null && _players.Count > 0) {
 			foreach (var player in _players) {
-				Destroy(player.gameObject);
+				if (player != null) Destroy(player.gameObject);
 			}
 		}
 		// Sample entries are also added to this list, so clearing here destroys them too.
