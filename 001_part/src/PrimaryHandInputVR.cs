@@ -154,8 +154,9 @@ public class PrimaryHandInputVR : MonoBehaviour
     {
         // Clears all state first so the chosen branch starts from a hidden pointer and reset
         // teleport.
+        HandState targetState = _currentHandState;
         SwitchStateToNone();
-        switch ( _currentHandState )
+        switch ( targetState )
 		{
 			case HandState.PointerUI:
 				SwitchToPointerUIState();
