@@ -25,36 +25,33 @@ public class RecorderUserViewPreview : MonoBehaviour {
 
 	/// <summary>
 	/// Scales the chosen resolution to fit the screen while keeping its aspect ratio, pinning
-	/// whichever side has the larger margin. Example: chosen 1280x720 on a 1920x1080 screen gives
-	/// margins 640 and 360, so height becomes 1080, ratio 1.5, width 1920.
+	/// whichever side limits the fit. Example: chosen 1280x720 on a 1920x1080 screen has the
+	/// same aspect ratio, so height becomes 1080, ratio 1.5, width 1920.
 	/// </summary>
 	public void SetSizeRectTransform() {
 		float _ratio;
 		float _w = My3DplayerManager.Instance.ResolutionChooseWidth;
 		float _h = My3DplayerManager.Instance.ResolutionChooseHeight;
-		
-		float _w1 = Screen.width - My3DplayerManager.Instance.ResolutionChooseWidth;
-		float _h1 = Screen.height - My3DplayerManager.Instance.ResolutionChooseHeight;
-	
+
         // The first two branches cover a resolution smaller than the screen on both axes; the next
-        // two cover one larger on both axes, compared by absolute margin.
-        if(_w1 > _h1 && My3DplayerManager.Instance.ResolutionChooseWidth < Screen.width && My3DplayerManager.Instance.ResolutionChooseHeight < Screen.height){
+        // two cover one larger on both axes, compared by aspect ratio.
+        if((float)Screen.width * _h >= (float)Screen.height * _w && My3DplayerManager.Instance.ResolutionChooseWidth < Screen.width && My3DplayerManager.Instance.ResolutionChooseHeight < Screen.height){
             _h = Screen.height;
             _ratio = (float)Screen.height / (float)My3DplayerManager.Instance.ResolutionChooseHeight;
             _w = My3DplayerManager.Instance.ResolutionChooseWidth * _ratio;
         }	
-		else if(_w1 < _h1 && My3DplayerManager.Instance.ResolutionChooseWidth < Screen.width && My3DplayerManager.Instance.ResolutionChooseHeight < Screen.height){
+		else if((float)Screen.width * _h < (float)Screen.height * _w && My3DplayerManager.Instance.ResolutionChooseWidth < Screen.width && My3DplayerManager.Instance.ResolutionChooseHeight < Screen.height){
             _w = Screen.width;
             _ratio = (float)Screen.width / (float)My3DplayerManager.Instance.ResolutionChooseWidth;
             _h = My3DplayerManager.Instance.ResolutionChooseHeight * _ratio;
         }
-		else if (Mathf.Abs(_w1) > Mathf.Abs(_h1) && My3DplayerManager.Instance.ResolutionChooseWidth > Screen.width && My3DplayerManager.Instance.ResolutionChooseHeight > Screen.height) {
+		else if ((float)Screen.width * _h <= (float)Screen.height * _w && My3DplayerManager.Instance.ResolutionChooseWidth > Screen.width && My3DplayerManager.Instance.ResolutionChooseHeight > Screen.height) {
 			_w = Screen.width;
 			_ratio = (float)Screen.width / (float)My3DplayerManager.Instance.ResolutionChooseWidth;
 			_h = My3DplayerManager.Instance.ResolutionChooseHeight * _ratio;
 
 		}
-		else if (Mathf.Abs(_w1) < Mathf.Abs(_h1) && My3DplayerManager.Instance.ResolutionChooseWidth > Screen.width && My3DplayerManager.Instance.ResolutionChooseHeight > Screen.height) {
+		else if ((float)Screen.width * _h > (float)Screen.height * _w && My3DplayerManager.Instance.ResolutionChooseWidth > Screen.width && My3DplayerManager.Instance.ResolutionChooseHeight > Screen.height) {
 			_h = Screen.height;
 			_ratio = (float)Screen.height / (float)My3DplayerManager.Instance.ResolutionChooseHeight;
 			_w = My3DplayerManager.Instance.ResolutionChooseWidth * _ratio;
@@ -71,7 +68,7 @@ public class RecorderUserViewPreview : MonoBehaviour {
 		}
 
 
-		// When no branch matches, such as equal margins or a side equal to the screen, the chosen
+		// When no branch matches, such as a side equal to the screen, the chosen
 		// resolution is used unscaled.
 		_rectTransformRenderToTexture.sizeDelta = new Vector2(_w, _h);
 	}
