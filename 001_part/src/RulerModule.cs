@@ -205,12 +205,13 @@ public class RulerModule : AbstractLineSelectionModule
     }
 
     /// <summary>
-    /// While the offset is being dragged, the ruler has already been added, so cancelling removes
-    /// that last unfinished ruler before the state is reset.
+    /// While the offset is being dragged, or the angle's second point is being chosen, the ruler
+    /// has already been added, so cancelling removes that last unfinished ruler before the state
+    /// is reset.
     /// </summary>
     public void CancelRuler()
     {
-        if (_isSettingRulerPoint && _rulers.Count > 0)
+        if ((_isSettingRulerPoint || (_isSelectingSecondPoint && _rulerType == RulerPreview.RulerType.AngleEdge)) && _rulers.Count > 0)
         {
             UnityEngine.Object.Destroy(_rulers[_rulers.Count - 1].gameObject);
             _rulers.RemoveAt(_rulers.Count - 1);
@@ -483,9 +484,9 @@ public class RulerModule : AbstractLineSelectionModule
             _secondPointGlobalPosition = _firstGameObjectLinked.transform.TransformPoint(GetEdgeEntityParameter().points[1]);
             _orientationNormalLocal = _firstGameObjectLinked.transform.InverseTransformDirection(GetEdgeEntityParameter().orientation.normalized);
             // The offset direction lies along the edge's normal and across the segment, so the
-            // ruler is dragged at a right angle to the edge; this is a world-space cross product
-            // stored in a field named local.
-            _orientationNormalLocal = Vector3.Cross(_firstPointGlobalPosition - _secondPointGlobalPosition, _orientationNormalLocal.Value).normalized;
+            // ruler is dragged at a right angle to the edge; the cross product is taken in the
+            // object's local space.
+            _orientationNormalLocal = Vector3.Cross(_firstPointLocalPosition - _secondPointLocalPosition, _orientationNormalLocal.Value).normalized;
             AddNewRulerAndSetBasePositions();
             SelectPointNumber(3);
         }
@@ -501,7 +502,7 @@ public class RulerModule : AbstractLineSelectionModule
             _orientationNormalLocal = _firstGameObjectLinked.transform.InverseTransformDirection(GetEdgeEntityParameter().orientation.normalized);
             // The axis comes from the two ends only, so the curve's own shape does not affect the
             // drag direction.
-            _orientationNormalLocal = Vector3.Cross(_firstPointGlobalPosition - _secondPointGlobalPosition, _orientationNormalLocal.Value).normalized;
+            _orientationNormalLocal = Vector3.Cross(_firstPointLocalPosition - _secondPointLocalPosition, _orientationNormalLocal.Value).normalized;
             _pointsLocalList = GetEdgeEntityParameter().points;
             float distance = GetEdgeEntityParameter().GetApproximateCurveDistance();
             AddNewRulerAndSetBasePositions(distance);
@@ -564,7 +565,7 @@ public class RulerModule : AbstractLineSelectionModule
         else if (_rulerType == RulerPreview.RulerType.LineEdge)
         {
             pointCenterBetweenPoints = (_firstPointGlobalPosition + _secondPointGlobalPosition) / 2;
-            projectionPoint = Utils.GetProjectionPointOnOrientationFromMousePosition(pointCenterBetweenPoints, _orientationNormalLocal.Value);
+            projectionPoint = Utils.GetProjectionPointOnOrientationFromMousePosition(pointCenterBetweenPoints, _firstGameObjectLinked.transform.TransformDirection(_orientationNormalLocal.Value));
         }
         else if (_rulerType == RulerPreview.RulerType.CurveEdge)
         {
