@@ -287,7 +287,7 @@ public class RulerPreview : MonoBehaviour
     {
         // Both line transforms are parented to the measured objects. Their world positions follow
         // those objects, so the distance stays current when the objects move.
-        _distance = Vector3.Distance(_firstLine.transform.position, _secondLine.transform.position);
+        _distance = (_firstObject == _secondObject) ? Vector3.Distance(_firstLine.transform.localPosition, _secondLine.transform.localPosition) : Vector3.Distance(_firstLine.transform.position, _secondLine.transform.position);
         UpdateText();
     }
 
@@ -445,7 +445,7 @@ public class RulerPreview : MonoBehaviour
     {
         // The shift is a world offset, converted into the first object's space to get the label's
         // second point.
-        UpdateFacingFloatingPanelPositions(_secondLine.transform.localPosition, _secondLine.transform.localPosition + _firstObject.transform.InverseTransformPoint(_shiftWorldLine));
+        UpdateFacingFloatingPanelPositions(_secondLine.transform.localPosition, _secondLine.transform.localPosition + _firstObject.transform.InverseTransformVector(_shiftWorldLine));
     }
 
     private void SetRulerCircle(Vector3 centerLocalPosition, Vector3 pointLocalPosition, Vector3 orientation)
@@ -466,7 +466,7 @@ public class RulerPreview : MonoBehaviour
         float distanceFromRadiusPoint = 10 * distanceToCam;
         float distanceFromTick = distanceToCam;
 
-        Vector3 endPointLineWorld = _centerCircleLocal + distanceFromRadiusPoint * localVectorFromCenterToRadiusPoint;
+        Vector3 endPointLineWorld = _pointCircleLocal + distanceFromRadiusPoint * localVectorFromCenterToRadiusPoint;
         // The radius label starts at the centre. The diameter label starts at the mirrored point,
         // so it spans the whole diameter.
         InitFacingFloatingPanelCurveAndCircle(_firstObject, (_rulerType == RulerType.CircleEdge) ? _centerCircleLocal : localSecondPointPosition, endPointLineWorld);

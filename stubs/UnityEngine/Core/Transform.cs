@@ -118,6 +118,8 @@ namespace UnityEngine
 		public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
 		public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
+
+		public Vector3 InverseTransformVector(Vector3 vector) => InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero);
 		#endregion
 
 		#region Moves
