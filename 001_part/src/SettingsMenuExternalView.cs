@@ -216,6 +216,13 @@ public class SettingsMenuExternalView : AbstractWindowView
 
     private void UpdateSubPanelSelectionChange(){
         _colorPanel.gameObject.SetActive(_externalSelectionChangePanel == ExternalSelectionChangePanel.Appearance);
+        if(_externalSelectionChangePanel == ExternalSelectionChangePanel.Appearance &&
+            AbstractControler.AbstractInstance.SelectedObjects != null &&
+            AbstractControler.AbstractInstance.SelectedObjects.GetSelections().Count > 0 &&
+            !AbstractControler.AbstractInstance.SelectedObjects.IsColladaTextured()){
+            _colorPanel.SetPanel((Object3DElementEditor)AbstractControler.AbstractInstance.SelectedObjects);
+            _colorPanel.ShowHideRenitializeButton(AbstractControler.AbstractInstance.SelectedObjects.IsMaterialed());
+        }
     }
 
     /// <summary>
