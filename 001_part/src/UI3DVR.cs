@@ -232,6 +232,7 @@ public class UI3DVR : MonoBehaviour
     public void OpenPDFVR(string name)
     {
         StopAndHideVideoDisplay();
+        StopAndHideDescriptionText();
         _mediaPdfDisplay.transform.parent.gameObject.SetActive(true);
         // Page index 0 opens the document on its first page.
         _mediaPdfDisplay.LoadDocumentFromStreamingAssets(
