@@ -210,7 +210,7 @@ public class EditorJobsTests
 			run.Drive("mouse " + ScreenPoint("Assembly/Cover") + " right");
 			run.Drive("call RightClickPopup.OnClickColorButton");
 			run.Wait(0.1f);
-			run.Drive("call UIColorPanel.OnClickColorPresetButton 0 0 1 1");
+			run.Drive("call UIColorPanel.OnClickColorPresetButton 0 0 255 255");
 			Assert.Equal(Color.blue, ModelScene3D.FindSceneObject("Assembly/Cover").GetComponent<Renderer>().material.color);
 			run.Drive("call ControlerEditor.SaveCurrentPOI");
 			run.Wait(0.5f);
@@ -292,7 +292,7 @@ public class EditorJobsTests
 			run.Drive("call ControlerEditor.SetMeasureUnit cm");
 			run.Drive("mouse " + ScreenPoint("Assembly/Shaft") + " right");
 			run.Drive("call RightClickPopup.OnClickColorButton");
-			run.Drive("call UIColorPanel.OnClickColorPresetButton 0 1 0 1");
+			run.Drive("call UIColorPanel.OnClickColorPresetButton 0 255 0 255");
 			run.Drive("call ViewEditor.OpenPropertyManagerPanel Environment");
 			run.Drive("call UIEnvironmentPanel.OnClickEnv2DPresetButton Sky3");
 			run.Drive("call UILightPanel.OnIntensityChanged 0.5");

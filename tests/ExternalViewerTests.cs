@@ -313,7 +313,7 @@ public class ExternalViewerTests
 			Drive(run, "type " + Footer + "_annotationMessageInputField \"Check the shaft\"", "call FooterControlsViewExternalViewer.OnEndEditingMessageAnnotation",
 				"call FooterControlsViewExternalViewer.OnClickOnInsertMetadataButton",
 				"click " + Footer + "_useColorAnnotationToggle", "call FooterControlsViewExternalViewer.OnClickUseColorAnnotation",
-				"call FooterControlsViewExternalViewer.OnClickColorAnnotationButton", "call UIColorPanel.OnClickColorPresetButton 1 0 0 1",
+				"call FooterControlsViewExternalViewer.OnClickColorAnnotationButton", "call UIColorPanel.OnClickColorPresetButton 255 0 0 255",
 				"call FooterControlsViewExternalViewer.OnClickValidateColor");
 			ModelScene3DAnnotationAnimation annotation = (ModelScene3DAnnotationAnimation)ControlerExternalViewer.Instance.GetAllAnimationsOfTypeInCurrentPage(AnimationType.Annotation).Single();
 			Assert.StartsWith("Check the shaft [Text] PartNumber : P-200", annotation.m_message);
@@ -398,7 +398,7 @@ public class ExternalViewerTests
 			Assert.Equal(new Color(0.55f, 0.56f, 0.58f, 1f), Part("Shaft").GetComponent<Renderer>().material.color);
 
 			// a colour preset, kept when the page is played again (another page opened and back)
-			Drive(run, "call UIColorPanel.OnClickColorPresetButton 0 0 1 1", "call UIPageManagementPanelExternalViewer.OnClickNewPageButton", "call MessagePopupView.OnClickValidatePopup");
+			Drive(run, "call UIColorPanel.OnClickColorPresetButton 0 0 255 255", "call UIPageManagementPanelExternalViewer.OnClickNewPageButton", "call MessagePopupView.OnClickValidatePopup");
 			run.Wait(1f);
 			Assert.Equal(original, Part("Shaft").GetComponent<Renderer>().material.color);
 			Drive(run, "click " + Menu + "_pageManagementPanel/_navigationButton/_firstButton");

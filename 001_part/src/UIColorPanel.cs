@@ -609,9 +609,8 @@ public class UIColorPanel : MonoBehaviour
 
         public void OnClickColorPresetButton(int r, int v, int b, int a)
         {
-            // Color takes floats in 0..1, so ints above 1 are not scaled down here; 255 passes
-            // through as an alpha above 1.
-            OnClickColorPresetButton(new Color(r, v, b, a));
+            // Color takes floats in 0..1, so the 0..255 ints are scaled down here.
+            OnClickColorPresetButton(new Color(r / 255f, v / 255f, b / 255f, a / 255f));
         }
 
         public void OnClickColorPresetButton(Color c, bool alphaIsSetByUser = false)
