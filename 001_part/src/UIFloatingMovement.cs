@@ -62,8 +62,8 @@ public class UIFloatingMovement : MonoBehaviour
         {
             _sequence.Pause();
             _sequence.Kill();
-            // KillAll also stops every other running tween, not only this sequence.
-            DOTween.KillAll();
+            // Only this panel's sequence is stopped; other running tweens keep going.
+            _sequence = null;
         }
     }
 
@@ -73,7 +73,7 @@ public class UIFloatingMovement : MonoBehaviour
         {
             _sequence.Pause();
             _sequence.Kill();
-            DOTween.KillAll();
+            _sequence = null;
         }
     }
 }
