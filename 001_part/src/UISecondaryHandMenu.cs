@@ -120,11 +120,9 @@ public class UISecondaryHandMenu : MonoBehaviour
             case HeadsetType.Vive:
                 VRManager.Instance.VrController.m_thumbstickSecondaryControllerOnPressUp += ValidateMenuEvent;
                 VRManager.Instance.VrController.m_buttonASecondaryControllerOnPressUp += BackMenuEvent;
-                // On Vive the index trigger carries both handlers. As multicast delegates they run
-                // in subscription order, so with a submenu open BackMenuEvent runs first and
-                // ValidateMenuEvent then sees the state BackMenu left behind.
-                VRManager.Instance.VrController.m_indexTriggerSecondaryControllerOnPressUp += BackMenuEvent;
-                VRManager.Instance.VrController.m_indexTriggerSecondaryControllerOnPressUp += ValidateMenuEvent;
+                // On Vive the index trigger goes back when a submenu is open and validates
+                // otherwise, with only one of the two handlers running per press.
+                VRManager.Instance.VrController.m_indexTriggerSecondaryControllerOnPressUp += BackOrValidateMenuEvent;
                 break;
             case HeadsetType.OculusRift:
             case HeadsetType.OculusRiftS:
@@ -518,6 +516,17 @@ public class UISecondaryHandMenu : MonoBehaviour
             else if (_state == SecondaryHandState.MenuOpened)
                 ValidateMenu();
         }
+    }
+
+    /// <summary>
+    /// Event for the Vive index trigger : go back from a submenu, else validate
+    /// </summary>
+    private void BackOrValidateMenuEvent()
+    {
+        if (_state == SecondaryHandState.SubMenuOpened)
+            BackMenuEvent();
+        else
+            ValidateMenuEvent();
     }
 
     /// <summary>
