@@ -131,9 +131,9 @@ public class VRZonePoi : MonoBehaviour
             // A small lift of 0.001 of the rig scale puts the zone just above the floor.
             camPos.y = VRManager.Instance.YFloorPosition + VRManager.Instance.transform.localScale.y * 0.001f;
 
-            // localScale already includes _sizeZoneFactor, so the factor counts twice here: a
-            // scale of 1 with factor 2 gives localScale 2 and radius 2.
-            float zoneRadius = transform.localScale.x * _sizeZoneFactor / 2;
+            // localScale already includes _sizeZoneFactor, so the radius is half of it: a
+            // scale of 1 with factor 2 gives localScale 2 and radius 1.
+            float zoneRadius = transform.localScale.x / 2;
             // Keeps the zone inside the environment bounds; if the zone is wider than the
             // environment, the min bound passes the max bound.
             camPos.x = Mathf.Clamp(camPos.x, _environmentTransform.position.x - _environmentTransform.localScale.x / 2f + zoneRadius, _environmentTransform.position.x + _environmentTransform.localScale.x / 2f - zoneRadius);
