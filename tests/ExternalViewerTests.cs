@@ -86,7 +86,7 @@ public class ExternalViewerTests
 		return new Vector3((float)element.Element("x"), (float)element.Element("y"), (float)element.Element("z"));
 	}
 
-	#region X1 open a document
+	#region open a document
 	[Fact]
 	public void ADocumentOpensFromThePageOrFromItsLinkWithItsServerAndHiddenTreeAndTools()
 	{
@@ -125,7 +125,7 @@ public class ExternalViewerTests
 	}
 	#endregion
 
-	#region X2 pages
+	#region pages
 	[Fact]
 	public void PagesAreBuiltSavedOnTheServerAndFoundAgain()
 	{
@@ -170,7 +170,7 @@ public class ExternalViewerTests
 	}
 	#endregion
 
-	#region X3 cameras
+	#region cameras
 	[Fact]
 	public void APageCamerasAreAddedUpdatedSelectedSteppedAndRemoved()
 	{
@@ -208,7 +208,7 @@ public class ExternalViewerTests
 	}
 	#endregion
 
-	#region X4 parts moved
+	#region parts moved
 	[Fact]
 	public void PartsMovedWithTheGizmoAreListedRemovedAndTheAssemblyReset()
 	{
@@ -239,7 +239,7 @@ public class ExternalViewerTests
 	}
 	#endregion
 
-	#region X5 measures
+	#region measures
 	// the labels of the measures shown in the scene
 	static string[] Labels()
 	{
@@ -294,7 +294,7 @@ public class ExternalViewerTests
 	}
 	#endregion
 
-	#region X6 annotations
+	#region annotations
 	[Fact]
 	public void AnAnnotationIsCreatedOnAPartEditedColouredAndDeletedUnderItsAuthorsName()
 	{
@@ -332,7 +332,7 @@ public class ExternalViewerTests
 	}
 	#endregion
 
-	#region X7 cross section and exploded view
+	#region cross section and exploded view
 	[Fact]
 	public void CrossSectionAndExplodedViewArePageAnimations()
 	{
@@ -380,7 +380,7 @@ public class ExternalViewerTests
 	}
 	#endregion
 
-	#region X8 colours and materials
+	#region colours and materials
 	[Fact]
 	public void APartsColourOrMaterialFromThePresetsIsKeptInThePage()
 	{
@@ -425,7 +425,7 @@ public class ExternalViewerTests
 	}
 	#endregion
 
-	#region X9 thumbnail
+	#region thumbnail
 	[Fact]
 	public void TheThumbnailIsAScreenshotOrAnImageFileSentShownAndSaved()
 	{
@@ -462,7 +462,7 @@ public class ExternalViewerTests
 	}
 	#endregion
 
-	#region X10 menus and tree view (the information panel: X2)
+	#region menus and tree view (the information panel: pages)
 	[Fact]
 	public void TheMenusTheTreeViewAndItsIsolation()
 	{
@@ -502,7 +502,7 @@ public class ExternalViewerTests
 	}
 	#endregion
 
-	#region C5 the web page's messages
+	#region the web page's messages
 	[Fact]
 	public void TheWebPagesMessagesReachTheirListenersAndTheAnswersGoBack()
 	{

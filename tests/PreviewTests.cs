@@ -146,7 +146,7 @@ public class PreviewTests
 		}
 	}
 
-	#region P1 library
+	#region library
 
 	[Fact]
 	public void AProjectAddedByItsCodeIsListedAfterARestartAndDeleted()
@@ -295,7 +295,7 @@ public class PreviewTests
 
 	#endregion
 
-	#region P2 download
+	#region download
 
 	[Fact]
 	public void APlayerAndAManualAreDownloadedWithTheirFilesShowingProgressUntilComplete()
@@ -335,7 +335,7 @@ public class PreviewTests
 
 	#endregion
 
-	#region P3 playing
+	#region playing
 
 	[Fact]
 	public void ASequencePlaysStepByStepWithItsProgressAndMedias()
@@ -438,7 +438,7 @@ public class PreviewTests
 
 	#endregion
 
-	#region P4 manual
+	#region manual
 
 	[Fact]
 	public void AManualListsItsSequencesOffersTheNextAtTheEndAndGoesBackToTheListAndTheLibrary()
@@ -476,7 +476,7 @@ public class PreviewTests
 
 	#endregion
 
-	#region P6 P7 from the Global edition
+	#region from the Global edition
 
 	// the Preview of the manual MANU01 opened from its page in Global, until its list shows that last row
 	static void PreviewManual(SceneRunner run, int lastRow)
@@ -561,7 +561,7 @@ public class PreviewTests
 
 	#endregion
 
-	#region P8 interfaces
+	#region interfaces
 
 	[Fact]
 	public void TheClassicAndMinimalInterfacesSwitchBothWaysAndTheOptionsPopupShowsTheEdges()

@@ -73,7 +73,7 @@ public class VRTests
 		run.Wait(0.3f);
 	}
 
-	#region V1 rigs
+	#region rigs
 
 	[Fact]
 	public void TheViveRigHandsItsTriggerToThePrimaryHandAndItsTouchpadToTheRadialMenu()
@@ -138,7 +138,7 @@ public class VRTests
 
 	#endregion
 
-	#region V2 moves
+	#region moves
 
 	[Fact]
 	public void TheTriggerTeleportsTheAvatarWhereTheLaserLandsOnTheFloor()
@@ -277,7 +277,7 @@ public class VRTests
 
 	#endregion
 
-	#region V4 options
+	#region options
 
 	[Fact]
 	public void TheVROptionsChosenInTheMenuAreStoredAndAppliedAtTheNextStart()
@@ -317,7 +317,7 @@ public class VRTests
 
 	#endregion
 
-	#region V3 radial menu
+	#region radial menu
 
 	[Fact]
 	public void TheRadialMenuGoesToTheNextAndPreviousStepsAndShowsTheCurrentPoi()
@@ -348,7 +348,7 @@ public class VRTests
 
 	#endregion
 
-	#region V5 POIs and medias
+	#region POIs and medias
 
 	[Fact]
 	public void APoiChosenInTheListShowsItsPictureInTheMediaPanel()
@@ -412,7 +412,7 @@ public class VRTests
 
 	#endregion
 
-	#region V6 sandbox
+	#region sandbox
 
 	// the primary (right) hand held there, or where it is, and turned towards that point, as the driver's vrpose does
 	static void PointAt(SceneRunner run, Vector3 point, Vector3? from = null)
