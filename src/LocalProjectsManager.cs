@@ -633,7 +633,7 @@ public class LocalProjectsManager : MonoBehaviour
 
                 // An expiry date in Unix seconds; 0 means none. Once it has passed, the project is
                 // shown as expired whatever its version.
-                if ((double)DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalSeconds > pm.presemptionDate && pm.presemptionDate != 0)
+                if (DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalSeconds > pm.presemptionDate && pm.presemptionDate != 0)
                 {
                     pm.m_State = ProjectModel.ProjectState.Obsolete;
                 }

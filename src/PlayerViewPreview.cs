@@ -137,7 +137,7 @@ public class PlayerViewPreview : MonoBehaviour
         this._id = samplePlayer.id.ToString();
         this._samplePublicationNumber = samplePlayer.publication.pubCode;
 
-        _titlePlayer.GetComponent<TextMeshProUGUI>().text = samplePlayer.name;
+        _titlePlayer.text = samplePlayer.name;
         
         //Update player thumbnail image
         if (samplePlayer.thumbnail != null && samplePlayer.thumbnail.storageId != null && samplePlayer.thumbnail.storageId != string.Empty)

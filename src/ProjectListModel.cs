@@ -27,7 +27,7 @@ public class ProjectListModel
             else if (projectModel.manuelId == projectId)
                 return projectModel;
         }
-        return (ProjectModel)null;
+        return null;
     }
 
     /// <summary>
@@ -51,9 +51,9 @@ public class ProjectListModel
     /// <summary>
     /// True while any entry still has its conversion running.
     /// </summary>
-    public bool HasModelLeftToDownload() => this.m_Projects.Exists((System.Predicate<ProjectModel>) (p => p.datakitConvertStillRuning));
+    public bool HasModelLeftToDownload() => this.m_Projects.Exists(p => p.datakitConvertStillRuning);
 
-    public string Serialize() => JsonUtility.ToJson((object)this);
+    public string Serialize() => JsonUtility.ToJson(this);
 
     /// <summary>
     /// Overwrites any file at path; the stream is not closed if writing throws.
@@ -90,7 +90,7 @@ public class ProjectListModel
     /// Looks for the player id among the publicationInfos of manual entries only; manuals with null
     /// publicationInfos are skipped.
     /// </summary>
-    public bool IsPlayertIdContainsInAnyManual(string playerId) => this.m_Projects.Exists((System.Predicate<ProjectModel>) (project => !project.IsPlayer() && project.publicationInfos != null && ((IEnumerable<ProjectModel>) project.publicationInfos).ToList<ProjectModel>().Exists((System.Predicate<ProjectModel>) (player => player.playerId == playerId))));
+    public bool IsPlayertIdContainsInAnyManual(string playerId) => this.m_Projects.Exists(project => !project.IsPlayer() && project.publicationInfos != null && project.publicationInfos.ToList().Exists(player => player.playerId == playerId));
 
-    public bool IsPlayertIdContainsInProject(string playerId) => this.m_Projects.Exists((System.Predicate<ProjectModel>) (project => project.IsPlayer() && project.playerId == playerId));
+    public bool IsPlayertIdContainsInProject(string playerId) => this.m_Projects.Exists(project => project.IsPlayer() && project.playerId == playerId);
 }

@@ -76,7 +76,7 @@ public class ProjectModel
         this.datakitConvertStillRuning = pm.datakitConvertStillRuning;
     }
 
-    public string Serialize() => JsonUtility.ToJson((object)this);
+    public string Serialize() => JsonUtility.ToJson(this);
 
     /// <summary>
     /// Returns null instead of throwing when the JSON cannot be parsed.
@@ -89,7 +89,7 @@ public class ProjectModel
         }
         catch
         {
-            return (ProjectModel)null;
+            return null;
         }
     }
 

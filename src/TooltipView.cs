@@ -29,7 +29,7 @@ public class TooltipView : MonoBehaviour
             _trad.GetComponent<LayoutElement>().preferredWidth = _maxWidth;
         }
 
-        (transform.GetChild(0).GetComponent<VerticalLayoutGroup>() as LayoutGroup).childAlignment = _tooltipAlignment;
+        transform.GetChild(0).GetComponent<VerticalLayoutGroup>().childAlignment = _tooltipAlignment;
 
         StartCoroutine(SetterCoroutine());
     }

@@ -117,7 +117,7 @@ public class UIColorPanel : MonoBehaviour
         // Relaunch Material
         if (AbstractControler.IsModelViewerMode || AbstractControler.IsExternalViewerMode)
         {
-            TabMaterial.GetComponent<Toggle>().Set( true);
+            TabMaterial.Set( true);
             OnClickMaterialTab();
             InstantiateMaterials();
             GetMaterialElementFromComponent(selectedObjects);
@@ -583,7 +583,7 @@ public class UIColorPanel : MonoBehaviour
                 tilingScale += OnKeyShiftPress((float) value/10);
             }
 
-            InputTilingScale.text = ((float) Mathf.Round(tilingScale*100)/100).ToString();
+            InputTilingScale.text = (Mathf.Round(tilingScale*100)/100).ToString();
 
             OnInputTilingScaleChanged(InputTilingScale.text);
         }

@@ -260,7 +260,7 @@ namespace UnityEngine
 				{
 					object items = CopyValue(Activator.CreateInstance(typeof(List<>).MakeGenericType(t.GetGenericArguments()[0]), v), map, depth + 1);
 					if (def == typeof(Stack<>))
-						((IList)items).GetType().GetMethod("Reverse", Type.EmptyTypes).Invoke(items, null);
+						items.GetType().GetMethod("Reverse", Type.EmptyTypes).Invoke(items, null);
 					object nq = Activator.CreateInstance(t, items);
 					map[v] = nq;
 					return nq;

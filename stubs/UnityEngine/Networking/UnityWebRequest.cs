@@ -99,7 +99,7 @@ namespace UnityEngine.Networking
 				else if (c == ' ')
 					sb.Append('+');
 				else
-					sb.Append('%').Append(((int)b).ToString("x2"));
+					sb.Append('%').Append(b.ToString("x2"));
 			}
 			return sb.ToString();
 		}
