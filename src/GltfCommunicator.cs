@@ -924,8 +924,6 @@ public class GltfCommunicator : MonoBehaviour
 			documentID = _currentDocumentId;
 		}
 
-		Dictionary<string, string> headers = new Dictionary<string, string>();
-
 		string request = GetServerUrl()  + "edrawing/thumbnail-upload?_AuthenticationKey=" + _token +
 		"&id=" + documentID+
 		"&filename=" + fileName;

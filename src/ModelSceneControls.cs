@@ -75,9 +75,8 @@ public class ModelSceneControls
 		{
 			if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement)
 			{
-				string name;
 				//display a warning if there is a bad tag name
-				if ((name = reader.Name) != null && name == "ControlType")
+				if (reader.Name == "ControlType")
 				{
 					// Enum.Parse is case-sensitive and throws on names other than fps, orbit or
 					// custom.

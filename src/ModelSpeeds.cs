@@ -69,8 +69,7 @@ public class ModelSpeeds
 	{
 		// Example: a distance of 500 with an orbit z of 200 gives 500 / 50 × 200 = 2000. The zoom
 		// speed scales with the distance to the target.
-		float num = 50f;
-		m_zoomSpeed = newDist / num * this.m_manualOrbitSpeed.z;
+		m_zoomSpeed = newDist / c_nbWheelNotch * this.m_manualOrbitSpeed.z;
 	}
 
 	/// <summary>

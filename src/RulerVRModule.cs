@@ -126,7 +126,6 @@ public class RulerVRModule : RulerModule
         float dist = Vector3.Distance(_firstPointGlobalPosition, _laserPointer.transform.position);
 
         var currentPos = hPosOriginGlobal + dist * handForward;
-        Vector3 currentPositionProjected = Vector3.zero;
         Vector3 projectPosition = Vector3.zero;
 
         // BetweenPoints slides along the fixed base up axis, or its negative right axis when the
@@ -136,9 +135,7 @@ public class RulerVRModule : RulerModule
         {
             bool upDirection = Utils.IsVerticalBiggerBetweenPoints(_firstPointGlobalPosition, _secondPointGlobalPosition);
             Vector3 projectFirstPointPosition = GetProjectionPointOnCameraUpFromLaserPosition(_firstPointGlobalPosition, currentPos, upDirection);
-            Vector3 projectScondPointPosition = GetProjectionPointOnCameraUpFromLaserPosition(_secondPointGlobalPosition, currentPos, upDirection);
-            currentPositionProjected = projectFirstPointPosition;
-            projectPosition = currentPositionProjected - _firstPointGlobalPosition;
+            projectPosition = projectFirstPointPosition - _firstPointGlobalPosition;
         }
         else if (_rulerType == RulerPreview.RulerType.LineEdge)
         {

@@ -326,7 +326,7 @@ public partial class M3PServer
 	/// </summary>
 	string Texts(JObject project, bool isPlayer)
 	{
-		List<JObject> sequences = (isPlayer ? project["sequences"].Cast<JObject>() : project["sequencesContainer"].Select(c => FindSequence((string)c["sequence_id"], out JObject owner))).Where(s => s != null).ToList();
+		List<JObject> sequences = (isPlayer ? project["sequences"].Cast<JObject>() : project["sequencesContainer"].Select(c => FindSequence((string)c["sequence_id"], out _))).Where(s => s != null).ToList();
 		string stored = _texts.TryGetValue((string)project["id"], out string texts) ? texts : "Id;" + string.Join(";", _defaultLangs.Split('\n').Skip(1).Where(l => l.Contains(';')).Select(l => l.Split(';')[0]));
 		List<string> lines = stored.Replace("\r", "").Split('\n').Where(l => l != "" && !sequences.Any(s => l.StartsWith("STex" + s["id"] + ";"))).ToList();
 		Dictionary<string, string> translations = new Dictionary<string, string>();
@@ -562,7 +562,7 @@ public partial class M3PServer
 			case "GET players/*/sequences.xml":
 				return SequencesXml(project, project["sequences"].Cast<JObject>());
 			case "GET manuels/*/sequences.xml":
-				return SequencesXml(project, project["sequencesContainer"].OrderBy(c => (int)c["order_id"]).Select(c => { JObject owner; return FindSequence((string)c["sequence_id"], out owner); }).Where(s => s != null));
+				return SequencesXml(project, project["sequencesContainer"].OrderBy(c => (int)c["order_id"]).Select(c => FindSequence((string)c["sequence_id"], out _)).Where(s => s != null));
 			case "GET players/*/texts.csv":
 			case "GET manuels/*/texts.csv":
 				return Texts(project, isPlayer);

@@ -68,7 +68,7 @@ namespace UnityEngine
 		// applies one driver command as a line of the standard input does (for tests); returns the frames it asks for
 		public static int Drive(string line)
 		{
-			return Driver.Execute(line, out bool quit);
+			return Driver.Execute(line, out _);
 		}
 
 		// runs the loop at 60 frames a second of real time (so that web requests and files can answer while

@@ -35,7 +35,7 @@ namespace UnityEngine
 		{
 			if (obj == null)
 				return "";
-			if (obj is Object unityObject && !(obj is MonoBehaviour) && !(obj is ScriptableObject))
+			if (obj is Object && !(obj is MonoBehaviour) && !(obj is ScriptableObject))
 				throw new ArgumentException("JsonUtility.ToJson does not support engine types.");
 			Type type = obj.GetType();
 			if (type.IsPrimitive || type == typeof(string) || type.IsEnum || type.IsArray || typeof(IList).IsAssignableFrom(type))
