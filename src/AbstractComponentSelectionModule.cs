@@ -361,9 +361,8 @@ public abstract class AbstractComponentSelectionModule : MonoBehaviour
         Bounds bounds = AbstractControler.AbstractInstance.GetCurrentModelLimits().GetBoundsLimits();
         if (_selectionList.Count > 0)
         {
-            // Despite its name, this flag is true after the first bounds were found: the first one
-            // replaces the fallback, later ones are encapsulated.
-            bool firstTime = false;
+            // The first bounds found replace the fallback, later ones are encapsulated.
+            bool firstBoundsFound = false;
 
             Bounds? objectBounds = new Bounds?();
             foreach (Object3DElement element in _selectionList)
@@ -371,14 +370,14 @@ public abstract class AbstractComponentSelectionModule : MonoBehaviour
                 objectBounds = element != null ? GetObjectBounds(element) : null;
                 if (objectBounds != null)
                 {
-                    if (firstTime)
+                    if (firstBoundsFound)
                     {
                         bounds.Encapsulate(objectBounds.Value);
                     }
                     else
                     {
                         bounds = objectBounds.Value;
-                        firstTime = true;
+                        firstBoundsFound = true;
                     }
                 }
             }

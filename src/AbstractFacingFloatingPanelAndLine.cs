@@ -422,14 +422,14 @@ public abstract class AbstractFacingFloatingPanelAndLine : MonoBehaviour
     protected Transform CreateGameObjectAtLocalPositionWithName(string name, Vector3 localPosition, Transform parent)
     {
         // The local position is set after parenting, so it is relative to the parent.
-        Transform transform = new GameObject(name).transform;
-        transform.parent = parent;
-        transform.localPosition = Vector3.zero;
-        transform.localScale = Vector3.one;
-        transform.localRotation = Quaternion.identity;
-        transform.localPosition = localPosition;
-        transform.tag = "AnimationObject";
-        return transform;
+        Transform child = new GameObject(name).transform;
+        child.parent = parent;
+        child.localPosition = Vector3.zero;
+        child.localScale = Vector3.one;
+        child.localRotation = Quaternion.identity;
+        child.localPosition = localPosition;
+        child.tag = "AnimationObject";
+        return child;
     }
 
     protected virtual void InitVR()

@@ -26,10 +26,10 @@ public class AlwaysOnTopUIVR : MonoBehaviour
             {
                 // A copy is made per graphic so the Z test change does not touch the source
                 // material.
-                Material mySharedMat = new Material(mat);
+                Material materialCopy = new Material(mat);
                 // A Z test of Always disables depth rejection for the UI shader.
-                mySharedMat.SetInt("unity_GUIZTestMode", (int)UnityEngine.Rendering.CompareFunction.Always); 
-                graphicElement.material = mySharedMat;
+                materialCopy.SetInt("unity_GUIZTestMode", (int)UnityEngine.Rendering.CompareFunction.Always); 
+                graphicElement.material = materialCopy;
             }
         }
     }

@@ -189,22 +189,22 @@ public class AnimationExternalViewerManager
     /// AnimationObject. levelMax -1 means unlimited depth; otherwise each recursion lowers it by
     /// one and 0 stops at the current node.
     /// </summary>
-    private void GetChildrenGameObjectForMaxLevel(ref List<GameObject> results, Transform gameObject, int levelMax)
+    private void GetChildrenGameObjectForMaxLevel(ref List<GameObject> results, Transform node, int levelMax)
     {
-        if (gameObject.GetComponent<MeshRenderer>() != null && !gameObject.CompareTag("Edge") && !gameObject.CompareTag("AnimationObject"))
+        if (node.GetComponent<MeshRenderer>() != null && !node.CompareTag("Edge") && !node.CompareTag("AnimationObject"))
         {
-            results.Add(gameObject.gameObject);
+            results.Add(node.gameObject);
         }
         if (levelMax > 0 || levelMax == -1)
         {
-            int childrenCount = gameObject.transform.childCount;
+            int childrenCount = node.childCount;
             if (childrenCount > 0)
             {
                 for (int i = 0; i < childrenCount; i++)
                 {
-                    if (!gameObject.transform.GetChild(i).gameObject.CompareTag("Edge") && !gameObject.transform.GetChild(i).gameObject.CompareTag("AnimationObject"))
+                    if (!node.GetChild(i).gameObject.CompareTag("Edge") && !node.GetChild(i).gameObject.CompareTag("AnimationObject"))
                     {
-                        GetChildrenGameObjectForMaxLevel(ref results, gameObject.transform.GetChild(i), levelMax == -1 ? levelMax : levelMax - 1);
+                        GetChildrenGameObjectForMaxLevel(ref results, node.GetChild(i), levelMax == -1 ? levelMax : levelMax - 1);
                     }
                 }
             }

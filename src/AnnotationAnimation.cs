@@ -174,8 +174,8 @@ public class AnnotationAnimation : CustomAbstractAnimation
                     Fade(1);
                     // The callback runs only for open-ended annotations that last the whole step,
                     // and only when alpha first reaches 1.
-                    if (_cbfc != null && _duration == -1 && _annotation.m_lastTheWholeStep)
-                        _cbfc();
+                    if (_endCallback != null && _duration == -1 && _annotation.m_lastTheWholeStep)
+                        _endCallback();
                     return;
                 }
             }
@@ -200,8 +200,8 @@ public class AnnotationAnimation : CustomAbstractAnimation
                 if (_annotationPanel.CanvasGroupAlpha != 1)
                 {
                     Fade(1);
-                    if (_cbfc != null && _duration == -1 && _annotation.m_lastTheWholeStep)
-                        _cbfc();
+                    if (_endCallback != null && _duration == -1 && _annotation.m_lastTheWholeStep)
+                        _endCallback();
                 }
             }
         }

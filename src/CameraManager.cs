@@ -121,7 +121,7 @@ public class CameraManager : MonoBehaviour
 	private bool m_attachedToObj;
     private Transform m_attachedObject;
 
-    private Vector3 m_off7;
+    private Vector3 m_targetOffset;
 
 	private bool m_canDrag;
 
@@ -146,7 +146,7 @@ public class CameraManager : MonoBehaviour
 
     private float DPI = 96;
 
-    private CameraClearFlags _cameraClearFlagsccl;
+    private CameraClearFlags _cameraClearFlags;
     private int _cullingMaskCamera;
     private bool _camFreezeActive = true;
     private bool _isCamFreeze = false;
@@ -168,7 +168,7 @@ public class CameraManager : MonoBehaviour
             // These are the clear flags and culling mask the unfreeze restores. They are captured
             // only if a main camera exists at Awake.
             _cullingMaskCamera = Camera.main.cullingMask;
-            _cameraClearFlagsccl = Camera.main.clearFlags;
+            _cameraClearFlags = Camera.main.clearFlags;
         }
         _isCamFreeze = false;
     }
@@ -442,7 +442,7 @@ public class CameraManager : MonoBehaviour
 		
 		if (m_attachedObject)
 		{
-            m_newTargetPos = (m_attachedObject.position + m_off7);
+            m_newTargetPos = (m_attachedObject.position + m_targetOffset);
 		}
 		else
 		{
@@ -515,7 +515,7 @@ public class CameraManager : MonoBehaviour
 		{
             m_attachedToObj = false;
             m_attachedObject = null;
-            m_off7 = Vector3.zero;
+            m_targetOffset = Vector3.zero;
             AbstractControler.AbstractInstance.CenterViewOnModelLimits();
             return;
 		}
@@ -535,14 +535,14 @@ public class CameraManager : MonoBehaviour
                 // The target object is looked up by name under SceneObjects. The saved target
                 // position becomes an offset from that object.
                 m_attachedObject = GameObject.Find("SceneObjects/" + posMdl.m_targetObjectName).transform;
-                m_off7 = posMdl.m_targetPosition;
+                m_targetOffset = posMdl.m_targetPosition;
 
 			}
 			else
 			{
                 m_attachedToObj = false;
                 m_attachedObject = null;
-                m_off7 = Vector3.zero;
+                m_targetOffset = Vector3.zero;
             }
 
 
@@ -580,7 +580,7 @@ public class CameraManager : MonoBehaviour
             {
                 m_attachedToObj = false;
                 m_attachedObject = null;
-                m_off7 = Vector3.zero;
+                m_targetOffset = Vector3.zero;
                 Messenger.Broadcast("_ON_CAMERA_END_MOUVEMENT_");
             }           
 		}
@@ -599,7 +599,7 @@ public class CameraManager : MonoBehaviour
         m_newTargetPos = tgt;
         if (m_attachedToObj)
         {
-            m_off7 = tgt - m_attachedObject.position;
+            m_targetOffset = tgt - m_attachedObject.position;
         }
 
         Vector3 camPos = m_camTransfo.position;
@@ -753,7 +753,7 @@ public class CameraManager : MonoBehaviour
     void LookAtTarget()
 	{
 		Vector3 posSave = m_camTransfo.position;
-		m_camTgtTransfo.position = m_attachedObject.position + m_off7;
+		m_camTgtTransfo.position = m_attachedObject.position + m_targetOffset;
 		m_viewDir = m_camTgtTransfo.position - posSave;
 		
 		Utils.CalcAnglesFromViewDir( m_viewDir, out m_worldAzimut, out m_worldElevation, out m_worldZoom );
@@ -1400,7 +1400,7 @@ public class CameraManager : MonoBehaviour
 					{
 						if(m_attachedToObj)
 						{
-							m_off7 = newTgt - m_attachedObject.position;
+							m_targetOffset = newTgt - m_attachedObject.position;
 						}
 						
 						m_camTgtTransfo.position = newTgt;
@@ -1453,12 +1453,12 @@ public class CameraManager : MonoBehaviour
 
 		// View width and height in world units at the target distance, taken from the screen
 		// corners. They turn pixel drags into world-space pans.
-		Vector3 nearPos = m_mainCamera.ScreenToWorldPoint(new Vector3(0f,0f,currentTargetDist));
-		Vector3 farPos = m_mainCamera.ScreenToWorldPoint(new Vector3(0f, m_mainCamera.pixelHeight, currentTargetDist));
-		Vector3 topPos = m_mainCamera.ScreenToWorldPoint(new Vector3(m_mainCamera.pixelWidth, 0f, currentTargetDist));
+		Vector3 bottomLeft = m_mainCamera.ScreenToWorldPoint(new Vector3(0f,0f,currentTargetDist));
+		Vector3 topLeft = m_mainCamera.ScreenToWorldPoint(new Vector3(0f, m_mainCamera.pixelHeight, currentTargetDist));
+		Vector3 bottomRight = m_mainCamera.ScreenToWorldPoint(new Vector3(m_mainCamera.pixelWidth, 0f, currentTargetDist));
 
-		m_camW = Vector3.Distance(nearPos, topPos);
-		m_camH = Vector3.Distance(nearPos, farPos);
+		m_camW = Vector3.Distance(bottomLeft, bottomRight);
+		m_camH = Vector3.Distance(bottomLeft, topLeft);
 	}
 
 	// Calcul des parametres de l'animation polaire au depart de l'anim
@@ -1572,7 +1572,7 @@ public class CameraManager : MonoBehaviour
         {
             _isCamFreeze = false;
             AbstractView.AbstractInstance.UnfreezeForNormal();
-            Camera.main.clearFlags = _cameraClearFlagsccl;
+            Camera.main.clearFlags = _cameraClearFlags;
             Camera.main.cullingMask = _cullingMaskCamera;
         }
     }

@@ -426,8 +426,8 @@ public class ControlerEditor : AbstractControler
     /// Goes through AddToSelection rather than a remove call, so the effect depends on that method
     /// acting on an object already in the selection.
     /// </summary>
-    public void RemoveThisPartFromSelection(GameObject partname) {
-        _componentSelectionModule.AddToSelection(partname);
+    public void RemoveThisPartFromSelection(GameObject part) {
+        _componentSelectionModule.AddToSelection(part);
         ReloadVirtualSelectedObject();
     }
     
@@ -503,9 +503,9 @@ public class ControlerEditor : AbstractControler
     /// Uses AddToAnimationSelected, like RemoveThisPartFromSelection, so removal depends on how
     /// that method treats a part already present.
     /// </summary>
-    public void RemoveThisPartFromAnimation(GameObject partname)
+    public void RemoveThisPartFromAnimation(GameObject part)
     {
-        ((ComponentSelectionEditorModule)_componentSelectionModule).AddToAnimationSelected(partname);
+        ((ComponentSelectionEditorModule)_componentSelectionModule).AddToAnimationSelected(part);
         ReloadVirtualAnimationSelectedObject();
     }
     
@@ -557,8 +557,8 @@ public class ControlerEditor : AbstractControler
         }
     }
 
-    public void CenterToThisObject(GameObject partname) {
-        CameraManager.Instance.CenterViewOn(partname.transform.position);
+    public void CenterToThisObject(GameObject part) {
+        CameraManager.Instance.CenterViewOn(part.transform.position);
     }
 
     public void OnClickCenterToObject() {

@@ -302,8 +302,8 @@ public class ControlerGlobal : AbstractControler
             // The stored password is encrypted with Utils.Encrypt in SaveLoginAndPassword and
             // decrypted here. The list holds [login, password] when both keys exist, and is empty
             // otherwise.
-            string encrypPassword = Utils.Decrypt(PlayerPrefs.GetString("Password"));
-            l.Add(encrypPassword);
+            string decryptedPassword = Utils.Decrypt(PlayerPrefs.GetString("Password"));
+            l.Add(decryptedPassword);
         }
 
         return l;
@@ -430,8 +430,8 @@ public class ControlerGlobal : AbstractControler
         // Only the first news entry is checked. It is shown only if it is newer than the last
         // dismissal and not in the future, and only once per first launch, because _launchNews is
         // cleared here.
-        DateTime stopsend = System.DateTime.Parse(newsList.news[0].timestamp);
-        if (stopsend > lastReadTime && stopsend < System.DateTime.Now && _launchNews)
+        DateTime newsDate = System.DateTime.Parse(newsList.news[0].timestamp);
+        if (newsDate > lastReadTime && newsDate < System.DateTime.Now && _launchNews)
         {
             _launchNews = false;
             OpenNewsPopup(newsList.news[0], true);
@@ -578,18 +578,17 @@ public class ControlerGlobal : AbstractControler
         // A failed upload is not kept as the thumbnail.
         if (thumbnail == null || thumbnail.progress < 0)
             return;
-        bool receivedAttachmentIsNew = false;
+        bool receivedAttachmentIsSame = false;
         if (GlobalModelManager.Instance.CurrentProject.thumbnail != null
              && GlobalModelManager.Instance.CurrentProject.thumbnail.storageId != null
              && GlobalModelManager.Instance.CurrentProject.thumbnail.storageId != string.Empty)
         {
-            // When the stored thumbnail has the same id as the received one, nothing is sent. The
-            // flag name says the opposite of what it holds: true means "same attachment". A
+            // When the stored thumbnail has the same id as the received one, nothing is sent. A
             // missing or empty stored thumbnail always triggers the update.
-            receivedAttachmentIsNew = GlobalModelManager.Instance.CurrentProject.thumbnail.id == thumbnail.id;
+            receivedAttachmentIsSame = GlobalModelManager.Instance.CurrentProject.thumbnail.id == thumbnail.id;
         }
 
-        if (!receivedAttachmentIsNew)
+        if (!receivedAttachmentIsSame)
         {
             UpdateThumbnailForCurrentProject(thumbnail);
         }
@@ -962,17 +961,17 @@ public class ControlerGlobal : AbstractControler
 
     public string GetSequenceNameForManuelSequence(string sequenceId)
     {
-        string playerName = "";
+        string sequenceName = "";
         if (GlobalModelManager.Instance.CurrentUserPlayers != null
             && GlobalModelManager.Instance.CurrentUserPlayers.players != null)
         {
             ModelBackEndPlayer pFound = GlobalModelManager.Instance.CurrentUserPlayers.players.Find(p => p.sequences != null && p.sequences.Exists(sequ => sequ.id.ToString() == sequenceId));
             if (pFound != null)
             {
-                playerName = pFound.sequences.Find(sequ => sequ.id.ToString() == sequenceId).name;
+                sequenceName = pFound.sequences.Find(sequ => sequ.id.ToString() == sequenceId).name;
             }
         }
-        return playerName;
+        return sequenceName;
     }
 
 
@@ -1047,7 +1046,7 @@ public class ControlerGlobal : AbstractControler
 
     public void ReplaceThumbnailCurrentSequence(int sequenceId, ModelBackEndAttachments thumbnail)
     {
-        bool receivedAttachmentIsNew = false;
+        bool receivedAttachmentIsSame = false;
         GlobalModelManager.Instance.SetSequenceId(sequenceId);
         if (GlobalModelManager.Instance.CurrentSequence.thumbnail != null
              && GlobalModelManager.Instance.CurrentSequence.thumbnail.storageId != null
@@ -1055,10 +1054,10 @@ public class ControlerGlobal : AbstractControler
         {
             // Same rule as for project thumbnails: a matching attachment id skips the update. The
             // sequence is selected first because the check reads CurrentSequence.
-            receivedAttachmentIsNew = GlobalModelManager.Instance.CurrentSequence.thumbnail.id == thumbnail.id;
+            receivedAttachmentIsSame = GlobalModelManager.Instance.CurrentSequence.thumbnail.id == thumbnail.id;
         }
 
-        if (!receivedAttachmentIsNew)
+        if (!receivedAttachmentIsSame)
         {
             UpdateThumbnailCurrentSequence(thumbnail);
         }
@@ -1095,17 +1094,17 @@ public class ControlerGlobal : AbstractControler
 
     public void ReplaceImageLoadingOrganisation(ModelBackEndAttachments media)
     {
-        bool receivedAttachmentIsNew = false;
+        bool receivedAttachmentIsSame = false;
         if (GlobalModelManager.Instance.CurrentUser.organisation.image != null
              && GlobalModelManager.Instance.CurrentUser.organisation.image.storageId != null
              && GlobalModelManager.Instance.CurrentUser.organisation.image.storageId != string.Empty)
         {
             // A matching media id skips the update. An absent or empty stored image always applies
             // the new one.
-            receivedAttachmentIsNew = GlobalModelManager.Instance.CurrentUser.organisation.image.id == media.id;
+            receivedAttachmentIsSame = GlobalModelManager.Instance.CurrentUser.organisation.image.id == media.id;
         }
 
-        if (!receivedAttachmentIsNew)
+        if (!receivedAttachmentIsSame)
         {
             UpdateImageLoadingOrganisation(media);
         }

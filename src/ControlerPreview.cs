@@ -919,8 +919,8 @@ public class ControlerPreview : AbstractControler
     /// </summary>
     bool MaterialsHasBeenUpdated()
     {
-        string pathModel = Utils.GetStreamingAssetPathForCurrentPlatform() + "/Textures";
-        if (System.IO.Directory.Exists(pathModel))
+        string texturesPath = Utils.GetStreamingAssetPathForCurrentPlatform() + "/Textures";
+        if (System.IO.Directory.Exists(texturesPath))
         {
             return true;
         }
@@ -1058,10 +1058,10 @@ public class ControlerPreview : AbstractControler
     {
         // Creating the Textures folder records that the material update is done, so
         // MaterialsHasBeenUpdated returns true next time.
-        string pathModel = Utils.GetStreamingAssetPathForCurrentPlatform() + "/Textures";
-        if (!Directory.Exists(pathModel))
+        string texturesPath = Utils.GetStreamingAssetPathForCurrentPlatform() + "/Textures";
+        if (!Directory.Exists(texturesPath))
         {
-            Directory.CreateDirectory(pathModel);
+            Directory.CreateDirectory(texturesPath);
         }
 
 

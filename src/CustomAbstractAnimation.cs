@@ -20,7 +20,7 @@ public abstract class CustomAbstractAnimation : MonoBehaviour
 	/// <summary>
 	/// Called when the animation reaches its end.
 	/// </summary>
-	protected Callback _cbfc;
+	protected Callback _endCallback;
 	#endregion
 
 	#region public
@@ -68,9 +68,9 @@ public abstract class CustomAbstractAnimation : MonoBehaviour
 			{
 				isPlaying = false;
 				MoveToEnd();
-				if (_cbfc != null)
+				if (_endCallback != null)
 				{
-					_cbfc();
+					_endCallback();
 				}
 			}
 		}

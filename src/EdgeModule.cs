@@ -355,7 +355,7 @@ public class EdgeModule : MonoBehaviour
         {
             foreach (EdgeDataGltf edgedata in _edgesCollection.FindAll(edgeData => edgeData.LinkedgameObjects.Contains(objectselected)))
             {
-                float closestEdgeSelected = Mathf.Infinity;
+                float closestDistance = Mathf.Infinity;
                 Vector3 objectSelectedInverseTransform = objectselected.transform.InverseTransformPoint(ray.origin);
                 Vector3 directionInverseTransform = objectselected.transform.InverseTransformDirection(ray.direction);
                 EdgeGltf currentEdgeFoundGltf = null;
@@ -389,11 +389,11 @@ public class EdgeModule : MonoBehaviour
                                 if (Utils.ClosestPointsOnTwoLines(out c1, out c2, objectSelectedInverseTransform, directionInverseTransform, points[0], points[1] - points[0]))
                                 {
                                     Vector3 projectedpoint = Utils.ProjectPointOnLineSegment(points[0], points[1], c1);
-                                    float curentEdgeSelected = (projectedpoint - c1).magnitude;
+                                    float edgeDistance = (projectedpoint - c1).magnitude;
 
-                                    if (curentEdgeSelected < closestEdgeSelected && curentEdgeSelected < selectionThreshold)
+                                    if (edgeDistance < closestDistance && edgeDistance < selectionThreshold)
                                     {
-                                        closestEdgeSelected = curentEdgeSelected;
+                                        closestDistance = edgeDistance;
                                         currentEdgeFoundGltf = edges;
                                         // This stores a copy of the current pair, so later pairs
                                         // of the same edge do not overwrite it.
@@ -408,7 +408,7 @@ public class EdgeModule : MonoBehaviour
 
                 // Edge data with no hit within the threshold falls through to the next linked edge
                 // data. A hit hidden behind geometry ends the search with false.
-                if (closestEdgeSelected != Mathf.Infinity)
+                if (closestDistance != Mathf.Infinity)
                 {
                     if (!EdgeIsBehindObjectSelected(objectselected, closestclickpoint))
                     {

@@ -525,16 +525,16 @@ public class GlobalModelManager : MonoBehaviour
 
         _callbackPlayer = callback;
 
-        ModelBackEndPlayer start = new ModelBackEndPlayer();
-        start.name = name;
-        start.documentId = assemblyId;
+        ModelBackEndPlayer newPlayer = new ModelBackEndPlayer();
+        newPlayer.name = name;
+        newPlayer.documentId = assemblyId;
 
         if (thumbnailPlayer != null)
         {
-            start.thumbnail = thumbnailPlayer;
+            newPlayer.thumbnail = thumbnailPlayer;
         }
  
-        ResourcesManager.backendCommunicator.CreatePlayer(start, NewModelBackendPlayerReceived);
+        ResourcesManager.backendCommunicator.CreatePlayer(newPlayer, NewModelBackendPlayerReceived);
     }
 
     /// <summary>
@@ -673,10 +673,10 @@ public class GlobalModelManager : MonoBehaviour
 
         _callbackManuel = callback;
 
-        ModelBackEndManuel start = new ModelBackEndManuel();
-        start.name = name;
+        ModelBackEndManuel newManuel = new ModelBackEndManuel();
+        newManuel.name = name;
 
-        ResourcesManager.backendCommunicator.CreateManuel(start, NewModelBackendManuelReceived);
+        ResourcesManager.backendCommunicator.CreateManuel(newManuel, NewModelBackendManuelReceived);
     }
 
     /// <summary>

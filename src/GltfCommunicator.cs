@@ -641,17 +641,17 @@ public class GltfCommunicator : MonoBehaviour
 		List<string> filesInFolder = Directory.GetFiles(pathToSearch).ToList();
 
 
-		bool filePathArray = false;
+		bool anyPathFound = false;
 		for (int i = 0; i < missingFiles.Count; i++)
 		{
 			string path = FindPartPathInPartList(missingFiles[i].name, filesInFolder);
 			if (path != null)
 			{
 				missingFiles[i].path = path;
-				filePathArray = true;
+				anyPathFound = true;
 			}
 		}
-		return filePathArray;
+		return anyPathFound;
 	}
 
 	string FindPartPathInPartList(string partName, List<string> files)

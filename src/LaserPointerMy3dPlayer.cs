@@ -110,14 +110,14 @@ public class LaserPointerMy3dPlayer : MonoBehaviour
     {
         if (_currentLaserMode == LaserPointerMode.Parabolic)
         {
-            // This local shadows the field: the field stays in local space and only this copy is
-            // turned into world space each frame.
-            Vector3 _initialVelocity = transform.TransformDirection(this._initialVelocity);
-            _initialVelocity = ClampInitialVelocity(_initialVelocity);
+            // The field stays in local space and only this copy is turned into world space each
+            // frame.
+            Vector3 worldVelocity = transform.TransformDirection(_initialVelocity);
+            worldVelocity = ClampInitialVelocity(worldVelocity);
 
             // The parabola starts from this object's position, while the straight ray starts from
             // the controller transform chosen in Init.
-            _pointHitTpZone = CalculateParabolicCurve(transform.position, _initialVelocity);
+            _pointHitTpZone = CalculateParabolicCurve(transform.position, worldVelocity);
         }
         else if (_currentLaserMode == LaserPointerMode.Ray)
         {

@@ -326,12 +326,12 @@ public class LocalProjectsManager : MonoBehaviour
             {
                 // A player still referenced by a local manual keeps its files; only its list entry
                 // goes unless deletion is forced.
-                bool youAreASafePlayer = forceDelete || !m_LocalProjectList.IsPlayertIdContainsInAnyManual(project.playerId);
+                bool filesCanBeDeleted = forceDelete || !m_LocalProjectList.IsPlayertIdContainsInAnyManual(project.playerId);
 
                 //check if player is in manuel
-                if (youAreASafePlayer)
+                if (filesCanBeDeleted)
                 {
-                    //if youre a save player, delete player files and remove from local file
+                    //if no manual holds the player, delete player files and remove from local file
                     DeleteProjectFileAndFromLocalProject(project);
                 }
                 else
@@ -349,8 +349,8 @@ public class LocalProjectsManager : MonoBehaviour
                     {
                         // Each child player keeps its files while still listed in a local project,
                         // so manuals sharing players do not lose them.
-                        bool youAreASafePlayer = forceDelete || !m_LocalProjectList.IsPlayertIdContainsInProject(p.playerId);
-                        if (youAreASafePlayer)
+                        bool filesCanBeDeleted = forceDelete || !m_LocalProjectList.IsPlayertIdContainsInProject(p.playerId);
+                        if (filesCanBeDeleted)
                         {
                             DeleteProjectFileAndFromLocalProject(p);
                         }
@@ -563,11 +563,11 @@ public class LocalProjectsManager : MonoBehaviour
     {
         if (project.IsPlayer())
         {
-            ResourcesManager.backendCommunicator.GetPlayerInfoWithPlayerId(project.playerId, (projectModel) =>
+            ResourcesManager.backendCommunicator.GetPlayerInfoWithPlayerId(project.playerId, (json) =>
             {
-                if (projectModel != string.Empty)
+                if (json != string.Empty)
                 {
-                    ProjectModel pmToDL = ProjectModel.Deserialize(projectModel);
+                    ProjectModel pmToDL = ProjectModel.Deserialize(json);
                     StartCoroutine(DownloadProject(pmToDL, updateJson));
                     // The pending-conversion flag is carried over from the old entry, since a
                     // fresh answer from the back end does not hold it.
@@ -578,11 +578,11 @@ public class LocalProjectsManager : MonoBehaviour
         }
         else
         {
-            ResourcesManager.backendCommunicator.GeManuelInfoWitManuelId(project.manuelId, (projectModel) =>
+            ResourcesManager.backendCommunicator.GeManuelInfoWitManuelId(project.manuelId, (json) =>
             {
-                if (projectModel != string.Empty)
+                if (json != string.Empty)
                 {
-                    ProjectModel pmToDL = ProjectModel.Deserialize(projectModel);
+                    ProjectModel pmToDL = ProjectModel.Deserialize(json);
                     StartCoroutine(DownloadProject(pmToDL, updateJson));
                     AddProjectToLocalFile(pmToDL);
                 }
