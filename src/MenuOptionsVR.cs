@@ -75,9 +75,9 @@ public class MenuOptionsVR : MonoBehaviour
         if (PlayerPrefs.HasKey("ForceTeleportVR"))
         {
             // Only 1 counts as forced; any other stored value reads as stay.
-            bool t = PlayerPrefs.GetInt("ForceTeleportVR") == 1;
-            _toggleMove.Set(t, false);
-            _toggleStay.Set(!t, false);
+            bool forceTeleport = PlayerPrefs.GetInt("ForceTeleportVR") == 1;
+            _toggleMove.Set(forceTeleport, false);
+            _toggleStay.Set(!forceTeleport, false);
         }
 
         // Mode Straight or parabola

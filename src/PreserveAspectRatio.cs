@@ -32,11 +32,10 @@ public class PreserveAspectRatio : MonoBehaviour
     {
         RawImage rawimage = gameObject.GetComponent<RawImage>();
         RectTransform rectTransform = gameObject.GetComponent<RectTransform>();
-        // The names are swapped (width holds height), but after the inversion below ratio ends up
-        // as width / height.
-        float TextureWidth = rawimage.mainTexture.height + 0.0f;
-        float TextureHeight = rawimage.mainTexture.width + 0.0f;
-        float ratio = TextureHeight / TextureWidth;
+        // After the inversion below, ratio is height / width.
+        float textureHeight = rawimage.mainTexture.height;
+        float textureWidth = rawimage.mainTexture.width;
+        float ratio = textureWidth / textureHeight;
         ratio = 1 / ratio;
         if (KeepHeight && KeepWidth)
         {
@@ -48,8 +47,7 @@ public class PreserveAspectRatio : MonoBehaviour
             if (KeepHeight == true)
             {
                 float heigth = rectTransform.sizeDelta.y;
-                // Example: height 200 and a 400x200 texture (ratio 2) give width 400... ratio is
-                // width/height, so width = 200 / 2 = 100 here.
+                // Example: height 200 and a 400x200 texture (ratio 0.5) give width 200 / 0.5 = 400.
                 float width = heigth / ratio;
                 LayoutElement le = gameObject.GetComponent<LayoutElement>();
                 // A LayoutElement takes the width instead, so the layout group keeps control of

@@ -359,11 +359,11 @@ public class PrimaryHandInputVR : MonoBehaviour
 				}
 
                 int layerMask = LayerMask.GetMask("Default");
-				RaycastHit bonus;
+				RaycastHit hitAbove;
 				// Anything of the Default layer above the target means it lies inside the model;
 				// the in-machine colour is used only in Through mode, and otherwise the colour is
 				// left unchanged.
-				if (Physics.Raycast(hit.point, Vector3.up, out bonus, 1000000f, layerMask))
+				if (Physics.Raycast(hit.point, Vector3.up, out hitAbove, 1000000f, layerMask))
 				{
 					if (_currentCollisionModelMode == TeleportCollisionMode.Through)
 					{

@@ -126,7 +126,7 @@ public class RulerPreview : MonoBehaviour
         }
     }
     //not using global position, using local of object + shift
-    public void SetRulerAnimation(GameObject firstObject, Vector3 firstObjectWorldPosition, GameObject secondObject, Vector3 secondObjectWorldPosition,
+    public void SetRulerAnimation(GameObject firstObject, Vector3 firstObjectLocalPosition, GameObject secondObject, Vector3 secondObjectLocalPosition,
                                     Vector3 shift, Vector3? orientation = null, RulerType rulerType = RulerType.BetweenPoints, float distance = -1, List<Vector3> curvePointsLocalPosition = null)
     {
         // Rendering is frozen until the coroutine below unfreezes it. Circle rulers never start
@@ -138,7 +138,7 @@ public class RulerPreview : MonoBehaviour
                 CameraManager.Instance.FreezeCamRender();
             }
         }
-        SetRulerBasePositions(firstObject, firstObjectWorldPosition, secondObject, secondObjectWorldPosition, orientation, rulerType, distance, curvePointsLocalPosition);
+        SetRulerBasePositions(firstObject, firstObjectLocalPosition, secondObject, secondObjectLocalPosition, orientation, rulerType, distance, curvePointsLocalPosition);
 
         if (rulerType != RulerType.CircleDiameterEdge && rulerType != RulerType.CircleEdge)
         {
@@ -310,10 +310,10 @@ public class RulerPreview : MonoBehaviour
         // The line transforms have identity rotation and unit scale (see
         // `SetLineAsChildAtPosition`). Adding the local position to the line-space end therefore
         // yields a point in the parent's local space.
-        Vector3 startPointWorldPosition = _firstLine.transform.localPosition + firstLineEndLocalPointShifted;
-        Vector3 endPointWorldPosition = _secondLine.transform.localPosition + secondLineEndLocaPointShifted;
+        Vector3 startPointLocalPosition = _firstLine.transform.localPosition + firstLineEndLocalPointShifted;
+        Vector3 endPointLocalPosition = _secondLine.transform.localPosition + secondLineEndLocaPointShifted;
 
-        UpdateFacingFloatingPanelPositions(startPointWorldPosition, endPointWorldPosition);
+        UpdateFacingFloatingPanelPositions(startPointLocalPosition, endPointLocalPosition);
     }
 
     private void SetBetweenPoints3AxisPosition(Vector3 firstObjectlocalPosition, Vector3 secondObjectLocalPosition)
@@ -340,12 +340,12 @@ public class RulerPreview : MonoBehaviour
         // The per-axis path walks from the first point along world Z, then Y, then X, and ends at
         // the second point. For A=(0,0,0) and B=(3,4,5), the legs end at (0,0,5), then (0,4,5),
         // then (3,4,5).
-        var vectorABAxisZ = secondObjectLinked.transform.TransformPoint(endlineLocal) - objectLinked.transform.TransformPoint(startLineLocal);
-        Vector3 endPointWorldAxisZ = objectLinked.transform.TransformPoint(startLineLocal) + new Vector3(0, 0, vectorABAxisZ.z);
+        var vectorAB = secondObjectLinked.transform.TransformPoint(endlineLocal) - objectLinked.transform.TransformPoint(startLineLocal);
+        Vector3 endPointWorldAxisZ = objectLinked.transform.TransformPoint(startLineLocal) + new Vector3(0, 0, vectorAB.z);
         Vector3 endPointLocalAxisZ = secondObjectLinked.transform.InverseTransformPoint(endPointWorldAxisZ);
         // This value can be negative. The label shows its absolute value, because
         // `ComputeDistanceWithUnitMeasureAndDecimalNumber` applies `Mathf.Abs`.
-        float distanceAxisZ = vectorABAxisZ.z;
+        float distanceAxisZ = vectorAB.z;
         _zAxisFloatingPanel.Init(objectLinked, startLineLocal, secondObjectLinked, endPointLocalAxisZ, ComputeDistanceWithUnitMeasureAndDecimalNumber(distanceAxisZ), AttachPanelPoint.TopBottomMiddle, Color.blue);
 
         if (_yAxisFloatingPanel == null)
@@ -356,9 +356,9 @@ public class RulerPreview : MonoBehaviour
         // object's space and the end in the second object's space, matching the two objects each
         // panel is linked to.
         Vector3 startPointLocalAxisY = _firstObject.transform.InverseTransformPoint(endPointWorldAxisZ);
-        Vector3 endPointWorldAxisY = endPointWorldAxisZ + new Vector3(0, vectorABAxisZ.y, 0);
+        Vector3 endPointWorldAxisY = endPointWorldAxisZ + new Vector3(0, vectorAB.y, 0);
         Vector3 endPointLocalAxisY = secondObjectLinked.transform.InverseTransformPoint(endPointWorldAxisY);
-        float distanceAxisY = vectorABAxisZ.y;
+        float distanceAxisY = vectorAB.y;
         _yAxisFloatingPanel.Init(objectLinked, startPointLocalAxisY, secondObjectLinked, endPointLocalAxisY, ComputeDistanceWithUnitMeasureAndDecimalNumber(distanceAxisY), AttachPanelPoint.TopBottomMiddle, Color.green);
 
         if (_xAxisFloatingPanel == null)
@@ -366,9 +366,9 @@ public class RulerPreview : MonoBehaviour
             _xAxisFloatingPanel = ((GameObject)Instantiate(Resources.Load("Interface/Prefabs/Common/RulerFoatingLineCanvas"), transform)).GetComponent<RulerFacingFloatingPanel>();
         }
         Vector3 startPointLocalAxisX = _firstObject.transform.InverseTransformPoint(endPointWorldAxisY);
-        Vector3 endPointWorldAxisX = endPointWorldAxisY + new Vector3(vectorABAxisZ.x, 0, 0); ;
+        Vector3 endPointWorldAxisX = endPointWorldAxisY + new Vector3(vectorAB.x, 0, 0); ;
         Vector3 endPointLocalAxisX = secondObjectLinked.transform.InverseTransformPoint(endPointWorldAxisX);
-        float distanceAxisX = vectorABAxisZ.x;
+        float distanceAxisX = vectorAB.x;
         _xAxisFloatingPanel.Init(objectLinked, startPointLocalAxisX, secondObjectLinked, endPointLocalAxisX, ComputeDistanceWithUnitMeasureAndDecimalNumber(distanceAxisX), AttachPanelPoint.TopBottomMiddle, Color.red);
     }
 
@@ -392,22 +392,22 @@ public class RulerPreview : MonoBehaviour
 
         // The legs are rebuilt in the same Z, Y, X order as at init. If the order changes, the
         // legs would no longer join end to end.
-        var vectorABAxisZ = _secondObject.transform.TransformPoint(localSecondPoint) - _firstObject.transform.TransformPoint(localFirstPoint);
-        Vector3 endPointWorldAxisZ = _firstObject.transform.TransformPoint(localFirstPoint) + new Vector3(0, 0, vectorABAxisZ.z);
+        var vectorAB = _secondObject.transform.TransformPoint(localSecondPoint) - _firstObject.transform.TransformPoint(localFirstPoint);
+        Vector3 endPointWorldAxisZ = _firstObject.transform.TransformPoint(localFirstPoint) + new Vector3(0, 0, vectorAB.z);
         Vector3 endPointLocalAxisZ = _secondObject.transform.InverseTransformPoint(endPointWorldAxisZ);
-        float distanceAxisZ = vectorABAxisZ.z;
+        float distanceAxisZ = vectorAB.z;
         _zAxisFloatingPanel.UpdateWithNewPositions(localFirstPoint, endPointLocalAxisZ, ComputeDistanceWithUnitMeasureAndDecimalNumber(distanceAxisZ));
 
         Vector3 startPointLocalAxisY = _firstObject.transform.InverseTransformPoint(endPointWorldAxisZ);
-        Vector3 endPointWorldAxisY = endPointWorldAxisZ + new Vector3(0, vectorABAxisZ.y, 0);
+        Vector3 endPointWorldAxisY = endPointWorldAxisZ + new Vector3(0, vectorAB.y, 0);
         Vector3 endPointLocalAxisY = _secondObject.transform.InverseTransformPoint(endPointWorldAxisY);
-        float distanceAxisY = vectorABAxisZ.y;
+        float distanceAxisY = vectorAB.y;
         _yAxisFloatingPanel.UpdateWithNewPositions(startPointLocalAxisY, endPointLocalAxisY, ComputeDistanceWithUnitMeasureAndDecimalNumber(distanceAxisY));
 
         Vector3 startPointLocalAxisX = _firstObject.transform.InverseTransformPoint(endPointWorldAxisY);
-        Vector3 endPointWorldAxisX = endPointWorldAxisY + new Vector3(vectorABAxisZ.x, 0, 0); ;
+        Vector3 endPointWorldAxisX = endPointWorldAxisY + new Vector3(vectorAB.x, 0, 0); ;
         Vector3 endPointLocalAxisX = _secondObject.transform.InverseTransformPoint(endPointWorldAxisX);
-        float distanceAxisX = vectorABAxisZ.x;
+        float distanceAxisX = vectorAB.x;
         _xAxisFloatingPanel.UpdateWithNewPositions(startPointLocalAxisX, endPointLocalAxisX, ComputeDistanceWithUnitMeasureAndDecimalNumber(distanceAxisX));
     }
 
@@ -466,10 +466,10 @@ public class RulerPreview : MonoBehaviour
         float distanceFromRadiusPoint = 10 * distanceToCam;
         float distanceFromTick = distanceToCam;
 
-        Vector3 endPointLineWorld = _pointCircleLocal + distanceFromRadiusPoint * localVectorFromCenterToRadiusPoint;
+        Vector3 endPointLineLocal = _pointCircleLocal + distanceFromRadiusPoint * localVectorFromCenterToRadiusPoint;
         // The radius label starts at the centre. The diameter label starts at the mirrored point,
         // so it spans the whole diameter.
-        InitFacingFloatingPanelCurveAndCircle(_firstObject, (_rulerType == RulerType.CircleEdge) ? _centerCircleLocal : localSecondPointPosition, endPointLineWorld);
+        InitFacingFloatingPanelCurveAndCircle(_firstObject, (_rulerType == RulerType.CircleEdge) ? _centerCircleLocal : localSecondPointPosition, endPointLineLocal);
 
         SetLineAsChildAtPosition(_firstLine, _firstObject, _pointCircleLocal);
         // This axis is perpendicular to both the radius and the circle normal, so it lies in the

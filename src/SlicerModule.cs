@@ -27,13 +27,13 @@ public class SlicerModule : MonoBehaviour
         if (!_isInit)
         {
             _isInit = true;
-            GameObject planeGo = GameObject.CreatePrimitive(PrimitiveType.Cube);
-            planeGo.transform.position = new Vector3(-100000, 0, 0);
-            ObjectSlicerInitializerObj obj = planeGo.AddComponent<ObjectSlicerInitializerObj>();
+            GameObject warmUpCube = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            warmUpCube.transform.position = new Vector3(-100000, 0, 0);
+            ObjectSlicerInitializerObj obj = warmUpCube.AddComponent<ObjectSlicerInitializerObj>();
             obj.Asynchronously = false;
             // Both the slice output and the temporary cube are destroyed in the callback, so the
             // warm-up leaves nothing in the scene.
-            Action<BzSliceTryResult> callback = x => { Destroy(x.outObjectSliced); Destroy(planeGo); };
+            Action<BzSliceTryResult> callback = x => { Destroy(x.outObjectSliced); Destroy(warmUpCube); };
             obj.Slice(new Plane(Vector3.up, Vector3.zero), callback);
         }
     }
@@ -55,15 +55,15 @@ public class SlicerModule : MonoBehaviour
         if (ModelScene3D.SceneObjects.GetComponent<BzSliceableBase>() == null)
         {
             // Fix inversion on X axis
-            GameObject gameObject = ModelScene3D.SceneObjects;
+            GameObject sceneObjects = ModelScene3D.SceneObjects;
             // A child mirrored by exactly -1 on X flips the plane normal, so the cut keeps the
             // same side.
-            if (gameObject.transform.GetChild(0).localScale.x == -1)
+            if (sceneObjects.transform.GetChild(0).localScale.x == -1)
             {
                 normal = new Vector3(-normal.x, -normal.y, -normal.z);
             }
 
-            BzSliceableBase sliceableAsync = gameObject.AddComponent<BzSliceableBase>();
+            BzSliceableBase sliceableAsync = sceneObjects.AddComponent<BzSliceableBase>();
             sliceableAsync.Asynchronously = asynchronous;
             sliceableAsync.SliceColor = _currentColor;
             Plane plane = new Plane(normal, position);

@@ -62,9 +62,9 @@ public class UI3DVR : MonoBehaviour
     {
         if (_poiList != null && _poiList.Count > 0)
         {
-            foreach (PoiElementViewPreview mediaViewElement in _poiList)
+            foreach (PoiElementViewPreview poiElement in _poiList)
             {
-                Destroy(mediaViewElement.gameObject);
+                Destroy(poiElement.gameObject);
             }
         }
 

@@ -296,21 +296,21 @@ public class UIColorPanel : MonoBehaviour
             return matEle;
         }
 
-        private void GetMaterialElementFromComponent(Object3DElementEditor m_popupContent)
+        private void GetMaterialElementFromComponent(Object3DElementEditor selectedObjects)
         {
 
             // Material?
-            if (m_popupContent.GetSelections()[0].GetGameObject().GetComponent<Renderer>() != null)
+            if (selectedObjects.GetSelections()[0].GetGameObject().GetComponent<Renderer>() != null)
             {
-                SetColorInUI(m_popupContent.GetSelections()[0].GetGameObject().GetComponent<Renderer>().material.color);
+                SetColorInUI(selectedObjects.GetSelections()[0].GetGameObject().GetComponent<Renderer>().material.color);
                 if (_selectedObjects.GetMaterialedMaterial() != null)
                 {
                     ResourcesManager.Instance.StartCoroutine(SetMaterialElementNameFromMaterialsJson(_selectedObjects.GetMaterialedMaterial().m_matFullName, ListMatElement, null));
                 }
             }
-            else if (m_popupContent.GetSelections()[0].GetGameObject().GetComponentInChildren<Renderer>() != null)
+            else if (selectedObjects.GetSelections()[0].GetGameObject().GetComponentInChildren<Renderer>() != null)
             {
-                SetColorInUI(m_popupContent.GetSelections()[0].GetGameObject().GetComponentInChildren<Renderer>().material.color);
+                SetColorInUI(selectedObjects.GetSelections()[0].GetGameObject().GetComponentInChildren<Renderer>().material.color);
                 if (_selectedObjects.GetMaterialedMaterial() != null)
                 {
                     ResourcesManager.Instance.StartCoroutine(SetMaterialElementNameFromMaterialsJson(_selectedObjects.GetMaterialedMaterial().m_matFullName, ListMatElement, null));
@@ -624,9 +624,9 @@ public class UIColorPanel : MonoBehaviour
             // Offset from the palette image's pivot, adjusted for canvas scale. GetPixel assumes
             // the pivot sits at the texture's bottom-left corner.
             Vector2 pointDist = new Vector2((Input.mousePosition.x - imagePoint.x)*uPx2pxRatio/AbstractView.AbstractInstance.GetRatioCanvasScale(), (Input.mousePosition.y - imagePoint.y)*uPx2pxRatio/AbstractView.AbstractInstance.GetRatioCanvasScale());
-            Texture2D CtexX = textu.GetComponent<Image>().sprite.texture;
-            Color temp = CtexX.GetPixel((int)pointDist.x, (int)pointDist.y);
-            SetActualColorUI(temp);
+            Texture2D paletteTexture = textu.GetComponent<Image>().sprite.texture;
+            Color pickedColor = paletteTexture.GetPixel((int)pointDist.x, (int)pointDist.y);
+            SetActualColorUI(pickedColor);
         }
 
         public void OnClickMaterialTab()

@@ -258,8 +258,8 @@ public class VRManager : MonoBehaviour
 		{
 			float halfExtent = Mathf.Max(Mathf.Max(Mathf.Abs(bounds.min.x), Mathf.Abs(bounds.max.x)), Mathf.Max(Mathf.Abs(bounds.min.z), Mathf.Abs(bounds.max.z)));
 			// The room holds the place of the 3D camera too, where the avatar is put.
-			Vector3 camera = CameraManager.Instance.GetCamPos();
-			halfExtent = Mathf.Max(halfExtent, Mathf.Max(Mathf.Abs(camera.x), Mathf.Abs(camera.z)));
+			Vector3 cameraPosition = CameraManager.Instance.GetCamPos();
+			halfExtent = Mathf.Max(halfExtent, Mathf.Max(Mathf.Abs(cameraPosition.x), Mathf.Abs(cameraPosition.z)));
 			float side = Mathf.Max(halfExtent * 2f, modelSize) * ENVIRONMENT_FACTOR;
 			_environment.SizeX = side;
 			_environment.SizeZ = side;

@@ -52,15 +52,15 @@ public class ViewExternalViewer : AbstractView
         {
             if (instance == null)
             {
-                GameObject instacePrefab = GameObject.Find("View");
-                if (instacePrefab == null)
+                GameObject viewGameObject = GameObject.Find("View");
+                if (viewGameObject == null)
                 {
-                    instacePrefab = new GameObject("View");
-                    instance = instacePrefab.AddComponent<ViewExternalViewer>();
+                    viewGameObject = new GameObject("View");
+                    instance = viewGameObject.AddComponent<ViewExternalViewer>();
                 }
                 else
                 {
-                    instance = instacePrefab.GetComponent<ViewExternalViewer>();
+                    instance = viewGameObject.GetComponent<ViewExternalViewer>();
                 }
 
                 instance?.Init();
