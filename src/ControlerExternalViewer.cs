@@ -308,10 +308,10 @@ public class ControlerExternalViewer : AbstractControler
 	public void StartExternalViewerForId(string id)
 	{
 		_isWaitingDocument = false;
-		ResourcesManager.GLFTCommunicator.SetDownloadId(id);
+		ResourcesManager.GLTFCommunicator.SetDownloadId(id);
 
 		bool[] answered = new bool[] { false };
-		ResourcesManager.GLFTCommunicator.GetDatasForDocumentId(
+		ResourcesManager.GLTFCommunicator.GetDatasForDocumentId(
 			() =>
 			{
 				if (answered[0]) return;
@@ -404,7 +404,7 @@ public class ControlerExternalViewer : AbstractControler
 			return;
 		}
 
-		ResourcesManager.GLFTCommunicator.SendDatas(data,
+		ResourcesManager.GLTFCommunicator.SendDatas(data,
 			() => { AbstractView.AbstractInstance.ShowErrorMessage("INTERNALM3PSYSAZA_ErrorMessage"); },
 			() => { if (callbackEnd != null) callbackEnd(); },
 			_modelExternalViewer.DocumentId);
@@ -426,7 +426,7 @@ public class ControlerExternalViewer : AbstractControler
 		byte[] png = screenshot.EncodeToPNG();
 		Destroy(screenshot);
 
-		ResourcesManager.GLFTCommunicator.SendThumbnail("thumbnail.png", png, _modelExternalViewer.DocumentId, callback);
+		ResourcesManager.GLTFCommunicator.SendThumbnail("thumbnail.png", png, _modelExternalViewer.DocumentId, callback);
 	}
 	#endregion
 

@@ -457,7 +457,7 @@ public class ControlerGlobal : AbstractControler
         //Create New Player from data
         GlobalModelManager.Instance.EmptyCurrentPlayerAndSequence();
         _nameNewPlayer = name;
-        ResourcesManager.GLFTCommunicator.ConvertFile(pathAssembly, OnReceiveId, forceConversion);
+        ResourcesManager.GLTFCommunicator.ConvertFile(pathAssembly, OnReceiveId, forceConversion);
     }
     
     public void OnReceiveId(string id, string playername = "")
@@ -492,7 +492,7 @@ public class ControlerGlobal : AbstractControler
     {
         //Create New Player from data
 
-        ResourcesManager.GLFTCommunicator.ConvertFile(pathAssembly, OnReceiveUpdateId);
+        ResourcesManager.GLTFCommunicator.ConvertFile(pathAssembly, OnReceiveUpdateId);
     }
 
     public void OnReceiveUpdateId(string id, string playername = "")

@@ -1175,7 +1175,7 @@ public class LocalProjectsManager : MonoBehaviour
 
         // Clears the zip buffer held by the GLTF communicator once all versions are written,
         // before the next player reuses it.
-        ResourcesManager.GLFTCommunicator.ClearZipFile();
+        ResourcesManager.GLTFCommunicator.ClearZipFile();
 
         if (broadcastCompleteDownload)
         {
@@ -1908,7 +1908,7 @@ public class LocalProjectsManager : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
 
-        ResourcesManager.GLFTCommunicator.ClearZipFile();
+        ResourcesManager.GLTFCommunicator.ClearZipFile();
 
         endCallback();
     }

@@ -70,7 +70,7 @@ public class ModelScene3DGlb : ModelScene3DSource
 	/// </summary>
 	public void GetConvertStatusForAllDefinitions(Callback<bool, bool, bool> callback)
 	{
-		ResourcesManager.GLFTCommunicator.GetInfosForDocumentId(m_fileName, (GltfCommunicator.DocumentInfo info) =>
+		ResourcesManager.GLTFCommunicator.GetInfosForDocumentId(m_fileName, (GltfCommunicator.DocumentInfo info) =>
 		{
 			if (callback == null)
 			{
@@ -104,7 +104,7 @@ public class ModelScene3DGlb : ModelScene3DSource
 				onZip(zip, version);
 			}
 		};
-		ResourcesManager.GLFTCommunicator.DownloadZippedModelsAndAssemblyXmlToStoreIt(m_fileName, true, downloadMd, downloadHd, zipReceived, onEnd, onError);
+		ResourcesManager.GLTFCommunicator.DownloadZippedModelsAndAssemblyXmlToStoreIt(m_fileName, true, downloadMd, downloadHd, zipReceived, onEnd, onError);
 	}
 
 	/// <summary>
@@ -136,7 +136,7 @@ public class ModelScene3DGlb : ModelScene3DSource
 		}
 		bool done = false;
 		bool error = false;
-		ResourcesManager.GLFTCommunicator.DownloadModelAndUnzip(m_fileName, () => { done = true; }, () => { error = true; done = true; }, GetModelVersionForCurrentDefinition());
+		ResourcesManager.GLTFCommunicator.DownloadModelAndUnzip(m_fileName, () => { done = true; }, () => { error = true; done = true; }, GetModelVersionForCurrentDefinition());
 		while (!done)
 		{
 			yield return null;
@@ -150,8 +150,8 @@ public class ModelScene3DGlb : ModelScene3DSource
 			}
 			yield break;
 		}
-		MemoryStream glb = ResourcesManager.GLFTCommunicator.GetAssemblyGltfStream();
-		string assemblyXml = ResourcesManager.GLFTCommunicator.GetAssemblyXml();
+		MemoryStream glb = ResourcesManager.GLTFCommunicator.GetAssemblyGltfStream();
+		string assemblyXml = ResourcesManager.GLTFCommunicator.GetAssemblyXml();
 		BuildModel(sceneObjects, glb, assemblyXml);
 		ApplyConfig();
 	}

@@ -113,20 +113,20 @@ public class NewPlayerPageViewGlobal : MonoBehaviour
 
 	public void OnClickCancel()
 	{
-		ResourcesManager.GLFTCommunicator.StopAndDeleteCurrentRunningConversion();
+		ResourcesManager.GLTFCommunicator.StopAndDeleteCurrentRunningConversion();
 		ControlerGlobal.Instance.OpenHomePage();
 	}
 
 	public void OnClickIgnoreMissingFiles()
 	{
-		ResourcesManager.GLFTCommunicator.IgnoreMissingFileAndForceConvert();
+		ResourcesManager.GLTFCommunicator.IgnoreMissingFileAndForceConvert();
 	}
 
 	public void OnClickSetMissingFile()
 	{
 		if (!string.IsNullOrEmpty(_missingFilePathInputField.text))
 		{
-			ResourcesManager.GLFTCommunicator.SetMissingFileWithPath(_missingFilePathInputField.text);
+			ResourcesManager.GLTFCommunicator.SetMissingFileWithPath(_missingFilePathInputField.text);
 		}
 	}
 	#endregion

@@ -54,7 +54,7 @@ public class ResourcesManager : MonoBehaviour
 	/// <summary>
 	/// The conversion-server client lives on the manager's object.
 	/// </summary>
-	public static GltfCommunicator GLFTCommunicator
+	public static GltfCommunicator GLTFCommunicator
 	{
 		get
 		{

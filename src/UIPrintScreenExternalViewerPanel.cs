@@ -41,7 +41,7 @@ public class UIPrintScreenExternalViewerPanel : UIPrintScreenPanel
 
     protected override void SetImagePicture()
     {
-        ResourcesManager.GLFTCommunicator.GetThumbnail("", "thumbnail.png", SetImageWithTexture);
+        ResourcesManager.GLTFCommunicator.GetThumbnail("", "thumbnail.png", SetImageWithTexture);
     }
 
     /// <summary>
@@ -88,7 +88,7 @@ public class UIPrintScreenExternalViewerPanel : UIPrintScreenPanel
         {
             // Remembers the folder so the next file dialog opens there.
             PlayerPrefs.SetString("FileBrowserPath", Path.GetDirectoryName(imagePath));
-            ResourcesManager.GLFTCommunicator.SendThumbnail("thumbnail.png", File.ReadAllBytes(imagePath), "", delegate (string result) {
+            ResourcesManager.GLTFCommunicator.SendThumbnail("thumbnail.png", File.ReadAllBytes(imagePath), "", delegate (string result) {
                 SetImagePicture();
             });
         }
