@@ -971,7 +971,7 @@ public class ControlerPreview : AbstractControler
                 // or calls Init once that is done, so the Textures folder is not created and the
                 // check runs again at next start.
                 AbstractView.AbstractInstance.ShowMessagePopupSimpleButton("INTERNALM3PSYSAZA_NoInternetTitle",
-                    "INTERNALM3PSYSAZA_NoInternetMaterialUpdatedMessage", () => { if (TftModelsHasBeenUpdated()) Init(); else StartCoroutine(CheckTftModelsHasBeenUpdated()); }, "INTERNALM3PSYSAZA_Close");
+                    "INTERNALM3PSYSAZA_NoInternetMaterialUpdatedMessage", InitOrCheckTftModels, "INTERNALM3PSYSAZA_Close");
             }
             else
             {
@@ -1065,14 +1065,20 @@ public class ControlerPreview : AbstractControler
         }
 
 
-        if (!_isInit && !TftModelsHasBeenUpdated())
-        {
-            StartCoroutine(CheckTftModelsHasBeenUpdated());
-        }
-        else if (!_isInit)
-        {
+        InitOrCheckTftModels();
+    }
+
+    /// <summary>
+    /// After the material check, the model check runs when it is still to do, else Init, once.
+    /// </summary>
+    void InitOrCheckTftModels()
+    {
+        if (_isInit)
+            return;
+        if (TftModelsHasBeenUpdated())
             Init();
-        }
+        else
+            StartCoroutine(CheckTftModelsHasBeenUpdated());
     }
 
     /// <summary>
