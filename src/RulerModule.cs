@@ -32,6 +32,10 @@ public class RulerModule : AbstractLineSelectionModule
     protected Vector3 _shiftGlobalPosition = Vector3.zero;
     protected Vector3? _orientationNormalLocal = null;
     /// <summary>
+    /// The edge rulers' drag direction, kept in the first object's space, turned into world space.
+    /// </summary>
+    protected Vector3 OrientationNormalWorld => _firstGameObjectLinked.transform.TransformDirection(_orientationNormalLocal.Value);
+    /// <summary>
     /// -1 means no fixed distance; a preset value is passed only for radius, diameter and curve
     /// rulers.
     /// </summary>
@@ -565,7 +569,7 @@ public class RulerModule : AbstractLineSelectionModule
         else if (_rulerType == RulerPreview.RulerType.LineEdge)
         {
             pointCenterBetweenPoints = (_firstPointGlobalPosition + _secondPointGlobalPosition) / 2;
-            projectionPoint = Utils.GetProjectionPointOnOrientationFromMousePosition(pointCenterBetweenPoints, _firstGameObjectLinked.transform.TransformDirection(_orientationNormalLocal.Value));
+            projectionPoint = Utils.GetProjectionPointOnOrientationFromMousePosition(pointCenterBetweenPoints, OrientationNormalWorld);
         }
         else if (_rulerType == RulerPreview.RulerType.CurveEdge)
         {

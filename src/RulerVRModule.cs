@@ -141,13 +141,13 @@ public class RulerVRModule : RulerModule
         {
             Vector3 middlePoint = (_firstPointGlobalPosition + _secondPointGlobalPosition) / 2;
             // Requires _orientationNormalLocal to be set for LineEdge; .Value throws otherwise.
-            projectPosition = GetProjectionPointOnOrientationFromLaserPosition(middlePoint, _firstGameObjectLinked.transform.TransformDirection(_orientationNormalLocal.Value), currentPos) - middlePoint;
+            projectPosition = GetProjectionPointOnOrientationFromLaserPosition(middlePoint, OrientationNormalWorld, currentPos) - middlePoint;
         }
         else if (_rulerType == RulerPreview.RulerType.CurveEdge)
         {
             // For a curved edge the shift is measured from the second point instead of a midpoint.
             Vector3 middlePoint = _secondPointGlobalPosition;
-            projectPosition = GetProjectionPointOnOrientationFromLaserPosition(middlePoint, _firstGameObjectLinked.transform.TransformDirection(_orientationNormalLocal.Value), currentPos) - middlePoint;
+            projectPosition = GetProjectionPointOnOrientationFromLaserPosition(middlePoint, OrientationNormalWorld, currentPos) - middlePoint;
         }
 
         SetShiftAndUpdatePositionsRuler(projectPosition);
