@@ -577,19 +577,19 @@ public class PreviewTests
 			Assert.False(Shown(FOOTER + "_InfoStepPCText"));
 			Assert.False(Shown(HEADER + "_title"));
 			// another sequence, from the list: the minimal footer shows its first step
-			run.Drive("broadcast _ON_CLICK_HOME_BUTTON_");
-			Assert.True(run.WaitUntil(() => Shown(SEQUENCES + "Sequence0") && !AbstractView.AbstractInstance.IsLoadingScreen));
-			run.Drive("call " + SEQUENCES + "Sequence0/SequenceViewPreview.OnClickOnSequence");
-			Assert.True(run.WaitUntil(() => !AbstractView.AbstractInstance.IsLoadingScreen && ModelPreview.Instance.Scene.GetCurrentPOIindex() == 0));
-			Assert.True(run.WaitUntil(() => Text("Canvas/_FooterHeaderMinimalPrefab(Clone)/_nextTitleMinimalLanguageText") == "Base"));
+			void ReopenFromList(int index, string firstTitle)
+			{
+				run.Drive("broadcast _ON_CLICK_HOME_BUTTON_");
+				Assert.True(run.WaitUntil(() => Shown(SEQUENCES + "Sequence" + index) && !AbstractView.AbstractInstance.IsLoadingScreen));
+				run.Drive("call " + SEQUENCES + "Sequence" + index + "/SequenceViewPreview.OnClickOnSequence");
+				Assert.True(run.WaitUntil(() => !AbstractView.AbstractInstance.IsLoadingScreen && ModelPreview.Instance.Scene.GetCurrentPOIindex() == 0));
+				Assert.True(run.WaitUntil(() => Text("Canvas/_FooterHeaderMinimalPrefab(Clone)/_nextTitleMinimalLanguageText") == firstTitle));
+			}
+			ReopenFromList(0, "Base");
 			Assert.False(Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_mediaContainer/Mediacover"));
 			// back to the one-step sequence: the second step's button is hidden
 			Assert.True(Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_stepsContainer/_stepProgressBar(Clone)"));
-			run.Drive("broadcast _ON_CLICK_HOME_BUTTON_");
-			Assert.True(run.WaitUntil(() => Shown(SEQUENCES + "Sequence1") && !AbstractView.AbstractInstance.IsLoadingScreen));
-			run.Drive("call " + SEQUENCES + "Sequence1/SequenceViewPreview.OnClickOnSequence");
-			Assert.True(run.WaitUntil(() => !AbstractView.AbstractInstance.IsLoadingScreen && ModelPreview.Instance.Scene.GetCurrentPOIindex() == 0));
-			Assert.True(run.WaitUntil(() => Text("Canvas/_FooterHeaderMinimalPrefab(Clone)/_nextTitleMinimalLanguageText") == "Cover"));
+			ReopenFromList(1, "Cover");
 			Assert.False(Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_stepsContainer/_stepProgressBar(Clone)"));
 			bool options = Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_popupOptions");
 			run.Drive("call FooterHeaderMinimalViewPreview.OnClickOnOptionsButton");
