@@ -220,6 +220,10 @@ public class LocalProjectsManager : MonoBehaviour
             {
                 Messenger.Broadcast("_ON_HIDE_LOADING_SCREEN_");
                 AbstractView.AbstractInstance.ShowErrorMessage("INTERNALM3PSYSAZA_VRNotAllowedPlayer");
+                // No download starts: a reimport waiting on _isUpdating is released, and the next
+                // answer asks for the password again.
+                _isUpdating = false;
+                _needpassword = true;
                 return;
             }
 
@@ -252,6 +256,7 @@ public class LocalProjectsManager : MonoBehaviour
         {
             Messenger.Broadcast("_ON_HIDE_LOADING_SCREEN_");
             AbstractView.AbstractInstance.ShowErrorMessage("INTERNALM3PSYSAZA_WrongPubId");
+            _isUpdating = false;
         }
 
         // Reset after every answer, so skipping the password applies only to the one request that
@@ -574,6 +579,10 @@ public class LocalProjectsManager : MonoBehaviour
                     pmToDL.datakitConvertStillRuning = project.datakitConvertStillRuning;
                     AddProjectToLocalFile(pmToDL);
                 }
+                else
+                {
+                    _isUpdating = false;
+                }
             });
         }
         else
@@ -585,6 +594,10 @@ public class LocalProjectsManager : MonoBehaviour
                     ProjectModel pmToDL = ProjectModel.Deserialize(json);
                     StartCoroutine(DownloadProject(pmToDL, updateJson));
                     AddProjectToLocalFile(pmToDL);
+                }
+                else
+                {
+                    _isUpdating = false;
                 }
             });
         }
@@ -1035,9 +1048,8 @@ public class LocalProjectsManager : MonoBehaviour
 
             for (int i = 0; i < lineList.Count; i++)
             {
-                // Any line containing the first field is overwritten, not only lines starting with
-                // it; every such line is replaced.
-                if (lineList[i].Contains(res[0]))
+                // A line whose first field is the same key is replaced.
+                if (lineList[i].Split(';')[0] == res[0])
                 {
                     lineList[i] = lineToAdd;
                     isLineSearchAlreadyiNCSV = true;
@@ -1095,9 +1107,9 @@ public class LocalProjectsManager : MonoBehaviour
             string startLine = lineToUpdate.Split(';')[0];
 
             List<string> lineList = new List<string>(File.ReadAllLines(targetCSV));
-            // Removes only the first line that starts with the same key, then appends the new line
-            // at the end.
-            lineList.Remove(lineList.Find(line => line.StartsWith(startLine)));
+            // Removes only the first line whose first field is the same key, then appends the new
+            // line at the end.
+            lineList.Remove(lineList.Find(line => line.Split(';')[0] == startLine));
             lineList.Add(lineToUpdate);
             File.WriteAllLines(targetCSV, lineList.ToArray());
         }
@@ -1327,7 +1339,7 @@ public class LocalProjectsManager : MonoBehaviour
     {
         // With no sequences the flag is cleared at once, so the wait in DownloadPlayer does not
         // block.
-        if (model.sequencesIdList.Length != 0)
+        if (model.sequencesIdList != null && model.sequencesIdList.Length != 0)
         {
             _isConvertingAndDownloadingMaterials = true;
             // Only the first sequence XML is read for material conversion. It must already be on
@@ -1649,7 +1661,8 @@ public class LocalProjectsManager : MonoBehaviour
                     _isUpdating = true;
                     ReimportProject(projectIdToUpdate);
                     // ReimportProject returns at once. _isUpdating is cleared by DownloadProject
-                    // when the new download ends, so players are reimported one at a time.
+                    // when the new download ends, or by ReceiveProjectInfo when none starts, so
+                    // players are reimported one at a time.
                     while (_isUpdating)
                     {
                         yield return new WaitForEndOfFrame();

@@ -193,6 +193,13 @@ public class GlobalTests
 			Assert.True(run.WaitUntil(() => Shown(PLAYERS_PAGE + "_manuelsContainer") && Rows("_manuelsContainer").Length == 2));
 			Assert.Equal(new[] { "Workshop manual", "Field manual" }, Rows("_manuelsContainer"));
 
+			// a library kept from before the models were GLB files is reimported at the next load: its projects, refused
+			// without the contract, are passed over, then fetched again
+			PlayerPrefs.DeleteKey("TftModelsHasBeenUpdatedGlobal");
+			My3DplayerManager.Instance.OpenGlobalScene();
+			Assert.True(run.WaitUntil(() => PlayerPrefs.HasKey("TftModelsHasBeenUpdatedGlobal") && Shown(PLAYERS_PAGE + "_playersContainer") && !AbstractView.AbstractInstance.IsLoadingScreen, 30f));
+			Assert.Equal(new[] { "1000", "101", "102", "301" }, ProjectListModel.Load(list).m_Projects.Select(p => p.GetId()).OrderBy(id => id));
+
 			Assert.Empty(run.Exceptions);
 		}
 	}

@@ -251,24 +251,39 @@ public class PreviewTests
 	[Fact]
 	public void APasswordIsAskedAndCheckedBeforeTheDownload()
 	{
-		using (LocalServer local = new LocalServer())
 		using (SceneRunner run = new SceneRunner())
 		{
-			Backend(local, HttpMethod.Put, "projects/101/publication/config", "{\"expires\":false,\"delay\":\"\",\"pwd\":\"secret\"}");
-			StartWithProject(local, run, "GEAR01");
-			Assert.True(Shown(POPUP + "_passwordInputField"));
-			Assert.Equal("Project password", Text(POPUP + "_titleText"));
+			// a library from a server that granted the contract
+			using (LocalServer before = new LocalServer())
+				StartWithProject(before, run, "GEAR01");
+			using (LocalServer local = new LocalServer())
+			{
+				Backend(local, HttpMethod.Put, "players/101/sequences/202", "{\"name\":\"Maintenance\",\"steps\":[{\"id\":0,\"name\":\"Shaft\",\"xml\":\"\",\"medias\":[],\"annotations\":[]}]}");
+				Backend(local, HttpMethod.Put, "projects/101/publication/config", "{\"expires\":false,\"delay\":\"\",\"pwd\":\"secret\"}");
+				run.Restart();
+				run.Start(SceneList.Preview, 2f);
+				// its update, which asks no password, is refused without the contract; the next add asks it again
+				run.Drive("call PlayerViewPreview.OnClickOnPlayer");
+				run.Drive("call " + SIDE_PANEL + "PlayerViewPreview.OnClickOnUpdateButton");
+				WaitForTheLibrary(run);
+				Assert.Equal("This project cannot be opened in this application.", Text(POPUP + "_messageText"));
+				run.Drive("call MessagePopupView.OnClickValidatePopup");
+				local.Server.Grant("contractUnlimited");
+				AddProject(run, "GEAR01");
+				Assert.True(Shown(POPUP + "_passwordInputField"));
+				Assert.Equal("Project password", Text(POPUP + "_titleText"));
 
-			run.Type(POPUP + "_passwordInputField", "wrong");
-			run.Drive("call MessagePopupView.OnClickValidatePopup");
-			Assert.True(Shown(POPUP + "_badPassword"));
-			Assert.Empty(Library());
+				run.Type(POPUP + "_passwordInputField", "wrong");
+				run.Drive("call MessagePopupView.OnClickValidatePopup");
+				Assert.True(Shown(POPUP + "_badPassword"));
+				Assert.Empty(Library());
 
-			run.Type(POPUP + "_passwordInputField", "secret");
-			run.Drive("call MessagePopupView.OnClickValidatePopup");
-			Assert.True(run.WaitUntil(() => Cards().Length == 1 && !AbstractView.AbstractInstance.IsLoadingScreen));
-			Assert.Equal(new[] { "101" }, Library());
-			Assert.Empty(run.Exceptions);
+				run.Type(POPUP + "_passwordInputField", "secret");
+				run.Drive("call MessagePopupView.OnClickValidatePopup");
+				Assert.True(run.WaitUntil(() => Cards().Length == 1 && !AbstractView.AbstractInstance.IsLoadingScreen));
+				Assert.Equal(new[] { "101" }, Library());
+				Assert.Empty(run.Exceptions);
+			}
 		}
 	}
 
@@ -596,6 +611,9 @@ public class PreviewTests
 			Assert.NotEqual(options, Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_popupOptions"));
 
 			run.Drive("call FooterHeaderMinimalViewPreview.OnClickOnSwitchFullInterfaceButton");
+			// each footer hears a change of the measure unit once, however often it was hidden and shown
+			Delegate[] unitListeners = Messenger.eventTable["_UPDATE_MEASURE_UNIT_"].GetInvocationList();
+			Assert.Equal(unitListeners.Length, unitListeners.Select(listener => listener.Target).Distinct().Count());
 			Assert.True(Shown(FOOTER + "_InfoStepPCText"));
 			Assert.True(Shown(HEADER + "_title"));
 			Assert.False(Shown("Canvas/_FooterHeaderMinimalPrefab(Clone)/_titleMinimalLanguageText"));
