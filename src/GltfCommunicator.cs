@@ -725,8 +725,9 @@ public class GltfCommunicator : MonoBehaviour
 
 	public void SetMissingFileWithPath(string lostFilePath)
 	{
-		CheckMissingFilesInPathAndSendFoundedFiles(_missingFilesList, lostFilePath);
-		ViewGlobal.Instance.ShowHideNewPlayerMissingPart(false);
+		// A folder that holds none of the missing files leaves the popup open for another one.
+		if (CheckMissingFilesInPathAndSendFoundedFiles(_missingFilesList, lostFilePath))
+			ViewGlobal.Instance.ShowHideNewPlayerMissingPart(false);
 	}
 
 	public void DeleteCurrentDocumentFromServer()

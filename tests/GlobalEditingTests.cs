@@ -407,6 +407,11 @@ public class GlobalEditingTests
 			Assert.Equal("steel.png", GameObject.Find(NEW_PLAYER_PAGE + "_missingElementsText").GetComponent<TMPro.TMP_Text>().text);
 			if (give)
 			{
+				// a folder that holds none of them leaves the list asked
+				run.Type(NEW_PLAYER_PAGE + "_missingFilePathInputField", Path.Combine(run.DataFolder, "cad", "Assembly.glb"));
+				run.Click(NEW_PLAYER_PAGE + "_setMissingFileButton");
+				run.Wait(0.5f);
+				Assert.NotNull(GameObject.Find(NEW_PLAYER_PAGE + "_missingPartContainer"));
 				string image = Png(run, "steel.png");
 				run.Type(NEW_PLAYER_PAGE + "_missingFilePathInputField", image);
 				run.Click(NEW_PLAYER_PAGE + "_setMissingFileButton");
