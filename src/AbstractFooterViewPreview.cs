@@ -53,6 +53,12 @@ public class AbstractFooterViewPreview : AbstractWindowView
         Messenger.AddListener("_UPDATE_MEASURE_UNIT_", UpdateMesureUnit);
     }
 
+    public override void OnDisable()
+    {
+        base.OnDisable();
+        Messenger.RemoveListener("_UPDATE_MEASURE_UNIT_", UpdateMesureUnit);
+    }
+
     public void OnDestroy()
     {
         Messenger.RemoveListener("_UPDATE_MEASURE_UNIT_", UpdateMesureUnit);
