@@ -295,9 +295,9 @@ public abstract class AbstractFacingFloatingPanelAndLine : MonoBehaviour
 
                     if(currentDist > _initialDist)
                     {
-                        // Multiplies the world position of the panel, not its offset from the
-                        // start point, so the panel moves along the line from the world origin.
-                        _panelTransform.position = _initialPosition * currentDist / _initialDist;
+                        // The panel's first offset from the start point grows with the distance, so
+                        // the panel moves along its line.
+                        _panelTransform.position = transform.position + (_initialPosition - transform.position) * currentDist / _initialDist;
                         _lineRenderer.SetPositions(new Vector3[2] { Vector3.zero, _panelTransform.position - transform.position });
                     }
                 }
@@ -337,11 +337,11 @@ public abstract class AbstractFacingFloatingPanelAndLine : MonoBehaviour
         {
             if (firstObjectScreenPosition.y > secondObjectScreenPosition.y)
             {
-                _rectTransformCanvas.position += (_panelTransform.transform.position - _bottomMiddleObject.position);
+                _rectTransformCanvas.position += (_panelTransform.transform.position - _topMiddleObject.position);
             }
             else
             {
-                _rectTransformCanvas.position += (_panelTransform.transform.position - _topMiddleObject.position);
+                _rectTransformCanvas.position += (_panelTransform.transform.position - _bottomMiddleObject.position);
             }
         }
     }
